@@ -1,0 +1,9 @@
+namespace WelvoRia
+{
+    internal class CBRCommand
+    {
+        public int nAddress;
+        public double nSoundVelocity;
+        public string szChannelString;
+    }
+}

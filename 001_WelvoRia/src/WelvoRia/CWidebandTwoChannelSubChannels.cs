@@ -1,0 +1,343 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace WelvoRia;
+
+public class CWidebandTwoChannelSubChannels : GroupBox
+{
+	public bool bGlobalFadeEnable;
+
+	private int m_Left;
+
+	private int m_Top;
+
+	private int m_Width;
+
+	private int m_Height;
+
+	private GroupBox m_Settings;
+
+	private Button m_SettingsDone;
+
+	private Button m_DisplayColor;
+
+	private NumericUpDown m_MaxXCValue;
+
+	private NumericUpDown m_MinXCValue;
+
+	private CChannelBox[] m_DiscoveryCellSubscriptionWBV2;
+
+	private CChannelBox[] m_DiscoveryCellSubscriptionWBV2Plus;
+
+	private Timer m_Timer;
+
+	private ToolTip toolTip1;
+
+	private readonly CColorMapCALROTIA m_ColorMapCALROTIA;
+
+	private int m_nColorMapType;
+
+	private bool bFadeOn;
+
+	private int nFadeCount;
+
+	/// <summary>
+	/// Resets both banks of 112 cells to grey and clears their tooltips, which also removes the
+	/// stored correlation text that SetDiscoveryCellFound compares against.
+	/// </summary>
+	public void ClearAllDiscoveryCells()
+	{
+		for (int i = 0; i < 112; i++)
+		{
+			Color darkGray = Color.DarkGray;
+			m_DiscoveryCellSubscriptionWBV2[i].BackColor = darkGray;
+			toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2[i], "");
+			darkGray = Color.DarkGray;
+			m_DiscoveryCellSubscriptionWBV2Plus[i].BackColor = darkGray;
+			toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2Plus[i], "");
+		}
+	}
+
+	/// <summary>
+	/// Addresses 1..112 map to the first bank and 129..240 to the second. Any other address changes
+	/// only the fade state. Every call restarts the fade with 10 ticks.
+	/// </summary>
+	public void SetDiscoveryCellFound(int nAddress, double nCorr, EChannelType eType)
+	{
+		int num = 1;
+		string text = "";
+		Color color = default(Color);
+		bFadeOn = true;
+		nFadeCount = 10;
+		if (nCorr > 0.0)
+		{
+			// Scales nCorr by the min/max span to a 0..100 colour index; for example, with a span
+			// of 0.5, a correlation of 0.25 gives 50. If the two values are equal, the span is
+			// zero and the index is undefined.
+			num = (int)(nCorr * 100.0 / (Convert.ToDouble(m_MaxXCValue.Value) - Convert.ToDouble(m_MinXCValue.Value)));
+			color = m_ColorMapCALROTIA.GetColor(num, 100, m_nColorMapType);
+			text += $"Correlation level = {nCorr}";
+		}
+		else
+		{
+			// Zero or negative correlations use a fixed colour index of 10 and leave the stored
+			// colormapindex as 1.
+			color = m_ColorMapCALROTIA.GetColor(10, 100, m_nColorMapType);
+		}
+		for (int i = 0; i < 112; i++)
+		{
+			if (i + 1 == nAddress)
+			{
+				bool flag = true;
+				string text2 = toolTip1.GetToolTip(m_DiscoveryCellSubscriptionWBV2[i]);
+				int num2 = text2.IndexOf("Correlation level =");
+				if (num2 >= 0)
+				{
+					// Offset 20 skips the 19-character marker plus the following space, leaving
+					// just the number that was written into the tooltip.
+					text2 = text2.Substring(num2 + 20);
+					// A cell keeps its colour and tooltip if a stronger correlation was already
+					// recorded. colormapindex is still raised to the new maximum.
+					if (Convert.ToDouble(text2) > nCorr)
+					{
+						flag = false;
+					}
+				}
+				if (num > m_DiscoveryCellSubscriptionWBV2[i].colormapindex)
+				{
+					m_DiscoveryCellSubscriptionWBV2[i].colormapindex = num;
+				}
+				if (flag)
+				{
+					m_DiscoveryCellSubscriptionWBV2[i].BackColor = color;
+					if (nCorr > 0.0)
+					{
+						toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2[i], text.ToString());
+					}
+				}
+				break;
+			}
+			if (i + 129 == nAddress)
+			{
+				bool flag2 = true;
+				string text3 = toolTip1.GetToolTip(m_DiscoveryCellSubscriptionWBV2Plus[i]);
+				int num3 = text3.IndexOf("Correlation level =");
+				if (num3 >= 0)
+				{
+					text3 = text3.Substring(num3 + 20);
+					if (Convert.ToDouble(text3) > nCorr)
+					{
+						flag2 = false;
+					}
+				}
+				if (num > m_DiscoveryCellSubscriptionWBV2Plus[i].colormapindex)
+				{
+					m_DiscoveryCellSubscriptionWBV2Plus[i].colormapindex = num;
+				}
+				if (flag2)
+				{
+					m_DiscoveryCellSubscriptionWBV2Plus[i].BackColor = color;
+					if (nCorr > 0.0)
+					{
+						toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2Plus[i], text.ToString());
+					}
+				}
+				break;
+			}
+		}
+	}
+
+	public void CreateDiscoveryDisplay()
+	{
+		for (int i = 0; i < 112; i++)
+		{
+			m_DiscoveryCellSubscriptionWBV2[i] = new CChannelBox();
+			m_DiscoveryCellSubscriptionWBV2[i].Name = "m_DiscoveryCellInterrogations";
+			m_DiscoveryCellSubscriptionWBV2[i].TabIndex = 0;
+			m_DiscoveryCellSubscriptionWBV2[i].AutoSize = false;
+			int num = i + 1;
+			m_DiscoveryCellSubscriptionWBV2[i].Text = "N" + num;
+			Color gray = Color.Gray;
+			m_DiscoveryCellSubscriptionWBV2[i].BackColor = gray;
+			Color white = Color.White;
+			m_DiscoveryCellSubscriptionWBV2[i].ForeColor = white;
+			m_DiscoveryCellSubscriptionWBV2[i].ReadOnly = true;
+			Controls.Add(m_DiscoveryCellSubscriptionWBV2[i]);
+		}
+		for (int j = 0; j < 112; j++)
+		{
+			m_DiscoveryCellSubscriptionWBV2Plus[j] = new CChannelBox();
+			m_DiscoveryCellSubscriptionWBV2Plus[j].Name = "m_DiscoveryCellSubscriptionWBV2Plus";
+			m_DiscoveryCellSubscriptionWBV2Plus[j].TabIndex = 0;
+			m_DiscoveryCellSubscriptionWBV2Plus[j].AutoSize = false;
+			int num2 = j + 129;
+			m_DiscoveryCellSubscriptionWBV2Plus[j].Text = "N" + num2;
+			Color gray2 = Color.Gray;
+			m_DiscoveryCellSubscriptionWBV2Plus[j].BackColor = gray2;
+			Color white2 = Color.White;
+			m_DiscoveryCellSubscriptionWBV2Plus[j].ForeColor = white2;
+			m_DiscoveryCellSubscriptionWBV2Plus[j].ReadOnly = true;
+			Controls.Add(m_DiscoveryCellSubscriptionWBV2Plus[j]);
+		}
+		ReSizeDiscoveryCells();
+	}
+
+	private void ResizePanel(object sender, EventArgs e)
+	{
+		ReSizeDiscoveryCells();
+	}
+
+	private void ReSizeDiscoveryCells()
+	{
+		// Returns until CreateDiscoveryDisplay has populated the arrays.
+		if (m_DiscoveryCellSubscriptionWBV2[1] == null)
+		{
+			return;
+		}
+		// The cell grid is 19 rows by 28 columns of cell pitch, with a 20-pixel margin. The font
+		// shrinks as rows get shorter.
+		int num = (base.Height - 20) / 19;
+		int num2 = (base.Width - 20) / 28;
+		Font font;
+		if (num < 20)
+		{
+			font = new Font("Arial", 6f);
+		}
+		else if (num < 30)
+		{
+			font = new Font("Arial", 7f);
+		}
+		else
+		{
+			font = new Font("Arial", 8f);
+		}
+		int num3 = 0;
+		int num4 = 0;
+		int num5 = num2 * 2;
+		int num6 = 25;
+		do
+		{
+			Point location = new Point(num6, (num3 + 1) * num + 25);
+			m_DiscoveryCellSubscriptionWBV2[num4].Location = location;
+			Size size = new Size(num2 - 1, num - 2);
+			m_DiscoveryCellSubscriptionWBV2[num4].Size = size;
+			m_DiscoveryCellSubscriptionWBV2[num4].Font = font;
+			// The second bank sits 9 rows below the first. Each bank is 8 rows by 14 columns,
+			// which makes 112 cells, and columns advance by two cell widths.
+			Point location2 = new Point(num6, (num3 + 10) * num + 25);
+			m_DiscoveryCellSubscriptionWBV2Plus[num4].Location = location2;
+			Size size2 = new Size(num2 - 1, num - 2);
+			m_DiscoveryCellSubscriptionWBV2Plus[num4].Size = size2;
+			m_DiscoveryCellSubscriptionWBV2Plus[num4].Font = font;
+			num3++;
+			if (num3 == 8)
+			{
+				num3 = 0;
+				num6 = num5 + num6;
+			}
+			num4++;
+		}
+		while (num4 < 112);
+	}
+
+	/// <summary>
+	/// Steps an index down toward 1. Indices of 5 or below snap to 1, so the result is never
+	/// negative and the &gt;= 0 checks in FadeCells always pass.
+	/// </summary>
+	private int PerformFade(int currentindex)
+	{
+		if (currentindex > 50)
+		{
+			return currentindex - 2;
+		}
+		if (currentindex > 30)
+		{
+			return currentindex - 2;
+		}
+		if (currentindex > 5)
+		{
+			return currentindex - 1;
+		}
+		return 1;
+	}
+
+	/// <summary>
+	/// Runs only while nFadeCount has ticks left after the most recent detection. It stops after 10
+	/// ticks unless a new detection restarts the count.
+	/// </summary>
+	private void FadeCells()
+	{
+		if (bFadeOn)
+		{
+			int num2 = nFadeCount - 1;
+			nFadeCount = num2;
+			if (num2 == 0)
+			{
+				bFadeOn = false;
+			}
+			for (int num = 0; num < 112; num++)
+			{
+				if (m_DiscoveryCellSubscriptionWBV2[num] != null)
+				{
+					int num3 = PerformFade(m_DiscoveryCellSubscriptionWBV2[num].colormapindex);
+					if (num3 >= 0)
+					{
+						Color color = m_ColorMapCALROTIA.GetColor(num3, 100, m_nColorMapType);
+						m_DiscoveryCellSubscriptionWBV2[num].BackColor = color;
+						m_DiscoveryCellSubscriptionWBV2[num].colormapindex = num3;
+					}
+				}
+				if (m_DiscoveryCellSubscriptionWBV2Plus[num] != null)
+				{
+					int num4 = PerformFade(m_DiscoveryCellSubscriptionWBV2Plus[num].colormapindex);
+					if (num4 >= 0)
+					{
+						Color color2 = m_ColorMapCALROTIA.GetColor(num4, 100, m_nColorMapType);
+						m_DiscoveryCellSubscriptionWBV2Plus[num].BackColor = color2;
+						m_DiscoveryCellSubscriptionWBV2Plus[num].colormapindex = num4;
+					}
+				}
+			}
+		}
+	}
+
+	private void m_DoubleClick(object sender, EventArgs e)
+	{
+		m_Settings.Visible = true;
+	}
+
+	private void m_SettingsClick(object sender, EventArgs e)
+	{
+		m_Settings.Visible = false;
+	}
+
+	private void m_TimerTick(object sender, EventArgs e)
+	{
+		if (bGlobalFadeEnable)
+		{
+			FadeCells();
+		}
+	}
+
+	protected override void Dispose(bool disposing)
+	{
+		if (disposing)
+		{
+			try
+			{
+				// The colour map is disposed in finally so that it is released even if base
+				// disposal throws.
+				base.Dispose(true);
+			}
+			finally
+			{
+				m_ColorMapCALROTIA.Dispose();
+			}
+		}
+		else
+		{
+			base.Dispose(false);
+		}
+	}
+}

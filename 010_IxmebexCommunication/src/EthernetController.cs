@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using Ixmebex.Time;
+using Ixmebex.Communication;
+using UDP;
+
+namespace Ixmebex.Communication
+{
+    //! Defines class <c>EthernetController</c>, the Ethernet communications controller.
+    public class EthernetController : MarshalByRefObject, ICommunicationsController
+    {
+        public EthernetController()
+		{
+		}
+
+        /// <summary>
+        /// Returning null gives this remoting object no lease, so the proxy is not dropped after
+        /// the default lifetime while the host still holds it.
+        /// </summary>
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        //! Returns an empty list; ports are not enumerated.
+        public List<string> GetAvailablePorts()
+        {
+            List<string> strEmptyList = new List<string>();
+            return strEmptyList;
+        }
+
+        //! Returns an empty list for any port type; ports are not enumerated.
+        public List<string> GetAvailablePorts(string sPortType)
+        {
+            List<string> strEmptyList = new List<string>();
+            return strEmptyList;
+        }
+
+        //! Get a UDP or TCP communication device for the given port description.
+        /*! \param sPort Desired Port Number.
+            \param itp Gloabal Time Provider.
+        */
+        public ICommunicationDevice GetPort(string sPort, ITimeProvider itp)
+        {
+            ICommunicationDevice icd = null;
+            // Any text containing "UDP" takes this branch; a count of more than two comma parts
+            // yields null.
+            if(sPort.Contains("UDP"))
+            {
+                string[] sPorts = sPort.Split(',');
+                if(sPorts.Length == 1)
+                {
+                    string []splitport = sPorts[0].Split(':');
+                    UDPTransferMode mode = UDPTransferMode.TIMESTAMPLESS;
+                    icd = new UDPPort(mode, splitport[1], Convert.ToInt32(splitport[2]), Convert.ToInt32(splitport[2]), itp);
+                }
+                else if(sPorts.Length == 2)
+                {
+                    // Expects "UDP:localhost:lport,UDP:remotehost:rport"; index 0 of each part is
+                    // ignored.
+                    string[] splitlport = sPorts[0].Split(':');
+                    string[] splitrport = sPorts[1].Split(':');
+
+                    UDPTransferMode mode = UDPTransferMode.TIMESTAMPLESS;                    
+                    icd = new UDPPort(mode, splitlport[1], Convert.ToInt32(splitlport[2]), splitrport[1], Convert.ToInt32(splitrport[2]), itp);
+                }
+            }
+            else
+            {
+                string[] sPortInteger = sPort.Split(':');
+                string localSubnet = sPortInteger[0];
+                string port = sPortInteger[1];
+                icd = new AsynchronousNetworkClient(IPAddress.Parse(localSubnet), Convert.ToInt32(port), itp);
+            }
+            return icd;
+        }
+
+        //! Returns the name of the resource provider.
+        public override string ToString()
+        {
+            return string.Format("Ethernet Resource Provider");
+        }
+    }
+}
