@@ -17,5 +17,13 @@ namespace Ixmebex.Helpers {
         public WriterLock(ReaderWriterLockSlim rwLockSlim)
             : base(new AcquireMethod(rwLockSlim.EnterWriteLock), new ReleaseMethod(rwLockSlim.ExitWriteLock)) {
         }
+
+        /// <summary>
+        /// Waits at most nTimeoutMS for the write lock; TimedOut is set when it was not had.
+        /// </summary>
+        public WriterLock(ReaderWriterLockSlim rwLockSlim, int nTimeoutMS)
+            : base(new AcquireIntTimeoutMethod(ms => { if (!rwLockSlim.TryEnterWriteLock(ms)) throw new ApplicationException("Write lock timed out"); }),
+            new ReleaseMethod(rwLockSlim.ExitWriteLock), nTimeoutMS) {
+        }
     }
 }

@@ -85,3 +85,18 @@ namespace Ixmebex.SystemManager
         private static DualRedundantState m_OldRedundancyState = DualRedundantState.Unknown;
     }
 }
+
+namespace Ixmebex.SystemManager
+{
+    /// <summary>
+    /// The redundancy states a system can be in.
+    /// </summary>
+    public enum DualRedundantState
+    {
+        Unknown,
+        NotDualRedundant,
+        Master,
+        Slave,
+        DualIndependent
+    }
+}
