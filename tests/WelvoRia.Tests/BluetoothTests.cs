@@ -1,0 +1,25 @@
+using BthWrapper;
+using Xunit;
+
+namespace WelvoRia.Tests
+{
+    public class BluetoothTests
+    {
+        // L6: the iWand bench test's Bluetooth button (subscribe, then discover) on a PC with no radio.
+        [Fact]
+        public void DiscoveryWithoutRadioReportsErrorAndNoDevices()
+        {
+            DiscoveryComponent seek = DiscoveryComponent.getInstance();
+            int updates = 0;
+            seek.SubscribeToDeviceList(() => updates++);
+
+            Assert.False(seek.DiscoverDevicesAsync());
+            Assert.Equal("Error trying to discover Bluetooth devices", seek.LastError);
+            // A second press reuses the component; its failure lands in the outer handler.
+            Assert.False(seek.DiscoverDevicesAsync());
+            Assert.Equal("No suitable Bluetooth stack found on this PC", seek.LastError);
+            Assert.Equal(0, updates);
+            Assert.Empty(seek.CollectedDevices);
+        }
+    }
+}
