@@ -149,6 +149,7 @@ namespace Ixmebex.UID
 
     public enum UIDType
     {
-        New
+        New,
+        Generate
     }
 }
