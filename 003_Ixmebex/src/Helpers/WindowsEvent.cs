@@ -41,7 +41,7 @@ namespace Ixmebex.Helpers
                 if (!Directory.Exists(s_LoggingPath))
                 {
                     DirectorySecurity security = new DirectorySecurity();
-                    SystemSecurity.SetUserDirectorySecurity(security);
+                    SetUserDirectorySecurity(security);
                     Directory.CreateDirectory(s_LoggingPath, security);
                 }
 

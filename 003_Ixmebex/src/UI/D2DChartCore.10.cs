@@ -9,8 +9,6 @@ using System.Drawing.Design;
 using System.Windows.Forms.Design;
 using Microsoft.WindowsAPICodePack.DirectX;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
-using Microsoft.WindowsAPICodePack.DirectX.Direct3D10;
-using Microsoft.WindowsAPICodePack.DirectX.DXGI;
 using Microsoft.WindowsAPICodePack.DirectX.DirectWrite;
 
 using Ixmebex.Helpers;

@@ -5,6 +5,7 @@ using Ixmebex.Helpers;
 using System.ComponentModel.Design.Serialization;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 using MW = Microsoft.WindowsAPICodePack.DirectX;
+using Brush = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Brush;
 using Microsoft.WindowsAPICodePack.DirectX.DirectWrite;
 
 namespace Ixmebex.UI

@@ -7,10 +7,8 @@ using System.Drawing.Imaging;
 using Microsoft.WindowsAPICodePack.DirectX;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 using Microsoft.WindowsAPICodePack.DirectX.DirectWrite;
-using Microsoft.WindowsAPICodePack.DirectX.DXGI;
 using Microsoft.WindowsAPICodePack.DirectX.WindowsImagingComponent;
 using RectangleF = System.Drawing.RectangleF;
-using D3D11 = global::Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using Ixmebex.Helpers;
 
 
@@ -433,7 +431,7 @@ namespace Ixmebex.UI
                     // The radius is converted with pixels-per-metre alone, so it is measured in
                     // screen pixels about the object's primary position.
                     float radius = (float)((sourceObject.SingleWatchCircleRadiusMetres) * m_PixelsPerMetre);
-                    if (sourceObject.SingleWatchCircleStatus == WatchCircleStatus.NotTriggered)
+                    if (sourceObject.SingleWatchCircleStatus == WatchStatus.NotTriggered)
                     {
                         renderTarget.DrawEllipse(new Ellipse(centre, radius, radius), m_WatchCircleNotTriggeredBrush, 1.0f, m_WatchCircleStrokeStyle);
                     }

@@ -7,10 +7,7 @@ using System.Resources;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
-using Microsoft.WindowsAPICodePack.DirectX.Controls;
-using Microsoft.WindowsAPICodePack.DirectX.Direct3D10;
 using Microsoft.WindowsAPICodePack.DirectX.DirectWrite;
-using Microsoft.WindowsAPICodePack.DirectX.DirectWrite.Effects;
 
 namespace Ixmebex.UI
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing.Design;
 
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
-using Microsoft.WindowsAPICodePack.DirectX.DCommon;
 using Microsoft.WindowsAPICodePack.DirectX.DirectWrite;
 
 using Ixmebex.Helpers;

@@ -5,7 +5,6 @@ using System.IO;
 
 using Microsoft.WindowsAPICodePack.DirectX;
 using Microsoft.WindowsAPICodePack.DirectX.WindowsImagingComponent;
-using Microsoft.WindowsAPICodePack.DirectX.Direct3D10;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 using Microsoft.WindowsAPICodePack.DirectX.Graphics;
 using Microsoft.WindowsAPICodePack.DirectX.DirectWrite;

@@ -1,13 +1,10 @@
 using Microsoft.WindowsAPICodePack.DirectX;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 using Microsoft.WindowsAPICodePack.DirectX.DirectWrite;
-using Microsoft.WindowsAPICodePack.DirectX.DXGI;
 using Microsoft.WindowsAPICodePack.DirectX.Graphics;
 using Microsoft.WindowsAPICodePack.DirectX.WindowsImagingComponent;
-using Microsoft.WindowsAPICodePack.Win32;
 using Ixmebex.Dxf;
-using Ixmebex.Dxf.Entity;
-using Ixmebex.Trilateration.Payload;
+using Ixmebex.Diamond.LicenseProvider;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -96,7 +93,6 @@ namespace Ixmebex.UI
 
         // This event is raised when an object has either been added from the DXF model, or moved 
         // interactively by the user. 
-        public delegate void ObjectCreatedDelegate(string sName, ObjectType ePreviousType, ObjectType eNewType, ref Point ptObject);
         /// <summary>
         /// Raised both for objects added from the DXF model and for interactive moves. The point is
         /// passed by ref, so a handler can alter the position the control ends up using.
@@ -107,7 +103,6 @@ namespace Ixmebex.UI
         // This event is raised as the user moves an object around the screen, or has finished doing so.
         // Note that the PositionChangedDelegate mechanism is used to return the location of the object
         // to the client, so our local object always has the correct position in our local coordinate system.
-        public delegate void ObjectMovedDelegate(string sName, ObjectType ePreviousType, ObjectType eNewType, ref Point ptObject, bool bInitialMove);
         /// <summary>
         /// bInitialMove distinguishes the first notification of a drag from the ones that follow.
         /// The point is by ref so the host can return a corrected position in the control's
@@ -119,7 +114,6 @@ namespace Ixmebex.UI
         // This event is raised when the user finally finishes moving an object, not only with the
         // latest X/Y position, but also with its original position prior to movement. Allows UI comamnd
         // patterns to easily be built on panel interactions. 
-        public delegate void ObjectFinishedMoveDelegate(string sName, ObjectType ePreviousType, ObjectType eNewType, ref Point ptOriginalObject, ref Point ptFinalObject);
         /// <summary>
         /// Both the position before the drag and the final position are supplied. A host can record
         /// the move as one undoable step.
@@ -130,8 +124,6 @@ namespace Ixmebex.UI
         // Client can implement their own context menu.
         // Ownership of passed parameters is NOT taken!!
         // (client owns, context caller owns)
-        public delegate Point ContextMenuDelegate(ChartObject ctxObj, RangeBearingLine ctxRB,
-                          RunLineTemplate ctxRL, PolyRegion ctxRegion, Point ptContext, ContextMenuStrip ctxMenuStrip);
         /// <summary>
         /// Every argument except the point may be absent, depending on what was under the mouse.
         /// The returned Point is handed back to the control. The menu strip and chart objects
@@ -141,7 +133,6 @@ namespace Ixmebex.UI
 
 
         // Client can request notifications when the zoom level has changed.
-        public delegate void ZoomChangeDelegate(double dScaleFactor, double dDistanceBetweenScaleRings);
         /// <summary>
         /// This reports the new scale factor together with the distance between scale rings, so the
         /// host can refresh any scale readout without querying the control.
@@ -150,7 +141,6 @@ namespace Ixmebex.UI
 
 
         // Client can request notifications when the pinned object changes.
-        public delegate void PinnedObjectChangedDelegate(string sName);
         /// <summary>
         /// Only the name of the newly pinned object is passed.
         /// </summary>
@@ -160,7 +150,6 @@ namespace Ixmebex.UI
 
         // Client can request notification when a UI interaction has deemed finished.
         // It allows UI command patterns to be easily built.
-        public delegate void UIInteractionCompleteDelegate();
         /// <summary>
         /// This fires once an interaction is complete, not during it, so a host can treat
         /// everything since the last notification as a single command.

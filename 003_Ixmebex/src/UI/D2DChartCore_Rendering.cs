@@ -3,14 +3,12 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 using Microsoft.WindowsAPICodePack.DirectX.DirectWrite;
-using Ixmebex.Calc;
 using Ixmebex.Helpers;
 using Point2F = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Point2F;
 using Rectangle = System.Drawing.Rectangle;
 
 namespace Ixmebex.UI
 {
-    [LicenseProvider(typeof(CLP))]
     public sealed partial class D2DChartCore : UserControl
     {
         #region Info Text Element Rendering

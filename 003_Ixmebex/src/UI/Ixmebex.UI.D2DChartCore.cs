@@ -8,13 +8,8 @@ using Ixmebex.UI;
 using Ixmebex.Diamond.LicenseProvider;
 
 using Microsoft.WindowsAPICodePack.DirectX.DirectWrite;
-using Microsoft.WindowsAPICodePack.DirectX.DirectXServices;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
-using Microsoft.WindowsAPICodePack.DirectX.Direct3D10;
-using Microsoft.WindowsAPICodePack.DirectX.DXGI;
 using Microsoft.WindowsAPICodePack.DirectX;
-using Microsoft.WindowsAPICodePack.DirectX.WindowsImaging;
-using Microsoft.WindowsAPICodePack.DirectX.GraphicsNative;
 
 using Rect = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Rectangle;
 
@@ -806,7 +801,6 @@ namespace Ixmebex.UI
         public delegate void ObjectFinishedMoveDelegate(long uid, ObjectType type);
         public delegate void ObjectCreatedDelegate(ObjectType type, Point2D modelMetres);
 
-        public delegate void PinnedObjectChangedDelegate(long uid, ObjectType type);
         public delegate void ContextMenuDelegate(long uid, ObjectType type, Point2D modelMetres, System.Drawing.Point screenPoint);
         public delegate void UIInteractionCompleteDelegate(UIMode interactionCompleted);
         public delegate void ZoomChangeDelegate(System.Drawing.Point zoomPoint, float pixelsPerMetres);
