@@ -79,7 +79,3 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Graphics
     public enum Format { Unknown = 0, B8G8R8A8_UNORM = 87 }
     public class DXGIFactory1 { }
 }
-
-namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D10 { }
-namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11 { }
-namespace Microsoft.WindowsAPICodePack.DirectX.Controls { }
