@@ -57,6 +57,23 @@ namespace Ixmebex.Time
 		}
 
 		/// <summary>
+		/// The workstation clock as UTC, counted from the performance counter without PTP correction.
+		/// </summary>
+		public QPCDateTime GetQPCTime()
+		{
+			return new QPCDateTime(PCInstrumentTime.Now.Ticks + PCInstrumentTime.InitialCommonTimeOffsetTicks, DateTimeKind.Utc);
+		}
+
+		/// <summary>
+		/// The common (PTP-disciplined) time of now.
+		/// </summary>
+		public PTPDateTime GetPTPTime()
+		{
+			CommonTime ct = ConvertToCommonTime(PCInstrumentTime.Now);
+			return new PTPDateTime(ct.Ticks, DateTimeKind.Utc) { IsValid = ct.IsValid };
+		}
+
+		/// <summary>
 		/// Is the time stable?
 		/// </summary>
 		/// <returns>Returns true if the time is stable.</returns>
