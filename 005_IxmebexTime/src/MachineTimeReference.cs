@@ -1,5 +1,6 @@
 using System;
 using Ixmebex.Helpers;
+using Ixmebex.UI;
 using System.Xml;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
