@@ -209,11 +209,13 @@ namespace Ixmebex.Time {
         long lTick = 10000000;
         // The offset to another PC is applied after the counter-based time, converted with
         // rounding at 10,000,000 ticks per second; 0.25 s adds 2,500,000 ticks. A NaN offset,
-        // which LoadXML uses as its default, has to be kept out of this conversion.
-        TimeSpan span = new TimeSpan(
-          (long)Math.Round(PCtoPCTimeOffsetSeconds * lTick)
-        );
-        preturn += span;
+        // which LoadXML uses as its default, is kept out of this conversion.
+        if (!Double.IsNaN(PCtoPCTimeOffsetSeconds)) {
+          TimeSpan span = new TimeSpan(
+            (long)Math.Round(PCtoPCTimeOffsetSeconds * lTick)
+          );
+          preturn += span;
+        }
       }
       return preturn;
     }
