@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using Ixmebex.Time;
 using Ixmebex.Communication;
-using UDP;
+using Ixmebex.EthernetPorts;
 
 namespace Ixmebex.Communication
 {
@@ -74,6 +74,12 @@ namespace Ixmebex.Communication
                 icd = new AsynchronousNetworkClient(IPAddress.Parse(localSubnet), Convert.ToInt32(port), itp);
             }
             return icd;
+        }
+
+        //! As GetPort(sPort, itp); the repo does not show what the flag selects, so it is not used.
+        public ICommunicationDevice GetPort(string sPort, ITimeProvider itp, bool bFlag)
+        {
+            return GetPort(sPort, itp);
         }
 
         //! Returns the name of the resource provider.

@@ -54,7 +54,7 @@ namespace Ixmebex.Communication
             }
             catch (Exception ex)
             {
-                Ixmebex.Helpers.WindowsEvent.Log(ex);
+                WindowsEvent.Log(ex);
             }
 
             try
@@ -80,7 +80,7 @@ namespace Ixmebex.Communication
             }
             catch (Exception ex)
             {
-                Ixmebex.Helpers.WindowsEvent.Log(ex);
+                WindowsEvent.Log(ex);
             }
 
             return cwListAll;
@@ -101,7 +101,7 @@ namespace Ixmebex.Communication
             }
             catch (Exception ex)
             {
-                Ixmebex.Helpers.WindowsEvent.Log(ex);
+                WindowsEvent.Log(ex);
             }
 
             // Any other type returns only the registry-found iWand ports, untagged. These can

@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using System.Linq;
 using System.Net.NetworkInformation;
 using Ixmebex.Helpers;
-using ICommunication;
 using Ixmebex.Time;
 
 
@@ -19,6 +18,12 @@ namespace Ixmebex.Communication
         Broadcast = 0,
         Multicast,
         Unicast,
+        TIMESTAMPLESS,
+        // The direction names callers give a link's two sides (discovered devices, PnP).
+        bidirectional,
+        UDP_TX = bidirectional,
+        receiveonly,
+        UDP_RX = receiveonly,
     }
 
     public class UDPPort : MarshalByRefObject, ICommunicationDevice
@@ -210,7 +215,9 @@ namespace Ixmebex.Communication
 		{
 			get
 			{
-				return ConnectionStatus.UnknownStatus;
+				// UDP has no connection: a port whose sockets are open counts as connected, so the
+				// program's connect path accepts it.
+				return (m_UDPTransmitObj != null || m_UDPReceiveObj != null) ? ConnectionStatus.CONNECTED : ConnectionStatus.UnknownStatus;
 			}
 		}
 
@@ -307,8 +314,9 @@ namespace Ixmebex.Communication
                     m_UDPReceiveObj.Client.Bind(ipLocalEndPoint);
 
                     // The receive address is only set by the six-argument constructor in a
-                    // non-broadcast mode, so only that path joins a group.
-                    if (m_IPAddressRx != null)
+                    // non-broadcast mode, so only that path joins a group, and only when the
+                    // address is a multicast one (224-239.x.x.x); a unicast address just receives.
+                    if (m_IPAddressRx != null && (m_IPAddressRx.GetAddressBytes()[0] & 0xF0) == 0xE0)
                     {
                         JoinMulticastGroup(m_UDPReceiveObj, m_IPAddressRx);
                     }
