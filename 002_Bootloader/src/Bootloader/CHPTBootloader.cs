@@ -3,6 +3,7 @@ using System.Threading;
 using System.IO;
 using System.Text;
 using Ixmebex.Communication;
+using Ixmebex.EthernetPorts;
 
 namespace Bootloader
 {
