@@ -24,8 +24,8 @@ namespace WelvoRia.Tests
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "WelvoRia.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            string dir = new Uri(typeof(BootloaderTests).Assembly.CodeBase).LocalPath;
+            while (!File.Exists(Path.Combine(dir, "WelvoRia.slnx"))) dir = Path.GetDirectoryName(dir);
             string exe = Directory.GetFiles(Path.Combine(dir, "stubs/UnitSimulator/bin"), "UnitSimulator.exe", SearchOption.AllDirectories).First();
             Process p = Process.Start(new ProcessStartInfo("mono", exe + " " + port) { UseShellExecute = false, RedirectStandardOutput = true });
             Assert.Contains("listening", p.StandardOutput.ReadLine());
