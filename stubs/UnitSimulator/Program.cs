@@ -7,6 +7,7 @@
 // Usage:   mono UnitSimulator.exe <port>        e.g. mono UnitSimulator.exe 5000
 // Prints "UnitSimulator listening on 127.0.0.1:<port>" once listening; several connections may be
 // open at once, one after another or together, all talking to the same unit.
+// Bootloader mode (BootloaderMode.cs) takes over a connection on the bootloaders' first bytes.
 // A leading '<' flow marker and a trailing "{XXXX}" checksum on a command are accepted and dropped.
 using System;
 using System.IO;
@@ -46,6 +47,7 @@ namespace UnitSimulator
             {
                 var line = new StringBuilder();
                 var buffer = new byte[4096];
+                var boot = new BootloaderMode(stream);
                 int nRead;
                 try
                 {
@@ -53,6 +55,10 @@ namespace UnitSimulator
                     {
                         for (int i = 0; i < nRead; i++)
                         {
+                            if (boot.Take(buffer[i], line))
+                            {
+                                continue;
+                            }
                             char c = (char)buffer[i];
                             if (c != '\r' && c != '\n')
                             {
