@@ -341,7 +341,7 @@ namespace Ixmebex.Communication
                 }
                 catch (Exception ex)
                 {
-                    Helpers.WindowsEvent.Log(ex.ToString());
+                    WindowsEvent.Log(ex.ToString());
                 }
             }
             else
@@ -593,7 +593,7 @@ namespace Ixmebex.Communication
             }
             catch (Exception e)
             {
-                Helpers.WindowsEvent.Log(e);
+                WindowsEvent.Log(e);
             }
 
             return bRemoved;
@@ -846,7 +846,7 @@ namespace Ixmebex.Communication
                     catch (Exception ex)
                     {
                         // This exception occurs when a CommsDevice in the file is not recognized by this version.
-                        Ixmebex.Helpers.WindowsEvent.Log(ex, "Tried to load a CommsDevice that was not recognized in this version.");
+                        WindowsEvent.Log(ex, "Tried to load a CommsDevice that was not recognized in this version.");
                     }
                 }   
             }
