@@ -1,11 +1,8 @@
 using System.Windows.Forms;
 using System;
 using WelvoRia;
-using PortsInterface;
 using System.Drawing;
-using InterfaceTelegrams;
 using System.Text;
-using SonarExceptions;
 using System.IO;
 using System.Runtime.ExceptionServices;
 

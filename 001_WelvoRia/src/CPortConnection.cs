@@ -10,6 +10,7 @@ using System.Collections.Concurrent;
 using Microsoft.Win32.SafeHandles;
 using SSH;
 using WelvoRia;
+using Ixmebex_6G_Terminal_System;
 
 public partial class CPortConnection
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Drawing;
 
-using CommsFactoryInterface;
-using GeneralUI;
-using Simulation;
 
 public class CXModemTelegram
 {

@@ -2,11 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using Ixmebex;
-using Ixmebex.Communication_Ports;
-using CasiusExport2;
-using Gios.Pdf;
-using Ixmebex.Simulated_Designs;
-using GeneralUI;
 using Ixmebex.Communication;
 
 namespace Ixmebex_6G_Terminal_System

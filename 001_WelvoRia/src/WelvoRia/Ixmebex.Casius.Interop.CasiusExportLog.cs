@@ -60,11 +60,6 @@ internal delegate void DecodeCalibrationResultUI(string szLine, [MarshalAs(Unman
 
 internal delegate void ESHConnectedCallbackUI(object dataObj, System.EventArgs e);
 
-/// <summary>
-/// Event handler that carries the event id as an enum and an untyped payload.
-/// </summary>
-public delegate void MediatedEventHandler(System.Enum eventId, object dataObj);
-
 internal delegate void NSHConnectedCallbackUI(object dataObj, System.EventArgs e);
 
 /// <summary>
