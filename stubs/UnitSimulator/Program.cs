@@ -45,6 +45,7 @@ namespace UnitSimulator
             using (NetworkStream stream = client.GetStream())
             {
                 var line = new StringBuilder();
+                var transfers = new BinaryTransfers(stream);
                 var buffer = new byte[4096];
                 int nRead;
                 try
@@ -53,6 +54,7 @@ namespace UnitSimulator
                     {
                         for (int i = 0; i < nRead; i++)
                         {
+                            if (transfers.Take(buffer[i], line.Length)) continue;
                             char c = (char)buffer[i];
                             if (c != '\r' && c != '\n')
                             {
@@ -66,13 +68,13 @@ namespace UnitSimulator
                             string szReply;
                             lock (unit)
                             {
-                                szReply = Commands.Execute(unit, line.ToString());
+                                szReply = transfers.Command(line.ToString()) ?? Commands.Execute(unit, line.ToString());
                             }
                             line.Clear();
                             if (szReply != null)
                             {
                                 byte[] reply = Encoding.ASCII.GetBytes(szReply + "\r\n");
-                                stream.Write(reply, 0, reply.Length);
+                                if (szReply != "") lock (stream) stream.Write(reply, 0, reply.Length);
                             }
                         }
                     }

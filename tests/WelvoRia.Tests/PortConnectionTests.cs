@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Ixmebex.Communication;
+using Ixmebex_6G_Terminal_System;
+using WelvoRia;
+using Xunit;
+
+// Program part 001, comms side: links to the stand-in unit, the comms window, XModem, replays.
+[Collection("Forms")]
+public class PortConnectionTests : IDisposable
+{
+    private readonly Process m_Unit;
+    private readonly int m_nPort;
+    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p5" + Guid.NewGuid().ToString("N"));
+    private readonly CommsFactoryInterface m_Factory = new CommsFactoryInterface();
+    private readonly ConcurrentQueue<string> m_Rx = new ConcurrentQueue<string>();
+
+    public PortConnectionTests()
+    {
+        Directory.CreateDirectory(m_szDir);
+        string exe = Path.Combine(Path.GetDirectoryName(typeof(PortConnectionTests).Assembly.Location), "UnitSimulator.exe");
+        m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
+        m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
+    }
+
+    public void Dispose()
+    {
+        m_Unit.Kill();
+    }
+
+    private void Record(Enum id, object o)
+    {
+        CCommsTelegram t = (CCommsTelegram)o;
+        m_Rx.Enqueue(t.m_Text ?? Encoding.ASCII.GetString(t.m_RawData));
+    }
+
+    private bool WaitFor(Func<bool> done, int ms = 15000)
+    {
+        Stopwatch sw = Stopwatch.StartNew();
+        while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
+        return done();
+    }
+
+    private ICommunicationDevice Device()
+    {
+        ICommunicationDevice dev = m_Factory.ConnectToPort("127.0.0.1:" + m_nPort);
+        Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED));
+        return dev;
+    }
+
+    private CPortConnection Link(bool bBinary)
+    {
+        CPortConnection pc = new CPortConnection(Device(), bBinary, m_Factory, "127.0.0.1:" + m_nPort, CPortConnectionType.PORT_TYPE_GENERIC, "", new CPortConnectionDetails(), false, false, Path.Combine(m_szDir, "settings.xml"), "p");
+        Assert.True(pc.Connect());
+        return pc;
+    }
+
+    private static string Crc(string s)
+    {
+        ushort crc = 0;
+        foreach (char c in s) crc = Module1.CRC16_SingleByte(crc, c);
+        return crc.ToString("X4");
+    }
+
+    private static string Crc(byte[] b, int n)
+    {
+        return Crc(new string(b.Take(n).Select(x => (char)x).ToArray()));
+    }
+
+    [Fact]
+    public void CommandChecksumIsCrc16Ccitt()
+    {
+        Assert.Equal("31C3", Crc("123456789"));
+    }
+
+    [Fact]
+    public void LinkSendsCommandWithChecksumAndPostsReplyToLoggedCommsWindow()
+    {
+        MediatedEventHandler h = Record;
+        CEventMediator.GetInstance().SubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+        CPortConnection pc = Link(false);
+        CSerialCommsDisplay display = new CSerialCommsDisplay("SOCKET", pc, m_Factory, -1, -1, m_szDir);
+        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_PORT_START_LOGGING, null);
+        try
+        {
+            string cmd = "<VS{" + Crc("<VS") + "}";
+            Assert.True(pc.Write(cmd, null, true, false));
+            display.DisplayCommsOutput(cmd, DateTime.Now);
+            Assert.True(WaitFor(() => m_Rx.Any(s => s.StartsWith(">VS"))));
+            pc.Write("<VS{0000}", null, true, false);
+            Assert.True(WaitFor(() => m_Rx.Contains(">CRC:ERR")));
+            Assert.True(WaitFor(() => display.Controls.OfType<ListView>().First().Items.Count >= 3));
+            CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_PORT_STOP_LOGGING, null);
+            string log = File.ReadAllText(Directory.GetFiles(m_szDir, "*commslog.txt").Single());
+            Assert.Contains("\t" + cmd, log);
+            Assert.Contains("\t>VS", log);
+        }
+        finally
+        {
+            CEventMediator.GetInstance().UnSubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+            display.Close();
+            pc.Close();
+        }
+    }
+
+    [Fact]
+    public void XModemSendsFileThatUnitReceives()
+    {
+        byte[] data = Enumerable.Range(0, 2500).Select(i => (byte)(i * 7)).ToArray();
+        data[data.Length - 1] = 0x55;
+        string file = Path.Combine(m_szDir, "x.bin");
+        File.WriteAllBytes(file, data);
+        MediatedEventHandler h = Record;
+        CEventMediator.GetInstance().SubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+        bool bDone = false;
+        MediatedEventHandler done = (id, o) => bDone = ((CXModemTelegram)o).m_bPass;
+        CEventMediator.GetInstance().SubscribeToEvent(done, CMediatorEvent.EVENT_XMODEM_SEND_FILE_COMPLETE);
+        ICommunicationDevice dev = Device();
+        xmodem.CXModem xm = new xmodem.CXModem(dev);
+        try
+        {
+            xm.Show();
+            dev.Transmit(Encoding.ASCII.GetBytes("XMODEM\r"));
+            xm.ScriptedSendFile(file);
+            Assert.True(WaitFor(() => bDone, 30000));
+            Assert.Contains("XR:2500," + Crc(data, data.Length) + "\r\n", m_Rx);
+        }
+        finally
+        {
+            CEventMediator.GetInstance().UnSubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+            CEventMediator.GetInstance().UnSubscribeToEvent(done, CMediatorEvent.EVENT_XMODEM_SEND_FILE_COMPLETE);
+            xm.Close();
+            dev.Close();
+        }
+    }
+
+    [Fact]
+    public void AcousticReplaySendsPacketsOnUnitAcks()
+    {
+        byte[] data = Enumerable.Range(0, 16384).Select(i => (byte)(0x80 + i % 97)).ToArray();
+        CPortConnection pc = Link(true);
+        // What the main window's binary-port handler does with the replay's packets.
+        MediatedEventHandler send = (id, o) => pc.Write(((CCommsTelegram)o).m_RawData, null, false, false);
+        MediatedEventHandler h = Record;
+        CEventMediator.GetInstance().SubscribeToEvent(send, CMediatorEvent.EVENT_SEND_BINARYDATA);
+        CEventMediator.GetInstance().SubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_BINARY_DATA);
+        CAcousticDataReplay replay = new CAcousticDataReplay();
+        try
+        {
+            // The file the Load button would read.
+            foreach (var f in new[] { Tuple.Create("m_AcousticDataChan0", (object)data), Tuple.Create("m_LengthInSamples", (object)(data.Length / 2)), Tuple.Create("m_bDataLoaded", (object)true) })
+                typeof(CAcousticDataReplay).GetField(f.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(replay, f.Item2);
+            replay.Controls.OfType<Button>().Single(b => b.Text == "Send").PerformClick();
+            Assert.True(WaitFor(() => m_Rx.Any(s => s.StartsWith(">REPLAY:"))));
+            string[] f2 = m_Rx.First(s => s.StartsWith(">REPLAY:")).Substring(8).Trim().Split(',');
+            int n = int.Parse(f2[0]);
+            Assert.True(n >= 8192 && n % 4096 == 0);
+            Assert.Equal(Crc(data, n), f2[1]);
+        }
+        finally
+        {
+            CEventMediator.GetInstance().UnSubscribeToEvent(send, CMediatorEvent.EVENT_SEND_BINARYDATA);
+            CEventMediator.GetInstance().UnSubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_BINARY_DATA);
+            replay.Close();
+            pc.Close();
+        }
+    }
+
+    [Fact]
+    public void PlaybackReplaysTwoLogsInTimeOrder()
+    {
+        string f1 = Path.Combine(m_szDir, "1.txt"), f2 = Path.Combine(m_szDir, "2.txt");
+        File.WriteAllLines(f1, new[] { "File Recording started", "2024-01-01 10:00:00.000\t<FS", "2024-01-01 10:00:01.000\t>FS:A", "2024-01-01 10:00:03.000\t>FS:C" });
+        File.WriteAllLines(f2, new[] { "File Recording started", "2024-01-01 10:00:02.000\t>VS:B", "2024-01-01 10:00:04.000\t>VS:D" });
+        // The constructor asks for file 1; the test cancels that file dialog.
+        System.Windows.Forms.Timer cancel = new System.Windows.Forms.Timer() { Interval = 200 };
+        cancel.Tick += delegate { foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) if (f.GetType().Name.Contains("FileDialog") || f.Modal) f.Close(); };
+        cancel.Start();
+        TCX.CSerialPlayback playback = new TCX.CSerialPlayback();
+        cancel.Stop();
+        MediatedEventHandler h = Record;
+        CEventMediator.GetInstance().SubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+        try
+        {
+            Assert.Equal(4, playback.LoadFile(1, f1));
+            Assert.Equal(3, playback.LoadFile(2, f2));
+            ((CheckBox)playback.Controls.Find("m_bAllFilesDisplay", true).Single()).Checked = true;
+            Button fwd = (Button)playback.Controls.Find("m_FwdStep", true).Single();
+            for (int i = 0; i < 5; i++) fwd.PerformClick();
+            Assert.Equal(new[] { ">FS:A", ">VS:B", ">FS:C", ">VS:D" }, m_Rx.ToArray());
+        }
+        finally
+        {
+            CEventMediator.GetInstance().UnSubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+            playback.Close();
+        }
+    }
+}
