@@ -24,6 +24,8 @@ public class PortConnectionTests : IDisposable
 
     public PortConnectionTests()
     {
+        // Each open link holds a pool thread for its receive queue; socket callbacks need more.
+        ThreadPool.SetMinThreads(32, 32);
         Directory.CreateDirectory(m_szDir);
         string exe = Path.Combine(Path.GetDirectoryName(typeof(PortConnectionTests).Assembly.Location), "UnitSimulator.exe");
         m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
