@@ -56,14 +56,11 @@ namespace UnitSimulator
                     {
                         for (int i = 0; i < nRead; i++)
                         {
-<<<<<<< HEAD
                             if (boot.Take(buffer[i], line))
                             {
                                 continue;
                             }
-=======
                             if (transfers.Take(buffer[i], line.Length)) continue;
->>>>>>> p5
                             char c = (char)buffer[i];
                             if (c != '\r' && c != '\n')
                             {
