@@ -200,8 +200,10 @@ namespace Ixmebex.EthernetPorts
 
                     if (state.WorkSocket != null)
                     {
-                        state.WorkSocket.BeginConnect(new IPEndPoint(ipAddress, nPort), new AsyncCallback(ConnectCallback), state);
+                        // Set before BeginConnect, so a fast ConnectCallback's eCONNECTED is not
+                        // overwritten.
                         m_Connected = Ixmebex.Communication.ConnectionStatus.eCONNECTION_IN_PROGRESS;
+                        state.WorkSocket.BeginConnect(new IPEndPoint(ipAddress, nPort), new AsyncCallback(ConnectCallback), state);
 
                         // Blocks the caller for up to 5000 ms. If ConnectCallback fails it closes
                         // without signalling, so the full timeout is spent and the finally block
