@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -29,7 +31,7 @@ namespace WelvoRia.Tests
 
         private static string RepoRoot()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            string dir = Path.GetDirectoryName(typeof(CommsTests).Assembly.Location);
             while (!File.Exists(Path.Combine(dir, "WelvoRia.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
             return dir;
         }
@@ -119,13 +121,17 @@ namespace WelvoRia.Tests
             try
             {
                 var factory = new CommunicationFactory(Clock);
+                factory.AddController(ControllerType.SerialController, new GenericDeviceUID(UIDType.Generate));
                 factory.AddController(ControllerType.NetController, new GenericDeviceUID(UIDType.Generate));
                 string sPort = "127.0.0.1:" + port;
 
                 ICommunicationDevice first = factory.GetDeviceAddRef(sPort);
                 Assert.Same(first, factory.GetDeviceAddRef(sPort));
                 Assert.Equal(ConnectionStatus.CONNECTED, first.Connected);
-                Assert.Equal(new[] { first.GetName() }, factory.GetAvailablePorts(true));
+                // PC serial ports (none tagged iWand off Windows) and the open TCP port.
+                var ports = new List<string>(SerialPort.GetPortNames()) { first.GetName() };
+                Assert.Equal(ports, factory.GetAvailablePorts(true));
+                Assert.Equal(new[] { first.GetName() }, factory.GetAvailablePorts(false));
 
                 // A TCP port keeps no reference count, so one release closes and forgets it.
                 Assert.True(factory.ReleaseDevice(sPort));
@@ -141,19 +147,22 @@ namespace WelvoRia.Tests
         [Fact]
         public void BadPortsGiveNoLiveDevice()
         {
-            // A port no controller claims: no device, nothing registered.
             var factory = new CommunicationFactory(Clock);
             factory.AddController(ControllerType.NetController, new GenericDeviceUID(UIDType.Generate));
+            // Unclaimed or malformed port strings: logged, no device, nothing registered.
             Assert.Null(factory.GetDeviceAddRef("COM99"));
+            Assert.Null(factory.GetDeviceAddRef("UDP:not-an-address:5000"));
+            Assert.Null(factory.GetDeviceAddRef("127.0.0.1:"));
             Assert.Empty(factory.GetAvailablePorts(true));
-            // Malformed strings throw in the controller (the factory catches, logs and returns null).
-            var controller = new EthernetController();
-            Assert.Throws<FormatException>(() => controller.GetPort("UDP:not-an-address:5000", Clock));
-            Assert.Throws<IndexOutOfRangeException>(() => controller.GetPort("127.0.0.1", Clock));
             // Nobody listening: the port comes back closed and sends nothing.
-            ICommunicationDevice tcp = controller.GetPort("127.0.0.1:" + FreePort(), Clock);
+            ICommunicationDevice tcp = new EthernetController().GetPort("127.0.0.1:" + FreePort(), Clock);
             Assert.Equal(ConnectionStatus.Closed, tcp.Connected);
             Assert.False(tcp.Transmit(new byte[] { 1 }));
+            // A serial port that cannot be opened stays closed and sends nothing.
+            ICommunicationDevice serial = new SerialController().GetPort("/dev/welvoria-no-such-port (iWand)", Clock);
+            Assert.Equal(ConnectionStatus.Closed, serial.Connected);
+            Assert.Equal("/dev/welvoria-no-such-port", serial.GetName());
+            Assert.False(serial.Transmit(new byte[] { 1 }));
         }
     }
 }
