@@ -152,9 +152,8 @@ namespace LanleNia
 
             // Copy the message type
             Byte[] ab_Dummy = BitConverter.GetBytes(1);
-            // The reversed copy is thrown away, so the type field is written in machine byte
-            // order, which is 01 00 00 00 on little-endian.
-            ab_Dummy.Reverse().ToArray();
+            // Written big-endian like every other integer field: 00 00 00 01.
+            ab_Dummy = ab_Dummy.Reverse().ToArray();
             ab_Dummy.CopyTo(ab_Data, n32_Pos);
             n32_Pos += 4;
             

@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Ixmebex.Communication;
+using Ixmebex.Time;
+using LanleNia;
+using NanoDockDriver;
+using UsbHid;
+using Xunit;
+
+namespace WelvoRia.Tests
+{
+    public class DeviceTests
+    {
+        static int FreePort(SocketType type = SocketType.Stream)
+        {
+            using (var s = new Socket(AddressFamily.InterNetwork, type, type == SocketType.Stream ? ProtocolType.Tcp : ProtocolType.Udp))
+            {
+                s.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                return ((IPEndPoint)s.LocalEndPoint).Port;
+            }
+        }
+
+        static byte[] BE(long v, int n) { var b = new byte[n]; for (int i = n - 1; i >= 0; i--, v >>= 8) b[i] = (byte)v; return b; }
+        static byte[] Text(string s, int n) { var b = new byte[n]; Encoding.ASCII.GetBytes(s).CopyTo(b, 0); return b; }
+        static byte[] Ip(string a, int n) { var b = new byte[n]; IPAddress.Parse(a).GetAddressBytes().CopyTo(b, 0); return b; }
+
+        // An identify message as a device announces itself: 104 fixed bytes and two UDP blocks.
+        static byte[] Identify(string maker) => new[] {
+            BE(0, 4), Text("1.0", 4), Text(maker, 16), BE(8084, 4), BE(3110, 4), BE(2, 4), BE(0x0102030405060708, 8), BE(77, 4),
+            Text("Dock A", 32), Ip("255.255.255.0", 4), Ip("127.0.0.1", 16), BE(4001, 4),
+            BE(1, 4), Ip("239.1.2.3", 16), BE(5000, 4), BE(0, 4), Ip("127.0.0.1", 16), BE(5001, 4) }.SelectMany(b => b).ToArray();
+
+        // L5: PnP discovery as CPnPComms wires it (EthernetController UDP port on the PnP port), fed
+        // identify messages on loopback; then the configure message a reply would carry.
+        [Fact]
+        public void PnPDiscoveryDecodesIdentifyAndConfigureEncodes()
+        {
+            var pnp = new CPnPComms(new TimeProvider());
+            var seen = new List<CPnPDeviceDetails>();
+            var got = new AutoResetEvent(false);
+            pnp.DetectionResponseEvent += (s, e) => { seen.Add(e.o_DetectResponse); got.Set(); };
+            try
+            {
+                using (var udp = new UdpClient())
+                {
+                    var to = new IPEndPoint(IPAddress.Loopback, 30000);
+                    udp.Send(Identify("Other"), 152, to);     // wrong maker: ignored
+                    udp.Send(Identify("Ixmebex"), 152, to);
+                    Assert.True(got.WaitOne(3000));
+                    udp.Send(Identify("Ixmebex").Take(104).ToArray(), 104, to); // repeat without UDP blocks
+                    Assert.True(got.WaitOne(3000));
+                }
+            }
+            finally { pnp.CleanUp(); }
+
+            Assert.Equal(1, pnp.NumberOfDevicesDetected);
+            CPnPDeviceDetails d = pnp.GetDeviceDetailsByUID(0x0102030405060708);
+            Assert.Same(d, seen[1]);
+            Assert.Equal(CPnPDeviceDetails.EDeviceConnectionStatus.Online, d.ConnectionStatus);
+            Assert.Equal(2, d.NumberOfIdentifyMessagesReceived);
+            Assert.Equal(CPnPDeviceDetails.EDeviceTypes.Lodestar, d.DeviceType);
+            Assert.Equal(CPnPDeviceDetails.EDeviceInstances_Lodestar.AHRSSubsea3km5Conn, d.LodestarInstance);
+            Assert.Equal(CPnPDeviceDetails.EDeviceStatus.CommandPortConnected, d.DeviceStatus);
+            Assert.Equal(77u, d.IxmebexUID);
+            Assert.Equal("Dock A", d.DeviceName.TrimEnd('\0'));
+            Assert.Equal("127.0.0.1", d.DeviceIPAddress.ToString());
+            Assert.Equal(4001u, d.TCPCommandPort);
+            Assert.Equal(CPnPDeviceDetails.EUDPDeviceStatus.Multicast, d.UDPTxStatus);
+            Assert.Equal("239.1.2.3:5000", d.UDPTxAddress + ":" + d.UDPTxCommandPort);
+            Assert.Equal("127.0.0.1:5001", d.UDPRxAddress + ":" + d.UDPRxCommandPort);
+
+            var cfg = new CPnPDeviceConfigure { UniqueID = d.UniqueID, OriginatorUniqueID = 9, DeviceName = "Renamed",
+                DeviceIPAddress = IPAddress.Parse("10.0.0.7"), DeviceSubnetMask = IPAddress.Parse("255.0.0.0") };
+            byte[] m = cfg.EncodeToBytes();
+            Assert.Equal(92, m.Length);
+            Assert.Equal(BE(1, 4), m.Take(4));
+            Assert.Equal(Text("1.0", 4).Concat(Text("Ixmebex", 16)).Concat(BE(0x0102030405060708, 8)).Concat(BE(9, 8))
+                .Concat(Text("Renamed", 32)).Concat(Ip("10.0.0.7", 16)).Concat(Ip("255.0.0.0", 4)), m.Skip(4));
+            Assert.Throws<Exception>(() => cfg.DeviceName = new string('x', 32));
+        }
+
+        // L5: the magic-packet reset a network port's break sends, caught on a loopback UDP socket.
+        [Fact]
+        public void MagicPacketResetSendsHeaderMacAndBootloaderFlag()
+        {
+            using (var rx = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                rx.Client.ReceiveTimeout = 3000;
+                int port = ((IPEndPoint)rx.Client.LocalEndPoint).Port;
+                var from = new IPEndPoint(IPAddress.Any, 0);
+
+                WOL.CMagicPacketReset.Reset("0050C2AABB01", true, "127.0.0.1", port);
+                byte[] p = rx.Receive(ref from);
+                byte[] mac = { 0x00, 0x50, 0xC2, 0xAA, 0xBB, 0x01 };
+                Assert.Equal(Enumerable.Repeat((byte)0xFF, 6).Concat(Enumerable.Repeat(mac, 16).SelectMany(b => b)).Concat(new byte[] { 0xFF }), p);
+
+                WOL.CMagicPacketReset.Reset("0050C2AABB01", false, "127.0.0.1", port);
+                Assert.Equal(0, rx.Receive(ref from)[102]);
+                Assert.Throws<FormatException>(() => WOL.CMagicPacketReset.Reset("00:50:C2:AA:BB:01", true, "127.0.0.1", port));
+            }
+        }
+
+        // A dock behind the HID stand-in: answers the dock commands from an EEPROM image, and acts as
+        // the instrument on a write to the tag's command block (the reply echoes the payload reversed).
+        class FakeDock : UsbHidDevice
+        {
+            public byte[] Eeprom = new byte[64 * 32 * 4];
+            public byte ReplyStatus = 3;
+            public bool CorruptReplyCrc;
+            public List<byte[]> Commands = new List<byte[]>();
+            bool m_bConnected;
+            public FakeDock() : base(0x2775, 0xD0D0) { }
+            public override bool IsDeviceConnected => m_bConnected;
+            public override void Connect() { m_bConnected = true; RaiseConnected(true); }
+            public override bool SendMessage(byte[] m)
+            {
+                var r = new byte[64];
+                r[0] = m[0]; r[1] = m[1];
+                int a = (m[2] | m[3] << 8) * 4;
+                if (m[1] == 2) new byte[] { 6, 1, 1, 0, 0x34, 0x12, 5 }.CopyTo(r, 2);
+                if (m[1] == 5) { r[2] = 4; Array.Copy(Eeprom, a, r, 3, 4); }
+                if (m[1] == 6) { Array.Copy(m, 4, Eeprom, a, 4); if (a == 224 * 4) Instrument(); }
+                RaiseDataReceived(r);
+                return true;
+            }
+            void Instrument()
+            {
+                byte[] c = Eeprom.Skip(224 * 4).Take(4).ToArray();
+                Commands.Add(c);
+                int len = (c[1] << 3) | (c[2] >> 5);
+                Array.Copy(Eeprom.Skip(256 * 4).Take(len).Reverse().ToArray(), 0, Eeprom, 768 * 4, len);
+                byte[] h = { c[0], c[1], (byte)((c[2] & 0xE0) | ReplyStatus), 0 };
+                NanoRFIDHelpers.UpdateDataChecksumCRC8(ref h, 4);
+                if (CorruptReplyCrc) h[3] ^= 1;
+                h.CopyTo(Eeprom, 225 * 4);
+            }
+        }
+
+        static CNanoDockDriver DockedDriver(FakeDock dock)
+        {
+            // In place of the HID device the driver would open; its reports go to the driver's receive handler.
+            var drv = new CNanoDockDriver();
+            const BindingFlags priv = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(CNanoDockDriver).GetField("m_NanoDockingStation", priv).SetValue(drv, dock);
+            dock.DataReceived += (DataReceivedHandler)Delegate.CreateDelegate(typeof(DataReceivedHandler), drv, typeof(CNanoDockDriver).GetMethod("DeviceDataReceived", priv));
+            Assert.True(drv.ConnectToDock());
+            return drv;
+        }
+
+        // L7: the Nano port: dock status, then a command to the instrument through the tag and its reply.
+        [Fact]
+        public void NanoDockStatusAndTagCommandRoundTrip()
+        {
+            Assert.False(new CNanoDockDriver().ConnectToDock()); // no dock on this PC
+            var dock = new FakeDock();
+            CNanoDockDriver drv = DockedDriver(dock);
+            Assert.Equal(ConnectionStatus.CONNECTED, drv.Connected);
+
+            Assert.Equal(0, drv.GetNanoStatus(out bool present, out bool enabled, out bool charging, out ushort current, out byte type));
+            Assert.Equal((true, true, false, (ushort)0x1234, (byte)5), (present, enabled, charging, current, type));
+
+            byte[] reply = null;
+            drv.SubscribeForReception((s, e) => reply = ((ReceivedDataEventArgs)e).DataPkt.GetBytes());
+            Assert.True(drv.Transmit(Encoding.ASCII.GetBytes("SID\r\n"), 3000));
+            Assert.Equal("\n\rDIS", Encoding.ASCII.GetString(reply));
+            // Sequence 1, data transfer, 5 bytes; CRC-8 (poly 0x07) of 31 00 A0 is 0xE3.
+            Assert.Equal(new byte[] { 0x31, 0x00, 0xA0, 0xE3 }, dock.Commands.Single());
+        }
+
+        [Fact]
+        public void NanoTagReplyWithBadCrcOrNoSessionFails()
+        {
+            var dock = new FakeDock { CorruptReplyCrc = true };
+            CNanoDockDriver drv = DockedDriver(dock);
+            int packets = 0;
+            drv.SubscribeForReception((s, e) => packets++);
+            Assert.False(drv.Transmit(new byte[] { 1 }, 400));
+
+            dock.CorruptReplyCrc = false;
+            dock.ReplyStatus = (byte)eReplyStatus.NOT_IN_SESSION;
+            Assert.False(drv.Transmit(new byte[] { 1 }, 400));
+            Assert.Equal(0, packets);
+            // The driver then asks for a session: command type 0 with the next sequence id.
+            Assert.Equal(3, dock.Commands.Last()[0]);
+            Assert.Equal(3, dock.Commands.Count);
+        }
+    }
+}
