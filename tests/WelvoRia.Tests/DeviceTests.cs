@@ -12,6 +12,7 @@ using Ixmebex.Communication;
 using Ixmebex.Time;
 using LanleNia;
 using NanoDockDriver;
+using SSH;
 using UsbHid;
 using Xunit;
 
@@ -19,9 +20,9 @@ namespace WelvoRia.Tests
 {
     public class DeviceTests
     {
-        static int FreePort(SocketType type = SocketType.Stream)
+        static int FreePort()
         {
-            using (var s = new Socket(AddressFamily.InterNetwork, type, type == SocketType.Stream ? ProtocolType.Tcp : ProtocolType.Udp))
+            using (var s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
             {
                 s.Bind(new IPEndPoint(IPAddress.Loopback, 0));
                 return ((IPEndPoint)s.LocalEndPoint).Port;
@@ -191,6 +192,70 @@ namespace WelvoRia.Tests
             // The driver then asks for a session: command type 0 with the next sequence id.
             Assert.Equal(3, dock.Commands.Last()[0]);
             Assert.Equal(3, dock.Commands.Count);
+        }
+        static void Run(string file, string args)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false }))
+                p.WaitForExit();
+        }
+
+        static bool WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(50);
+            return done();
+        }
+
+        // L9: the SSH port against sshd (Debian openssh-server) on loopback, with its own host key and a
+        // throwaway user; a shell command, the local port forward, then a bad password. SSHInterface
+        // always dials port 22, so sshd listens on 127.0.0.1:22.
+        [Fact]
+        public void SshShellRunsCommandsAndForwardsPort()
+        {
+            Assert.True(File.Exists("/usr/sbin/sshd"), "needs the openssh-server package");
+            string dir = Path.Combine(Path.GetTempPath(), "welvo-sshd-" + Guid.NewGuid().ToString("N"));
+            string user = "welvossh", pwd = "Pw" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            int port = 22;
+            Directory.CreateDirectory(dir);
+            Directory.CreateDirectory("/run/sshd");
+            Run("/usr/bin/ssh-keygen", "-q -t ed25519 -N \"\" -f " + dir + "/host");
+            Run("/usr/sbin/useradd", "-m -s /bin/bash " + user);
+            Run("/bin/sh", "-c \"echo " + user + ":" + pwd + " | chpasswd\"");
+            File.WriteAllText(dir + "/sshd_config", "Port " + port + "\nListenAddress 127.0.0.1\nHostKey " + dir + "/host\nPidFile " + dir +
+                "/pid\nUsePAM no\nPasswordAuthentication yes\nAllowUsers " + user + "\n");
+            Process sshd = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", "-D -e -f " + dir + "/sshd_config") { UseShellExecute = false });
+            var target = new TcpListener(IPAddress.Loopback, 0);
+            try
+            {
+                Assert.True(WaitFor(() => { try { using (new TcpClient("127.0.0.1", port)) return true; } catch (SocketException) { return false; } }));
+                target.Start();
+                int local = FreePort();
+                var ssh = new SSHInterface();
+                Assert.True(ssh.Connect("127.0.0.1", user, pwd, "127.0.0.1", ((IPEndPoint)target.LocalEndpoint).Port.ToString(), local.ToString()));
+                var text = new StringBuilder();
+                ssh.SubscribeForReception((s, e) => { lock (text) text.Append(Encoding.ASCII.GetString(((ReceivedDataEventArgs)e).DataPkt.GetBytes())); });
+                Assert.True(ssh.Transmit(Encoding.ASCII.GetBytes("echo welvo-$((6*7))")));
+                Assert.True(WaitFor(() => { lock (text) return text.ToString().Contains("welvo-42\r\n"); }));
+
+                using (var c = new TcpClient("127.0.0.1", local))
+                using (TcpClient far = target.AcceptTcpClient())
+                {
+                    c.GetStream().Write(new byte[] { 1, 2, 3 }, 0, 3);
+                    var got = new byte[3];
+                    far.GetStream().ReadTimeout = 5000;
+                    Assert.Equal(3, far.GetStream().Read(got, 0, 3));
+                    Assert.Equal(new byte[] { 1, 2, 3 }, got);
+                }
+                Assert.True(ssh.Close());
+                Assert.False(new SSHInterface().Connect("127.0.0.1", user, "wrong", "", "", ""));
+            }
+            finally
+            {
+                target.Stop();
+                if (!sshd.HasExited) sshd.Kill();
+                sshd.WaitForExit();
+                Run("/usr/sbin/userdel", "-r " + user);
+                Directory.Delete(dir, true);
+            }
         }
     }
 }
