@@ -41,7 +41,7 @@ namespace Ixmebex.Helpers
                 if (!Directory.Exists(s_LoggingPath))
                 {
                     DirectorySecurity security = new DirectorySecurity();
-                    SystemSecurity.SetUserDirectorySecurity(security);
+                    SetUserDirectorySecurity(security);
                     Directory.CreateDirectory(s_LoggingPath, security);
                 }
 
@@ -164,7 +164,7 @@ namespace Ixmebex.Helpers
             line += s_Source;
             line += "|";
 
-            string version = Assembly.GetEntryAssembly().GetName().Version.ToString();
+            string version = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
             StackFrame frame = new StackFrame(2, true);
             string fileName = frame.GetFileName();
             string lineNumber = frame.GetFileLineNumber().ToString();
