@@ -241,9 +241,8 @@ namespace Gios.Pdf
 
             var pen = new XPen(Paint.Color(m_BorderColor), m_BorderWidth);
             double y = r.Y;
-            var rows = new List<PdfRow> { HeadersRow };
             bool header = true;
-            foreach (PdfRow row in rows.Concat(Rows.Skip(m_NextRow)))
+            foreach (PdfRow row in new[] { HeadersRow }.Concat(Rows.Skip(m_NextRow)))
             {
                 double height = row.Cells.Max(cell => new XFont(Paint.Name(cell.Font ?? m_Font), (cell.Font ?? m_Font).SizeInPoints).GetHeight()) + 2 * m_Padding;
                 if (!header && y + height > r.Bottom)
