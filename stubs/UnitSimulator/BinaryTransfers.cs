@@ -74,6 +74,8 @@ namespace UnitSimulator
         }
 
         /// <summary>True when the byte belongs to a binary transfer (and has been handled).</summary>
+        public bool Active { get { return m_Mode != Mode.Text; } }
+
         public bool Take(byte b, int nLineLength)
         {
             if (m_Mode == Mode.Text)

@@ -56,11 +56,9 @@ namespace UnitSimulator
                     {
                         for (int i = 0; i < nRead; i++)
                         {
-                            if (boot.Take(buffer[i], line))
-                            {
-                                continue;
-                            }
-                            if (transfers.Take(buffer[i], line.Length)) continue;
+                            // A binary transfer under way keeps its bytes from the bootloader mode, and the other way round.
+                            if (!transfers.Active && boot.Take(buffer[i], line)) continue;
+                            if (!boot.Active && transfers.Take(buffer[i], line.Length)) continue;
                             char c = (char)buffer[i];
                             if (c != '\r' && c != '\n')
                             {
