@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 
 namespace UnitSimulator
 {
-    internal static class Commands
+    internal static partial class Commands
     {
         private static readonly Dictionary<string, Func<UnitState, string, string>> Table =
             new Dictionary<string, Func<UnitState, string, string>>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnitSimulator
 {
-    internal class UnitState
+    internal partial class UnitState
     {
         // Identity (US, FS, SC)
         public int Address = 1234;
