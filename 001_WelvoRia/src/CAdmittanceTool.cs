@@ -11,7 +11,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Gios.Pdf;
 using Mpdb.Client;
-using CSharpForms;
 using WelvoRia;
 
 /// <summary>

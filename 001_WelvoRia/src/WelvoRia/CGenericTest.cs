@@ -267,7 +267,7 @@ namespace WelvoRia
 					// The file name is the script name followed by year, month, day, hour, minute
 					// and second with no padding or separators. If a file with that name already
 					// exists, it is appended to.
-					pathBuilder.AppendFormat(@"\{0}{1}{2}{3}{4}{5}{6}Results.txt", m_szCurrentFileName, dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second);
+					pathBuilder.AppendFormat(Path.DirectorySeparatorChar + "{0}{1}{2}{3}{4}{5}{6}Results.txt", m_szCurrentFileName, dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second);
 					string logPath = pathBuilder.ToString();
 
 					if(File.Exists(logPath))

@@ -6,8 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using System.Text.RegularExpressions;
-using CommsUserMsgHelpers;
-using PresentationHelpers;
 
 
 
@@ -1852,7 +1850,7 @@ namespace WelvoRia
         private void m_BlueToothClick(object sender, System.EventArgs e)
         {
  
-            System.Windows.MessageBox.Show("Turn on BlueTooth on the iWand, via menu - iWand Setup -> Communications -> BlueTooth");
+            MessageBox.Show("Turn on BlueTooth on the iWand, via menu - iWand Setup -> Communications -> BlueTooth");
 
 
             
