@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-public class CBeacon
+public partial class CBeacon
 {
     public int Address;
     public int XC;

@@ -142,7 +142,7 @@ public class CChannelBox : TextBox
 /// A grid of CChannelBox cells, one per address, in four views: interrogations, replies, CIS and
 /// CRS. Detections tint cells, and m_TimerTick fades them only while bGlobalFadeEnable is set.
 /// </summary>
-public class CWidebandOneChannel : GroupBox
+public partial class CWidebandOneChannel : GroupBox
 {
     public bool bGlobalFadeEnable;
     private int m_Left;

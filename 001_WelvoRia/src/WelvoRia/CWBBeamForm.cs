@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace WelvoRia;
 
-public class CWBBeamForm : Form
+public partial class CWBBeamForm : Form
 {
 	private CWaterfallGraph m_BeamPlot;
 

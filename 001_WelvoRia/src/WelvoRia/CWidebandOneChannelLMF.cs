@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace WelvoRia
 {
-	public class CWidebandOneChannelLMF : System.Windows.Forms.GroupBox
+	public partial class CWidebandOneChannelLMF : System.Windows.Forms.GroupBox
 	{
 		public bool bGlobalFadeEnable;
 

@@ -8,7 +8,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 namespace WelvoRia
 {
-    public class CWidebandTwoChannelQ127 : GroupBox
+    public partial class CWidebandTwoChannelQ127 : GroupBox
 	{
 		public bool bGlobalFadeEnable;
         Int32 m_Left;

@@ -7,7 +7,7 @@ using System.Timers;
 using System.Windows.Forms;
 
 namespace WelvoRia {
-  public class CWidebandTwoChannelQ127LMF: System.Windows.Forms.GroupBox {
+  public partial class CWidebandTwoChannelQ127LMF: System.Windows.Forms.GroupBox {
     public bool bGlobalFadeEnable;
     int m_Left;
     int m_Top;

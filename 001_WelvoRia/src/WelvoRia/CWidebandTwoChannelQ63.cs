@@ -8,7 +8,7 @@ namespace WelvoRia
     /// Grid panel of 15 columns by 14 rows of interrogation (II) and reply (IR) cells, plus 15 CI
     /// and 15 CR channel cells. Cells are coloured when found and fade on the timer.
     /// </summary>
-    public class CWidebandTwoChannelQ63 : GroupBox
+    public partial class CWidebandTwoChannelQ63 : GroupBox
     {
         private int m_Left;
         private int m_Top;

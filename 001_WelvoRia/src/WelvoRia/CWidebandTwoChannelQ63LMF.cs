@@ -2,10 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using HelpersExLib;
-using HelpersLib;
 using System.Text;
-using CommsFactory;
 using System.Collections.Generic;
 
 
@@ -15,7 +12,7 @@ namespace WelvoRia
 	/// Panel of discovery cells. Interrogation and reply grids are indexed [row, column], with 14
 	/// rows and 11 columns. CIS and CRS are single rows of 11 cells each.
 	/// </summary>
-	public class CWidebandTwoChannelQ63LMF:GroupBox
+	public partial class CWidebandTwoChannelQ63LMF:GroupBox
 	{
 
 		public bool  bGlobalFadeEnable;

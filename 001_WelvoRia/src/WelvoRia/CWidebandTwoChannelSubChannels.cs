@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace WelvoRia;
 
-public class CWidebandTwoChannelSubChannels : GroupBox
+public partial class CWidebandTwoChannelSubChannels : GroupBox
 {
 	public bool bGlobalFadeEnable;
 
