@@ -96,6 +96,10 @@ public partial class CAdmittanceTool
         else
         {
             m_SusGraph.SetData(pData, pAxis, pData.Length, false);
+            if (m_pDataG != null)
+            {
+                m_AdmitGraph.SetData(m_pDataG, pData);
+            }
         }
     }
 

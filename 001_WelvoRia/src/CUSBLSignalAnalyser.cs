@@ -1918,10 +1918,10 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		{
 			DateTime now = DateTime.Now;
 			System.Text.StringBuilder szFileName = new System.Text.StringBuilder();
-			szFileName.Append("c:\\temp");
+			szFileName.Append(Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar));
 			// File names join date and time parts without padding, so different moments can give
 			// the same name; an existing file is appended to rather than replaced.
-			szFileName.AppendFormat("\\{0}{1}{2}{3}{4}{5}usblsignallog.csv", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
+			szFileName.AppendFormat(Path.DirectorySeparatorChar + "{0}{1}{2}{3}{4}{5}usblsignallog.csv", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
 			string szSignalLog = szFileName.ToString();
 			if (File.Exists(szSignalLog))
 			{
@@ -1936,8 +1936,8 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 			m_bLogFirstTime = true;
 
 			szFileName.Remove(0, szFileName.Length);
-			szFileName.Append("c:\\temp");
-			szFileName.AppendFormat("\\{0}{1}{2}{3}{4}{5}usblphaselog.dat", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
+			szFileName.Append(Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar));
+			szFileName.AppendFormat(Path.DirectorySeparatorChar + "{0}{1}{2}{3}{4}{5}usblphaselog.dat", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
 			string szPhaseLog = szFileName.ToString();
 			if (File.Exists(szPhaseLog))
 			{

@@ -32,7 +32,8 @@ namespace UnitSimulator
         }
 
         // ALS:<addr>;W1;W2 -> ">ALS:5,XC90,SNR24,DBV-28,CRP1;2,IFL0,FEC0"; a beacon not heard gives
-        // ">ALS:<addr>,TIMEOUT"; FEC-1 marks telemetry that did not decode (score under 0.6).
+        // ">ALS:<addr>,TIMEOUT"; FEC-1 marks telemetry that did not decode (score under 0.6). With
+        // DIAG TEL on, ",[XC90,SNR24,DBV-23,DOP0.00,FEC0;0;0],TEL;RPSKv2_200" follows.
         private static string ALS(UnitState u, string szArgs)
         {
             string[] p = szArgs.Split(';');
@@ -43,8 +44,10 @@ namespace UnitSimulator
             u.BatteryUsed += 0.001;
             if (!u.Beacons.TryGetValue(nAddress, out dScore))
                 return $">ALS:{nAddress},TIMEOUT";
-            int nSNR = (int)Math.Round(10.0 + 15.0 * dScore);
-            return $">ALS:{nAddress},XC{(int)(dScore * 100)},SNR{nSNR},DBV{(int)(-u.NoiseFloor + nSNR / 2)},CRP1;2,IFL0,FEC{(dScore < 0.6 ? -1 : 0)}";
+            int nSNR = (int)Math.Round(10.0 + 15.0 * dScore), nXC = (int)(dScore * 100), nDBV = (int)(-u.NoiseFloor + nSNR / 2), nFEC = dScore < 0.6 ? -1 : 0;
+            // With DIAG ...,TEL the reply carries the telemetry diagnostics of the two telemetry blocks.
+            string szDiag = u.Diagnostics.Contains("TEL") ? $",[XC{nXC},SNR{nSNR},DBV{nDBV},DOP0.00,FEC0;{nFEC};{nFEC}],TEL;RPSKv2_{u.TelemetryRate}" : "";
+            return $">ALS:{nAddress},XC{nXC},SNR{nSNR},DBV{nDBV},CRP1;2,IFL0,FEC{nFEC}" + szDiag;
         }
 
         // TEST:104,<0|1> sets the test mode -> ">TEST:104,1"; TEST:50 runs the self test ->

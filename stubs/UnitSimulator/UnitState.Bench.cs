@@ -11,6 +11,7 @@ namespace UnitSimulator
         public int SystemID = 120;
         public string PortType = "USB";
         public int TonesSent = 0;
+        public int TelemetryRate = 200;             // RPSKv2 telemetry rate of ALS replies
         public readonly string[] SelfTestParts = { "RAM", "FLASH", "GPS", "DISPLAY", "BATTERY" };
         public double FlashFree = 0.4;              // fraction of the data flash still free
 

@@ -780,7 +780,7 @@ namespace WelvoRia
 							
 						l.SubItems[3].BackColor = Color.White;
 						l.SubItems[4].BackColor = Color.White;
-						m_ScriptList.Items[i] = l;
+						if (m_ScriptList.Items[i] != l) m_ScriptList.Items[i] = l;
 					}
 				}
 				else
@@ -934,7 +934,7 @@ namespace WelvoRia
 							m_TotalPassFailText.BackColor = Color.Red;
 						}
 
-						m_ScriptList.Items[m_CurrentTest] = l;
+						if (m_ScriptList.Items[m_CurrentTest] != l) m_ScriptList.Items[m_CurrentTest] = l;
 
 						LogResult();
 						

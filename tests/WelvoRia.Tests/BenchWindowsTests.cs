@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Ixmebex.Communication;
+using Ixmebex_6G_Terminal_System;
+using Mpdb.Client;
+using WelvoRia;
+using Xunit;
+
+// Program part 001: bench and analysis windows driven against the stand-in unit.
+[Collection("Forms")]
+public class BenchWindowsTests : IDisposable
+{
+    private readonly Process m_Unit;
+    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p7b" + Guid.NewGuid().ToString("N"));
+    private readonly CommsFactoryInterface m_Factory = new CommsFactoryInterface();
+    private readonly CPortConnection m_Port;
+    private readonly MediatedEventHandler m_Router;
+
+    public BenchWindowsTests()
+    {
+        ThreadPool.SetMinThreads(32, 32);
+        Directory.CreateDirectory(m_szDir);
+        string exe = Path.Combine(Path.GetDirectoryName(typeof(BenchWindowsTests).Assembly.Location), "UnitSimulator.exe");
+        m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
+        string szAddress = "127.0.0.1:" + m_Unit.StandardOutput.ReadLine().Split(':').Last();
+        ICommunicationDevice dev = m_Factory.ConnectToPort(szAddress);
+        Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED));
+        m_Port = new CPortConnection(dev, false, m_Factory, szAddress, CPortConnectionType.PORT_TYPE_GENERIC, "", new CPortConnectionDetails(), false, false, Path.Combine(m_szDir, "settings.xml"), "p");
+        Assert.True(m_Port.Connect());
+        // The main window's part: commands for the current port, or a named one, go out on the link.
+        m_Router = (id, o) => { CCommsTelegram t = (CCommsTelegram)o; (t.m_PortConnection ?? m_Port).Write(t.m_Text, null, true, false); };
+        CEventMediator.GetInstance().SubscribeToEvent(m_Router, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
+        CEventMediator.GetInstance().SubscribeToEvent(m_Router, CMediatorEvent.EVENT_SEND_TELEGRAM);
+    }
+
+    public void Dispose()
+    {
+        CEventMediator.GetInstance().UnSubscribeToEvent(m_Router, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
+        CEventMediator.GetInstance().UnSubscribeToEvent(m_Router, CMediatorEvent.EVENT_SEND_TELEGRAM);
+        m_Port.Close();
+        m_Unit.Kill();
+    }
+
+    private static bool WaitFor(Func<bool> done, int ms = 20000)
+    {
+        Stopwatch sw = Stopwatch.StartNew();
+        while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
+        return done();
+    }
+
+    private static T F<T>(object o, string name) =>
+        (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
+    private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+    // Answers the next modal dialogs (message boxes, file dialogs) as an operator would: each
+    // action gets the newest open form once it is not one of the forms open now.
+    private static void Answer(params Action<Form>[] actions)
+    {
+        var known = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+        var queue = new Queue<Action<Form>>(actions);
+        var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += (s, e) =>
+        {
+            Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => !known.Contains(x) && x.Visible);
+            if (f == null) return;
+            known.Add(f);
+            queue.Dequeue()(f);
+            if (queue.Count == 0) timer.Dispose();
+        };
+        timer.Start();
+    }
+
+    private static Action<Form> Click(string szText) => f => All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == szText).PerformClick();
+
+    private static Action<Form> ChooseFile(string szPath) => f =>
+    {
+        Control name = All(f).Last(c => c.GetType() == typeof(ComboBox));
+        name.Text = szPath;
+        All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
+    };
+
+    [Fact]
+    public void ScriptingToolRunsScriptAndWritesResultsFile()
+    {
+        string script = Path.Combine(m_szDir, "battery.txt");
+        File.WriteAllLines(script, new[]
+        {
+            "; battery check",
+            "LABEL,Start",
+            "TEST,Battery,TXPORT1,VS,RXPORT1,WAIT3,FAILED,,,,,>VS:,LEFT>50",
+            "DELAY,WAIT1",
+            "TEST,Depth,TXPORT1,US,RXPORT1,WAIT3,FAILED,,,,,DR>5000",
+        });
+        CGenericTest tool = new CGenericTest(new[] { m_Port, null, null, null, null, null }, m_szDir);
+        tool.Show();
+        Answer(ChooseFile(script));
+        F<Button>(tool, "m_LoadScript").PerformClick();
+        ListView list = F<ListView>(tool, "m_ScriptList");
+        Assert.Equal(4, list.Items.Count);
+        F<CheckBox>(tool, "m_LogResults").Checked = true;
+        F<Button>(tool, "m_RunScript").PerformClick();
+        Assert.True(WaitFor(() => F<Button>(tool, "m_RunScript").Text == "Run Script"));
+        Assert.Equal(new[] { "Passed", "Passed", "", "Failed" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text));
+        Assert.Equal("Failed", F<TextBox>(tool, "m_TotalPassFailText").Text);
+        string[] log = File.ReadAllLines(Directory.GetFiles(m_szDir, "battery*Results.txt").Single());
+        Assert.Contains(log, l => l.EndsWith(",2,Battery,Passed,"));
+        Assert.Contains(log, l => l.EndsWith(",3,Depth,Failed,CONDITION NOT MET"));
+        tool.Close();
+    }
+
+    [Fact]
+    public void AdmittanceSweepFillsTablesAndSavesCsv()
+    {
+        string csv = Path.Combine(m_szDir, "adm.csv");
+        CAdmittanceTool tool = new CAdmittanceTool(false, new MpdbClient(m_szDir), true);
+        F<ComboBox>(tool, "m_Hardware").Text = "HPT Test (Type 8142)";
+        Answer(Click("Yes"), ChooseFile(csv));
+        F<Button>(tool, "m_Run").PerformClick();
+        Assert.True(WaitFor(() => File.Exists(csv) && F<Button>(tool, "m_Run").Text == "Calibrate", 60000));
+        ListView built = F<ListView>(tool, "m_BuildResultsTable"), measured = F<ListView>(tool, "m_ResultsTable");
+        Assert.Equal("ABCDE", string.Concat(built.Items.Cast<ListViewItem>().Select(i => i.Text)));
+        Assert.Equal(5, measured.Items.Count);
+        Assert.Equal("4321-5", F<TextBox>(tool, "m_SerialNumber").Text);
+        Assert.Equal("37.5", F<TextBox>(tool, "m_CalTemperature").Text);
+        Assert.NotEqual(built.Items[2].SubItems[2].Text, measured.Items[2].SubItems[2].Text);
+        string[] lines = File.ReadAllLines(csv);
+        Assert.Equal("SN 4321-5", lines[1]);
+        Assert.Equal(5, lines.Count(l => l.StartsWith(">ADMM:E")));
+        int header = Array.IndexOf(lines, "Frequency" + string.Concat(Enumerable.Repeat(",Conductance,Susceptance", 5)));
+        Assert.Equal(512, lines.Length - header - 1);
+        Assert.StartsWith("30000.000000,", lines[header + 1]);
+        Assert.Equal(12, lines[header + 1].Split(',').Length);
+        tool.Close();
+    }
+
+    [Fact]
+    public void TelemetryWindowCountsDiagnosticsOfAcousticReplies()
+    {
+        CTelemDisplay telem = new CTelemDisplay();
+        m_Port.Write("DIAG:XC,SNR,DBV,TEL", null, true, false);
+        m_Port.Write("ALS:5;W1;W2", null, true, false);
+        m_Port.Write("ALS:5;W1;W2", null, true, false);
+        // Two replies of two good data blocks each, at 6 bytes a block for RPSKv2_200.
+        Assert.True(WaitFor(() => F<TextBox>(telem, "m_TotalPackets").Text == "Total Data Frames OK =4"));
+        Assert.Equal("Total Bytes Received =24", F<TextBox>(telem, "m_TotalBytes").Text);
+        Assert.Contains(F<ListView>(telem, "m_DebugList").Items.Cast<ListViewItem>(), i => i.Text == "SNR" && i.SubItems[1].Text == "24");
+        telem.Close();
+    }
+
+    [Fact]
+    public void GenericDataViewAveragesFieldOfReplies()
+    {
+        CGenericDataView view = new CGenericDataView();
+        F<TextBox>(view, "m_Field1").Text = "LEFT";
+        F<TextBox>(view, "m_Field2").Enabled = false;
+        F<TextBox>(view, "m_Field3").Enabled = false;
+        m_Port.Write("VS", null, true, false);
+        m_Port.Write("VS", null, true, false);
+        Assert.True(WaitFor(() => F<TextBox>(view, "m_Field1Average").Text.StartsWith("85")));
+        view.Close();
+    }
+}
