@@ -14,7 +14,7 @@ using Bootloader;
 
 namespace WelvoRia
 {
-    public class CBootLoad : Form
+    public partial class CBootLoad : Form
     {
         private bool                    m_biWand;               // used for headerless packets..
         private bool                    m_bLegacy;              // used for headerless packets..
