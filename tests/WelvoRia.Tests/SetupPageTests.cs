@@ -1,0 +1,137 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Ixmebex.Communication;
+using Ixmebex_6G_Terminal_System;
+using WelvoRia;
+using Xunit;
+
+// Program part 001: the unit settings page and the bootloader dialog against the stand-in unit.
+[Collection("Forms")]
+public class SetupPageTests : IDisposable
+{
+    private readonly Process m_Unit;
+    private readonly int m_nPort;
+    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p8" + Guid.NewGuid().ToString("N"));
+    private readonly CommsFactoryInterface m_Factory = new CommsFactoryInterface();
+
+    public SetupPageTests()
+    {
+        ThreadPool.SetMinThreads(32, 32);
+        Directory.CreateDirectory(m_szDir);
+        string exe = Path.Combine(Path.GetDirectoryName(typeof(SetupPageTests).Assembly.Location), "UnitSimulator.exe");
+        m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
+        m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
+    }
+
+    public void Dispose()
+    {
+        m_Unit.Kill();
+    }
+
+    private static bool WaitFor(Func<bool> done, int ms = 20000)
+    {
+        Stopwatch sw = Stopwatch.StartNew();
+        while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
+        return done();
+    }
+
+    private static T Field<T>(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo fi = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            if (fi != null) return (T)fi.GetValue(o);
+        }
+        return default(T);
+    }
+
+    // Answers the modal boxes a job opens: OK to a message box, szFile (or szFolder) to a file (or folder) dialog.
+    private static System.Windows.Forms.Timer Answer(string szFile)
+    {
+        var t = new System.Windows.Forms.Timer() { Interval = 300 };
+        t.Tick += delegate
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToArray().Where(o => o.Modal))
+            {
+                object owner = Field<object>(f, "owner");
+                if (owner is FileDialog)
+                {
+                    Field<ComboBox>(owner, "fileNameComboBox").Text = szFile;
+                    Field<Button>(owner, "openSaveButton").PerformClick();
+                }
+                else if (owner is FolderBrowserDialog)
+                {
+                    ((FolderBrowserDialog)owner).SelectedPath = szFile;
+                    f.DialogResult = DialogResult.OK;
+                }
+                else
+                {
+                    Console.WriteLine("MODAL " + f.GetType().FullName + " " + string.Join("|", f.Controls.Cast<Control>().Select(c => c.GetType().Name + ":" + c.Text)));
+                    Button ok = f.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "OK");
+                    if (ok != null) ok.PerformClick(); else f.Close();
+                }
+            }
+        };
+        t.Start();
+        return t;
+    }
+
+    // A 256-byte S2 image with an "@(#)" version marker.
+    private string MakeSRecord(string version)
+    {
+        byte[] image = Enumerable.Range(0, 256).Select(i => (byte)(i & 0x7F)).ToArray();
+        Encoding.ASCII.GetBytes("@(#)" + version.PadRight(52)).CopyTo(image, 16);
+        var sb = new StringBuilder("S00600004844521B\n");
+        for (int a = 0; a < image.Length; a += 16)
+        {
+            byte[] rec = new byte[] { 20, 0, (byte)(a >> 8), (byte)a }.Concat(image.Skip(a).Take(16)).ToArray();
+            sb.Append("S2" + BitConverter.ToString(rec).Replace("-", "") + ((0xFF - rec.Sum(b => b)) & 0xFF).ToString("X2") + "\n");
+        }
+        string file = Path.Combine(m_szDir, "app.hex");
+        File.WriteAllText(file, sb.Append("S804000000FB\n").ToString());
+        return file;
+    }
+
+    private CPortConnection Link()
+    {
+        ICommunicationDevice dev = m_Factory.ConnectToPort("127.0.0.1:" + m_nPort);
+        Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED));
+        CPortConnection pc = new CPortConnection(dev, false, m_Factory, "127.0.0.1:" + m_nPort, CPortConnectionType.PORT_TYPE_GENERIC, "", new CPortConnectionDetails(), false, false, Path.Combine(m_szDir, "settings.xml"), "p");
+        Assert.True(pc.Connect());
+        return pc;
+    }
+
+    [Fact]
+    public void BootLoadDialogDownloadsApplicationToUnit()
+    {
+        CPortConnection pc = Link();
+        pc.EnableBootLoaderComms(true);
+        string file = MakeSRecord("Test application 3.1.4");
+        // As the Tools menu builds it: no break, CHPT (not legacy C55), not USB, 50 ms break, no UNLK.
+        CBootLoad boot = new CBootLoad(pc.GetCommsDevice(), false, false, false, 50, false, 115200);
+        System.Windows.Forms.Timer answer = Answer(file);
+        try
+        {
+            boot.Show();
+            TreeView apps = Field<TreeView>(boot, "m_AppsTree");
+            Assert.True(WaitFor(() => apps.Nodes.Count == 2));
+            Assert.Equal("Unit application 2.6.0.25", apps.Nodes[0].Text.Trim());
+            Assert.Equal(115200, boot.GetBuadRate());
+            apps.SelectedNode = apps.Nodes[1];
+            Field<Button>(boot, "m_ProgramSystem").PerformClick();
+            Assert.True(WaitFor(() => apps.Nodes.Count == 2 && apps.Nodes[1].Text.Trim() == "Test application 3.1.4", 60000));
+        }
+        finally
+        {
+            answer.Stop();
+            boot.Close();
+            pc.Close();
+        }
+    }
+}
