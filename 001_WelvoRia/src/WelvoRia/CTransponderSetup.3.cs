@@ -8,10 +8,6 @@ using System.Security.Authentication;
 using System.Timers;
 using System.Windows.Forms;
 using System.Xml.XPath;
-using CJuniperInternetMediaGateway;
-using EIxmebexTerminalUI;
-using Helpers;
-using JStoredData;
 using Mpdb;
 
 namespace WelvoRia

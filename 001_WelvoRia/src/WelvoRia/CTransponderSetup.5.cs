@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
 using Gios.Pdf;
+using EUNITTYPE = WelvoRia.EUnitType;
 
 
 namespace WelvoRia

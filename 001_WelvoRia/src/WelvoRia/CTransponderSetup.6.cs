@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 #else
 using OpenNETCF.Windows.Forms;
 #endif
-using Terminal_Helpers;
 
 namespace WelvoRia
 {

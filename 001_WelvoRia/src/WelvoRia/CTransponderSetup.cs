@@ -6,7 +6,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using CBaseFormMP.PingSetups;
 
 #endregion
 
