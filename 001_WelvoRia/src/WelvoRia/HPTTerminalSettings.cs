@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using Ixmebex_6G_Terminal_System;
 
 namespace WelvoRia
 {
