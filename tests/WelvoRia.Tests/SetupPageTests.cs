@@ -19,6 +19,9 @@ public class SetupPageTests : IDisposable
     private readonly int m_nPort;
     private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p8" + Guid.NewGuid().ToString("N"));
     private readonly CommsFactoryInterface m_Factory = new CommsFactoryInterface();
+    // The windows load images/ beside the program; under the test host that is the host's folder.
+    private readonly string m_szImages = Path.Combine(Application.StartupPath, "images");
+    private readonly bool m_bImagesCopied;
 
     public SetupPageTests()
     {
@@ -27,11 +30,19 @@ public class SetupPageTests : IDisposable
         string exe = Path.Combine(Path.GetDirectoryName(typeof(SetupPageTests).Assembly.Location), "UnitSimulator.exe");
         m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
         m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
+        if (!Directory.Exists(m_szImages))
+        {
+            m_bImagesCopied = true;
+            Directory.CreateDirectory(m_szImages);
+            foreach (string f in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(exe), "images")))
+                File.Copy(f, Path.Combine(m_szImages, Path.GetFileName(f)));
+        }
     }
 
     public void Dispose()
     {
         m_Unit.Kill();
+        if (m_bImagesCopied) Directory.Delete(m_szImages, true);
     }
 
     private static bool WaitFor(Func<bool> done, int ms = 20000)
@@ -131,6 +142,60 @@ public class SetupPageTests : IDisposable
         {
             answer.Stop();
             boot.Close();
+            pc.Close();
+        }
+    }
+
+    // The main window's part: a command for the current port goes to this link.
+    private static MediatedEventHandler ToPort(CPortConnection pc)
+    {
+        MediatedEventHandler h = (id, o) => pc.Write(((CCommsTelegram)o).m_Text, null, true, false);
+        CEventMediator.GetInstance().SubscribeToEvent(h, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
+        return h;
+    }
+
+    [Fact]
+    public void SettingsPageShowsUnitAndReadsBackChangedSettingAndWritesReport()
+    {
+        CPortConnection pc = Link();
+        MediatedEventHandler h = ToPort(pc);
+        CTransponderSetup page = new CTransponderSetup(new HPTTerminalSettings());
+        Form host = new Form();
+        host.Controls.Add(page);
+        System.Windows.Forms.Timer answer = Answer(m_szDir);
+        try
+        {
+            host.Show();
+            page.ResetTransponderDetails();
+            Assert.True(WaitFor(() => page.m_LastCSCommand != null && page.m_nIDSReplyExpected == 0 && page.m_szIDSCommand != null));
+            Assert.Equal("1234", Field<Label>(page, "m_AcousticAddress").Text);
+            Assert.Equal("00A1B2C3", Field<TextBox>(page, "m_UID").Text);
+            Assert.Equal(EUnitType.EOmni, page.m_eUnitType);
+            Assert.Equal("Type = TL123456", Field<Label>(page, "m_BatteryType").Text);
+            Assert.Equal("85%", Field<Label>(page, "m_BatteryCapacity").Text);
+
+            // TAT 80 -> 120 on the page goes to the unit once the refresh is over and is read back.
+            ComboBox tat = Field<ComboBox>(page, "m_TATDisplay");
+            Assert.Equal("80", tat.Text);
+            tat.SelectedItem = "120";
+            Assert.True(WaitFor(() => page.m_LastCSCommand.nTAT == 120 && !page.m_bStoreToUnit, 30000));
+            Field<Button>(page, "m_Refresh").PerformClick();
+            Assert.True(WaitFor(() => page.m_LastCSCommand != null && page.m_szIDSCommand != null));
+            Assert.Equal("120", tat.Text);
+
+            // The report: two A4 pages in the chosen folder.
+            Field<Button>(page, "m_GenerateReport").PerformClick();
+            string pdf = Directory.GetFiles(m_szDir, "6G TestReport UID00A1B2C3 (*).pdf").Single();
+            string text = Encoding.ASCII.GetString(File.ReadAllBytes(pdf));
+            Assert.StartsWith("%PDF", text);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(text, @"/Type\s*/Page(?!s)").Count);
+        }
+        finally
+        {
+            answer.Stop();
+            CEventMediator.GetInstance().UnSubscribeToEvent(h, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
+            page.UnsubscribeForCommsReception();
+            host.Close();
             pc.Close();
         }
     }

@@ -63,7 +63,7 @@ namespace WelvoRia
                         // The name is built from the folder, a fixed prefix and the unit UID. A
                         // UID that holds characters invalid in file names makes the save throw,
                         // which ends up in the catch block.
-                        sb.Append(DialogE.SelectedPath + "\\" + "6G TestReport UID" + m_szUnitSettingsUID);
+                        sb.Append(System.IO.Path.Combine(DialogE.SelectedPath, "6G TestReport UID" + m_szUnitSettingsUID));
                         // One timestamp is taken for the whole report, so the file name, the UTC
                         // line and the local line all show the same instant.
                         DateTime dtTime = DateTime.UtcNow;

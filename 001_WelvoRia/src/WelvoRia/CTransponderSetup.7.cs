@@ -7,6 +7,11 @@ namespace WelvoRia
 {
     public partial class CTransponderSetup : UserControl
     {
+        // Seconds an armed release waits for OPEN or CLOSE (assumed; the unit's reply gives none).
+        private const int ReleaseArmWindow = 30;
+        // The reply the running refresh waits for.
+        private string m_szRefreshReply;
+
         /// <summary>
         /// Replies from the unit (EVENT_RECEIVED_TELEGRAM, on the page's thread through the
         /// mediator). A reply is ">NAME:&lt;address&gt;,KEY&lt;value&gt;,..."; each fills its
@@ -193,21 +198,16 @@ namespace WelvoRia
                     }
                     break;
                 case "REL":
+                    // >REL:<address>,UID<uid>,ARM<0|1>,<OPEN|CLOSED>: armed, OPEN or CLOSE may be sent
+                    // for ReleaseArmWindow seconds.
                     szReportRELCmd = szText;
-                    string szState = f.Length > 1 ? f[1] : "";
-                    if (szState.StartsWith("ARM") && !bFailed)
+                    if (!bFailed)
                     {
-                        m_nReleaseCountDown = (int)Num(f, "ARM", 0);
+                        m_bUpdateReleaseCounter = Num(f, "ARM", 0) != 0;
+                        m_nReleaseCountDown = m_bUpdateReleaseCounter ? ReleaseArmWindow : 0;
                         m_ReleaseTimer.Text = m_nReleaseCountDown.ToString();
-                        m_bUpdateReleaseCounter = m_nReleaseCountDown > 0;
                         m_ReleaseTimer.Visible = m_bUpdateReleaseCounter;
                         m_ReleaseOpenClose.Enabled = m_bUpdateReleaseCounter;
-                    }
-                    else if (szState.EndsWith("OPEN") || szState.EndsWith("CLOSE"))
-                    {
-                        m_bUpdateReleaseCounter = false;
-                        m_ReleaseTimer.Visible = false;
-                        m_ReleaseOpenClose.Enabled = false;
                     }
                     break;
                 case "MR":
@@ -215,7 +215,7 @@ namespace WelvoRia
                     if (m_bRangeTestActive)
                     {
                         m_bRangeTestActive = false;
-                        bool bPass = !bFailed && Num(f, "R", -1) >= 0;
+                        bool bPass = !bFailed && Num(f, "RT", 0) > 0;
                         m_RangeTestPassFail.Text = bPass ? "PASS" : "FAIL";
                         m_RangeTestPassFail.ForeColor = bPass ? System.Drawing.Color.Green : System.Drawing.Color.Red;
                     }
@@ -240,8 +240,11 @@ namespace WelvoRia
                 case "SMS": if (string.IsNullOrEmpty(szReportSMSCmd1)) szReportSMSCmd1 = szText; else szReportSMSCmd2 = szText; break;
             }
 
-            if (szNext != null && bTriggerNextCommand && m_bSubscribed)
+            // A refresh starts at the PORT reply and goes on only from the reply it asked for, so a
+            // late reply to an earlier command does not start a second chain.
+            if (szNext != null && bTriggerNextCommand && m_bSubscribed && (szName == "PORT" || szName == m_szRefreshReply))
             {
+                m_szRefreshReply = szNext;
                 CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, new CCommsTelegram(szNext));
                 m_nHoldOffTick = 1;
             }
