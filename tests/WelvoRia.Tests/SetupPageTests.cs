@@ -199,4 +199,28 @@ public class SetupPageTests : IDisposable
             pc.Close();
         }
     }
+
+    [Fact]
+    public void BootLoadLegacyFlagUsesLegacyBootloader()
+    {
+        CPortConnection pc = Link();
+        pc.EnableBootLoaderComms(true);
+        CBootLoad boot = new CBootLoad(pc.GetCommsDevice(), false, true, false, 50, false, 0);
+        try
+        {
+            boot.Show();
+            // The legacy bootloader lists its two application slots (its bootloader line dropped);
+            // the CHPT-only buttons stay off.
+            TreeView apps = Field<TreeView>(boot, "m_AppsTree");
+            Assert.True(WaitFor(() => apps.Nodes.Count == 2));
+            Assert.Equal("Unit application 2.6.0.25", apps.Nodes[0].Text.Trim());
+            Assert.False(Field<Button>(boot, "m_EraseApp").Enabled);
+            Assert.Equal(57600, boot.GetBuadRate());
+        }
+        finally
+        {
+            boot.Close();
+            pc.Close();
+        }
+    }
 }
