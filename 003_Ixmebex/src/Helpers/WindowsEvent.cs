@@ -164,7 +164,7 @@ namespace Ixmebex.Helpers
             line += s_Source;
             line += "|";
 
-            string version = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
+            string version = Assembly.GetEntryAssembly().GetName().Version.ToString();
             StackFrame frame = new StackFrame(2, true);
             string fileName = frame.GetFileName();
             string lineNumber = frame.GetFileLineNumber().ToString();
