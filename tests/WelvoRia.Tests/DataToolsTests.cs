@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using WelvoRia;
+using Xunit;
+
+// Program part 001, data side: wideband monitor grids (J10), beacon channels, unit TAT table (J17).
+[Collection("Forms")]
+public class DataToolsTests
+{
+    private static CChannelBox[] Cells(Control grid, string szArray)
+    {
+        object cells = grid.GetType().GetField(szArray, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid);
+        return ((Array)cells).Cast<CChannelBox>().Where(c => c != null).ToArray();
+    }
+
+    // What MonitorReplyHandler hands each grid for one MON: value: the address, the score, the kind.
+    [Theory]
+    [InlineData(typeof(CWidebandOneChannel), 101, EChannelType.CM_DISCOVERY_RESPONDER, "m_DiscoveryCellReplies")]
+    [InlineData(typeof(CWidebandOneChannel), 500, EChannelType.CM_CHANNEL_RESPONDER, "m_DiscoveryCellCRS")]
+    [InlineData(typeof(CWidebandOneChannelLMF), 101, EChannelType.CM_DISCOVERY_INITIATOR, "m_DiscoveryCellInterrogations")]
+    [InlineData(typeof(CWidebandTwoChannelQ63), 1701, EChannelType.CM_DISCOVERY_INITIATOR, "m_DiscoveryCellInterrogations")]
+    [InlineData(typeof(CWidebandTwoChannelQ63LMF), 1600, EChannelType.CM_CHANNEL_INITIATOR, "m_DiscoveryCellCIS")]
+    [InlineData(typeof(CWidebandTwoChannelQ127), 5000, EChannelType.CM_CHANNEL_RESPONDER, "m_DiscoveryCellCRS")]
+    [InlineData(typeof(CWidebandTwoChannelQ127LMF), 4901, EChannelType.CM_DISCOVERY_RESPONDER, "m_DiscoveryCellReplies")]
+    [InlineData(typeof(CWidebandTwoChannelSubChannels), 5, EChannelType.CM_DISCOVERY_SUB_CHANNELS, "m_DiscoveryCellSubscriptionWBV2")]
+    public void MonitorValueLightsOnlyItsCell(Type gridType, int nAddress, EChannelType eType, string szArray)
+    {
+        using (Control grid = (Control)Activator.CreateInstance(gridType, 0, 0, 640, 420))
+        {
+            List<CChannelBox> all = grid.Controls.OfType<CChannelBox>().ToList();
+            Dictionary<CChannelBox, Color> before = all.ToDictionary(c => c, c => c.BackColor);
+            gridType.GetMethod("SetDiscoveryCellFound").Invoke(grid, new object[] { nAddress, 0.6, eType });
+            CChannelBox[] changed = all.Where(c => c.BackColor != before[c]).ToArray();
+            Assert.Single(changed);
+            Assert.Contains(changed[0], Cells(grid, szArray));
+            Assert.EndsWith(nAddress.ToString(), changed[0].Text);
+        }
+    }
+
+    [Fact]
+    public void WeakerDetectionKeepsStrongerAndUnknownAddressChangesNothing()
+    {
+        using (CWidebandOneChannel grid = new CWidebandOneChannel(0, 0, 640, 420))
+        {
+            CChannelBox cell = Cells(grid, "m_DiscoveryCellReplies").Single(c => c.Text == "101");
+            grid.SetDiscoveryCellFound(101, 0.6, EChannelType.CM_DISCOVERY_RESPONDER);
+            Color strong = cell.BackColor;
+            grid.SetDiscoveryCellFound(101, 0.3, EChannelType.CM_DISCOVERY_RESPONDER);
+            Assert.Equal(strong, cell.BackColor);
+            grid.SetDiscoveryCellFound(101, 0.9, EChannelType.CM_DISCOVERY_RESPONDER);
+            Assert.NotEqual(strong, cell.BackColor);
+
+            Dictionary<CChannelBox, Color> before = grid.Controls.OfType<CChannelBox>().ToDictionary(c => c, c => c.BackColor);
+            grid.SetDiscoveryCellFound(1599, 0.7, EChannelType.CM_DISCOVERY_RESPONDER);
+            Assert.All(before, kv => Assert.Equal(kv.Value, kv.Key.BackColor));
+        }
+    }
+
+    // Channel string -> frequency through the native channel coding (Utilities.dll stand-in).
+    [Fact]
+    public void BeaconChannelFrequencies()
+    {
+        Assert.Equal(3500.0, new CBeacon("MIR100").GetFrequency());
+        Assert.Equal(33250.0, new CBeacon("MII1701", 60.0).GetFrequency());
+        Assert.Equal(14000.0, new CBeacon("LMII1701").GetFrequency());
+        Assert.Equal(20500.0, new CBeacon("IR1801", "MF").GetFrequency());
+        Assert.True(new CBeacon("CI0", "LMF").IsValidAddress());
+        Assert.False(new CBeacon("IR1801", "mf").IsValidAddress());
+        Assert.False(new CBeacon("MIR12x").IsValidAddress());
+        Assert.False(new CBeacon("IR100").IsValidAddress());
+    }
+
+    // J17: the unit TAT table from a settings file, and GetUnitTAT's name defaults behind it.
+    [Fact]
+    public void UnitTatTableFromSettingsFile()
+    {
+        string szFile = Path.GetTempFileName();
+        File.WriteAllLines(szFile, new[] { "# unit,TAT ms,frequency Hz", "Unit,TAT", "101,12.5,25000", "", "102;0" });
+        try
+        {
+            using (CUnitSettings settings = new CUnitSettings())
+            {
+                settings.LoadSettings(szFile);
+                Assert.Equal(2, settings.m_NumberUnitSettings);
+                Assert.Equal(12.5, settings.GetUnitTAT(101));
+                Assert.Equal(25000.0, settings.m_UnitFreq[0]);
+                Assert.Equal(0.0, settings.GetUnitTAT(103));
+                Assert.Equal(60.0, settings.GetUnitTAT("HPR7"));
+            }
+        }
+        finally
+        {
+            File.Delete(szFile);
+        }
+    }
+}
