@@ -78,4 +78,21 @@ public class ToolWindowsTests : IDisposable
             pc.Close();
         }
     }
+
+    [Fact]
+    public void AttitudeDisplayShowsLatestPostedAttitude()
+    {
+        CAttitudeDisplay display = new CAttitudeDisplay(new CPortConnection[4]);
+        try
+        {
+            CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_ATTITUDE, new CInstrumentTelegramAttitude(1, 2, 3, null, null));
+            CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_ATTITUDE, new CInstrumentTelegramAttitude(1.5, -2.25, 271.125, null, null));
+            Assert.True(display.Visible);
+            Assert.Equal(new[] { "1.50", "-2.25", "271.13" }, new[] { display.m_Pitch.Text, display.m_Roll.Text, display.m_Heading.Text });
+        }
+        finally
+        {
+            display.Close();
+        }
+    }
 }
