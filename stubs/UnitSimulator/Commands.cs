@@ -19,6 +19,7 @@ namespace UnitSimulator
             {
                 { "US", US }, { "FS", FS }, { "CS", CS }, { "VS", VS }, { "SC", SC }, { "PORT", PORT },
                 { "DIAG", DIAG }, { "MON", MON }, { "FFT", FFT }, { "CALL", CALL }, { "RAW", RAW },
+                { "SP", SP },
             };
 
         private static readonly string[] DiagOptions =
