@@ -187,9 +187,8 @@ public class CDataManipulator
                 pszResultsFileData[pszResultsFileData.Length - 1] = srTextFile.ReadLine();
             } while (srTextFile.EndOfStream != boTrue);
         }
-        // The return value and the resized array are both discarded; merging is done in place and
-        // the written array keeps its original length.
-        CombineWrappedLines(pszResultsFileData);
+        // The return value is discarded; the array comes back merged and cut to its kept lines.
+        CombineWrappedLines(ref pszResultsFileData);
 
         //lets save the file now it is fixed to the disc
         try
@@ -214,7 +213,7 @@ public class CDataManipulator
     /// Returns 1 if any line has ",&gt;" and then merges nothing; otherwise merges lines in place
     /// and returns 0.
     /// </summary>
-    public int CombineWrappedLines(string[] szFileLines)
+    public int CombineWrappedLines(ref string[] szFileLines)
     {
         bool boWrap = false;
         foreach (var szLine in szFileLines)
@@ -279,8 +278,6 @@ public class CDataManipulator
                 }
             }
 
-            // Array.Resize binds to the local parameter here, so the caller's array keeps its
-            // length and slots past Resized hold stale lines.
             if(Resized!=0)
                 Array.Resize(ref szFileLines, Resized);
 

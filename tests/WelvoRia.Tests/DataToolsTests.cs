@@ -98,4 +98,16 @@ public class DataToolsTests
             File.Delete(szFile);
         }
     }
+
+    // J32 Marksman fix (Utilities menu): wrapped reply lines are rejoined and the stripped log holds only the kept lines.
+    [Fact]
+    public void MarksmanFixRejoinsWrappedLines()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "marksman" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string log = Path.Combine(dir, "log.txt");
+        File.WriteAllLines(log, new[] { "10:00:00 >SP:1201,R12", "10:00:01 ;KX3", "10:00:02 <SP", "10:00:03 plain" });
+        new CDataManipulator().FixLogFileAndCreateNew(log);
+        Assert.Equal(new[] { "10:00:00 >SP:1201,R12;KX3", "10:00:02 <SP", "plain" }, File.ReadAllLines(Path.Combine(dir, "logStrippedLog.txt")));
+    }
 }
