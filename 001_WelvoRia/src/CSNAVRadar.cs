@@ -8,8 +8,6 @@ using System.Text.RegularExpressions;
 using System.Diagnostics;
 
 using Ixmebex.UIControls;
-using TelegramSorter;
-using Telegrams;
 
 using System.Runtime.ExceptionServices;
 
@@ -60,7 +58,7 @@ public class CSNAVRadar : System.Windows.Forms.Form
         // The image keys here must match the keys passed to Items.Add in the add-beacon handlers.
         m_BeaconList.LargeImageList = new ImageList();
         m_BeaconList.LargeImageList.Images.Add("C5Omni", Image.FromFile(Application.StartupPath + "/" + "images/C5Omni.bmp"));
-        m_BeaconList.LargeImageList.Images.Add("LPT", Image.FromFile(Application.StartupPath + "/" + "images/lpt.bmp"));
+        m_BeaconList.LargeImageList.Images.Add("LPT", Image.FromFile(Application.StartupPath + "/" + "images/LPT.bmp"));
 
         delegatedCallback = new MediatedEventHandler(this.EventHandler);
         CEventMediator.GetInstance().SubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);

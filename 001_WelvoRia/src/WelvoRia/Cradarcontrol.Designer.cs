@@ -8,7 +8,7 @@ using System.Runtime.ExceptionServices;
 using Ixmebex.UIControls;
 
 namespace WelvoRia {
-    public class CRadarControl : UserControl {
+    public partial class CRadarControl : UserControl {
         private Container components;
 
         /// <summary>
