@@ -6,7 +6,7 @@ namespace WelvoRia
     /// <summary>
     /// Beacon link state tied to a check box and an index.
     /// </summary>
-    public class CBeaconConnection : CBeacon
+    public partial class CBeaconConnection : CBeacon
         {
         public CheckBox         m_BeaconBox;
         public int              m_index;
