@@ -1,4 +1,3 @@
-using BaseForm;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -408,7 +407,7 @@ namespace WelvoRia
 
 		private double m_BeaconFrequency;
 
-		private Simulation.CEnvironment cEnvironment;
+		private Simulation.CEnvironment cEnvironment = new Simulation.CEnvironment();
 
 		private ELKUnitSettings sLocalSettings;
 
@@ -473,10 +472,10 @@ namespace WelvoRia
 			this.m_HPTsnr = new System.Windows.Forms.ProgressBar();
 			this.label5 = new System.Windows.Forms.Label();
 			this.m_HPTdbv = new System.Windows.Forms.ProgressBar();
-			this.m_PictureHPT.BeginInit();
-			this.m_PictureC6.BeginInit();
-			this.m_PictureDownArrow.BeginInit();
-			this.m_PictureUpArrow.BeginInit();
+			((ISupportInitialize)this.m_PictureHPT).BeginInit();
+			((ISupportInitialize)this.m_PictureC6).BeginInit();
+			((ISupportInitialize)this.m_PictureDownArrow).BeginInit();
+			((ISupportInitialize)this.m_PictureUpArrow).BeginInit();
 			base.SuspendLayout();
 			this.m_Discovery.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
 			this.m_Discovery.Location = new System.Drawing.Point(28, 74);
@@ -621,10 +620,10 @@ namespace WelvoRia
 			base.Controls.Add(this.m_Discovery);
 			base.Name = "CAutoEstablishLink";
 			base.Size = new System.Drawing.Size(262, 400);
-			this.m_PictureHPT.EndInit();
-			this.m_PictureC6.EndInit();
-			this.m_PictureDownArrow.EndInit();
-			this.m_PictureUpArrow.EndInit();
+			((ISupportInitialize)this.m_PictureHPT).EndInit();
+			((ISupportInitialize)this.m_PictureC6).EndInit();
+			((ISupportInitialize)this.m_PictureDownArrow).EndInit();
+			((ISupportInitialize)this.m_PictureUpArrow).EndInit();
 			base.ResumeLayout(false);
 			base.PerformLayout();
 		}
