@@ -20,6 +20,7 @@ namespace UnitSimulator
                 { "US", US }, { "FS", FS }, { "CS", CS }, { "VS", VS }, { "SC", SC }, { "PORT", PORT },
                 { "DIAG", DIAG }, { "MON", MON }, { "FFT", FFT }, { "CALL", CALL }, { "RAW", RAW },
                 { "SP", SP },
+                { "REL", REL },
             };
 
         private static readonly string[] DiagOptions =
