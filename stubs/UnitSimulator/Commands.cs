@@ -19,6 +19,8 @@ namespace UnitSimulator
             {
                 { "US", US }, { "FS", FS }, { "CS", CS }, { "VS", VS }, { "SC", SC }, { "PORT", PORT },
                 { "DIAG", DIAG }, { "MON", MON }, { "FFT", FFT }, { "CALL", CALL }, { "RAW", RAW },
+                { "REL", REL },
+                { "SP", SP },
                 { "SENS", SENS }, { "DASCAL", DASCAL }, { "IDS", IDS },
             };
 
