@@ -44,6 +44,7 @@ namespace WelvoRia.Tests
         [Fact]
         public void PnPDiscoveryDecodesIdentifyAndConfigureEncodes()
         {
+            ThreadPool.SetMinThreads(32, 32); // receive callbacks need pool threads that earlier tests' links may hold
             var pnp = new CPnPComms(new TimeProvider());
             var seen = new List<CPnPDeviceDetails>();
             var got = new AutoResetEvent(false);
