@@ -3,6 +3,11 @@
 /// </summary>
 public static class Module1
 {
+    /// <summary>Tank test tab shown before the last change (CHPTBenchTest, an eTankTests value).</summary>
+    public static int ni;
+    /// <summary>Rx sensitivity reply count at the previous timer tick (CHPTBenchTest).</summary>
+    public static int nh;
+
     /// <summary>
     /// Adds one character to the command checksum "{XXXX}". Assumed polynomial: CRC-16/CCITT
     /// 0x1021, MSB first, no final XOR (the caller seeds 0x0000, which makes it the XModem CRC);

@@ -6,7 +6,7 @@
 //     <TestProcedure Uid="1" Name="BT-8315-000-01" Revision="2">
 //       <Test Uid="11" Number="2.01" Description="..." Lower="0" Upper="10"/>
 //     </TestProcedure>
-//     <Transducer Name="HYD-01" Type="eHydrophone" DeviceId="7" CalibratedUntil="2030-01-01" MinFrequency="0" MaxFrequency="0"/>
+//     <Transducer Name="HYD-01" Type="eHydrophone" Calibration="-200.5" CalibratedUntil="2030-01-01" MinFrequency="0" MaxFrequency="0"/>
 //     <Result SerialNumber="1234-5" TestUid="11" Pass="true" Value="1.5" Text="..." User="AB" Time="..."/>
 //   </Mpdb>
 using System;
@@ -128,12 +128,13 @@ namespace Mpdb.Client
 
         /// <summary>
         /// True when the named transducer of this type holds an unexpired calibration covering the
-        /// frequency (0 = any); gives its device id.
+        /// frequency (0 = any); gives its calibration value in dB (a hydrophone's receive sensitivity
+        /// in dB re 1V/uPa, a projector's transmit response in dB re 1uPa/V @ 1m).
         /// </summary>
-        public bool CheckTDCRCal(string szName, eTDCRType type, double dFrequency, out double dDeviceId)
+        public bool CheckTDCRCal(string szName, eTDCRType type, double dFrequency, out double dCalibration)
         {
             XElement tdcr = Load()?.Elements("Transducer").FirstOrDefault(t => (string)t.Attribute("Name") == szName && IsCalibrated(t, type, dFrequency));
-            dDeviceId = tdcr == null ? 0.0 : Number(tdcr, "DeviceId");
+            dCalibration = tdcr == null ? 0.0 : Number(tdcr, "Calibration");
             return tdcr != null;
         }
 

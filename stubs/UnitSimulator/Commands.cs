@@ -19,6 +19,11 @@ namespace UnitSimulator
             {
                 { "US", US }, { "FS", FS }, { "CS", CS }, { "VS", VS }, { "SC", SC }, { "PORT", PORT },
                 { "DIAG", DIAG }, { "MON", MON }, { "FFT", FFT }, { "CALL", CALL }, { "RAW", RAW },
+                { "STST", STST },
+                { "PSU", PSU },
+                { "TXTST", TXTST },
+                { "CKHW", CKHW },
+                { "UNLK", UNLK },
             };
 
         private static readonly string[] DiagOptions =

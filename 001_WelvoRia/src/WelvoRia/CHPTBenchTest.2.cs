@@ -1,4 +1,3 @@
-using Helpers;
 using ICSharpCode.SharpZipLib.Zip;
 using Mpdb.Client;
 using System;

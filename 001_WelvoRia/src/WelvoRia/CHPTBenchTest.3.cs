@@ -9,12 +9,10 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.IO.Ports;
 using System.Drawing.Printing;
-using IP.Helpers;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
 
 using Mpdb;
-using IObservations;
 using Mpdb.Client;
 
 namespace WelvoRia

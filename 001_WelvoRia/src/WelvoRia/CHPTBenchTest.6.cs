@@ -196,6 +196,7 @@ namespace WelvoRia
                     // PopulateTankTest runs only after the procedure and limits above have been
                     // chosen.
                     PopulateTankTest();
+                    UnitIdentified();
                 }
             }
             else
@@ -221,9 +222,9 @@ namespace WelvoRia
                 var folderBrowserDialog = new FolderBrowserDialog();
                 if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK)
                 {
-                    // A trailing backslash is added so the file name goes inside the chosen folder
+                    // A trailing separator is added so the file name goes inside the chosen folder
                     // and is not appended to its name.
-                    string szPath = folderBrowserDialog.SelectedPath + @"\";
+                    string szPath = folderBrowserDialog.SelectedPath + System.IO.Path.DirectorySeparatorChar;
                     String szFileName = szPath + "BenchTest" + m_szSerialNo;
                     SavePDFReport(szFileName);
                 }

@@ -379,6 +379,7 @@ namespace WelvoRia
             // Handlers
             this.m_SerialNumber.TextChanged += new System.EventHandler(this.m_SerialNumberTextChanged);
             this.m_GetSerialNumber.Click += new System.EventHandler(this.m_GetSerialNumberClick);
+            this.m_TestOne.Click += new System.EventHandler(this.m_TestOneClick);
             this.m_SavePDF.Click += new System.EventHandler(this.m_SavePDFClick);
             this.m_User.TextChanged += new System.EventHandler(this.m_UserTextChanged);
             this.FormClosing += new FormClosingEventHandler(this.ClosingDown);

@@ -10,13 +10,8 @@ using InTheHand.Net;
 using InTheHand.Net.Ports;
 using InTheHand.Net.Bluetooth;
 using InTheHand.Net.Sockets;
-using TDCR = IxmebexUID.TDCR;
-using Utilities;
-using Helpers;
 using Mpdb.Client;
-using SSHInterface;
 using Gios.Pdf;
-using CasiusExport2;
 
 namespace WelvoRia
 	{
