@@ -73,8 +73,8 @@ namespace WelvoRia
                 // they carry an SN field.
                 if (!ST.m_Text.Contains("ADMB") && SerialNoLookup.IsMatch(ST.m_Text))
                 {
-                    // The bench tab and connection button stay disabled unless the sub-serial
-                    // parses. A reply with a bad sub-serial leaves them locked.
+                    // The bench and tank tabs and the connection button stay disabled unless the
+                    // sub-serial parses. A reply with a bad sub-serial leaves them locked.
                     m_TabBench.Enabled = false;
                     m_TabTankTest.Enabled = false;
                     m_BTTestConnection.Enabled = false;
@@ -116,6 +116,7 @@ namespace WelvoRia
                         m_SerialNumber.Text = SerialNoMatch.Groups["SerialNo"].Value + "-" + nSerialSubNumber.ToString("D3");
 
                         m_TabBench.Enabled = true;
+                        m_TabTankTest.Enabled = true;
                         m_BTTestConnection.Enabled = true;
                     }
                 }

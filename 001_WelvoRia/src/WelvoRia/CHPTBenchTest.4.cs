@@ -465,7 +465,7 @@ namespace WelvoRia
 				System.Drawing.Bitmap m_Image = null;
 				// The image is loaded from the images folder beside the executable. If it fails,
 				// the whole setup is reported as failed.
-				m_Image = new System.Drawing.Bitmap(Application.StartupPath + "/" + @"images/" + "HPT.bmp");
+				m_Image = new System.Drawing.Bitmap(System.IO.Path.GetDirectoryName(typeof(CHPTBenchTest).Assembly.Location) + "/" + @"images/" + "HPT.bmp");
 				PdfImage img = m_PDFBenchTestReport.NewImage(m_Image);
 
 				m_newPdfPage.Add(img,160,15,650);
