@@ -22,11 +22,12 @@ namespace UnitSimulator
             return ">STST:FAILED " + szArgs;
         }
 
-        // PSU -> ">PSU:1234,3V33.31,5V5.02,M5V-5.03,VB1GOOD1,VB1TRIP0,VB2GOOD1,VB2TRIP0" (rails in volts)
+        // PSU -> ">PSU:1234,3V33.31,5V5.02,M5V-5.03,VB1G,VB2G" (rails in volts; VB<n> G good or B bad,
+        // then T when tripped)
         private static string PSU(UnitState u, string szArgs)
         {
             return $">PSU:{u.Address},3V3{N(u.Rail3V3, "0.00")},5V{N(u.Rail5V, "0.00")},M5V{N(u.RailMinus5V, "0.00")}," +
-                   $"VB1GOOD{B(u.VB1Good)},VB1TRIP{B(u.VB1Trip)},VB2GOOD{B(u.VB2Good)},VB2TRIP{B(u.VB2Trip)}";
+                   $"VB1{(u.VB1Good ? "G" : "B")}{(u.VB1Trip ? "T" : "")},VB2{(u.VB2Good ? "G" : "B")}{(u.VB2Trip ? "T" : "")}";
         }
 
         // TXTST:<channel> (e.g. MIR1701, VI3) or TXTST:F<Hz>,SPL<dB> sends one pulse ->
