@@ -24,6 +24,7 @@ namespace UnitSimulator
                 { "TXTST", TXTST },
                 { "CKHW", CKHW },
                 { "UNLK", UNLK },
+                { "SP", SP },
             };
 
         private static readonly string[] DiagOptions =
