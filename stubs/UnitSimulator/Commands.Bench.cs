@@ -1,5 +1,5 @@
 // Stand-in for the acoustic unit: the commands of the iWand and uCOMM bench tests (PFL, DISC,
-// ALS, TEST, LBK, MR, SID, WAND, TXTST, CKHW) and of the admittance tool on HPT hardware
+// ALS, TEST, LBK, MR, SID, WAND; TXTST and CKHW are the HPT bench's) and of the admittance tool on HPT hardware
 // (ADMB, ADMI, ADMR, ADMM, ADMC, ADMD).
 using System;
 using System.Linq;
@@ -21,19 +21,19 @@ namespace UnitSimulator
             return $">PFL:{u.Address},UID{u.UID:X8},FV{u.FirmwareVersion},PV{u.PcbVersion},FL{u.Functionality:X},PSTR{u.PicLock}";
         }
 
-        // DISC:WBV2 -> ">DISC:1234,DA5" (the sub-channel beacon heard best, above 0.5) or ">DISC:1234,NONE"
+        // DISC:WBV2 -> ">DISC:1234,5" (the sub-channel beacon heard best, above 0.5) or ">DISC:1234,NONE"
         private static string DISC(UnitState u, string szArgs)
         {
             if (szArgs != "WBV2")
                 return ">DISC:FAILED " + szArgs;
             var heard = u.Beacons.Where(b => b.Key <= 240 && b.Value > 0.5).OrderByDescending(b => b.Value).ToList();
             u.BatteryUsed += 0.001;
-            return $">DISC:{u.Address}," + (heard.Count == 0 ? "NONE" : "DA" + heard[0].Key);
+            return $">DISC:{u.Address}," + (heard.Count == 0 ? "NONE" : heard[0].Key.ToString());
         }
 
-        // ALS:<addr>;W1;W2 -> ">ALS:5,XC90,SNR24,DBV-28,CRP1;2,IFL0,FEC0"; a beacon not heard gives
-        // ">ALS:<addr>,TIMEOUT"; FEC-1 marks telemetry that did not decode (score under 0.6). With
-        // DIAG TEL on, ",[XC90,SNR24,DBV-23,DOP0.00,FEC0;0;0],TEL;RPSKv2_200" follows.
+        // ALS:<addr>;W1;W2 -> ">ALS:5,XC90,SNR24,DBV-23,CRP1/2,IFL0,FEC0,TEL0"; a beacon not heard gives
+        // ">ALS:<addr>,TIMEOUT"; FEC-1 and TEL1 mark telemetry that did not decode (score under 0.6).
+        // With DIAG TEL on, ",[XC90,SNR24,DBV-23,DOP0.00,FEC0;0;0],TEL;RPSKv2_200" comes before TEL<0|1>.
         private static string ALS(UnitState u, string szArgs)
         {
             string[] p = szArgs.Split(';');
@@ -47,7 +47,7 @@ namespace UnitSimulator
             int nSNR = (int)Math.Round(10.0 + 15.0 * dScore), nXC = (int)(dScore * 100), nDBV = (int)(-u.NoiseFloor + nSNR / 2), nFEC = dScore < 0.6 ? -1 : 0;
             // With DIAG ...,TEL the reply carries the telemetry diagnostics of the two telemetry blocks.
             string szDiag = u.Diagnostics.Contains("TEL") ? $",[XC{nXC},SNR{nSNR},DBV{nDBV},DOP0.00,FEC0;{nFEC};{nFEC}],TEL;RPSKv2_{u.TelemetryRate}" : "";
-            return $">ALS:{nAddress},XC{nXC},SNR{nSNR},DBV{nDBV},CRP1;2,IFL0,FEC{nFEC}" + szDiag;
+            return $">ALS:{nAddress},XC{nXC},SNR{nSNR},DBV{nDBV},CRP1/2,IFL0,FEC{nFEC}" + szDiag + $",TEL{(nFEC < 0 ? 1 : 0)}";
         }
 
         // TEST:104,<0|1> sets the test mode -> ">TEST:104,1"; TEST:50 runs the self test ->
@@ -111,23 +111,6 @@ namespace UnitSimulator
             u.Loopback = false;
             u.TestMode = 0;
             return ">WAND:INIT,OK";
-        }
-
-        // TXTST:<channel> transmits one test tone on a channel -> ">TXTST:MIR2010,N<tones sent>"
-        private static string TXTST(UnitState u, string szArgs)
-        {
-            if (!Regex.IsMatch(szArgs, @"^L?M?(II|IR|CI|CR|CIS|CRS)\d+$"))
-                return ">TXTST:FAILED " + szArgs;
-            u.TonesSent++;
-            u.BatteryUsed += 0.001;
-            return $">TXTST:{szArgs},N{u.TonesSent}";
-        }
-
-        // CKHW -> ">CKHW:PSU23.5;PASS,ELEMENTS5;PASS" (PSU fails under 20 V; all elements must answer)
-        private static string CKHW(UnitState u, string szArgs)
-        {
-            double dVolts = u.BatteryVoltage;
-            return $">CKHW:PSU{N(dVolts, "0.0")};{(dVolts >= 20.0 ? "PASS" : "FAIL")},ELEMENTS{u.Elements};{(u.AdmC0.Length >= u.Elements ? "PASS" : "FAIL")}";
         }
 
         // ADMB -> ">ADMB:D12,M3,Y2021,SN4321,B5,T8021-002-C1" (the array's build data)

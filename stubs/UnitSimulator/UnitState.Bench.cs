@@ -4,13 +4,12 @@ namespace UnitSimulator
 {
     internal partial class UnitState
     {
-        // iWand / uCOMM bench (PFL, TEST, LBK, MR, SID, WAND, TXTST, CKHW)
+        // iWand / uCOMM bench (PFL, TEST, LBK, MR, SID, WAND)
         public string PicLock = "";
         public bool Loopback = false;               // LBK:1 loops the transmitter into the receiver
         public int TestMode = 0;                    // TEST:104,1 sets 104
         public int SystemID = 120;
         public string PortType = "USB";
-        public int TonesSent = 0;
         public int TelemetryRate = 200;             // RPSKv2 telemetry rate of ALS replies
         public readonly string[] SelfTestParts = { "RAM", "FLASH", "GPS", "DISPLAY", "BATTERY" };
         public double FlashFree = 0.4;              // fraction of the data flash still free
