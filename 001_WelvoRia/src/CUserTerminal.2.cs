@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using WelvoRia;
-using Helpers;
 using NanoDockDriver;
 using Ixmebex;
 
@@ -551,12 +550,12 @@ public partial class CUserTerminal : Form
             if (cFFTCommand.m_bValid)
             {
                 m_FFTGraph.SetData(cFFTCommand.pFFT, cFFTCommand.pFreq, cFFTCommand.m_nPoints, false);
-                m_WaterfallFFT.AddSlice(cFFTCommand.pFFT);
+                m_WaterfallFFT.SetData(cFFTCommand.pFFT, cFFTCommand.nMaxNoiseSpike, true);
                 // Frequencies arrive in Hz, so 20000 shows as "20.0kHz".
                 double dMinFrequency = (double)cFFTCommand.m_nMinFrequency / 1000.0;
-                m_WaterfallFFT.YAxisMin(dMinFrequency.ToString("f1") + "kHz");
+                string szYAxisMin = dMinFrequency.ToString("f1") + "kHz";
                 double dMaxFrequency = (double)cFFTCommand.m_nMaxFrequency / 1000.0;
-                m_WaterfallFFT.YAxisMax(dMaxFrequency.ToString("f1") + "kHz");
+                toolTip1.SetToolTip(m_WaterfallFFT, szYAxisMin + " - " + dMaxFrequency.ToString("f1") + "kHz");
                 // The FFT log opens on the first valid spectrum and stays open, so later spectra
                 // append to the same file under one header.
                 if (m_StreamWriterFFT == null)
@@ -624,11 +623,11 @@ public partial class CUserTerminal : Form
                 try
                 {
                     int nValue = int.Parse(szHexSamples[i], System.Globalization.NumberStyles.HexNumber);
-                    // Values above 32767 are folded by subtracting 65535, so hex 8001 (32769)
-                    // becomes 2.
+                    // Values above 32767 are two's-complement negatives, so hex 8001 (32769)
+                    // becomes -32767.
                     if (nValue > 32767)
                     {
-                        nValue -= 65535;
+                        nValue -= 65536;
                     }
                     if ((uint)(nValue + 32767) <= 65535u)
                     {

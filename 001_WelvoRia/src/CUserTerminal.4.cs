@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using WelvoRia;
+using Ixmebex_6G_Terminal_System;
 
 public partial class CUserTerminal : Form 
 {

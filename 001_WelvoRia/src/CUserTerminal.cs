@@ -5,23 +5,14 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
-using System.Windows.Forms.Integration;
 using WelvoRia;
-using ICSharpCode.SharpZipLib.Zip;
-using IPHelpers;
+using TCX;
 using Mpdb.Client;
 using NanoDockDriver;
-using PTPClient;
 using Renci.SshNet;
 using Ixmebex;
-using Ixmebex.BinaryData;
 using Ixmebex.Communication;
-using Ixmebex.Communication.ESH;
-using Ixmebex.Communication.NSH;
-using Ixmebex.Utilities;
 using SSH;
-using TimeReference;
-using UID;
 using Timer = System.Windows.Forms.Timer;
 
 public partial class CUserTerminal : Form {
@@ -342,7 +333,6 @@ public partial class CUserTerminal : Form {
     /// A two-dimensional table of identities that goes with the twelve custom buttons.
     /// </summary>
     private string[,] m_CustomButtonIdentities;
-    private CGPSDisplay m_cGPSDisplay;
     private CReleaseControl m_cReleaseControl;
     private CAttitudeDecoder m_Attitude;
     private CGPSDecoder m_GPSDecoder;
@@ -363,7 +353,7 @@ public partial class CUserTerminal : Form {
     private StreamWriter m_StreamWriterOverall;
     private StreamWriter m_StreamWriterFFT;
     private CWaterfallGraph m_WaterFallChannel;
-    private Ixmebex.Waterfall m_WaterfallFFT;
+    private CWaterfallGraph m_WaterfallFFT;
 
     private int m_nTotalScriptDuration;
 
@@ -389,7 +379,6 @@ public partial class CUserTerminal : Form {
     private ListViewItem[] m_DeviceListViewItem;
     private int[] m_nDeviceIndex;
 
-    private ElementHost elementHost1;
 
     private bool bAuthenticated;
 
@@ -441,7 +430,6 @@ public partial class CUserTerminal : Form {
     // Calibration Graph
     private CGraph m_FFTGraph, m_DebugGraph, m_CaptureGraph, m_CalPhaseGraph;
 
-    private CChartControl m_CaptureGraphTest;
 
     // Datagrams
     private CWidebandOneChannel m_MonitorWB1Plot;

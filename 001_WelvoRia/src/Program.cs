@@ -7,6 +7,6 @@ static class Program
     static void Main()
     {
         Application.EnableVisualStyles();
-        // The main window (CUserTerminal) is started here once it is in the build.
+        Application.Run(new CUserTerminal());
     }
 }

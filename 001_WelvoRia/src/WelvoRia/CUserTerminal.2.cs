@@ -9,39 +9,14 @@ using System.Management;
 
 using Microsoft.Win32;
 
-using BootLoader;
-using IxmebexNetminedFile;
 using WelvoRia;
-using CTerminalCommon;
-using IxmebexFileSystemBrowser;
-using GIOS.DataSetResult;
-using GIOS.Reporting;
-using TransponderSetup;
-using CSerialCommsCore;
-using CSerialCommsSetup;
-using CSerialCommsPortControl;
-using CSerialCommsPortControl.Classes;
-using CommsDisplay2022;
-using CSerialCommsDiagnostic;
-using CSerialCommsAnalyser;
-using GeneralUI;
-using GIOS;
-using XModem;
 using xmodem;
-using CSerialComms;
 using UsbHid;
-using SbUsbCommon;
 using Simulation;
-using TransponderShipMapping;
-using CIPCommon;
-using XmlEncryption;
-using common;
 using NanoDockDriver;
 using Ixmebex;
 using Ixmebex.Communication;
 
-namespace WelvoRia
-{
     public partial class CUserTerminal : System.Windows.Forms.Form
 	{
         /// <summary>
@@ -994,4 +969,3 @@ namespace WelvoRia
 
         #endregion Nano driver functions
     }
-}

@@ -7,21 +7,17 @@ using System.Windows.Forms;
 using System.IO.Ports;
 using NanoDockDriver;
 using InTheHand.Net.Sockets;
+using WelvoRia;
+using Ixmebex_6G_Terminal_System;
 using SSH;
 using Renci.SshNet;
 
 
-using Ixmebex.Monitoring            ;
 using Ixmebex.Time                  ;
 using Ixmebex.Communication         ;
-using Ixmebex.BluetoothInterface    ;
-using Ixmebex.NanoBootloaderLib     ;
-using Ixmebex.PTPClient             ;
 
 
 
-namespace WelvoRia
-{
     //*****************************************************************
     //*****************************************************************
     //*****************************************************************
@@ -452,7 +448,7 @@ namespace WelvoRia
                     else if (cPortParamaters.szCommPortType == "ACOUSTIC PLAYBACK")
                     {
                         String szDefaultPort = "";
-                        String szFullIPAddress = "192.168.179.150:4003";
+                        String szFullIPAddress = m_TerminalSettings.szDefaultIPAddress + ":4003";
 
                         // we have to do this, because when the aysncchronous connection succeeds, the handler will still get called
                         // even though we consider it a failure. We need to wait on the outcome of the socket connection attempt
@@ -938,4 +934,3 @@ namespace WelvoRia
 
         }
     }
-}

@@ -11,25 +11,9 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
-using BaseForm;
 using Bootloader;
-using BootloaderDecoders2;
-using CasiusExport2;
-using CommsFactoryInterface;
-using CSharpForms;
-using CALROTIADecoder;
-using CALROTIADecoderPublishSubscribe;
-using WelvoRia.Properties;
-using GeneralUI;
 using Gios.Pdf;
-using Helpers;
-using ICommunication;
-using IObservations;
-using IPHelpers;
-using TimeReference;
-using UID;
-using IPPortConfigurationFormat = CALROTIADecoderPublishSubscribe.IPPortConfigurationFormat;
-using IPPortConfigurationFormatInitialData = CALROTIADecoderPublishSubscribe.IPPortConfigurationFormatInitialData;
+using Ixmebex_6G_Terminal_System;
 
 public partial class CUserTerminal : Form
 {
@@ -524,8 +508,8 @@ public partial class CUserTerminal : Form
 				CPortConnection cPortConnection = m_PortConnections[num];
 				if (cPortConnection != null)
 				{
-					cPortConnection.GetPortType(bTCPCheck: true);
-					m_PortConnections[num].GetPortType(bTCPCheck: true);
+					cPortConnection.GetPortType(bDummy: true);
+					m_PortConnections[num].GetPortType(bDummy: true);
 				}
 				num++;
 			}
@@ -713,7 +697,7 @@ public partial class CUserTerminal : Form
 
 	private void m_SonicsAddSpecialTxClick(object sender, System.EventArgs e)
 	{
-		SonicsAddTxEvent(bAlways: true);
+		SonicsAddTxEvent(bSpecialChannel: true);
 	}
 
 	/// <summary>
@@ -763,18 +747,18 @@ public partial class CUserTerminal : Form
 		CPortConnectionDetails cPortConnectionDetails2 = new CPortConnectionDetails();
 		cPortConnectionDetails.szBaudRate = "9600";
 		cPortConnectionDetails.szCommPortDataType = "ASCII";
-		cPortConnectionDetails.szCommPortIPAddress = "192.168.179.150";
+		cPortConnectionDetails.szCommPortIPAddress = m_TerminalSettings.szDefaultIPAddress;
 		cPortConnectionDetails.szCommPortIPPort = "4000";
 		cPortConnectionDetails.szCommPortSUBType = "GENERIC";
 		cPortConnectionDetails.szCommPortType = "SOCKET";
 		cPortConnectionDetails2.szBaudRate = "9600";
 		cPortConnectionDetails2.szCommPortDataType = "ACOUSTIC CAPTURE";
-		cPortConnectionDetails2.szCommPortIPAddress = "192.168.179.150";
+		cPortConnectionDetails2.szCommPortIPAddress = m_TerminalSettings.szDefaultIPAddress;
 		cPortConnectionDetails2.szCommPortIPPort = "4003";
 		cPortConnectionDetails2.szCommPortSUBType = "GENERIC";
 		cPortConnectionDetails2.szCommPortType = "SOCKET";
-		ConnectToPort(cPortConnectionDetails, bUseNextAvailablePort: false);
-		ConnectToPort(cPortConnectionDetails2, bUseNextAvailablePort: false);
+		ConnectToPort(cPortConnectionDetails, bAutoSettingsRequest: false);
+		ConnectToPort(cPortConnectionDetails2, bAutoSettingsRequest: false);
 		if (m_ConnectionView.Items.Count > 1)
 		{
 			m_ConnectionView.Items[0].Selected = true;
