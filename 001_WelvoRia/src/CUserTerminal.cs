@@ -4,6 +4,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
+using ICSharpCode.SharpZipLib.Zip;
 using System.Windows.Forms;
 using WelvoRia;
 using TCX;
