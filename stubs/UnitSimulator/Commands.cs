@@ -19,15 +19,12 @@ namespace UnitSimulator
             {
                 { "US", US }, { "FS", FS }, { "CS", CS }, { "VS", VS }, { "SC", SC }, { "PORT", PORT },
                 { "DIAG", DIAG }, { "MON", MON }, { "FFT", FFT }, { "CALL", CALL }, { "RAW", RAW },
-<<<<<<< HEAD
                 { "STST", STST },
                 { "PSU", PSU },
                 { "TXTST", TXTST },
                 { "CKHW", CKHW },
                 { "UNLK", UNLK },
-=======
-                { "PFL", PFL }, { "DISC", DISC }, { "ALS", ALS }, { "TEST", TEST }, { "LBK", LBK }, { "MR", MR }, { "SID", SID }, { "WAND", WAND }, { "TXTST", TXTST }, { "CKHW", CKHW }, { "ADMB", ADMB }, { "ADMI", ADMI }, { "ADMR", ADMR }, { "ADMM", ADMM }, { "ADMC", ADMC }, { "ADMD", ADMD },
->>>>>>> p7b
+                { "PFL", PFL }, { "DISC", DISC }, { "ALS", ALS }, { "TEST", TEST }, { "LBK", LBK }, { "MR", MR }, { "SID", SID }, { "WAND", WAND }, { "ADMB", ADMB }, { "ADMI", ADMI }, { "ADMR", ADMR }, { "ADMM", ADMM }, { "ADMC", ADMC }, { "ADMD", ADMD },
             };
 
         private static readonly string[] DiagOptions =
