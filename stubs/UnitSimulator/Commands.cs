@@ -25,6 +25,7 @@ namespace UnitSimulator
                 { "CKHW", CKHW },
                 { "UNLK", UNLK },
                 { "PFL", PFL }, { "DISC", DISC }, { "ALS", ALS }, { "TEST", TEST }, { "LBK", LBK }, { "MR", MR }, { "SID", SID }, { "WAND", WAND }, { "ADMB", ADMB }, { "ADMI", ADMI }, { "ADMR", ADMR }, { "ADMM", ADMM }, { "ADMC", ADMC }, { "ADMD", ADMD },
+                { "REL", REL },
             };
 
         private static readonly string[] DiagOptions =
