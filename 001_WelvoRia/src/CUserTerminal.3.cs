@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using WelvoRia;
+using TCX;
 
 public partial class CUserTerminal : Form
 {

@@ -595,7 +595,7 @@ public partial class CUserTerminal : Form
         // The other tool handlers below follow the same rule.
         if (m_HPTBenchTest == null || m_HPTBenchTest.Visible == false)
         {
-            m_HPTBenchTest = new CHPTBenchTest(m_PortConnections, null);
+            m_HPTBenchTest = new CHPTBenchTest(m_PortConnections, m_MPDBClient);
         }
     }
 
@@ -604,7 +604,7 @@ public partial class CUserTerminal : Form
         Thread.Sleep(800);
         if (m_iWandBenchTest == null || m_iWandBenchTest.Visible == false)
         {
-            m_iWandBenchTest = new CiWandBenchTest(m_PortConnections, null);
+            m_iWandBenchTest = new CiWandBenchTest(m_PortConnections, m_MPDBClient);
         }
     }
 
@@ -612,7 +612,7 @@ public partial class CUserTerminal : Form
     {
        if (m_uCOMMBenchTest == null || m_uCOMMBenchTest.Visible == false)
         {
-            m_uCOMMBenchTest = new CuCOMMBenchTest(m_PortConnections, null);
+            m_uCOMMBenchTest = new CuCOMMBenchTest(m_PortConnections, m_MPDBClient);
         }
     }
 
@@ -965,7 +965,7 @@ public partial class CUserTerminal : Form
                 if (x == true)
                     bPortInUse = true;
             }
-            m_CAdmittanceTool = new CAdmittanceTool(false, null,bPortInUse);
+            m_CAdmittanceTool = new CAdmittanceTool(false, m_MPDBClient,bPortInUse);
 
         }
     }

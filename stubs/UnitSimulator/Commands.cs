@@ -26,6 +26,7 @@ namespace UnitSimulator
                 { "UNLK", UNLK },
                 { "PFL", PFL }, { "DISC", DISC }, { "ALS", ALS }, { "TEST", TEST }, { "LBK", LBK }, { "MR", MR }, { "SID", SID }, { "WAND", WAND }, { "ADMB", ADMB }, { "ADMI", ADMI }, { "ADMR", ADMR }, { "ADMM", ADMM }, { "ADMC", ADMC }, { "ADMD", ADMD },
                 { "REL", REL },
+                { "IT", IT }, { "IR", IR }, { "BR", BR }, { "SP", SP }, { "TIME", TIME },
             };
 
         private static readonly string[] DiagOptions =

@@ -8,6 +8,7 @@ using System.IO.Ports;
 using NanoDockDriver;
 using InTheHand.Net.Sockets;
 using WelvoRia;
+using TCX;
 using Ixmebex_6G_Terminal_System;
 using SSH;
 using Renci.SshNet;

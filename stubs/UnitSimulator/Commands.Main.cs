@@ -1,0 +1,92 @@
+// Stand-in for the acoustic unit: the main window's Sonics event commands (IT, IR, BR), the USBL
+// position request (SP) and the clock (TIME).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace UnitSimulator
+{
+    internal static partial class Commands
+    {
+        // IT:EVT<n>,<chan>;D<delay>;NPL<power>,... sets event n's transmit channels (NONE clears)
+        // -> ">IT:1234,EVT<n>,<fields>" (NONE when empty).
+        private static string IT(UnitState u, string szArgs) => SonicsEvent(u, "IT", szArgs, u.TxEvents);
+
+        // IR:EVT<n>,<chan>;RG<gate>;W<window>;LG<gain>;DET<det>;E<element>,... likewise for receive.
+        private static string IR(UnitState u, string szArgs) => SonicsEvent(u, "IR", szArgs, u.RxEvents);
+
+        private static string SonicsEvent(UnitState u, string szName, string szArgs, Dictionary<int, List<string>> events)
+        {
+            string[] f = Fields(szArgs);
+            Match m = f.Length > 0 ? Regex.Match(f[0], @"^EVT(\d+)$") : Match.Empty;
+            if (!m.Success)
+            {
+                return ">" + szName + ":FAILED " + szArgs;
+            }
+            int nEvent = int.Parse(m.Groups[1].Value);
+            if (f.Length > 1)
+            {
+                events[nEvent] = f.Skip(1).Where(s => s != "NONE").ToList();
+            }
+            List<string> channels;
+            string szList = events.TryGetValue(nEvent, out channels) && channels.Count > 0 ? string.Join(",", channels) : "NONE";
+            return $">{szName}:{u.Address},EVT{nEvent},{szList}";
+        }
+
+        // BR:EVT<n> runs event n -> ">BR:1234,EVT<n>,TX<transmit channels>,RX<receive channels>"
+        private static string BR(UnitState u, string szArgs)
+        {
+            Match m = Regex.Match(szArgs, @"^EVT(\d+)$");
+            if (!m.Success)
+            {
+                return ">BR:FAILED " + szArgs;
+            }
+            int nEvent = int.Parse(m.Groups[1].Value);
+            List<string> tx, rx;
+            int nTx = u.TxEvents.TryGetValue(nEvent, out tx) ? tx.Count : 0, nRx = u.RxEvents.TryGetValue(nEvent, out rx) ? rx.Count : 0;
+            if (nTx + nRx == 0)
+            {
+                return $">BR:FAILED EVT{nEvent}";
+            }
+            u.BatteryUsed += 0.001 * nTx;
+            return $">BR:{u.Address},EVT{nEvent},TX{nTx},RX{nRx}";
+        }
+
+        // SP:<address> interrogates a beacon -> ">SP:X<tilt x>;Y<tilt y>,IR<address>;R<range m>;KX..;KY..;QB..,
+        // [XC..,SNR..,DBV..,DOP0.00,AZ<deg>,EL<deg>]" (KX/KY direction cosines, AZ from north);
+        // a beacon that does not answer -> ">SP:FAILED NO_REPLY".
+        private static string SP(UnitState u, string szArgs)
+        {
+            int nAddress;
+            double[] p;
+            if (!int.TryParse(szArgs, out nAddress) || !u.BeaconPositions.TryGetValue(nAddress, out p))
+            {
+                return ">SP:FAILED NO_REPLY";
+            }
+            double dRange = Math.Sqrt(p[0] * p[0] + p[1] * p[1] + p[2] * p[2]);
+            double dXC = Score(u, nAddress);
+            double dAz = Math.Atan2(p[0], p[1]) * 180.0 / Math.PI, dEl = Math.Asin(p[2] / dRange) * 180.0 / Math.PI;
+            u.BatteryUsed += 0.001;
+            return $">SP:X{N(u.TiltX, "0.00")};Y{N(u.TiltY, "0.00")},IR{nAddress};R{N(dRange, "0")};KX{N(p[0] / dRange, "0.000")};KY{N(p[1] / dRange, "0.000")};" +
+                   $"QB{N(0.01 / dXC, "0.000")},[XC{N(dXC, "0.00")},SNR{N(20.0 * dXC, "0.00")},DBV{N(-20.0 - 20.0 * Math.Log10(dRange), "0.00")},DOP0.00," +
+                   $"AZ{N(dAz, "0.00")},EL{N(dEl, "0.00")}]";
+        }
+
+        // TIME:<UTC seconds since 1970> sets the unit's clock; TIME reads it -> ">TIME:<seconds>"
+        private static string TIME(UnitState u, string szArgs)
+        {
+            DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            long nSeconds;
+            if (szArgs.Length > 0)
+            {
+                if (!long.TryParse(szArgs, out nSeconds))
+                {
+                    return ">TIME:FAILED " + szArgs;
+                }
+                u.ClockOffset = epoch.AddSeconds(nSeconds) - DateTime.UtcNow;
+            }
+            return ">TIME:" + (long)(DateTime.UtcNow + u.ClockOffset - epoch).TotalSeconds;
+        }
+    }
+}
