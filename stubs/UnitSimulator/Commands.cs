@@ -28,6 +28,7 @@ namespace UnitSimulator
                 { "SP", SP },
                 { "SENS", SENS }, { "DASCAL", DASCAL }, { "IDS", IDS },
                 { "PFL", PFL }, { "DISC", DISC }, { "ALS", ALS }, { "TEST", TEST }, { "LBK", LBK }, { "MR", MR }, { "SID", SID }, { "WAND", WAND }, { "ADMB", ADMB }, { "ADMI", ADMI }, { "ADMR", ADMR }, { "ADMM", ADMM }, { "ADMC", ADMC }, { "ADMD", ADMD },
+                { "IT", IT }, { "IR", IR }, { "BR", BR }, { "TIME", TIME },
             };
 
         private static readonly string[] DiagOptions =
