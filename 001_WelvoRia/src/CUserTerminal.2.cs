@@ -515,6 +515,12 @@ public partial class CUserTerminal : Form
                     double value = dWavelength * dKY;
                     stringBuilder.AppendFormat("{0},", dWavelength * dKX);
                     stringBuilder.AppendFormat("{0},", value);
+                    // The beacon's position from range and direction cosines (z down), rotated by the
+                    // latest attitude, goes to the radar.
+                    double dX = nRange * dWavelength * dKX, dY = nRange * value, dZ = Math.Sqrt(Math.Max(0.0, (double)nRange * nRange - dX * dX - dY * dY));
+                    double dCX = dX, dCY = dY, dCZ = dZ, dError = 0.0, dPitch = 0.0, dRoll = 0.0, dHeading = 0.0;
+                    CompensateUSBLPosition(ref dCX, ref dCY, ref dCZ, now, ref dError, ref dPitch, ref dRoll, ref dHeading);
+                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_BEACON_POSITION, new CInstrumentTelegramUSBL(nAddress, "MIR" + nAddress, dX, dY, dZ, dCX, dCY, dCZ, now));
                     stringBuilder.AppendFormat("{0},", dQB);
                     stringBuilder.AppendFormat("{0},", dCorrelation);
                     stringBuilder.AppendFormat("{0},", dSignalToNoise);

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -17,6 +19,9 @@ public class MainWindowTests : IDisposable
     private readonly int m_nPort;
     private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p9" + Guid.NewGuid().ToString("N"));
     private CUserTerminal m_Window;
+    // What the window posts for the radar and the tool windows
+    private readonly CMediatorEvent[] m_Watched = { CMediatorEvent.EVENT_BEACON_DETECTED, CMediatorEvent.EVENT_BEACON_POSITION, CMediatorEvent.EVENT_GPS_POSITION };
+    private readonly System.Collections.Generic.List<object> m_Posted = new System.Collections.Generic.List<object>();
 
     public MainWindowTests()
     {
@@ -33,10 +38,16 @@ public class MainWindowTests : IDisposable
         foreach (string f in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(exe), "../../../../001_WelvoRia/images")))
             File.Copy(f, Path.Combine(szImages, Path.GetFileName(f)), true);
         m_Window = Open();
+        foreach (CMediatorEvent e in m_Watched)
+            CEventMediator.GetInstance().SubscribeToEvent(Posted, e);
     }
+
+    private void Posted(Enum eventId, object dataObj) => m_Posted.Add(dataObj);
 
     public void Dispose()
     {
+        foreach (CMediatorEvent e in m_Watched)
+            CEventMediator.GetInstance().UnSubscribeToEvent(Posted, e);
         m_Window.Close();
         m_Unit.Kill();
     }
@@ -78,6 +89,11 @@ public class MainWindowTests : IDisposable
     }
 
     private bool Replied(string text, int n = 1) => WaitFor(() => Shown().Count(s => s.Contains(text)) >= n);
+
+    private void Click(string handler) => Call(handler, null, EventArgs.Empty);
+
+    // Files the window wrote to its storage folder
+    private string[] Written(string pattern) => Directory.GetFiles(m_szDir, pattern);
 
     private void Type(string command)
     {
@@ -129,4 +145,121 @@ public class MainWindowTests : IDisposable
         Assert.Null(Get<CPortConnection[]>("m_PortConnections")[0]);
     }
 
+    [Fact]
+    public void RepliesReachTheirHandlers()
+    {
+        Connect();
+        // J7 CALL: the offset table and its CSV
+        Click("OffsetCalibrationClick");
+        Assert.True(WaitFor(() => Get<ListView>("m_CalOffsetView").Items.Count == 9));
+        Assert.Single(Written("*OffsetCal.csv"));
+        // J8 FFT: the spectrum's band on the waterfall, and its log
+        Get<CheckBox>("m_FFTADC").Checked = true;
+        Click("PerformFFT_Click");
+        Assert.True(WaitFor(() => Get<ToolTip>("toolTip1").GetToolTip(Get<Control>("m_WaterfallFFT")) == "0.0kHz - 62.5kHz"));
+        Assert.Single(Written("*FFT.csv"));
+        // J9 RAW capture
+        Click("PerformCapture_Click");
+        Assert.True(WaitFor(() => Written("*Capture*.csv").Length == 1));
+        // J10 MON: a discovery list answered into the wideband grid
+        Get<ListBox>("m_MonitorRxList").Items.Add("IR100");
+        Click("m_StartMonitorlick");
+        Assert.True(WaitFor(() => m_Posted.OfType<CCommsTelegram>().Any(t => t.m_Text == "101,0.82")));
+        // J11 IT/IR/BR: an event's channels listed, then run
+        Type("IT:EVT1,A;D5;NPL3");
+        Assert.True(WaitFor(() => Get<ListView>("m_SonicsTxList").Items.Count == 1));
+        Type("IR:EVT1,B;RG2;W3");
+        Assert.True(WaitFor(() => Get<ListView>("m_SonicsRxList").Items.Count == 1));
+        Get<NumericUpDown>("m_SonicsGoEvent").Value = 1;
+        Click("m_SonicsGoClick");
+        Assert.True(Replied(">BR:1234,EVT1,TX1,RX1"));
+        // J12 SP: one logged row per beacon, the radar told where each is
+        Get<ToolStripMenuItem>("m_LogOverallPositionsAndCommsTrace").PerformClick();
+        Type("SP");
+        Assert.True(Replied(">SP:IR1201"));
+        Assert.Equal(2, File.ReadAllLines(Written("*USBL.csv")[0]).Length);
+        CInstrumentTelegramUSBL beacon = m_Posted.OfType<CInstrumentTelegramUSBL>().First();
+        Assert.Equal(1201, beacon.m_UniqueID);
+        Assert.Equal(130.0, Math.Sqrt(beacon.m_X * beacon.m_X + beacon.m_Y * beacon.m_Y + beacon.m_Z * beacon.m_Z), 0);
+        Assert.Equal(0.75, beacon.m_X / beacon.m_Y, 2);
+    }
+
+    [Fact]
+    public void ScriptRunsToItsEndAndStopsAtAnUnknownKeyword()
+    {
+        Connect();
+        RichTextBox script = Get<RichTextBox>("m_ScriptingText");
+        Button run = Get<Button>("m_ScriptingRun");
+        script.Text = "%UNIT\r\nDELAY0.1\r\nWAITFORREPLY5 >FS:\r\nVS";
+        Get<TextBox>("m_ScriptNameA").Text = "%UNIT";
+        Get<TextBox>("m_ScriptVarA").Text = "FS";
+        Click("m_ScriptingStartStopClick");
+        Assert.True(WaitFor(() => run.Text == "Start Script"));
+        Assert.True(Replied(">VS:1234"));
+        Assert.True(Shown().Any(s => s.Contains(">FS:1234")));
+        script.Text = "US\r\n%NOSUCH\r\nDIAG";
+        Click("m_ScriptingStartStopClick");
+        Assert.True(WaitFor(() => run.Text == "Start Script"));
+        Assert.Equal("%NOSUCH", script.SelectedText);
+        Assert.True(Replied(">US:1234"));
+        Assert.DoesNotContain(Shown(), s => s.Contains(">DIAG:"));
+    }
+
+    [Fact]
+    public void FeedPortsPostGpsAndAttitude()
+    {
+        TcpListener feed = new TcpListener(IPAddress.Loopback, 0), attitude = new TcpListener(IPAddress.Loopback, 0);
+        feed.Start();
+        attitude.Start();
+        var accepted = feed.AcceptTcpClientAsync();
+        Assert.True((bool)Call("ConnectToPort", Details("GPSFEED", ((IPEndPoint)feed.LocalEndpoint).Port), true));
+        Assert.True(WaitFor(() => accepted.IsCompleted));
+        using (TcpClient c = accepted.Result)
+        {
+            accepted = attitude.AcceptTcpClientAsync();
+            Assert.True((bool)Call("ConnectToPort", Details("ATTITUDE", ((IPEndPoint)attitude.LocalEndpoint).Port), true));
+            Assert.True(WaitFor(() => accepted.IsCompleted));
+            using (TcpClient a = accepted.Result)
+            {
+                byte[] gga = System.Text.Encoding.ASCII.GetBytes("$GPGGA,123520,5000.000,N,00100.000,W,1,08,0.9,45.4,M,46.9,M,,*6C\r\n");
+                c.GetStream().Write(gga, 0, gga.Length);
+                byte[] son = System.Text.Encoding.ASCII.GetBytes("$SON2,1.25,-0.50,271.0\r\n");
+                a.GetStream().Write(son, 0, son.Length);
+                Assert.True(WaitFor(() => m_Posted.OfType<CInstrumentTelegramGPS>().Any() && Get<CInstrumentTelegramAttitude[]>("m_AttitudeTelegrams")[0] != null));
+            }
+        }
+        feed.Stop();
+        attitude.Stop();
+        Assert.Equal(-1.0, m_Posted.OfType<CInstrumentTelegramGPS>().First().m_fLong, 6);
+        Assert.Equal(271.0, Get<CInstrumentTelegramAttitude[]>("m_AttitudeTelegrams")[0].m_Heading);
+    }
+
+    [Fact]
+    public void EveryMenuItemOpensItsWindow()
+    {
+        Connect();
+        foreach (string item in new[] { "m_SettingsToolStripMenuItem", "m_BenchTestMenuItem", "m_iWandBenchTestMenuItem", "m_uCOMMBenchTestMenuItem",
+            "m_GenericTestMenuItem", "m_PreampTestMenuItem", "m_PingerTrackingStripMenuItem", "m_PassiveTrackerStripMenuItem", "m_PoleFlapToolStripMenuItem",
+            "m_AttitudeDisplayStripMenuItem", "m_BootLoaderToolStripMenuItem", "m_InterferenceToolToolStripMenuItem", "m_RotationToolToolStripMenuItem",
+            "m_RepeatabilityToolToolStripMenuItem", "m_ShowAdmittanceTool", "m_ShowAccuracyTool",
+            "m_ShowGenericDisplay", "m_ShowTelemTool", "acousticReplayViaEthernetToolStripMenuItem", "m_ShowHPTPreferences", "m_AboutMenuItem" })
+        {
+            int nOpen = Application.OpenForms.Count;
+            bool bOpened = false;
+            // A window shown modally is closed from inside its own message loop
+            using (var close = new System.Windows.Forms.Timer { Interval = 300, Enabled = true })
+            {
+                close.Tick += (o, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Skip(nOpen).ToArray())
+                    {
+                        bOpened = true;
+                        f.Close();
+                    }
+                };
+                Get<ToolStripMenuItem>(item).PerformClick();
+                Assert.True(WaitFor(() => bOpened, 5000), item);
+            }
+        }
+    }
 }
