@@ -71,16 +71,16 @@ public class HPTBenchTests : IDisposable
         MediatedEventHandler send = (id, o) => pc.Write(((CCommsTelegram)o).m_Text, null, true, false);
         CEventMediator.GetInstance().SubscribeToEvent(send, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
         MpdbClient mpdb = Store(noiseLowA);
-        // The operator: heard the pulses (Yes), does not retry a failed noise test (the warning: No), closes the admittance tool.
+        // The operator: heard the pulses (Yes), does not retry a failed noise test (the warning: No), does not
+        // save the admittance results (No), cancels any file dialog, and closes the admittance tool once nothing is open over it.
         System.Windows.Forms.Timer operatorTimer = new System.Windows.Forms.Timer { Interval = 300 };
         operatorTimer.Tick += delegate
         {
-            foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
-            {
-                Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == (f.Text == "Warning" ? "No" : "Yes"));
-                if (f is CAdmittanceTool) f.Close();
-                else if (f.GetType().Name.Contains("MessageBox") && b != null) b.PerformClick();
-            }
+            Form f = Application.OpenForms.Cast<Form>().Last();
+            string szAnswer = f.Text == "Warning" || f.Text == "Message" ? "No" : f.GetType().Name.Contains("MessageBox") ? "Yes" : "Cancel";
+            Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == szAnswer);
+            if (f is CAdmittanceTool) f.Close();
+            else if (!(f is CHPTBenchTest) && b != null) b.PerformClick();
         };
         Exception error = null;
         string szPdf = Path.Combine(m_szDir, "BenchTest1234-007"), szStatus = null;
