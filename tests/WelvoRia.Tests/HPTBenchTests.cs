@@ -25,6 +25,7 @@ public class HPTBenchTests : IDisposable
     public HPTBenchTests()
     {
         ThreadPool.SetMinThreads(32, 32);
+        TestImages.EnsureProgramImages();
         Directory.CreateDirectory(m_szDir);
         string exe = Path.Combine(Path.GetDirectoryName(typeof(HPTBenchTests).Assembly.Location), "UnitSimulator.exe");
         m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });

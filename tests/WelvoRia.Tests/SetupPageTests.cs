@@ -19,9 +19,6 @@ public class SetupPageTests : IDisposable
     private readonly int m_nPort;
     private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p8" + Guid.NewGuid().ToString("N"));
     private readonly CommsFactoryInterface m_Factory = new CommsFactoryInterface();
-    // The windows load images/ beside the program; under the test host that is the host's folder.
-    private readonly string m_szImages = Path.Combine(Application.StartupPath, "images");
-    private readonly System.Collections.Generic.List<string> m_Copied = new System.Collections.Generic.List<string>();
 
     public SetupPageTests()
     {
@@ -30,18 +27,12 @@ public class SetupPageTests : IDisposable
         string exe = Path.Combine(Path.GetDirectoryName(typeof(SetupPageTests).Assembly.Location), "UnitSimulator.exe");
         m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
         m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
-        Directory.CreateDirectory(m_szImages);
-        foreach (string f in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(exe), "images")).Where(f => !File.Exists(Path.Combine(m_szImages, Path.GetFileName(f)))))
-        {
-            File.Copy(f, Path.Combine(m_szImages, Path.GetFileName(f)));
-            m_Copied.Add(Path.Combine(m_szImages, Path.GetFileName(f)));
-        }
+        TestImages.EnsureProgramImages();
     }
 
     public void Dispose()
     {
         m_Unit.Kill();
-        m_Copied.ForEach(File.Delete);
     }
 
     private static bool WaitFor(Func<bool> done, int ms = 20000)

@@ -463,9 +463,9 @@ namespace WelvoRia
 				m_newPdfPage.Add(textArea);
 
 				System.Drawing.Bitmap m_Image = null;
-				// The image is loaded from the images folder beside the executable. If it fails,
-				// the whole setup is reported as failed.
-				m_Image = new System.Drawing.Bitmap(System.IO.Path.GetDirectoryName(typeof(CHPTBenchTest).Assembly.Location) + "/" + @"images/" + "HPT.bmp");
+				// The image is loaded by a relative path, so the working directory must contain
+				// the images folder. If it fails, the whole setup is reported as failed.
+				m_Image = new System.Drawing.Bitmap(@"images/" + "HPT.bmp");
 				PdfImage img = m_PDFBenchTestReport.NewImage(m_Image);
 
 				m_newPdfPage.Add(img,160,15,650);

@@ -434,13 +434,13 @@ namespace WelvoRia
 			m_bResetTest = false;
 			m_bResetMagicPacket = false;
 
-			// Images load from an "images" folder beside the program's assembly. Image.FromFile throws if
+			// Images load from an "images" folder beside the executable. Image.FromFile throws if
 			// a file is missing, which stops the form from being constructed. Windows accepts the
 			// forward slashes in the path.
-			pictureBox1.BackgroundImage = Image.FromFile(System.IO.Path.GetDirectoryName(typeof(CHPTBenchTest).Assembly.Location) + "/" + @"images/Radar12oclock.bmp");
-			pictureBox2.BackgroundImage = Image.FromFile(System.IO.Path.GetDirectoryName(typeof(CHPTBenchTest).Assembly.Location) + "/" + @"images/Radar3oclock.bmp");
-			pictureBox3.BackgroundImage = Image.FromFile(System.IO.Path.GetDirectoryName(typeof(CHPTBenchTest).Assembly.Location) + "/" + @"images/Radar6oclock.bmp");
-			pictureBox4.BackgroundImage = Image.FromFile(System.IO.Path.GetDirectoryName(typeof(CHPTBenchTest).Assembly.Location) + "/" + @"images/Radar9oclock.bmp");
+			pictureBox1.BackgroundImage = Image.FromFile(Application.StartupPath + "/" + @"images/Radar12oclock.bmp");
+			pictureBox2.BackgroundImage = Image.FromFile(Application.StartupPath + "/" + @"images/Radar3oclock.bmp");
+			pictureBox3.BackgroundImage = Image.FromFile(Application.StartupPath + "/" + @"images/Radar6oclock.bmp");
+			pictureBox4.BackgroundImage = Image.FromFile(Application.StartupPath + "/" + @"images/Radar9oclock.bmp");
 
  			// These operator instructions describe the steps the navigation and noise tabs expect.
  			// If the test sequence changes, update this text to match.
