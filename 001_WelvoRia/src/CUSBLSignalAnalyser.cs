@@ -1973,6 +1973,9 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 
 	private void m_EventResize(object sender, EventArgs e)
 	{
+		// Auto-scaling can resize the form inside InitializeComponent, before the graphs exist.
+		if (m_DeltaTimeGraph == null)
+			return;
 		// Splits the window height into four equal stacked graphs, each 15 pixels short of a
 		// quarter.
 		int nHeight = this.Height / 4 - 15;

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -86,6 +88,116 @@ public class BenchWindowsTests : IDisposable
         name.Text = szPath;
         All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
     };
+
+    // Opens a modal window as the program does, runs the operator's steps once it shows, then closes it.
+    private static void RunModal<T>(Action open, Action<T> steps) where T : Form
+    {
+        Exception error = null;
+        var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += delegate
+        {
+            T win = Application.OpenForms.OfType<T>().FirstOrDefault();
+            if (win == null) return;
+            timer.Stop();
+            try { steps(win); } catch (Exception ex) { error = ex; } finally { win.Close(); }
+        };
+        timer.Start();
+        open();
+        timer.Dispose();
+        if (error != null) throw new Exception("operator", error);
+    }
+
+    // The MPDB stand-in holding the unit's assembly (1234-007) and a bench procedure of tests "number[:lower:upper]".
+    private MpdbClient Store(string szDrawing, string szProcedure, params string[] tests)
+    {
+        File.WriteAllText(Path.Combine(m_szDir, "mpdb.xml"), $"<Mpdb><Assembly SerialNumber='1234-007' Drawing='{szDrawing}'/><TestProcedure Uid='1' Name='{szProcedure}' Revision='1'>"
+            + string.Concat(tests.Select((t, i) => { string[] f = (t + ":0:1").Split(':'); return $"<Test Uid='{100 + i}' Number='{f[0]}' Lower='{f[1]}' Upper='{f[2]}'/>"; }))
+            + "</TestProcedure></Mpdb>");
+        return new MpdbClient(m_szDir);
+    }
+
+    private static DataRow Result(MpdbClient mpdb, string szTest)
+    {
+        Assert.True(mpdb.GetLocalResultsDataTable(1, out DataTable dt));
+        return dt.Rows.Cast<DataRow>().Single(r => (string)r["test_number"] == szTest);
+    }
+
+    [Fact]
+    public void IWandBenchJudgesAndStoresCurrentTests()
+    {
+        MpdbClient mpdb = Store("8315-000-01", "BT-8315-000-01", "8.01:50:150", "8.02:1:20");
+        RunModal<CiWandBenchTest>(() => new CiWandBenchTest(new[] { m_Port, null }, mpdb), win =>
+        {
+            Answer(Click("OK"));    // only one port open: no USB test
+            F<TextBox>(win, "m_User").Text = "ABC";
+            F<Button>(win, "m_GetSerialNumber").PerformClick();
+            Assert.True(WaitFor(() => F<GroupBox>(win, "m_CurrentTestsGroupBox").Enabled));
+            F<NumericUpDown>(win, "m_CurrentScreenOn").Value = 95;
+            F<NumericUpDown>(win, "m_CurrentPoweredDown").Value = 40;
+            F<Button>(win, "m_CurrentTestsUpdate").PerformClick();
+            Assert.Equal("PASS", F<Label>(win, "m_CurrentScreenOnPassFail").Text);
+            Assert.Equal("FAIL", F<Label>(win, "m_CurrentPoweredDownPassFail").Text);
+        });
+        DataRow on = Result(mpdb, "8.01"), down = Result(mpdb, "8.02");
+        Assert.Equal(new object[] { "1234-007", true, 95.0, "95.0 mA", "ABC" }, new[] { on["serial_number"], on["pass"], on["value"], on["result_text"], on["user"] });
+        Assert.Equal(false, down["pass"]);
+    }
+
+    [Fact]
+    public void UCommBenchStoresIdentityAndLoopbackResults()
+    {
+        MpdbClient mpdb = Store("8260-000-01", "BT-8260-000-3131", "2.01", "2.02", "3.02");
+        RunModal<CuCOMMBenchTest>(() => new CuCOMMBenchTest(new[] { m_Port, null }, mpdb), win =>
+        {
+            F<TextBox>(win, "m_User").Text = "ABC";
+            F<Button>(win, "m_GetSerialNumber").PerformClick();
+            // The FS reply gives the address the loopback ranges to.
+            Assert.True(WaitFor(() => F<TextBox>(win, "m_LoopbackTestAddress").Text == "1234"));
+            F<Button>(win, "m_LoopbackTest").PerformClick();
+            Assert.True(WaitFor(() => F<Label>(win, "m_LoopbackTestPassFail").Text == "PASS"));
+        });
+        Assert.Equal("00A1B2C3", Result(mpdb, "2.01")["result_text"]);
+        Assert.Equal(new object[] { true, ">MR:1234,RT136.0" }, new[] { Result(mpdb, "3.02")["pass"], Result(mpdb, "3.02")["result_text"] });
+    }
+
+    [Fact]
+    public void UsblAnalyserWorksOutElementPhasesFromSxcAndLogsThem()
+    {
+        // Five elements, 24 lags peaking at lag 12, each element at its own phase (radians).
+        double[] phases = { 0.0, 0.5, 1.0, -0.5, 2.0 };
+        string sxc = "SXC5;24;" + string.Join(";", phases.SelectMany(p => Enumerable.Range(0, 24).SelectMany(k => new[] { (12 - Math.Abs(k - 12)) * Math.Cos(p), (12 - Math.Abs(k - 12)) * Math.Sin(p) }))
+            .Select(v => v.ToString("0.00000", CultureInfo.InvariantCulture)));
+        CUSBLSignalAnalyser win = new CUSBLSignalAnalyser(null, new CUnitSettings(), 1500);
+        F<ComboBox>(win, "m_BandCombo").Text = "MF";
+        CheckBox log = F<CheckBox>(win, "m_bLogToFile");
+        MethodInfo click = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+        click.Invoke(log, new object[] { EventArgs.Empty });
+        string szLog = ((FileStream)F<StreamWriter>(win, "m_StreamWriter").BaseStream).Name;
+        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_RECEIVED_TELEGRAM,
+            new CCommsTelegram(">SP:IR1201;R130;KX3.92;KY5.23;QB0.010[XC90;88;87;86;85,SNR27;26;25;24;23,DBV-22;-22;-22;-22;-22," + sxc + "]"));
+        click.Invoke(log, new object[] { EventArgs.Empty });
+        Assert.Equal("IR1201", F<ComboBox>(win, "m_UnitSelect").Text);
+        Assert.Contains(F<ListView>(win, "m_DebugList").Items.Cast<ListViewItem>(), i => i.Text == "XC E" && i.SubItems[1].Text == "85.00");
+        string[] fields = File.ReadAllLines(szLog).Last().Split(',');
+        Assert.Equal("IR1201", fields[1]);
+        Assert.Equal(phases, fields.Skip(fields.Length - 5).Select(f => double.Parse(f, CultureInfo.InvariantCulture)));
+        win.Close();
+    }
+
+    [Fact]
+    public void BeaconSettingsViewShowsTheUnitsSettings()
+    {
+        m_Port.Write("CS:LG35,SPL190", null, true, false);
+        Form host = new Form();
+        CBeaconSettingsView view = new CBeaconSettingsView();
+        host.Controls.Add(view);
+        host.Show();
+        F<Button>(view, "m_GetSettings").PerformClick();
+        Assert.True(WaitFor(() => F<TextBox>(view, "m_Gain").Text == "35dB" && F<TextBox>(view, "m_UID").Text != ""));
+        Assert.Equal(35, view.GetCurrentGain());
+        Assert.Equal(new[] { "1234", "190dB", "80ms" }, new[] { "m_Address", "m_SPL", "m_TAT" }.Select(n => F<TextBox>(view, n).Text));
+        host.Close();
+    }
 
     [Fact]
     public void ScriptingToolRunsScriptAndWritesResultsFile()
