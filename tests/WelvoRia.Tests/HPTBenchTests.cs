@@ -73,13 +73,14 @@ public class HPTBenchTests : IDisposable
         CEventMediator.GetInstance().SubscribeToEvent(send, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
         MpdbClient mpdb = Store(noiseLowA);
         // The operator: heard the pulses (Yes), does not retry a failed noise test (the warning: No), does not
-        // save the admittance results (No), cancels any file dialog, and closes the admittance tool once nothing is open over it.
+        // save the admittance results (No), takes note of any other message (OK), cancels any file dialog, and
+        // closes the admittance tool once nothing is open over it.
         System.Windows.Forms.Timer operatorTimer = new System.Windows.Forms.Timer { Interval = 300 };
         operatorTimer.Tick += delegate
         {
             Form f = Application.OpenForms.Cast<Form>().Last();
-            string szAnswer = f.Text == "Warning" || f.Text == "Message" ? "No" : f.GetType().Name.Contains("MessageBox") ? "Yes" : "Cancel";
-            Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == szAnswer);
+            string[] answers = f.Text == "Warning" || f.Text == "Message" ? new[] { "No" } : f.GetType().Name.Contains("MessageBox") ? new[] { "Yes", "OK" } : new[] { "Cancel" };
+            Button b = answers.Select(a => f.Controls.OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == a)).FirstOrDefault(x => x != null);
             if (f is CAdmittanceTool) f.Close();
             else if (!(f is CHPTBenchTest) && b != null) b.PerformClick();
         };

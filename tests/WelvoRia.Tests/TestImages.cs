@@ -1,8 +1,9 @@
 using System.IO;
 using System.Windows.Forms;
 
-// The windows load images/ beside the program (Application.StartupPath), which under the test host is the
-// host's own folder: the program's images are put there once; nothing is removed.
+// The windows load images/ beside the program (Application.StartupPath, or relative to the working directory,
+// the program's folder when it is started from there); under the test host that is the host's own folder: the
+// program's images are put there once (nothing is removed) and it is made the working directory.
 static class TestImages
 {
     public static void EnsureProgramImages()
@@ -13,5 +14,6 @@ static class TestImages
         foreach (string f in Directory.GetFiles(from))
             if (!File.Exists(Path.Combine(to, Path.GetFileName(f))))
                 File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+        Directory.SetCurrentDirectory(Application.StartupPath);
     }
 }
