@@ -32,11 +32,7 @@ public class MainWindowTests : IDisposable
         string exe = Path.Combine(Path.GetDirectoryName(typeof(MainWindowTests).Assembly.Location), "UnitSimulator.exe");
         m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
         m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
-        // The window loads its images from beside the program, here the test host
-        string szImages = Path.Combine(Application.StartupPath, "images");
-        Directory.CreateDirectory(szImages);
-        foreach (string f in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(exe), "../../../../001_WelvoRia/images")))
-            File.Copy(f, Path.Combine(szImages, Path.GetFileName(f)), true);
+        TestImages.EnsureProgramImages();
         m_Window = Open();
         foreach (CMediatorEvent e in m_Watched)
             CEventMediator.GetInstance().SubscribeToEvent(Posted, e);
