@@ -148,12 +148,12 @@ public class MainWindowTests : IDisposable
         // J7 CALL: the offset table and its CSV
         Click("OffsetCalibrationClick");
         Assert.True(WaitFor(() => Get<ListView>("m_CalOffsetView").Items.Count == 9));
-        Assert.Single(Written("*OffsetCal.csv"));
+        Assert.True(WaitFor(() => Written("*OffsetCal.csv").Length == 1));
         // J8 FFT: the spectrum's band on the waterfall, and its log
         Get<CheckBox>("m_FFTADC").Checked = true;
         Click("PerformFFT_Click");
         Assert.True(WaitFor(() => Get<ToolTip>("toolTip1").GetToolTip(Get<Control>("m_WaterfallFFT")) == "0.0kHz - 62.5kHz"));
-        Assert.Single(Written("*FFT.csv"));
+        Assert.True(WaitFor(() => Written("*FFT.csv").Length == 1));
         // J9 RAW capture
         Click("PerformCapture_Click");
         Assert.True(WaitFor(() => Written("*Capture*.csv").Length == 1));
