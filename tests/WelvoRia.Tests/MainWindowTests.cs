@@ -238,7 +238,7 @@ public class MainWindowTests : IDisposable
             "m_GenericTestMenuItem", "m_PreampTestMenuItem", "m_PingerTrackingStripMenuItem", "m_PassiveTrackerStripMenuItem", "m_PoleFlapToolStripMenuItem",
             "m_AttitudeDisplayStripMenuItem", "m_BootLoaderToolStripMenuItem", "m_InterferenceToolToolStripMenuItem", "m_RotationToolToolStripMenuItem",
             "m_RepeatabilityToolToolStripMenuItem", "m_ShowAdmittanceTool", "m_ShowAccuracyTool",
-            "m_ShowGenericDisplay", "m_ShowTelemTool", "acousticReplayViaEthernetToolStripMenuItem", "m_ShowHPTPreferences", "m_AboutMenuItem" })
+            "m_ShowGenericDisplay", "m_ShowTelemTool", "m_ShowUSBLToolStripMenuItem", "acousticReplayViaEthernetToolStripMenuItem", "m_ShowHPTPreferences", "m_AboutMenuItem" })
         {
             int nOpen = Application.OpenForms.Count;
             bool bOpened = false;
