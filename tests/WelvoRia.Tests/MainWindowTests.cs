@@ -258,4 +258,33 @@ public class MainWindowTests : IDisposable
             }
         }
     }
+
+    // J32 Utilities → GGA log to UTM CSV and KML: the chosen log's fixes are written beside it.
+    [Fact]
+    public void GgaLogBecomesUtmCsvAndKml()
+    {
+        string log = Path.Combine(m_szDir, "track.txt");
+        File.WriteAllLines(log, new[] { "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,", "noise", "$GPGGA,123520,4807.048,N,01131.010,E,1,08,0.9,545.0,M,46.9,M,," });
+        using (var answer = new System.Windows.Forms.Timer { Interval = 300, Enabled = true })
+        {
+            answer.Tick += (o, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                {
+                    object owner = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
+                    if (owner is FileDialog)
+                    {
+                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).Text = log;
+                        ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).PerformClick();
+                    }
+                    else f.Close();
+                }
+            };
+            Click("m_convertNMEAGGALogToklmClick");
+        }
+        string[] csv = File.ReadAllLines(Path.Combine(m_szDir, "trackUTMGPS Output.csv"));
+        Assert.Equal(2, csv.Length);
+        Assert.All(csv, l => Assert.Contains(",UTMNorth", l));
+        Assert.Contains("11.5", File.ReadAllText(Path.Combine(m_szDir, "track.kml")));
+    }
 }

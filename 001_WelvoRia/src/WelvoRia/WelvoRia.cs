@@ -331,10 +331,10 @@ public partial class CUserTerminal : Form
 			int num = 0;
 			StreamReader streamReader2 = File.OpenText(openFileDialog.FileName);
 			string fileName = openFileDialog.FileName;
-			// Splits at the last backslash into folder and name. For example, "C:\logs\run.txt"
-			// gives the output "C:\logs\runUTMGPS Output.csv", which is appended to if it already
-			// exists.
-			int num2 = fileName.LastIndexOf("\\");
+			// Splits at the last folder separator into folder and name. For example,
+			// "C:\logs\run.txt" gives the output "C:\logs\runUTMGPS Output.csv", which is appended to
+			// if it already exists.
+			int num2 = fileName.LastIndexOf(Path.DirectorySeparatorChar);
 			if (num2 > 0)
 			{
 				string text = fileName.Remove(0, num2 + 1);
@@ -382,7 +382,7 @@ public partial class CUserTerminal : Form
 				// The track goes next to the source as "<name>.kml", for example
 				// "C:\logs\run.kml".
 				string kmlPath = openFileDialog.FileName;
-				int num3 = kmlPath.LastIndexOf("\\");
+				int num3 = kmlPath.LastIndexOf(Path.DirectorySeparatorChar);
 				if (num3 > 0)
 				{
 					string kmlName = kmlPath.Remove(0, num3 + 1);
