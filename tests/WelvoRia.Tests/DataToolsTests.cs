@@ -136,7 +136,9 @@ public class DataToolsTests
                     else f.Close();
                 }
             };
+            string cwd = Environment.CurrentDirectory; // the file dialog moves it
             new CDataManipulator().ReplaceCasiusJxJyWithAlternate();
+            Environment.CurrentDirectory = cwd;
         }
         var data = System.Xml.Linq.XDocument.Load(cas + "Alternate").Descendants("AcousticData").ToArray();
         Assert.Equal(new[] { "0.2", "0.6", "0.05" }, new[] { "Jx", "Jy", "QjSum" }.Select(a => data[0].Attribute(a).Value));

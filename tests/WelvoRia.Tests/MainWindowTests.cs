@@ -280,7 +280,9 @@ public class MainWindowTests : IDisposable
                     else f.Close();
                 }
             };
+            string cwd = Environment.CurrentDirectory; // the file dialog moves it
             Click("m_convertNMEAGGALogToklmClick");
+            Environment.CurrentDirectory = cwd;
         }
         string[] csv = File.ReadAllLines(Path.Combine(m_szDir, "trackUTMGPS Output.csv"));
         Assert.Equal(2, csv.Length);
