@@ -110,4 +110,38 @@ public class DataToolsTests
         new CDataManipulator().FixLogFileAndCreateNew(log);
         Assert.Equal(new[] { "10:00:00 >SP:1201,R12;KX3", "10:00:02 <SP", "plain" }, File.ReadAllLines(Path.Combine(dir, "logStrippedLog.txt")));
     }
+
+    // J32 Casius Jx/Jy (Utilities menu): fixes whose primary Jx/Jy match the comms log take the log's alternate fix.
+    [Fact]
+    public void CasiusFixesTakeTheLogsAlternateFix()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "casius" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string cas = Path.Combine(dir, "run.xml"), log = Path.Combine(dir, "comms.txt");
+        File.WriteAllText(cas, "<Casius><DataSet><AcousticData Jx=\"0.6\" Jy=\"0\" QjSum=\"0.02\"/><AcousticData Jx=\"0.1\" Jy=\"0.1\" QjSum=\"0.01\"/></DataSet></Casius>");
+        File.WriteAllLines(log, new[] { ">MR:5510;R100;JX0.6;JY0.0;RT8;QJ0.02;AJX0.2;AJY0.6;ART7;AQJ0.05" });
+        var answers = new Queue<string>(new[] { cas, log });
+        using (var answer = new Timer { Interval = 300, Enabled = true })
+        {
+            answer.Tick += (o, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                {
+                    object owner = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
+                    if (owner is FileDialog && answers.Count > 0)
+                    {
+                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).Text = answers.Dequeue();
+                        ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).PerformClick();
+                    }
+                    else f.Close();
+                }
+            };
+            string cwd = Environment.CurrentDirectory; // the file dialog moves it
+            new CDataManipulator().ReplaceCasiusJxJyWithAlternate();
+            Environment.CurrentDirectory = cwd;
+        }
+        var data = System.Xml.Linq.XDocument.Load(cas + "Alternate").Descendants("AcousticData").ToArray();
+        Assert.Equal(new[] { "0.2", "0.6", "0.05" }, new[] { "Jx", "Jy", "QjSum" }.Select(a => data[0].Attribute(a).Value));
+        Assert.Equal("0.1", data[1].Attribute("Jx").Value);
+    }
 }

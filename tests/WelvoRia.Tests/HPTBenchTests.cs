@@ -89,6 +89,9 @@ public class HPTBenchTests : IDisposable
         System.Windows.Forms.Timer driver = new System.Windows.Forms.Timer { Interval = 200 };
         driver.Tick += delegate
         {
+            // Not from inside a message box's loop (the window's first reply opens one): the steps below
+            // wait for replies that the box's handler holds up until it returns.
+            if (Application.OpenForms.Cast<Form>().Any(f => f.Modal && !(f is CHPTBenchTest))) return;
             driver.Stop();
             CHPTBenchTest win = Application.OpenForms.OfType<CHPTBenchTest>().Single();
             try
