@@ -604,18 +604,22 @@ namespace Ixmebex.UIControls
                     if (m_bActive)
                     {
                         graphics.DrawPath(new Pen(m_ButtonColourActive, 3), graphicsPath);
-                        graphics.DrawString(m_SliderLabel, m_SliderLabelFont, new SolidBrush(m_ButtonColourActive), (RectangleF)rectButton, format);
+                        // No label draws nothing, as .NET's DrawString does for an empty string (Mono's refuses its null font).
+                        if (!string.IsNullOrEmpty(m_SliderLabel))
+                            graphics.DrawString(m_SliderLabel, m_SliderLabelFont, new SolidBrush(m_ButtonColourActive), (RectangleF)rectButton, format);
                     }
                     else
                     {
                         graphics.DrawPath(new Pen(m_ButtonColourActive, 3), graphicsPath);
-                        graphics.DrawString(m_SliderLabel, m_SliderLabelFont, new SolidBrush(m_SliderLabelColour), (RectangleF)rectButton, format);
+                        if (!string.IsNullOrEmpty(m_SliderLabel))
+                            graphics.DrawString(m_SliderLabel, m_SliderLabelFont, new SolidBrush(m_SliderLabelColour), (RectangleF)rectButton, format);
                     }
                 }
                 else
                 {
                     graphics.DrawPath(new Pen(m_ButtonColourInActive, 3), graphicsPath);
-                    graphics.DrawString(m_SliderLabel, m_SliderLabelFont, new SolidBrush(m_ButtonColourInActive), (RectangleF)rectButton, format);
+                    if (!string.IsNullOrEmpty(m_SliderLabel))
+                        graphics.DrawString(m_SliderLabel, m_SliderLabelFont, new SolidBrush(m_ButtonColourInActive), (RectangleF)rectButton, format);
                 }
                 
                 graphicsPath.Dispose();

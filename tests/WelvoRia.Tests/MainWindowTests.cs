@@ -237,17 +237,17 @@ public class MainWindowTests : IDisposable
         foreach (string item in new[] { "m_SettingsToolStripMenuItem", "m_BenchTestMenuItem", "m_iWandBenchTestMenuItem", "m_uCOMMBenchTestMenuItem",
             "m_GenericTestMenuItem", "m_PreampTestMenuItem", "m_PingerTrackingStripMenuItem", "m_PassiveTrackerStripMenuItem", "m_PoleFlapToolStripMenuItem",
             "m_AttitudeDisplayStripMenuItem", "m_BootLoaderToolStripMenuItem", "m_InterferenceToolToolStripMenuItem", "m_RotationToolToolStripMenuItem",
-            "m_RepeatabilityToolToolStripMenuItem", "m_ShowAdmittanceTool", "m_ShowAccuracyTool",
+            "m_RepeatabilityToolToolStripMenuItem", "m_ShowRadarToolStripMenuItem", "m_ShowAdmittanceTool", "m_ShowAccuracyTool",
             "m_ShowGenericDisplay", "m_ShowTelemTool", "m_ShowUSBLToolStripMenuItem", "acousticReplayViaEthernetToolStripMenuItem", "m_ShowHPTPreferences", "m_AboutMenuItem" })
         {
-            int nOpen = Application.OpenForms.Count;
+            Form[] open = Application.OpenForms.Cast<Form>().ToArray();
             bool bOpened = false;
             // A window shown modally is closed from inside its own message loop
             using (var close = new System.Windows.Forms.Timer { Interval = 300, Enabled = true })
             {
                 close.Tick += (o, e) =>
                 {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Skip(nOpen).ToArray())
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Except(open).ToArray())
                     {
                         bOpened = true;
                         f.Close();
