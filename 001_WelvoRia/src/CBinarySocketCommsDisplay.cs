@@ -10,7 +10,7 @@ using System.Runtime.ExceptionServices;
 /// Terminal window for a binary socket port: logs text and binary traffic, totals received bytes,
 /// converts them into captured time, and plots each packet when the graph box is ticked.
 /// </summary>
-public class CBinarySocketCommsDisplay : CSerialCommsDisplay
+public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 {
 	public int m_NumberElements;
 	public int m_NumberSamples;

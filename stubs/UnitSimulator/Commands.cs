@@ -424,13 +424,13 @@ namespace UnitSimulator
             return sb.ToString();
         }
 
-        // RAW:SE<first element>,NE<elements>,N<samples>,F<freq|0>[,TR|TR_REP|TR_DET|TR_DET_REP] ->
+        // RAW:SE<first element>,NE<elements>,N<samples>[,STM<stream>],F<freq|0>[,TR|TR_REP|TR_DET|TR_DET_REP] ->
         // ">RAW:SE0,N512,NE2,F0[,TR],<hex;hex;...>" with 16-bit two's complement samples, element
         // after element (N each). F0: real ADC samples 8 us apart of the tone; other F: I;Q pairs
         // of the tone 1 kHz off the mixer, at F pairs per second (26000 for F1).
         private static string RAW(UnitState u, string szArgs)
         {
-            var o = Options(szArgs, "SE", "NE", "N", "F", "TR");
+            var o = Options(szArgs, "SE", "NE", "N", "F", "TR", "STM");
             int nFirst = o == null ? -1 : Int(o, "SE", -1), nElements = o == null ? 0 : Int(o, "NE", 1);
             int nSamples = o == null ? 0 : Int(o, "N", 512), nFreq = o == null ? 0 : Int(o, "F", 0);
             if (nFirst < 0 || nElements < 1 || nFirst + nElements > u.Elements || nSamples < 1 || nSamples * nElements > 65536 || nFreq < 0)

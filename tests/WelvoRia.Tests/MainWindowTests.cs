@@ -180,6 +180,42 @@ public class MainWindowTests : IDisposable
         Assert.Equal(0.75, beacon.m_X / beacon.m_Y, 2);
     }
 
+    // J30 binary acquisition: the stream tab starts a logged capture on an acoustic-capture link, whose window
+    // totals the bytes; stopping it splits the recording into one file per element.
+    [Fact]
+    public void StreamCaptureIsTotalledLoggedAndSplitPerElement()
+    {
+        // The capture log goes to c:\temp, which Mono takes as a folder "c:/temp" under the working directory
+        string temp = Path.Combine(m_szDir, "c:", "temp");
+        Directory.CreateDirectory(temp);
+        string cwd = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = m_szDir;
+        CPortConnectionDetails details = Details();
+        details.szCommPortDataType = "ACOUSTIC CAPTURE";
+        Assert.True((bool)Call("ConnectToPort", details, true));
+        var win = (CBinarySocketCommsDisplay)Get<CSerialCommsDisplay[]>("m_pcCommsDisplay")[0];
+        Get<NumericUpDown>("m_StreamNumElements").Value = 2;
+        Get<NumericUpDown>("m_StreamSamples").Value = 256;
+        Get<ComboBox>("m_StreamAttachPoint").Text = "ADC";
+        Click("m_StreamStartClick");
+        // The unit's reply: 2 x 256 samples of four hex digits and a separator
+        NumericUpDown total = Get<NumericUpDown>(win, "m_TotalDataQuantityBytes");
+        Assert.True(WaitFor(() => total.Value > 512 * 5));
+        Thread.Sleep(300);
+        Application.DoEvents();
+        decimal captured = total.Value;
+        Click("m_StreamStopClick");
+        string bin = Directory.GetFiles(temp, "*commslog.bin").Single();
+        Assert.Equal(captured, new FileInfo(bin).Length);
+        // Blocks of 256 two-byte samples go to the elements in turn
+        long[] channels = { new FileInfo(bin.Replace(".bin", "Channel0.dat")).Length, new FileInfo(bin.Replace(".bin", "Channel1.dat")).Length };
+        long[] expected = new long[2];
+        for (long at = 0, k = 0; at < captured; at += 512, k++)
+            expected[k % 2] += Math.Min(512, (long)captured - at);
+        Assert.Equal(expected, channels);
+        Environment.CurrentDirectory = cwd;
+    }
+
     [Fact]
     public void ScriptRunsToItsEndAndStopsAtAnUnknownKeyword()
     {

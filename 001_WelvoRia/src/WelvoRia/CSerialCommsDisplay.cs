@@ -169,21 +169,6 @@ namespace WelvoRia
             }
         }
 
-        /// <summary>
-        /// Appends received binary data to "&lt;text log name&gt;.bin" while logging.
-        /// </summary>
-        protected void LogRawData(byte[] data)
-        {
-            if (!m_bLogToFile.Checked || m_StreamWriter == null || data == null)
-                return;
-            if (!m_bBinaryfileopen)
-            {
-                m_FileStreamBinary = new FileStream(Path.ChangeExtension(m_FileName.Text, ".bin"), FileMode.Append);
-                m_bBinaryfileopen = true;
-            }
-            m_FileStreamBinary.Write(data, 0, data.Length);
-        }
-
         public virtual void m_bLogToFileClick(object sender, EventArgs e)
         {
             if (m_bLogToFile.Checked)
