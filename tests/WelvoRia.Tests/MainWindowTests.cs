@@ -295,12 +295,34 @@ public class MainWindowTests : IDisposable
         }
     }
 
-    // J32 Utilities → GGA log to UTM CSV and KML: the chosen log's fixes are written beside it.
+    // J34 NSH menu: Connect adds a hub controller to the port factory (the stand-in hub never reports connected);
+    // unticking Auto Connect drops it, and the tick is kept in the settings.
     [Fact]
-    public void GgaLogBecomesUtmCsvAndKml()
+    public void NshMenuAddsHubControllerAndAutoConnectUntickDropsIt()
+    {
+        CommsFactoryInterface comms = Get<CommsFactoryInterface>("m_CommsFactoryInterface");
+        Ixmebex.Communication.CommunicationFactory factory = Get<Ixmebex.Communication.CommunicationFactory>(comms, "m_CommsFactory");
+        ToolStripMenuItem auto = Get<ToolStripMenuItem>("AuotNSHConnectionToolStripMenuItem");
+        if (!auto.Checked)
+            auto.PerformClick();
+        Get<ToolStripMenuItem>("connectToolStripMenuItem").PerformClick();
+        Get<ToolStripMenuItem>("connectToolStripMenuItem").PerformClick();
+        Assert.Single(factory.GetControllers().OfType<Ixmebex.Communication.INavigationController>());
+        Assert.False(comms.IsNSHConnected());
+        auto.PerformClick();
+        Assert.Empty(factory.GetControllers().OfType<Ixmebex.Communication.INavigationController>());
+        Assert.False(Get<HPTTerminalSettings>("m_TerminalSettings").mb_AutoConnectNSH);
+    }
+
+    // J32 Utilities: a GGA log becomes UTM CSV and KML beside it; a reply log loses its SXC fields.
+    [Fact]
+    public void UtilitiesConvertGgaLogAndStripSxc()
     {
         string log = Path.Combine(m_szDir, "track.txt");
         File.WriteAllLines(log, new[] { "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,", "noise", "$GPGGA,123520,4807.048,N,01131.010,E,1,08,0.9,545.0,M,46.9,M,," });
+        string replies = Path.Combine(m_szDir, "replies.txt");
+        File.WriteAllLines(replies, new[] { ">SP:IR1201,R130,[XC0.8,SXC2;1;0.5;0.1;0.4;0.2,SNR20]", ">SP:IR1202,[XC0.7,SXC2;1;0.3;0.2;0.1;0.6]", "SXC at the start stays" });
+        string chosen = log;
         using (var answer = new System.Windows.Forms.Timer { Interval = 300, Enabled = true })
         {
             answer.Tick += (o, e) =>
@@ -310,7 +332,7 @@ public class MainWindowTests : IDisposable
                     object owner = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
                     if (owner is FileDialog)
                     {
-                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).Text = log;
+                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).Text = chosen;
                         ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).PerformClick();
                     }
                     else f.Close();
@@ -318,11 +340,14 @@ public class MainWindowTests : IDisposable
             };
             string cwd = Environment.CurrentDirectory; // the file dialog moves it
             Click("m_convertNMEAGGALogToklmClick");
+            chosen = replies;
+            Click("RemoveSXCClick");
             Environment.CurrentDirectory = cwd;
         }
         string[] csv = File.ReadAllLines(Path.Combine(m_szDir, "trackUTMGPS Output.csv"));
         Assert.Equal(2, csv.Length);
         Assert.All(csv, l => Assert.Contains(",UTMNorth", l));
         Assert.Contains("11.5", File.ReadAllText(Path.Combine(m_szDir, "track.kml")));
+        Assert.Equal(new[] { ">SP:IR1201,R130,[XC0.8,,SNR20]", ">SP:IR1202,[XC0.7,]", "SXC at the start stays" }, File.ReadAllLines(Path.Combine(m_szDir, "repliesNoSXC.txt")));
     }
 }

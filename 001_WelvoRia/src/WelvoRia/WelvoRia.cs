@@ -435,8 +435,8 @@ public partial class CUserTerminal : Form
 			{
 				string text;
 				text = streamReader.ReadLine();
-				// Repeatedly cuts text starting at an "SXC" match, up to the character before the
-				// next comma, or before the next ']' when there is no comma. The loop ends when no
+				// Repeatedly cuts text starting at an "SXC" match, up to the next comma, or up to
+				// the next ']' when there is no comma. The loop ends when no
 				// match is found past the start of the line or no delimiter follows it. A match at
 				// index 0 is kept.
 				while (true)
@@ -455,7 +455,7 @@ public partial class CUserTerminal : Form
 							break;
 						}
 					}
-					text = text.Remove(num, num2 - num - 1);
+					text = text.Remove(num, num2 - num);
 				}
 				try
 				{
