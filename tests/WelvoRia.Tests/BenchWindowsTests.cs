@@ -13,6 +13,7 @@ using Ixmebex_6G_Terminal_System;
 using Mpdb.Client;
 using WelvoRia;
 using Xunit;
+using static TestUnit;
 
 // Program part 001: bench and analysis windows driven against the stand-in unit.
 [Collection("Forms")]
@@ -29,9 +30,8 @@ public class BenchWindowsTests : IDisposable
         ThreadPool.SetMinThreads(32, 32);
         TestImages.EnsureProgramImages();
         Directory.CreateDirectory(m_szDir);
-        string exe = Path.Combine(Path.GetDirectoryName(typeof(BenchWindowsTests).Assembly.Location), "UnitSimulator.exe");
-        m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
-        string szAddress = "127.0.0.1:" + m_Unit.StandardOutput.ReadLine().Split(':').Last();
+        m_Unit = TestUnit.Start(out int nPort);
+        string szAddress = "127.0.0.1:" + nPort;
         ICommunicationDevice dev = m_Factory.ConnectToPort(szAddress);
         Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED));
         m_Port = new CPortConnection(dev, false, m_Factory, szAddress, CPortConnectionType.PORT_TYPE_GENERIC, "", new CPortConnectionDetails(), false, false, Path.Combine(m_szDir, "settings.xml"), "p");
@@ -50,12 +50,6 @@ public class BenchWindowsTests : IDisposable
         m_Unit.Kill();
     }
 
-    private static bool WaitFor(Func<bool> done, int ms = 20000)
-    {
-        Stopwatch sw = Stopwatch.StartNew();
-        while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
-        return done();
-    }
 
     private static T F<T>(object o, string name) =>
         (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);

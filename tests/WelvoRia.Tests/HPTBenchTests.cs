@@ -12,6 +12,7 @@ using Ixmebex_6G_Terminal_System;
 using Mpdb.Client;
 using WelvoRia;
 using Xunit;
+using static TestUnit;
 
 // Program part 001: the HPT bench test window driven against the stand-in unit and the MPDB stand-in.
 [Collection("Forms")]
@@ -27,9 +28,7 @@ public class HPTBenchTests : IDisposable
         ThreadPool.SetMinThreads(32, 32);
         TestImages.EnsureProgramImages();
         Directory.CreateDirectory(m_szDir);
-        string exe = Path.Combine(Path.GetDirectoryName(typeof(HPTBenchTests).Assembly.Location), "UnitSimulator.exe");
-        m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
-        m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
+        m_Unit = TestUnit.Start(out m_nPort);
     }
 
     public void Dispose()
@@ -37,12 +36,6 @@ public class HPTBenchTests : IDisposable
         m_Unit.Kill();
     }
 
-    private static bool WaitFor(Func<bool> done, int ms = 60000)
-    {
-        Stopwatch sw = Stopwatch.StartNew();
-        while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
-        return done();
-    }
 
     private static T F<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
@@ -65,7 +58,7 @@ public class HPTBenchTests : IDisposable
     private DataTable RunBenchChain(double noiseLowA, out string pdf, out string status)
     {
         ICommunicationDevice dev = m_Factory.ConnectToPort("127.0.0.1:" + m_nPort);
-        Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED));
+        Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED, 60000));
         CPortConnection pc = new CPortConnection(dev, false, m_Factory, "127.0.0.1:" + m_nPort, CPortConnectionType.PORT_TYPE_GENERIC, "", new CPortConnectionDetails(), false, false, Path.Combine(m_szDir, "settings.xml"), "p");
         Assert.True(pc.Connect());
         // What the main window does with telegrams for the current port.
@@ -98,7 +91,7 @@ public class HPTBenchTests : IDisposable
             {
                 F<TextBox>(win, "m_User").Text = "ABC";
                 F<Button>(win, "m_GetSerialNumber").PerformClick();
-                Assert.True(WaitFor(() => F<TextBox>(win, "m_DrawingNo").Text == "8142-000-01"), "drawing");
+                Assert.True(WaitFor(() => F<TextBox>(win, "m_DrawingNo").Text == "8142-000-01", 60000), "drawing");
                 Assert.Equal("BT-8142-000-01", F<TextBox>(win, "m_TPText").Text);
                 Assert.True(F<TabPage>(win, "m_TabTankTest").Enabled, "tank");
                 Assert.Equal(new[] { "eHydrophone1" }, F<ComboBox>(win, "m_TxSourceHydrophone").Items.Cast<string>());
@@ -106,7 +99,7 @@ public class HPTBenchTests : IDisposable
                 Assert.True(update.Enabled, "update");
                 update.Checked = true;
                 F<Button>(win, "m_TestOne").PerformClick();
-                Assert.True(WaitFor(() => F<bool>(win, "mb_ReadyToSave")), F<TextBox>(win, "m_Status").Text);
+                Assert.True(WaitFor(() => F<bool>(win, "mb_ReadyToSave"), 60000), F<TextBox>(win, "m_Status").Text);
                 typeof(CHPTBenchTest).GetMethod("SavePDFReport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(win, new object[] { szPdf });
                 szStatus = F<TextBox>(win, "m_Status").Text;
             }

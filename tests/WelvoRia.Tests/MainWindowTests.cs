@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using Ixmebex_6G_Terminal_System;
 using WelvoRia;
 using Xunit;
+using static TestUnit;
 
 // Program part 001, main window: the window the constructor builds, linked to the stand-in unit.
 [Collection("Forms")]
@@ -29,9 +30,7 @@ public class MainWindowTests : IDisposable
         Directory.CreateDirectory(m_szDir);
         // The settings file goes to the user's application data folder
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_szDir);
-        string exe = Path.Combine(Path.GetDirectoryName(typeof(MainWindowTests).Assembly.Location), "UnitSimulator.exe");
-        m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
-        m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
+        m_Unit = TestUnit.Start(out m_nPort);
         TestImages.EnsureProgramImages();
         m_Window = Open();
         foreach (CMediatorEvent e in m_Watched)
@@ -62,12 +61,6 @@ public class MainWindowTests : IDisposable
     private object Call(string name, params object[] args) =>
         typeof(CUserTerminal).GetMethods(BindingFlags.NonPublic | BindingFlags.Instance).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(m_Window, args);
 
-    private static bool WaitFor(Func<bool> done, int ms = 15000)
-    {
-        Stopwatch sw = Stopwatch.StartNew();
-        while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
-        return done();
-    }
 
     private CPortConnectionDetails Details(string subType = "GENERIC", int port = 0) => new CPortConnectionDetails
     {

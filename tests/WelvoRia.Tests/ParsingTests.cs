@@ -15,11 +15,9 @@ public class ParsingTests
     // Asks the stand-in unit each command over TCP and returns its reply lines.
     private static string[] AskUnit(params string[] commands)
     {
-        string exe = Path.Combine(Path.GetDirectoryName(typeof(ParsingTests).Assembly.Location), "UnitSimulator.exe");
-        Process unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
+        Process unit = TestUnit.Start(out int nPort);
         try
         {
-            int nPort = int.Parse(unit.StandardOutput.ReadLine().Split(':').Last());
             using (var client = new TcpClient("127.0.0.1", nPort))
             using (var r = new StreamReader(client.GetStream()))
             using (var w = new StreamWriter(client.GetStream()) { NewLine = "\r\n", AutoFlush = true })

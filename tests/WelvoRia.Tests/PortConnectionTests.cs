@@ -11,6 +11,7 @@ using Ixmebex.Communication;
 using Ixmebex_6G_Terminal_System;
 using WelvoRia;
 using Xunit;
+using static TestUnit;
 
 // Program part 001, comms side: links to the stand-in unit, the comms window, XModem, replays.
 [Collection("Forms")]
@@ -27,9 +28,7 @@ public class PortConnectionTests : IDisposable
         // Each open link holds a pool thread for its receive queue; socket callbacks need more.
         ThreadPool.SetMinThreads(32, 32);
         Directory.CreateDirectory(m_szDir);
-        string exe = Path.Combine(Path.GetDirectoryName(typeof(PortConnectionTests).Assembly.Location), "UnitSimulator.exe");
-        m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
-        m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
+        m_Unit = TestUnit.Start(out m_nPort);
     }
 
     public void Dispose()
@@ -43,12 +42,6 @@ public class PortConnectionTests : IDisposable
         m_Rx.Enqueue(t.m_Text ?? Encoding.ASCII.GetString(t.m_RawData));
     }
 
-    private bool WaitFor(Func<bool> done, int ms = 15000)
-    {
-        Stopwatch sw = Stopwatch.StartNew();
-        while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
-        return done();
-    }
 
     private ICommunicationDevice Device()
     {

@@ -10,6 +10,7 @@ using Ixmebex.Communication;
 using Ixmebex_6G_Terminal_System;
 using WelvoRia;
 using Xunit;
+using static TestUnit;
 
 // Program part 001: the unit settings page and the bootloader dialog against the stand-in unit.
 [Collection("Forms")]
@@ -24,9 +25,7 @@ public class SetupPageTests : IDisposable
     {
         ThreadPool.SetMinThreads(32, 32);
         Directory.CreateDirectory(m_szDir);
-        string exe = Path.Combine(Path.GetDirectoryName(typeof(SetupPageTests).Assembly.Location), "UnitSimulator.exe");
-        m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
-        m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
+        m_Unit = TestUnit.Start(out m_nPort);
         TestImages.EnsureProgramImages();
     }
 
@@ -35,12 +34,6 @@ public class SetupPageTests : IDisposable
         m_Unit.Kill();
     }
 
-    private static bool WaitFor(Func<bool> done, int ms = 20000)
-    {
-        Stopwatch sw = Stopwatch.StartNew();
-        while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
-        return done();
-    }
 
     private static T Field<T>(object o, string name)
     {

@@ -8,6 +8,7 @@ using Ixmebex.Communication;
 using Ixmebex_6G_Terminal_System;
 using WelvoRia;
 using Xunit;
+using static TestUnit;
 
 // Program part 001: the release tab and the tool windows that do work on data.
 [Collection("Forms")]
@@ -20,9 +21,7 @@ public class ToolWindowsTests : IDisposable
     public ToolWindowsTests()
     {
         ThreadPool.SetMinThreads(32, 32);
-        string exe = Path.Combine(Path.GetDirectoryName(typeof(ToolWindowsTests).Assembly.Location), "UnitSimulator.exe");
-        m_Unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
-        m_nPort = int.Parse(m_Unit.StandardOutput.ReadLine().Split(':').Last());
+        m_Unit = TestUnit.Start(out m_nPort);
     }
 
     public void Dispose()
@@ -30,12 +29,6 @@ public class ToolWindowsTests : IDisposable
         m_Unit.Kill();
     }
 
-    private static bool WaitFor(Func<bool> done, int ms = 15000)
-    {
-        Stopwatch sw = Stopwatch.StartNew();
-        while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); Thread.Sleep(20); }
-        return done();
-    }
 
     [Fact]
     public void ReleaseTabSendsReleaseCommandsToCurrentPortAndListsUnitReplies()
