@@ -115,6 +115,7 @@ public class DataToolsTests
     [Fact]
     public void CasiusFixesTakeTheLogsAlternateFix()
     {
+        TestImages.EnsureDesktopFolder();
         string dir = Path.Combine(Path.GetTempPath(), "casius" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         string cas = Path.Combine(dir, "run.xml"), log = Path.Combine(dir, "comms.txt");
