@@ -122,21 +122,8 @@ public class DataToolsTests
         File.WriteAllText(cas, "<Casius><DataSet><AcousticData Jx=\"0.6\" Jy=\"0\" QjSum=\"0.02\"/><AcousticData Jx=\"0.1\" Jy=\"0.1\" QjSum=\"0.01\"/></DataSet></Casius>");
         File.WriteAllLines(log, new[] { ">MR:5510;R100;JX0.6;JY0.0;RT8;QJ0.02;AJX0.2;AJY0.6;ART7;AQJ0.05" });
         var answers = new Queue<string>(new[] { cas, log });
-        using (var answer = new Timer { Interval = 300, Enabled = true })
+        using (TestUnit.AnswerModals(() => answers.Count > 0 ? answers.Dequeue() : null))
         {
-            answer.Tick += (o, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
-                {
-                    object owner = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
-                    if (owner is FileDialog && answers.Count > 0)
-                    {
-                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).Text = answers.Dequeue();
-                        ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).PerformClick();
-                    }
-                    else f.Close();
-                }
-            };
             string cwd = Environment.CurrentDirectory; // the file dialog moves it
             new CDataManipulator().ReplaceCasiusJxJyWithAlternate();
             Environment.CurrentDirectory = cwd;

@@ -316,21 +316,8 @@ public class MainWindowTests : IDisposable
         string replies = Path.Combine(m_szDir, "replies.txt");
         File.WriteAllLines(replies, new[] { ">SP:IR1201,R130,[XC0.8,SXC2;1;0.5;0.1;0.4;0.2,SNR20]", ">SP:IR1202,[XC0.7,SXC2;1;0.3;0.2;0.1;0.6]", "SXC at the start stays" });
         string chosen = log;
-        using (var answer = new System.Windows.Forms.Timer { Interval = 300, Enabled = true })
+        using (AnswerModals(() => chosen))
         {
-            answer.Tick += (o, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
-                {
-                    object owner = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
-                    if (owner is FileDialog)
-                    {
-                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).Text = chosen;
-                        ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).PerformClick();
-                    }
-                    else f.Close();
-                }
-            };
             string cwd = Environment.CurrentDirectory; // the file dialog moves it
             Click("m_convertNMEAGGALogToklmClick");
             chosen = replies;

@@ -45,37 +45,6 @@ public class SetupPageTests : IDisposable
         return default(T);
     }
 
-    // Answers the modal boxes a job opens: OK to a message box, szFile (or szFolder) to a file (or folder) dialog.
-    private static System.Windows.Forms.Timer Answer(string szFile)
-    {
-        var t = new System.Windows.Forms.Timer() { Interval = 300 };
-        t.Tick += delegate
-        {
-            foreach (Form f in Application.OpenForms.Cast<Form>().ToArray().Where(o => o.Modal))
-            {
-                object owner = Field<object>(f, "owner");
-                if (owner is FileDialog)
-                {
-                    Field<ComboBox>(owner, "fileNameComboBox").Text = szFile;
-                    Field<Button>(owner, "openSaveButton").PerformClick();
-                }
-                else if (owner is FolderBrowserDialog)
-                {
-                    ((FolderBrowserDialog)owner).SelectedPath = szFile;
-                    f.DialogResult = DialogResult.OK;
-                }
-                else
-                {
-                    Console.WriteLine("MODAL " + f.GetType().FullName + " " + string.Join("|", f.Controls.Cast<Control>().Select(c => c.GetType().Name + ":" + c.Text)));
-                    Button ok = f.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "OK");
-                    if (ok != null) ok.PerformClick(); else f.Close();
-                }
-            }
-        };
-        t.Start();
-        return t;
-    }
-
     // A 256-byte S2 image with an "@(#)" version marker.
     private string MakeSRecord(string version)
     {
@@ -109,7 +78,7 @@ public class SetupPageTests : IDisposable
         string file = MakeSRecord("Test application 3.1.4");
         // As the Tools menu builds it: no break, CHPT (not legacy C55), not USB, 50 ms break, no UNLK.
         CBootLoad boot = new CBootLoad(pc.GetCommsDevice(), false, false, false, 50, false, 115200);
-        System.Windows.Forms.Timer answer = Answer(file);
+        System.Windows.Forms.Timer answer = AnswerModals(() => file);
         try
         {
             boot.Show();
@@ -145,7 +114,7 @@ public class SetupPageTests : IDisposable
         CTransponderSetup page = new CTransponderSetup(new HPTTerminalSettings());
         Form host = new Form();
         host.Controls.Add(page);
-        System.Windows.Forms.Timer answer = Answer(m_szDir);
+        System.Windows.Forms.Timer answer = AnswerModals(() => m_szDir);
         try
         {
             host.Show();
