@@ -71,7 +71,9 @@ public class HPTBenchTests : IDisposable
         System.Windows.Forms.Timer operatorTimer = new System.Windows.Forms.Timer { Interval = 300 };
         operatorTimer.Tick += delegate
         {
-            Form f = Application.OpenForms.Cast<Form>().Last();
+            // Nothing may be open yet while the window is being built
+            Form f = Application.OpenForms.Cast<Form>().LastOrDefault();
+            if (f == null) return;
             string[] answers = f.Text == "Warning" || f.Text == "Message" ? new[] { "No" } : f.GetType().Name.Contains("MessageBox") ? new[] { "Yes", "OK" } : new[] { "Cancel" };
             Button b = answers.Select(a => f.Controls.OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == a)).FirstOrDefault(x => x != null);
             if (f is CAdmittanceTool) f.Close();
