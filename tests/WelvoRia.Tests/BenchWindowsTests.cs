@@ -20,7 +20,7 @@ using static TestUnit;
 public class BenchWindowsTests : IDisposable
 {
     private readonly Process m_Unit;
-    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p7b" + Guid.NewGuid().ToString("N"));
+    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "benchwindows" + Guid.NewGuid().ToString("N"));
     private readonly CommsFactoryInterface m_Factory = new CommsFactoryInterface();
     private readonly CPortConnection m_Port;
     private readonly MediatedEventHandler m_Router;

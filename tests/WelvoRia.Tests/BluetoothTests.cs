@@ -5,7 +5,7 @@ namespace WelvoRia.Tests
 {
     public class BluetoothTests
     {
-        // L6: the iWand bench test's Bluetooth button (subscribe, then discover) on a PC with no radio.
+        // The iWand bench test's Bluetooth button (subscribe, then discover) on a PC with no radio.
         [Fact]
         public void DiscoveryWithoutRadioReportsErrorAndNoDevices()
         {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace WelvoRia.Tests
 {
-    // L8: the bootloaders as CBootLoad drives them, against the stand-in unit's bootloader mode over TCP.
+    // The bootloaders as CBootLoad drives them, against the stand-in unit's bootloader mode over TCP.
     public class BootloaderTests
     {
         private static readonly ITimeProvider Clock = new TimeProvider();

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace WelvoRia.Tests
 {
-    // L1: the comms ports and controllers, wired as the program wires them (controller -> port, time provider).
+    // The comms ports and controllers, wired as the program wires them (controller -> port, time provider).
     public class CommsTests
     {
         private static readonly ITimeProvider Clock = new TimeProvider();

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using WelvoRia;
 using Xunit;
 
-// Program part 001, data side: wideband monitor grids (J10), beacon channels, unit TAT table (J17).
+// Program part 001, data side: wideband monitor grids, beacon channels, unit TAT table.
 [Collection("Forms")]
 public class DataToolsTests
 {
@@ -75,7 +75,7 @@ public class DataToolsTests
         Assert.False(new CBeacon("IR100").IsValidAddress());
     }
 
-    // J17: the unit TAT table from a settings file, and GetUnitTAT's name defaults behind it.
+    // The unit TAT table from a settings file, and GetUnitTAT's name defaults behind it.
     [Fact]
     public void UnitTatTableFromSettingsFile()
     {
@@ -99,7 +99,7 @@ public class DataToolsTests
         }
     }
 
-    // J32 Marksman fix (Utilities menu): wrapped reply lines are rejoined and the stripped log holds only the kept lines.
+    // Marksman fix (Utilities menu): wrapped reply lines are rejoined and the stripped log holds only the kept lines.
     [Fact]
     public void MarksmanFixRejoinsWrappedLines()
     {
@@ -111,7 +111,7 @@ public class DataToolsTests
         Assert.Equal(new[] { "10:00:00 >SP:1201,R12;KX3", "10:00:02 <SP", "plain" }, File.ReadAllLines(Path.Combine(dir, "logStrippedLog.txt")));
     }
 
-    // J32 Casius Jx/Jy (Utilities menu): fixes whose primary Jx/Jy match the comms log take the log's alternate fix.
+    // Casius Jx/Jy (Utilities menu): fixes whose primary Jx/Jy match the comms log take the log's alternate fix.
     [Fact]
     public void CasiusFixesTakeTheLogsAlternateFix()
     {

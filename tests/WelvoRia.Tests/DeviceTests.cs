@@ -39,7 +39,7 @@ namespace WelvoRia.Tests
             Text("Dock A", 32), Ip("255.255.255.0", 4), Ip("127.0.0.1", 16), BE(4001, 4),
             BE(1, 4), Ip("239.1.2.3", 16), BE(5000, 4), BE(0, 4), Ip("127.0.0.1", 16), BE(5001, 4) }.SelectMany(b => b).ToArray();
 
-        // L5: PnP discovery as CPnPComms wires it (EthernetController UDP port on the PnP port), fed
+        // PnP discovery as CPnPComms wires it (EthernetController UDP port on the PnP port), fed
         // identify messages on loopback; then the configure message a reply would carry.
         [Fact]
         public void PnPDiscoveryDecodesIdentifyAndConfigureEncodes()
@@ -89,7 +89,7 @@ namespace WelvoRia.Tests
             Assert.Throws<Exception>(() => cfg.DeviceName = new string('x', 32));
         }
 
-        // L5: the magic-packet reset a network port's break sends, caught on a loopback UDP socket.
+        // The magic-packet reset a network port's break sends, caught on a loopback UDP socket.
         [Fact]
         public void MagicPacketResetSendsHeaderMacAndBootloaderFlag()
         {
@@ -157,7 +157,7 @@ namespace WelvoRia.Tests
             return drv;
         }
 
-        // L7: the Nano port: dock status, then a command to the instrument through the tag and its reply.
+        // The Nano port: dock status, then a command to the instrument through the tag and its reply.
         [Fact]
         public void NanoDockStatusAndTagCommandRoundTrip()
         {
@@ -206,7 +206,7 @@ namespace WelvoRia.Tests
             return done();
         }
 
-        // L9: the SSH port against sshd (Debian openssh-server) on loopback, with its own host key and a
+        // The SSH port against sshd (Debian openssh-server) on loopback, with its own host key and a
         // throwaway user; a shell command, the local port forward, then a bad password. SSHInterface
         // always dials port 22, so sshd listens on 127.0.0.1:22.
         [Fact]

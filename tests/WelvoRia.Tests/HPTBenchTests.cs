@@ -20,7 +20,7 @@ public class HPTBenchTests : IDisposable
 {
     private readonly Process m_Unit;
     private readonly int m_nPort;
-    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p7a" + Guid.NewGuid().ToString("N"));
+    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "hptbench" + Guid.NewGuid().ToString("N"));
     private readonly CommsFactoryInterface m_Factory = new CommsFactoryInterface();
 
     public HPTBenchTests()

@@ -18,7 +18,7 @@ public class MainWindowTests : IDisposable
 {
     private readonly Process m_Unit;
     private readonly int m_nPort;
-    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p9" + Guid.NewGuid().ToString("N"));
+    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "mainwindow" + Guid.NewGuid().ToString("N"));
     private CUserTerminal m_Window;
     // What the window posts for the radar and the tool windows
     private readonly CMediatorEvent[] m_Watched = { CMediatorEvent.EVENT_BEACON_DETECTED, CMediatorEvent.EVENT_BEACON_POSITION, CMediatorEvent.EVENT_GPS_POSITION };
@@ -138,23 +138,23 @@ public class MainWindowTests : IDisposable
     public void RepliesReachTheirHandlers()
     {
         Connect();
-        // J7 CALL: the offset table and its CSV
+        // CALL: the offset table and its CSV
         Click("OffsetCalibrationClick");
         Assert.True(WaitFor(() => Get<ListView>("m_CalOffsetView").Items.Count == 9));
         Assert.True(WaitFor(() => Written("*OffsetCal.csv").Length == 1));
-        // J8 FFT: the spectrum's band on the waterfall, and its log
+        // FFT: the spectrum's band on the waterfall, and its log
         Get<CheckBox>("m_FFTADC").Checked = true;
         Click("PerformFFT_Click");
         Assert.True(WaitFor(() => Get<ToolTip>("toolTip1").GetToolTip(Get<Control>("m_WaterfallFFT")) == "0.0kHz - 62.5kHz"));
         Assert.True(WaitFor(() => Written("*FFT.csv").Length == 1));
-        // J9 RAW capture
+        // RAW capture
         Click("PerformCapture_Click");
         Assert.True(WaitFor(() => Written("*Capture*.csv").Length == 1));
-        // J10 MON: a discovery list answered into the wideband grid
+        // MON: a discovery list answered into the wideband grid
         Get<ListBox>("m_MonitorRxList").Items.Add("IR100");
         Click("m_StartMonitorlick");
         Assert.True(WaitFor(() => m_Posted.OfType<CCommsTelegram>().Any(t => t.m_Text == "101,0.82")));
-        // J11 IT/IR/BR: an event's channels listed, then run
+        // IT/IR/BR: an event's channels listed, then run
         Type("IT:EVT1,A;D5;NPL3");
         Assert.True(WaitFor(() => Get<ListView>("m_SonicsTxList").Items.Count == 1));
         Type("IR:EVT1,B;RG2;W3");
@@ -162,7 +162,7 @@ public class MainWindowTests : IDisposable
         Get<NumericUpDown>("m_SonicsGoEvent").Value = 1;
         Click("m_SonicsGoClick");
         Assert.True(Replied(">BR:1234,EVT1,TX1,RX1"));
-        // J12 SP: one logged row per beacon, the radar told where each is
+        // SP: one logged row per beacon, the radar told where each is
         Get<ToolStripMenuItem>("m_LogOverallPositionsAndCommsTrace").PerformClick();
         Type("SP");
         Assert.True(Replied(">SP:IR1201"));
@@ -173,7 +173,7 @@ public class MainWindowTests : IDisposable
         Assert.Equal(0.75, beacon.m_X / beacon.m_Y, 2);
     }
 
-    // J30 binary acquisition: the stream tab starts a logged capture on an acoustic-capture link, whose window
+    // Binary acquisition: the stream tab starts a logged capture on an acoustic-capture link, whose window
     // totals the bytes; stopping it splits the recording into one file per element.
     [Fact]
     public void StreamCaptureIsTotalledLoggedAndSplitPerElement()
@@ -288,7 +288,7 @@ public class MainWindowTests : IDisposable
         }
     }
 
-    // J34 NSH menu: Connect adds a hub controller to the port factory (the stand-in hub never reports connected);
+    // NSH menu: Connect adds a hub controller to the port factory (the stand-in hub never reports connected);
     // unticking Auto Connect drops it, and the tick is kept in the settings.
     [Fact]
     public void NshMenuAddsHubControllerAndAutoConnectUntickDropsIt()
@@ -307,7 +307,7 @@ public class MainWindowTests : IDisposable
         Assert.False(Get<HPTTerminalSettings>("m_TerminalSettings").mb_AutoConnectNSH);
     }
 
-    // J32 Utilities: a GGA log becomes UTM CSV and KML beside it; a reply log loses its SXC fields.
+    // Utilities: a GGA log becomes UTM CSV and KML beside it; a reply log loses its SXC fields.
     [Fact]
     public void UtilitiesConvertGgaLogAndStripSxc()
     {

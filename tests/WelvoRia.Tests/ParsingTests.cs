@@ -8,7 +8,7 @@ using System.Xml.Linq;
 using WelvoRia;
 using Xunit;
 
-// Program part 001, data side: the reply parser (J7/J8/J12), GPS/attitude decoding and KML (J13), settings (J16).
+// Program part 001, data side: the reply parser, GPS/attitude decoding and KML, settings.
 [Collection("Forms")]
 public class ParsingTests
 {

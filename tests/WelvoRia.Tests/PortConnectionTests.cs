@@ -19,7 +19,7 @@ public class PortConnectionTests : IDisposable
 {
     private readonly Process m_Unit;
     private readonly int m_nPort;
-    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p5" + Guid.NewGuid().ToString("N"));
+    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "portconnection" + Guid.NewGuid().ToString("N"));
     private readonly CommsFactoryInterface m_Factory = new CommsFactoryInterface();
     private readonly ConcurrentQueue<string> m_Rx = new ConcurrentQueue<string>();
 

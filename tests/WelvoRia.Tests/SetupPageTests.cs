@@ -18,7 +18,7 @@ public class SetupPageTests : IDisposable
 {
     private readonly Process m_Unit;
     private readonly int m_nPort;
-    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "p8" + Guid.NewGuid().ToString("N"));
+    private readonly string m_szDir = Path.Combine(Path.GetTempPath(), "setuppage" + Guid.NewGuid().ToString("N"));
     private readonly CommsFactoryInterface m_Factory = new CommsFactoryInterface();
 
     public SetupPageTests()

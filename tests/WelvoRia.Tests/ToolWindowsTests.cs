@@ -35,7 +35,7 @@ public class ToolWindowsTests : IDisposable
     {
         ICommunicationDevice dev = m_Factory.ConnectToPort("127.0.0.1:" + m_nPort);
         Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED));
-        CPortConnection pc = new CPortConnection(dev, false, m_Factory, "127.0.0.1:" + m_nPort, CPortConnectionType.PORT_TYPE_GENERIC, "", new CPortConnectionDetails(), false, false, Path.Combine(Path.GetTempPath(), "p9b.xml"), "p");
+        CPortConnection pc = new CPortConnection(dev, false, m_Factory, "127.0.0.1:" + m_nPort, CPortConnectionType.PORT_TYPE_GENERIC, "", new CPortConnectionDetails(), false, false, Path.Combine(Path.GetTempPath(), "releasetab.xml"), "p");
         Assert.True(pc.Connect());
         // The main window sends EVENT_SEND_TELEGRAM_CURRENT_PORT telegrams to its current port.
         MediatedEventHandler send = (id, o) => pc.Write(((CCommsTelegram)o).m_Text, null, true, false);
