@@ -5,8 +5,7 @@ namespace WelvoRia
 {
     /// <summary>
     /// Accuracy tool window (Tools menu), given the storage directory.
-    /// The repo gives no sign of its work beyond its name: a plain window with its title and what
-    /// its arguments give. It shows itself, as the menu does not.
+    /// It shows the storage directory. It shows itself, as the menu does not.
     /// </summary>
     public class CAccuracyTool : Form
     {

@@ -5,8 +5,8 @@ namespace WelvoRia
 {
     /// <summary>
     /// Interference tool window (Tools menu), given the storage directory and the first two ports.
-    /// The repo gives no sign of its work beyond its name: a plain window with its title and what
-    /// its arguments give. It shows itself, as the menu does not.
+    /// It shows the storage directory and the two ports' names ("none" for a missing one). It shows
+    /// itself, as the menu does not.
     /// </summary>
     public class CInterferenceTool : Form
     {

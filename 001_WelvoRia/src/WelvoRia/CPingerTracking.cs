@@ -5,8 +5,7 @@ namespace WelvoRia
 {
     /// <summary>
     /// Pinger tracking window (Tools menu; the menu refuses serial links under 38400 baud).
-    /// The repo gives no sign of its work beyond its name: a plain window with its title and what
-    /// its arguments give. It shows itself, as the menu does not.
+    /// The menu hands it nothing: it shows its title alone. It shows itself, as the menu does not.
     /// </summary>
     public class CPingerTracking : Form
     {

@@ -5,8 +5,7 @@ namespace WelvoRia
 {
     /// <summary>
     /// Pole flap tool window (Tools menu).
-    /// The repo gives no sign of its work beyond its name: a plain window with its title and what
-    /// its arguments give. It shows itself, as the menu does not.
+    /// The menu hands it nothing: it shows its title alone. It shows itself, as the menu does not.
     /// </summary>
     public class CPoleFlapTool : Form
     {

@@ -5,8 +5,8 @@ namespace WelvoRia
 {
     /// <summary>
     /// Repeatability test window (Tools menu), given the unit TAT table and the speed of sound.
-    /// The repo gives no sign of its work beyond its name: a plain window with its title and what
-    /// its arguments give. It shows itself, as the menu does not.
+    /// It shows the speed of sound and the unit TAT table, one unit a line. It shows itself, as the
+    /// menu does not.
     /// </summary>
     public class CRepeatabilityTest : Form
     {
@@ -14,7 +14,11 @@ namespace WelvoRia
         {
             Text = "Repeatability Test";
             ClientSize = new Size(420, 160);
-            Controls.Add(new Label() { Text = "Speed of sound: " + nSpeedOfSound + " m/s", Location = new Point(10, 10), Size = new Size(400, 20) });
+            string szText = "Speed of sound: " + nSpeedOfSound + " m/s";
+            for (int i = 0; i < unitSettings.m_NumberUnitSettings; i++)
+                szText += "\nUnit " + unitSettings.m_UnitNumbers[i] + ": TAT " + unitSettings.m_UnitTATs[i];
+            Controls.Add(new Label() { Text = szText, Location = new Point(10, 10), AutoSize = true });
+            AutoScroll = true;
             Show();
         }
     }

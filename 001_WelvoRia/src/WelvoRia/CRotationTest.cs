@@ -5,8 +5,8 @@ namespace WelvoRia
 {
     /// <summary>
     /// Rotation test window (Tools menu), given the ports, the storage directory and the unit TAT table.
-    /// The repo gives no sign of its work beyond its name: a plain window with its title and what
-    /// its arguments give. It shows itself, as the menu does not.
+    /// It shows the storage directory, the names of the ports and the unit TAT table, one unit a
+    /// line. It shows itself, as the menu does not.
     /// </summary>
     public class CRotationTest : Form
     {
@@ -20,7 +20,11 @@ namespace WelvoRia
                 if (port != null)
                     szPorts += " " + port.GetName();
             }
-            Controls.Add(new Label() { Text = "Storage directory: " + szStorageDirectory + "\nPorts:" + szPorts, Location = new Point(10, 10), Size = new Size(400, 60) });
+            string szUnits = "";
+            for (int i = 0; i < unitSettings.m_NumberUnitSettings; i++)
+                szUnits += "\nUnit " + unitSettings.m_UnitNumbers[i] + ": TAT " + unitSettings.m_UnitTATs[i];
+            Controls.Add(new Label() { Text = "Storage directory: " + szStorageDirectory + "\nPorts:" + szPorts + szUnits, Location = new Point(10, 10), AutoSize = true });
+            AutoScroll = true;
             Show();
         }
     }

@@ -5,8 +5,7 @@ namespace WelvoRia
 {
     /// <summary>
     /// Preamp board test window (Bench test menu), given the current port; the menu shows it.
-    /// The repo gives no sign of its work beyond its name: a plain window with its title and what
-    /// its arguments give.
+    /// It shows the port's name ("none" without one).
     /// </summary>
     public class CTestPreAmpBoard : Form
     {
