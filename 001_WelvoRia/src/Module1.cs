@@ -11,7 +11,7 @@ public static class Module1
     /// <summary>
     /// Adds one character to the command checksum "{XXXX}". Assumed polynomial: CRC-16/CCITT
     /// 0x1021, MSB first, no final XOR (the caller seeds 0x0000, which makes it the XModem CRC);
-    /// the stand-in unit checks commands with the same one.
+    /// the unit checks a command's "{XXXX}" with the same CRC.
     /// </summary>
     public static ushort CRC16_SingleByte(ushort crc, char c)
     {

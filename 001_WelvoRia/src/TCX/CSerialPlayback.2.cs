@@ -21,8 +21,8 @@ namespace TCX
 
         /// <summary>
         /// Loads a comms log written by the comms window: each line is "yyyy-MM-dd HH:mm:ss.fff",
-        /// a tab and the telegram. Lines without a time (the recording header) keep a null time
-        /// and are never played.
+        /// a tab and the telegram. A line without a time (the recording header) is kept whole with a
+        /// null time and is played as any other line, with no receive time.
         /// </summary>
         public int LoadFile(int n, string szFileName)
         {

@@ -8,7 +8,7 @@ namespace Bootloader
 {
 	// The rest of CHPTBootLoader: construction, application details and the public IBootloader
 	// operations composed from the packet helpers in CHPTBootloader.cs.
-	// Assumed packet codes (the repo holds none for these; the stand-in unit speaks the same):
+	// Assumed packet codes of the bootloader protocol (the repo holds none for these):
 	//   4  application details, old-style header     20  application details, new-style header
 	//   5  erase application [slot]                   7  set running application [slot]
 	// Every reply is a packet whose first data byte is 0 for success.
