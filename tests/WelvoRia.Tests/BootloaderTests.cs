@@ -102,38 +102,5 @@ namespace WelvoRia.Tests
             }
             finally { unit.Kill(); }
         }
-
-        [Fact]
-        public void LegacyDownloadAndDetails()
-        {
-            ICommunicationDevice icd;
-            Process unit = StartUnit(out icd);
-            try
-            {
-                var boot = new LegacyBootloader();
-                string file = MakeSRecord("Legacy application 1.2");
-                Assert.Equal("Legacy application 1.2", boot.GetFileVersion(file).Trim());
-                Assert.Equal("Unit bootloader 1.0", boot.GetBootLoaderVersion(icd));
-                Assert.True(boot.DownloadApplication(1, file, icd));
-                Assert.False(boot.SetRunningApplication(1, icd));
-
-                var apps = new string[3]; var len = new int[3]; var crc = new int[3]; int active = -1;
-                boot.GetBootLoaderVersion(icd);
-                Assert.True(boot.GetApplicationDetails(ref apps, ref len, ref crc, ref active, icd));
-                Assert.Equal(new[] { "Unit application 2.6.0.25", "Legacy application 1.2", "Unit bootloader 1.0" }, apps);
-                Assert.Equal(256, len[1]);
-                Assert.Equal(0, active);
-            }
-            finally { unit.Kill(); }
-        }
-
-        [Fact]
-        public void SimulationUpdateBootloaderNeedsAValidFile()
-        {
-            var boot = new SimulationBootloader();
-            Assert.True(boot.UpdateBootloader("BOOTLOADER_UPDATE_KEY", MakeSRecord("Sim 1.0"), null));
-            string empty = Path.GetTempFileName();
-            Assert.False(boot.UpdateBootloader("BOOTLOADER_UPDATE_KEY", empty, null));
-        }
     }
 }

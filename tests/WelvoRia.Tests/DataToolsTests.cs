@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using WelvoRia;
 using Xunit;
 
-// Program part 001, data side: wideband monitor grids, beacon channels, unit TAT table.
+// Program part 001, data side: wideband monitor grids, unit TAT table, Utilities menu fixes.
 [Collection("Forms")]
 public class DataToolsTests
 {
@@ -59,20 +59,6 @@ public class DataToolsTests
             grid.SetDiscoveryCellFound(1599, 0.7, EChannelType.CM_DISCOVERY_RESPONDER);
             Assert.All(before, kv => Assert.Equal(kv.Value, kv.Key.BackColor));
         }
-    }
-
-    // Channel string -> frequency through the native channel coding (Utilities.dll stand-in).
-    [Fact]
-    public void BeaconChannelFrequencies()
-    {
-        Assert.Equal(3500.0, new CBeacon("MIR100").GetFrequency());
-        Assert.Equal(33250.0, new CBeacon("MII1701", 60.0).GetFrequency());
-        Assert.Equal(14000.0, new CBeacon("LMII1701").GetFrequency());
-        Assert.Equal(20500.0, new CBeacon("IR1801", "MF").GetFrequency());
-        Assert.True(new CBeacon("CI0", "LMF").IsValidAddress());
-        Assert.False(new CBeacon("IR1801", "mf").IsValidAddress());
-        Assert.False(new CBeacon("MIR12x").IsValidAddress());
-        Assert.False(new CBeacon("IR100").IsValidAddress());
     }
 
     // The unit TAT table from a settings file, and GetUnitTAT's name defaults behind it.

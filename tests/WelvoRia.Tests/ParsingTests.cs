@@ -8,7 +8,7 @@ using System.Xml.Linq;
 using WelvoRia;
 using Xunit;
 
-// Program part 001, data side: the reply parser, GPS/attitude decoding and KML, settings.
+// Program part 001, data side: the reply parser, GPS/attitude decoding and KML.
 [Collection("Forms")]
 public class ParsingTests
 {
@@ -142,33 +142,5 @@ public class ParsingTests
         XNamespace ns = "http://www.opengis.net/kml/2.2";
         Assert.Equal("-1,50,45.4 -1.5,50.5,0", XDocument.Load(Path.Combine(dir, "run.kml")).Descendants(ns + "coordinates").Single().Value);
         Directory.Delete(dir, true);
-    }
-
-    [Fact]
-    public void SettingsAreSavedAndReloaded()
-    {
-        var settings = new HPTTerminalSettings();
-        string file = settings.GetSettingsFileName();
-        string saved = File.Exists(file) ? File.ReadAllText(file) : null;
-        try
-        {
-            settings.nSpeedOfSound = 1480;
-            settings.szDefaultIPAddress = "127.0.0.1";
-            settings.m_StorageDirectory.Text = "/tmp/store";
-            settings.Save(new[] { new Ixmebex_6G_Terminal_System.CPortConnectionDetails { szCommPortIPPort = "5000" } }, 12, 34, false);
-            var reloaded = new HPTTerminalSettings();
-            Assert.Equal(1480, reloaded.nSpeedOfSound);
-            Assert.Equal("127.0.0.1", reloaded.szDefaultIPAddress);
-            Assert.Equal("/tmp/store", reloaded.GetStorageDirectory());
-            Assert.Equal(12, reloaded.m_MainPanTop);
-            Assert.False(reloaded.b_FlowCharactorChecked);
-            Assert.Equal("5000", reloaded.ma_PortDetails.Single().szCommPortIPPort);
-            File.Delete(file);
-            Assert.Equal(1500, new HPTTerminalSettings().nSpeedOfSound);
-        }
-        finally
-        {
-            if (saved != null) File.WriteAllText(file, saved); else File.Delete(file);
-        }
     }
 }

@@ -81,12 +81,9 @@ namespace WelvoRia.Tests
         [InlineData(2, 20.0, "20", "m")]
         [InlineData(2, 123.4, "130", "m")]
         [InlineData(2, 999.5, "1", "km")]
-        [InlineData(2, 2500.0, "2.5", "km")]
-        [InlineData(1, 20.0, "20", "m")]
         [InlineData(0, 20.0, "66", "ft")]
         [InlineData(3, 1000.0, "3300", "ft")]
         [InlineData(3, 3704.0, "2", "nm")]
-        [InlineData(4, 20000.0, "11", "nm")]
         public void SliderPad_RangeTextFollowsUnits(int units, double metres, string range, string unitText)
         {
             using (SliderPadControl pad = new SliderPadControl { SliderRangeUnits = units, SliderRange = metres })

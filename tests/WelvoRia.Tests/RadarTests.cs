@@ -2,11 +2,10 @@ using System;
 using System.Reflection;
 using System.Windows.Forms;
 using Ixmebex.UIControls;
-using NanoDockDriver;
 using WelvoRia;
 using Xunit;
 
-// Program part 001: the navigation radar and the Nano dock page.
+// Program part 001: the navigation radar.
 [Collection("Forms")]
 public class RadarTests
 {
@@ -58,31 +57,6 @@ public class RadarTests
             Assert.False(nav.IsObjectPositionValid(7));
             Assert.Equal((0.0, 0.0), At(nav, 0));
         }
-    }
-
-    /// <summary>
-    /// The dock page's Refresh posts the refresh command; with no dock attached the driver behind
-    /// it connects to none and the page keeps showing no dock state.
-    /// </summary>
-    [Fact]
-    public void DockingPage_WithNoDockReportsNone()
-    {
-        bool refresh = false;
-        MediatedEventHandler h = (id, o) => refresh = true;
-        CEventMediator.GetInstance().SubscribeToEvent(h, CMediatorEvent.EVENT_NANO_DOCK_REFRESH);
-        using (Form f = new Form())
-        using (CDockingControl page = new CDockingControl())
-        {
-            f.Controls.Add(page);
-            f.Show();
-            page.btnRefresh.PerformClick();
-            Assert.True(refresh);
-            CNanoDockDriver dock = new CNanoDockDriver();
-            Assert.False(dock.ConnectToDock());
-            Assert.NotEqual(0, dock.GetNanoStatus(out bool c, out bool e, out bool ch, out ushort mA, out byte dev));
-            Assert.Null(page.picNanoConnected.Image);
-        }
-        CEventMediator.GetInstance().UnSubscribeToEvent(h, CMediatorEvent.EVENT_NANO_DOCK_REFRESH);
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ namespace Bootloader
 	/// Imitates the loader's timing and reporting with no device; only slot 0 exists, and a slot of
 	/// -1 means erased.
 	/// </summary>
-	public class SimulationBootloader : Bootloader_Base
+	public abstract class SimulationBootloader : Bootloader_Base
 	{
 		private string m_applicationName;
 		private int m_applicationSize;
@@ -195,22 +195,6 @@ namespace Bootloader
 		{
 			//This operation is not possible
 			return false;
-		}
-
-		[return: MarshalAs(UnmanagedType.U1)]
-		public override bool UpdateBootloader(string key, string Filename, ICommunicationDevice commsdevice)
-		{
-			// Like a download: the file must load, then the flash time is imitated
-			byte[] pcData = new byte[0];
-			if (!this.LoadFileForProgramming(Filename, ref pcData))
-			{
-				return false;
-			}
-			this.ReportStatus("Updating Bootloader");
-			Thread.Sleep(1000);
-			this.ReportProgress(pcData.Length, pcData.Length);
-			this.ReportStatus("Bootloader Updated");
-			return true;
 		}
 	}
 }
