@@ -17,18 +17,11 @@ namespace WelvoRia.Tests
     {
         private static readonly ITimeProvider Clock = new TimeProvider();
 
-        // Starts the stand-in unit on a free port, waits for its "listening" line and opens a TCP port to it.
+        // Starts the stand-in unit and opens a TCP port to it.
         private static Process StartUnit(out ICommunicationDevice icd)
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            string dir = new Uri(typeof(BootloaderTests).Assembly.CodeBase).LocalPath;
-            while (!File.Exists(Path.Combine(dir, "WelvoRia.slnx"))) dir = Path.GetDirectoryName(dir);
-            string exe = Directory.GetFiles(Path.Combine(dir, "stubs/UnitSimulator/bin"), "UnitSimulator.exe", SearchOption.AllDirectories).First();
-            Process p = Process.Start(new ProcessStartInfo("mono", exe + " " + port) { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.Contains("listening", p.StandardOutput.ReadLine());
+            int port;
+            Process p = TestUnit.Start(out port);
             icd = new EthernetController().GetPort("127.0.0.1:" + port, Clock);
             return p;
         }
@@ -99,6 +92,30 @@ namespace WelvoRia.Tests
                 string[] apps = null; int[] len = null, crc = null; int active = -1;
                 Assert.True(boot.GetApplicationDetails(ref apps, ref len, ref crc, ref active, icd));
                 Assert.Equal(0, len[1]);   // nothing reached the unit
+            }
+            finally { unit.Kill(); }
+        }
+
+        [Fact]
+        public void LegacyDownload()
+        {
+            ICommunicationDevice icd;
+            Process unit = StartUnit(out icd);
+            try
+            {
+                var boot = new LegacyBootloader();
+                string file = MakeSRecord("Legacy application 1.2");
+                Assert.Equal("Legacy application 1.2", boot.GetFileVersion(file).Trim());
+                Assert.Equal("Unit bootloader 1.0", boot.GetBootLoaderVersion(icd));
+                Assert.True(boot.DownloadApplication(1, file, icd));
+                Assert.False(boot.SetRunningApplication(1, icd));
+
+                var apps = new string[3]; var len = new int[3]; var crc = new int[3]; int active = -1;
+                boot.GetBootLoaderVersion(icd);
+                Assert.True(boot.GetApplicationDetails(ref apps, ref len, ref crc, ref active, icd));
+                // The downloaded image stands in slot 1 (the dialog test lists the slots themselves).
+                Assert.Equal("Legacy application 1.2", apps[1]);
+                Assert.Equal(256, len[1]);
             }
             finally { unit.Kill(); }
         }

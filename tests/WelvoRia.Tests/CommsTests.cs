@@ -29,25 +29,6 @@ namespace WelvoRia.Tests
             return port;
         }
 
-        private static string RepoRoot()
-        {
-            string dir = Path.GetDirectoryName(typeof(CommsTests).Assembly.Location);
-            while (!File.Exists(Path.Combine(dir, "WelvoRia.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            return dir;
-        }
-
-        // Starts the stand-in unit on a free port and waits for its "listening" line.
-        private static Process StartUnit(out int port)
-        {
-            port = FreePort();
-            var psi = new ProcessStartInfo("mono", Path.Combine(RepoRoot(), "stubs/UnitSimulator/bin/Debug/UnitSimulator.exe") + " " + port)
-            { UseShellExecute = false, RedirectStandardOutput = true };
-            Process p = Process.Start(psi);
-            string line = p.StandardOutput.ReadLine();
-            Assert.Contains("listening", line);
-            return p;
-        }
-
         // Collects what a port receives, as text.
         private static BlockingCollection<string> Listen(ICommunicationDevice icd)
         {
@@ -68,7 +49,7 @@ namespace WelvoRia.Tests
         public void TcpPortTalksToUnit()
         {
             int port;
-            Process unit = StartUnit(out port);
+            Process unit = TestUnit.Start(out port);
             try
             {
                 ICommunicationDevice icd = new EthernetController().GetPort("127.0.0.1:" + port, Clock);
@@ -117,7 +98,7 @@ namespace WelvoRia.Tests
         public void FactoryListsSharesAndReleasesPorts()
         {
             int port;
-            Process unit = StartUnit(out port);
+            Process unit = TestUnit.Start(out port);
             try
             {
                 var factory = new CommunicationFactory(Clock);

@@ -231,6 +231,35 @@ public class MainWindowTests : IDisposable
     }
 
     [Fact]
+    public void FeedPortsPostGpsAndAttitude()
+    {
+        TcpListener feed = new TcpListener(IPAddress.Loopback, 0), attitude = new TcpListener(IPAddress.Loopback, 0);
+        feed.Start();
+        attitude.Start();
+        var accepted = feed.AcceptTcpClientAsync();
+        Assert.True((bool)Call("ConnectToPort", Details("GPSFEED", ((IPEndPoint)feed.LocalEndpoint).Port), true));
+        Assert.True(WaitFor(() => accepted.IsCompleted));
+        using (TcpClient c = accepted.Result)
+        {
+            accepted = attitude.AcceptTcpClientAsync();
+            Assert.True((bool)Call("ConnectToPort", Details("ATTITUDE", ((IPEndPoint)attitude.LocalEndpoint).Port), true));
+            Assert.True(WaitFor(() => accepted.IsCompleted));
+            using (TcpClient a = accepted.Result)
+            {
+                byte[] gga = System.Text.Encoding.ASCII.GetBytes("$GPGGA,123520,5000.000,N,00100.000,W,1,08,0.9,45.4,M,46.9,M,,*6C\r\n");
+                c.GetStream().Write(gga, 0, gga.Length);
+                byte[] son = System.Text.Encoding.ASCII.GetBytes("$SON2,1.25,-0.50,271.0\r\n");
+                a.GetStream().Write(son, 0, son.Length);
+                Assert.True(WaitFor(() => m_Posted.OfType<CInstrumentTelegramGPS>().Any() && Get<CInstrumentTelegramAttitude[]>("m_AttitudeTelegrams")[0] != null));
+            }
+        }
+        feed.Stop();
+        attitude.Stop();
+        Assert.Equal(-1.0, m_Posted.OfType<CInstrumentTelegramGPS>().First().m_fLong, 6);
+        Assert.Equal(271.0, Get<CInstrumentTelegramAttitude[]>("m_AttitudeTelegrams")[0].m_Heading);
+    }
+
+    [Fact]
     public void EveryMenuItemOpensItsWindow()
     {
         Connect();

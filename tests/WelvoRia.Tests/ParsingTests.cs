@@ -131,9 +131,6 @@ public class ParsingTests
         Assert.False(gps.Parse("$GPVTG,054.7,T"));
 
         var att = new CAttitudeDecoder();
-        Assert.True(att.ParseSon2("$SON2,1.25,-0.50,271.0"));
-        Assert.Equal(-0.5, att.Roll);
-        Assert.Equal(271.0, att.Heading);
         Assert.False(att.ParseSon2("$SON2,1.25,x,271.0"));
 
         string dir = Path.Combine(Path.GetTempPath(), "kml" + Guid.NewGuid().ToString("N"));

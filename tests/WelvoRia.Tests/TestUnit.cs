@@ -16,6 +16,8 @@ static class TestUnit
         string exe = Path.Combine(Path.GetDirectoryName(typeof(TestUnit).Assembly.Location), "UnitSimulator.exe");
         Process unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
         nPort = int.Parse(unit.StandardOutput.ReadLine().Split(':').Last());
+        // The unit goes on printing what it receives and answers: read it away so its output never blocks it.
+        new Thread(() => unit.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
         return unit;
     }
 
