@@ -3,7 +3,8 @@
 // - Command checksum: a trailing "{XXXX}" must be the CRC-16/CCITT (poly 0x1021, init 0, MSB first;
 //   assumed, the same as Module1.CRC16_SingleByte) of the text before it, else the reply is ">CRC:ERR".
 // - XModem-1K/CRC receive: the line command "XMODEM" (assumed) makes the unit send 'C' once a second
-//   until the first block; each 1029-byte STX block is ACKed (0x06) or NAKed (0x15); EOT is answered
+//   until the first block (CR and LF before it are the command's line ending), for 60 s at most before it
+//   takes commands again; each 1029-byte STX block is ACKed (0x06) or NAKed (0x15); EOT is answered
 //   with ACK and "XR:<bytes>,<CRC>\r\n" (assumed): the length and CRC-16/CCITT of the data received,
 //   trailing 0x1A padding removed.
 // - Acoustic replay sink: a connection whose data starts with a byte that is not text is taken as an
@@ -64,11 +65,13 @@ namespace UnitSimulator
             m_bWaitingFirstBlock = true;
             new Thread(() =>
             {
-                for (int i = 0; i < 30 && m_bWaitingFirstBlock; i++)
+                for (int i = 0; i < 60 && m_bWaitingFirstBlock; i++)
                 {
                     Send(new byte[] { (byte)'C' });
                     Thread.Sleep(1000);
                 }
+                if (m_bWaitingFirstBlock)
+                    m_Mode = Mode.Text;
             }) { IsBackground = true }.Start();
             return "";
         }
@@ -98,7 +101,9 @@ namespace UnitSimulator
             int n = m_Data.Count;
             if (n >= 6 && m_Data[n - 6] == 0xAA && m_Data[n - 5] == 0x55 && m_Data[n - 4] == 0xAA && m_Data[n - 3] == 0x55 && m_Data[n - 2] == 0xAA && m_Data[n - 1] == 0x55)
             {
-                Send(Encoding.ASCII.GetBytes(string.Format(">REPLAY:{0},{1:X4}\r\n", n - 6, Crc16(m_Data, 0, n - 6))));
+                string szReply = string.Format(">REPLAY:{0},{1:X4}", n - 6, Crc16(m_Data, 0, n - 6));
+                Console.WriteLine("replay -> " + szReply);
+                Send(Encoding.ASCII.GetBytes(szReply + "\r\n"));
                 m_Mode = Mode.Text;
             }
             else if (n % 4096 == 0)
@@ -109,13 +114,18 @@ namespace UnitSimulator
 
         private void XModem(byte b)
         {
+            // The line ending that came with the XMODEM command is not block data.
+            if (m_bWaitingFirstBlock && (b == '\r' || b == '\n'))
+                return;
             m_bWaitingFirstBlock = false;
             if (m_Block.Count == 0 && b == 0x04)
             {
                 int n = m_Data.Count;
                 while (n > 0 && m_Data[n - 1] == 0x1A)
                     n--;
-                byte[] reply = Encoding.ASCII.GetBytes(string.Format("_XR:{0},{1:X4}\r\n", n, Crc16(m_Data, 0, n)));
+                string szReply = string.Format("XR:{0},{1:X4}", n, Crc16(m_Data, 0, n));
+                Console.WriteLine("XModem EOT -> " + szReply);
+                byte[] reply = Encoding.ASCII.GetBytes("_" + szReply + "\r\n");
                 reply[0] = 0x06;
                 Send(reply);
                 m_Mode = Mode.Text;

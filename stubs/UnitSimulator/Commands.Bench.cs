@@ -85,16 +85,26 @@ namespace UnitSimulator
             return ">LBK:" + szArgs;
         }
 
-        // MR:<addr> ranges to an address: with loopback on, its own address answers after the
-        // loopback time -> ">MR:1234,RT136.0"; otherwise a beacon's range, or ">MR:<addr>,R0" (no reply).
+        // MR:<addr>[;W<n>] ranges to an address (the ;W option is taken, not used): with loopback on, its
+        // own address answers after the loopback time -> ">MR:1234,RT136.0"; a beacon it tracks by USBL
+        // after the two-way travel time (ms at 1500 m/s), with its fix as direction cosines ->
+        // ">MR:5510,RT8.9,R6.7;JX0.000;JY0.894;JZ0.447;QJ0.010,[XC90.0,SNR..,DBV..,DOP..,AZ..,EL..]";
+        // another beacon after a time set by its score; otherwise ">MR:<addr>,R0" (no reply).
         private static string MR(UnitState u, string szArgs)
         {
             int nAddress;
-            if (!int.TryParse(szArgs, out nAddress))
+            double[] p;
+            if (!int.TryParse(szArgs.Split(';')[0], out nAddress))
                 return ">MR:FAILED " + szArgs;
             u.BatteryUsed += 0.001;
             if (nAddress == u.Address)
                 return u.Loopback ? $">MR:{nAddress},RT{N(u.LoopbackTime, "0.0")}" : $">MR:{nAddress},R0";
+            if (u.BeaconPositions.TryGetValue(nAddress, out p))
+            {
+                double r = Range(p);
+                return $">MR:{nAddress},RT{N(2000.0 * r / 1500.0, "0.0")},R{N(r, "0.0")};JX{N(p[0] / r, "0.000")};JY{N(p[1] / r, "0.000")};" +
+                       $"JZ{N(p[2] / r, "0.000")};QJ{N(0.01, "0.000")},[" + FixDiagnostics(p) + "]";
+            }
             return u.Beacons.ContainsKey(nAddress) ? $">MR:{nAddress},RT{N(u.LoopbackTime + 1000.0 * (1.0 - u.Beacons[nAddress]), "0.0")}" : $">MR:{nAddress},R0";
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the acoustic unit: the HPT bench test commands (STST, PSU, TXTST, CKHW, UNLK).
+// Stand-in for the acoustic unit: the HPT bench test commands (STST, PSU, TXTST, CKHW, UNLK, RXTST).
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
@@ -42,6 +42,22 @@ namespace UnitSimulator
             u.BatteryUsed += 0.001;
             return $">TXTST:{u.Address},{szArgs},N{u.Transmissions}";
         }
+
+        // RXTST:<channel> starts the tank receive test on a channel (e.g. II101) -> ">RXTST:1234,II101";
+        // RXTST:OFF ends it -> ">RXTST:1234,OFF". While it is on, each ping of the tank's pinger (a bare
+        // BR on the link) is heard on the channel -> ">RXTST:1234,II101,P<pings heard>".
+        private static string RXTST(UnitState u, string szArgs)
+        {
+            if (!Regex.IsMatch(szArgs, @"^([A-Z]+\d+|OFF)$"))
+            {
+                return ">RXTST:FAILED " + szArgs;
+            }
+            u.RxTestChannel = szArgs == "OFF" ? null : szArgs;
+            u.RxTestPings = 0;
+            return $">RXTST:{u.Address},{szArgs}";
+        }
+
+        private static string RxTestPing(UnitState u) => $">RXTST:{u.Address},{u.RxTestChannel},P{++u.RxTestPings}";
 
         // CKHW -> ">CKHW:1234,INCPASS,I2CPASS,RXAPASS" (FAIL for a part that does not answer)
         private static string CKHW(UnitState u, string szArgs)

@@ -34,9 +34,14 @@ namespace UnitSimulator
             return $">{szName}:{u.Address},EVT{nEvent},{szList}";
         }
 
-        // BR:EVT<n> runs event n -> ">BR:1234,EVT<n>,TX<transmit channels>,RX<receive channels>"
+        // BR:EVT<n> runs event n -> ">BR:1234,EVT<n>,TX<transmit channels>,RX<receive channels>"; a bare BR
+        // while the tank receive test is on is the pinger's ping, which the unit reports (RXTST).
         private static string BR(UnitState u, string szArgs)
         {
+            if (szArgs.Length == 0 && u.RxTestChannel != null)
+            {
+                return RxTestPing(u);
+            }
             Match m = Regex.Match(szArgs, @"^EVT(\d+)$");
             if (!m.Success)
             {

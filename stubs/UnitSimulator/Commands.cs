@@ -22,7 +22,7 @@ namespace UnitSimulator
                 { "REL", REL },
                 { "STST", STST },
                 { "PSU", PSU },
-                { "TXTST", TXTST },
+                { "TXTST", TXTST }, { "RXTST", RXTST },
                 { "CKHW", CKHW },
                 { "UNLK", UNLK },
                 { "SP", SP },

@@ -1,5 +1,5 @@
 // Stand-in for the acoustic unit: what an HPT transceiver reports about itself on the bench
-// (self tests STST:1/STST:2, power supplies PSU, hardware check CKHW).
+// (self tests STST:1/STST:2, power supplies PSU, hardware check CKHW, tank receive test RXTST).
 namespace UnitSimulator
 {
     internal partial class UnitState
@@ -18,5 +18,7 @@ namespace UnitSimulator
         public bool VB1Good = true, VB2Good = true, VB1Trip = false, VB2Trip = false;
         public int Transmissions = 0;               // TXTST pulses sent
         public int Resets = 0;
+        public string RxTestChannel = null;         // RXTST channel while the receive test is on
+        public int RxTestPings = 0;                 // pings heard in it
     }
 }

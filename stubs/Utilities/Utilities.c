@@ -5,7 +5,8 @@
  * address / 100, the layout of the MON: command (IR100..IR1500 are channels 1..15, IR1700..IR3100
  * channels 17..31, CI0 and CI1600 the channel-mode slots).
  * The channel value returned packs band * 10000000 + type * 1000000 + address, so any channel is
- * above zero and 0 means "not a channel". Bands as passed in: 1 MF, 2 LMF, 3 HF.
+ * above zero and 0 means "not a channel". Bands as passed in: 1 MF, 2 LMF, 3 HF; 0 (None) takes the
+ * band the string names in front, MF when it names none.
  * Frequencies in Hz, fitted to the channel lists of the HPT tank tests (II1701 33.25 kHz ...
  * II2701 38.25 kHz, IR1801 20.5 kHz ... IR3001 32.5 kHz, LMII1701 14 kHz ... LMII2701 19 kHz):
  * MF initiator (II, CI, CIS) 24750 + 500 n, MF responder (IR, CR, CRS) 2500 + 1000 n,
@@ -19,8 +20,12 @@ static const struct { const char *name; int type; } s_types[] = {
     { "CIS", T_CIS }, { "CRS", T_CRS }, { "CI", T_CI }, { "CR", T_CR }, { "II", T_II }, { "IR", T_IR }
 };
 
+int ChannelCoding_ParseChannelToEnum(const char *pch);
+
 int ChannelCoding_ParseChannelToEnumWithoutBand(const char *pch, int band)
 {
+    if (pch && band == 0)
+        return pch[0] && strchr("LMH", pch[0]) ? ChannelCoding_ParseChannelToEnum(pch) : ChannelCoding_ParseChannelToEnumWithoutBand(pch, BAND_MF);
     if (!pch || band < BAND_MF || band > BAND_HF)
         return 0;
     for (unsigned i = 0; i < sizeof s_types / sizeof s_types[0]; i++) {

@@ -175,6 +175,13 @@ public class BenchWindowsTests : IDisposable
         string[] fields = File.ReadAllLines(szLog).Last().Split(',');
         Assert.Equal("IR1201", fields[1]);
         Assert.Equal(phases, fields.Skip(fields.Length - 5).Select(f => double.Parse(f, CultureInfo.InvariantCulture)));
+        // On the link, with SXC diagnostics on and the band left at AUTO: every beacon of the unit's SP reply is listed.
+        F<ComboBox>(win, "m_BandCombo").Text = "AUTO";
+        m_Port.Write("DIAG:XC,SXC", null, true, false);
+        m_Port.Write("SP", null, true, false);
+        ComboBox units = F<ComboBox>(win, "m_UnitSelect");
+        Assert.True(WaitFor(() => units.Items.Count == 3));
+        Assert.Equal(new[] { "IR1201", "IR1302", "IR5510" }, units.Items.Cast<string>());
         win.Close();
     }
 

@@ -44,7 +44,7 @@ public class HPTBenchTests : IDisposable
     private MpdbClient Store(double noiseLowA)
     {
         string[] tests = { "1.05", "1.1", "1.2", "1.3", "1.3a", "1.4", "1.5", "1.6", "1.8", "1.9", "1.10", "1.11", "1.12", "6.0:3.2:3.5", "6.1:4.7:5.2",
-            "6.2:-5.27:-4.8", "6.3", "6.4", "6.5", "6.6", "2.0", "2.11:" + noiseLowA + ":100", "2.12:5:100", "2.13:5:100", "2.14:5:100", "2.15:5:100", "2.16", "2.17", "3.0", "3.1", "4.0", "4.1" };
+            "6.2:-5.27:-4.8", "6.3", "6.4", "6.5", "6.6", "2.0", "2.11:" + noiseLowA + ":100", "2.12:5:100", "2.13:5:100", "2.14:5:100", "2.15:5:100", "2.16", "2.17", "2.1:-210:-190", "3.0", "3.1", "4.0", "4.1" };
         string xml = "<Mpdb><Assembly SerialNumber='1234-007' Drawing='8142-000-01'/><TestProcedure Uid='1' Name='BT-8142-000-01' Revision='1'>"
             + string.Concat(tests.Select((t, i) => { string[] f = (t + ":0:1").Split(':'); return $"<Test Uid='{100 + i}' Number='{f[0]}' Lower='{f[1]}' Upper='{f[2]}'/>"; }))
             + "</TestProcedure>" + string.Concat(new[] { "eHydrophone", "eProjectorLMI" }.SelectMany(t => new[] { $"<Transducer Name='{t}1' Type='{t}' Calibration='-200'/>", $"<Transducer Name='{t}2' Type='{t}' Calibration='140'/>" }))
@@ -55,7 +55,7 @@ public class HPTBenchTests : IDisposable
 
     // Opens the window as the main window does (modal, on the port to the unit), identifies the
     // unit, runs the bench chain to its end and saves the report; gives the last stored results.
-    private DataTable RunBenchChain(double noiseLowA, out string pdf, out string status)
+    private DataTable RunBenchChain(double noiseLowA, out string pdf, out string status, Action<CHPTBenchTest> tank = null)
     {
         ICommunicationDevice dev = m_Factory.ConnectToPort("127.0.0.1:" + m_nPort);
         Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED, 60000));
@@ -64,6 +64,8 @@ public class HPTBenchTests : IDisposable
         // What the main window does with telegrams for the current port.
         MediatedEventHandler send = (id, o) => pc.Write(((CCommsTelegram)o).m_Text, null, true, false);
         CEventMediator.GetInstance().SubscribeToEvent(send, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
+        // The tank's pinger: over TCP its ping is the BR command on the link (the main window pulses RTS on a serial CALTX port).
+        CEventMediator.GetInstance().SubscribeToEvent(send, CMediatorEvent.EVENT_SEND_TELEGRAM_CAL_TX_PORTS);
         MpdbClient mpdb = Store(noiseLowA);
         // The operator: heard the pulses (Yes), does not retry a failed noise test (the warning: No), does not
         // save the admittance results (No), takes note of any other message (OK), cancels any file dialog, and
@@ -102,6 +104,7 @@ public class HPTBenchTests : IDisposable
                 update.Checked = true;
                 F<Button>(win, "m_TestOne").PerformClick();
                 Assert.True(WaitFor(() => F<bool>(win, "mb_ReadyToSave"), 60000), F<TextBox>(win, "m_Status").Text);
+                tank?.Invoke(win);
                 typeof(CHPTBenchTest).GetMethod("SavePDFReport", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(win, new object[] { szPdf });
                 szStatus = F<TextBox>(win, "m_Status").Text;
             }
@@ -118,6 +121,7 @@ public class HPTBenchTests : IDisposable
         {
             operatorTimer.Stop();
             CEventMediator.GetInstance().UnSubscribeToEvent(send, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
+            CEventMediator.GetInstance().UnSubscribeToEvent(send, CMediatorEvent.EVENT_SEND_TELEGRAM_CAL_TX_PORTS);
             pc.Close();
         }
         if (error != null) throw new Exception("bench chain", error);
@@ -132,7 +136,18 @@ public class HPTBenchTests : IDisposable
     [Fact]
     public void BenchChainStoresResultsAndSavesReport()
     {
-        DataTable dt = RunBenchChain(5, out string pdf, out string status);
+        // Then the tank Rx test 1 (II101): the unit reports each of the pinger's pings; 10 of 10 pass at the level
+        // the projector (TVR -200 dB) gives at 2.828 V pk-pk and 1 m.
+        DataTable dt = RunBenchChain(5, out string pdf, out string status, win =>
+        {
+            F<TabControl>(win, "m_TabControl").SelectedTab = F<TabPage>(win, "m_TabTankTest");
+            F<TabControl>(win, "tabControl1").SelectedIndex = 1;
+            Assert.True(WaitFor(() => F<ProgressBar>(win, "m_TankTestRxProgress").Value == 100, 30000));
+            F<NumericUpDown>(win, "m_RxSensProjectorVoltage").Value = 2.828m;
+            F<Button>(win, "m_RxSensUpdateResult").PerformClick();
+            Assert.Equal("Passed", F<TextBox>(win, "m_RxSensPassFail").Text);
+        });
+        Assert.Contains("100% replies", dt.Rows.Cast<DataRow>().Single(r => (string)r["test_number"] == "2.1")["result_text"] as string);
         // Every step of the chain stored its result as a pass (port 2 was not tested).
         Assert.All(dt.Rows.Cast<DataRow>().Where(r => (string)r["test_number"] != "1.05"), r => Assert.True(r["pass"] as bool?, (string)r["test_number"]));
         Assert.Equal("ABC", dt.Rows.Cast<DataRow>().First(r => (string)r["test_number"] == "4.1")["user"]);

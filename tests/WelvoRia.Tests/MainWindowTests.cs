@@ -166,11 +166,11 @@ public class MainWindowTests : IDisposable
         Get<ToolStripMenuItem>("m_LogOverallPositionsAndCommsTrace").PerformClick();
         Type("SP");
         Assert.True(Replied(">SP:IR1201"));
-        Assert.Equal(2, File.ReadAllLines(Written("*USBL.csv")[0]).Length);
+        Assert.Equal(3, File.ReadAllLines(Written("*USBL.csv")[0]).Length);
         CInstrumentTelegramUSBL beacon = m_Posted.OfType<CInstrumentTelegramUSBL>().First();
         Assert.Equal(1201, beacon.m_UniqueID);
-        Assert.Equal(130.0, Math.Sqrt(beacon.m_X * beacon.m_X + beacon.m_Y * beacon.m_Y + beacon.m_Z * beacon.m_Z), 0);
-        Assert.Equal(0.75, beacon.m_X / beacon.m_Y, 2);
+        // Where the unit placed it: 30 m east, 40 m north, 120 m down
+        Assert.Equal(new[] { 30.0, 40.0, 120.0 }, new[] { beacon.m_X, beacon.m_Y, beacon.m_Z }.Select(v => Math.Round(v)));
     }
 
     // J30 binary acquisition: the stream tab starts a logged capture on an acoustic-capture link, whose window

@@ -117,12 +117,13 @@ public class PortConnectionTests : IDisposable
         bool bDone = false;
         MediatedEventHandler done = (id, o) => bDone = ((CXModemTelegram)o).m_bPass;
         CEventMediator.GetInstance().SubscribeToEvent(done, CMediatorEvent.EVENT_XMODEM_SEND_FILE_COMPLETE);
-        ICommunicationDevice dev = Device();
-        xmodem.CXModem xm = new xmodem.CXModem(dev);
+        CPortConnection pc = Link(false);
+        xmodem.CXModem xm = new xmodem.CXModem(pc.GetCommsDevice());
         try
         {
             xm.Show();
-            dev.Transmit(Encoding.ASCII.GetBytes("XMODEM\r"));
+            // Typed as the terminal sends a command by default: CR and LF after it
+            pc.Write("XMODEM", null, true, true);
             xm.ScriptedSendFile(file);
             Assert.True(WaitFor(() => bDone, 30000));
             Assert.Contains("XR:2500," + Crc(data, data.Length) + "\r\n", m_Rx);

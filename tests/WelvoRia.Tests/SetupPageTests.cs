@@ -135,6 +135,11 @@ public class SetupPageTests : IDisposable
             Assert.True(WaitFor(() => page.m_LastCSCommand != null && page.m_szIDSCommand != null));
             Assert.Equal("120", tat.Text);
 
+            // Range test to a beacon the unit tracks: "MR:1201;W1" gets its round-trip time.
+            Field<TextBox>(page, "m_RangeAddress").Text = "1201";
+            Field<Button>(page, "m_PerformRangeTest").PerformClick();
+            Assert.True(WaitFor(() => Field<Label>(page, "m_RangeTestPassFail").Text == "PASS"));
+
             // The report: two A4 pages in the chosen folder.
             Field<Button>(page, "m_GenerateReport").PerformClick();
             string pdf = Directory.GetFiles(m_szDir, "6G TestReport UID00A1B2C3 (*).pdf").Single();
