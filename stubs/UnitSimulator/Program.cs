@@ -9,7 +9,12 @@
 // open at once, one after another or together, all talking to the same unit.
 // Bootloader mode (BootloaderMode.cs) takes over a connection on the bootloaders' first bytes.
 // A leading '<' flow marker and a trailing "{XXXX}" checksum on a command are accepted and dropped.
+// Each command and its reply are printed ("#<link> <command> -> <reply>", long ones cut short).
+// Network discovery (Commands.Network.cs): the unit multicasts its identify message every second on
+// the loopback interface, takes configure messages on the discovery group and magic-packet resets
+// on UDP at its TCP port number.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -33,15 +38,59 @@ namespace UnitSimulator
             Console.WriteLine("UnitSimulator listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
             Console.Out.Flush();
             var unit = new UnitState();
-            while (true)
+            try { StartDiscovery(unit, ((IPEndPoint)listener.LocalEndpoint).Port); } catch (SocketException e) { Console.WriteLine("discovery: " + e.Message); }
+            for (int nLink = 1; ; nLink++)
             {
                 TcpClient client = listener.AcceptTcpClient();
-                new Thread(() => Serve(client, unit)) { IsBackground = true }.Start();
+                int n = nLink;
+                new Thread(() => Serve(client, unit, n)) { IsBackground = true }.Start();
             }
         }
 
-        private static void Serve(TcpClient client, UnitState unit)
+        private static readonly List<TcpClient> s_Links = new List<TcpClient>();
+        private static readonly IPAddress s_Group = IPAddress.Parse("230.229.228.227");
+
+        private static string Short(string s) => s.Length <= 100 ? s : s.Substring(0, 100) + "... (" + s.Length + " chars)";
+
+        private static void StartDiscovery(UnitState unit, int nPort)
         {
+            var announce = new UdpClient();
+            announce.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Loopback.GetAddressBytes());
+            Loop(() => { lock (unit) announce.Send(Commands.Identify(unit, nPort), 104, new IPEndPoint(s_Group, 30000)); Thread.Sleep(1000); });
+            var configure = new UdpClient();
+            configure.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            configure.Client.Bind(new IPEndPoint(IPAddress.Any, 3000));
+            // The terminal's configure message leaves by its default interface, the identify messages by loopback.
+            configure.JoinMulticastGroup(s_Group, IPAddress.Loopback);
+            try { configure.JoinMulticastGroup(s_Group); } catch (SocketException) { }
+            Loop(() =>
+            {
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                byte[] m = configure.Receive(ref from);
+                string szDone;
+                lock (unit) szDone = Commands.Configure(unit, m);
+                if (szDone != null) Console.WriteLine(szDone);
+            });
+            var reset = new UdpClient(new IPEndPoint(IPAddress.Loopback, nPort));
+            Loop(() =>
+            {
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                byte[] p = reset.Receive(ref from);
+                bool bReset;
+                lock (unit) bReset = Commands.MagicPacket(unit, p);
+                if (!bReset) return;
+                Console.WriteLine("magic-packet reset" + (unit.StayInBootloader ? ", stop in bootloader" : "") + ": links dropped");
+                lock (s_Links) s_Links.ForEach(c => c.Close());
+            });
+        }
+
+        private static void Loop(Action a) =>
+            new Thread(() => { try { while (true) a(); } catch (SocketException e) { Console.WriteLine("discovery: " + e.Message); } }) { IsBackground = true }.Start();
+
+        private static void Serve(TcpClient client, UnitState unit, int nLink)
+        {
+            lock (s_Links) s_Links.Add(client);
+            lock (unit) unit.Connections++;
             using (client)
             using (NetworkStream stream = client.GetStream())
             {
@@ -74,6 +123,7 @@ namespace UnitSimulator
                             {
                                 szReply = transfers.Command(line.ToString()) ?? Commands.Execute(unit, line.ToString());
                             }
+                            Console.WriteLine("#" + nLink + " " + Short(line.ToString()) + " -> " + (szReply == "" ? "(transfer)" : Short(szReply ?? "")));
                             line.Clear();
                             if (szReply != null)
                             {
@@ -87,7 +137,13 @@ namespace UnitSimulator
                 {
                     // The terminal closed or reset the link.
                 }
+                catch (ObjectDisposedException)
+                {
+                    // A magic-packet reset dropped the link.
+                }
             }
+            lock (s_Links) s_Links.Remove(client);
+            lock (unit) unit.Connections--;
         }
     }
 }

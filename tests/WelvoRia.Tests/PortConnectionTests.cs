@@ -133,7 +133,55 @@ public class PortConnectionTests : IDisposable
             CEventMediator.GetInstance().UnSubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
             CEventMediator.GetInstance().UnSubscribeToEvent(done, CMediatorEvent.EVENT_XMODEM_SEND_FILE_COMPLETE);
             xm.Close();
-            dev.Close();
+            pc.Close();
+        }
+    }
+
+    // Connect → NETWORK DISCOVER - TCP: the dialog's list shows the unit as it announces itself, and the link made
+    // from the list reaches it; a configure message renames it, and a break on the link is the magic-packet reset.
+    [Fact]
+    public void DiscoveredUnitIsListedReachedConfiguredAndReset()
+    {
+        Form dialog = new Form();
+        CPnPDisplay list = new CPnPDisplay(m_Factory);
+        dialog.Controls.Add(list);
+        dialog.Show();
+        var pnp = new LanleNia.CPnPComms(new Ixmebex.Time.TimeProvider());
+        Func<ListViewItem> unit = () => list.Items.Cast<ListViewItem>().FirstOrDefault(i => i.SubItems[2].Text == m_nPort.ToString());
+        MediatedEventHandler h = Record;
+        CEventMediator.GetInstance().SubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+        CPortConnection pc = null;
+        try
+        {
+            Assert.True(WaitFor(() => unit() != null));
+            unit().Selected = true;
+            Assert.Equal("8ce7b3a1b2c3", list.GetMacAddress());
+            // As the main window connects a unit chosen in the list
+            string szAddress = list.GetIPAddress() + ":" + list.GetIPPort();
+            ICommunicationDevice dev = m_Factory.ConnectToPort(szAddress);
+            Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED));
+            pc = new CPortConnection(dev, false, m_Factory, szAddress, CPortConnectionType.PORT_TYPE_GENERIC, list.GetMacAddress(), new CPortConnectionDetails(), false, false, Path.Combine(m_szDir, "settings.xml"), list.GetIPPort());
+            Assert.True(pc.Connect());
+            pc.Write("DIAG:XC", null, true, false);
+            Assert.True(WaitFor(() => m_Rx.Contains(">DIAG:XC")));
+
+            const long uid = 0x8CE7B3A1B2C3;
+            Assert.True(WaitFor(() => pnp.GetDeviceDetailsByUID(uid) != null));
+            pnp.SendConfiguration(new LanleNia.CPnPDeviceConfigure { UniqueID = uid, DeviceName = "Tank unit", DeviceIPAddress = System.Net.IPAddress.Loopback, DeviceSubnetMask = System.Net.IPAddress.Parse("255.0.0.0") });
+            Assert.True(WaitFor(() => unit().Text.TrimEnd('\0') == "Tank unit"));
+
+            // The unit restarts: its diagnostics are off when the link comes back
+            pc.SendBreak(false, 50);
+            pc.Write("DIAG", null, true, false);
+            Assert.True(WaitFor(() => m_Rx.Contains(">DIAG:NONE")));
+        }
+        finally
+        {
+            CEventMediator.GetInstance().UnSubscribeToEvent(h, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+            pc?.Close();
+            pnp.CleanUp();
+            list.CleanUp();
+            dialog.Close();
         }
     }
 

@@ -10,12 +10,14 @@ using System.Windows.Forms;
 // condition while the windows' messages go on being handled, and answering the modal boxes a job opens.
 static class TestUnit
 {
-    // Starts stubs/UnitSimulator (copied beside the tests) on a port the system picks: the one it prints.
+    // Starts stubs/UnitSimulator (copied beside the tests) on a port the system picks: the one it prints
+    // first; what it prints after (each command and reply) is read and dropped, so the unit never waits on it.
     public static Process Start(out int nPort)
     {
         string exe = Path.Combine(Path.GetDirectoryName(typeof(TestUnit).Assembly.Location), "UnitSimulator.exe");
         Process unit = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
         nPort = int.Parse(unit.StandardOutput.ReadLine().Split(':').Last());
+        new Thread(() => unit.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
         return unit;
     }
 
