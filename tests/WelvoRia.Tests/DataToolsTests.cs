@@ -70,7 +70,8 @@ public class DataToolsTests
         Assert.Equal(14000.0, new CBeacon("LMII1701").GetFrequency());
         Assert.Equal(20500.0, new CBeacon("IR1801", "MF").GetFrequency());
         Assert.True(new CBeacon("CI0", "LMF").IsValidAddress());
-        Assert.False(new CBeacon("IR1801", "mf").IsValidAddress());
+        // Band None (the USBL analyser's AUTO; "mf" too, bands match exactly) takes MF when the string names none
+        Assert.Equal(14500.0, new CBeacon("IR1201", "AUTO").GetFrequency());
         Assert.False(new CBeacon("MIR12x").IsValidAddress());
         Assert.False(new CBeacon("IR100").IsValidAddress());
     }
