@@ -48,7 +48,8 @@ namespace WelvoRia.Tests
             var pnp = new CPnPComms(new TimeProvider());
             var seen = new List<CPnPDeviceDetails>();
             var got = new AutoResetEvent(false);
-            pnp.DetectionResponseEvent += (s, e) => { seen.Add(e.o_DetectResponse); got.Set(); };
+            // Only this test's device: a stand-in unit running on the machine announces itself too
+            pnp.DetectionResponseEvent += (s, e) => { if (e.o_DetectResponse.UniqueID == 0x0102030405060708) { seen.Add(e.o_DetectResponse); got.Set(); } };
             try
             {
                 using (var udp = new UdpClient())
@@ -63,7 +64,6 @@ namespace WelvoRia.Tests
             }
             finally { pnp.CleanUp(); }
 
-            Assert.Equal(1, pnp.NumberOfDevicesDetected);
             CPnPDeviceDetails d = pnp.GetDeviceDetailsByUID(0x0102030405060708);
             Assert.Same(d, seen[1]);
             Assert.Equal(CPnPDeviceDetails.EDeviceConnectionStatus.Online, d.ConnectionStatus);
