@@ -156,7 +156,7 @@ public class PortConnectionTests : IDisposable
             Assert.True(WaitFor(() => m_Rx.Any(s => s.StartsWith(">REPLAY:"))));
             string[] f2 = m_Rx.First(s => s.StartsWith(">REPLAY:")).Substring(8).Trim().Split(',');
             int n = int.Parse(f2[0]);
-            Assert.True(n >= 8192 && n % 4096 == 0);
+            Assert.Equal(data.Length, n);
             Assert.Equal(Crc(data, n), f2[1]);
         }
         finally

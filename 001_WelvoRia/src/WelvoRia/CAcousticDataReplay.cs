@@ -106,18 +106,19 @@ namespace WelvoRia
 
             // Once the read index passes the length, every further acknowledgement sends the
             // six-byte end marker instead of data.
-            if(m_RdIndex <= m_LengthInSamples)	//Within range for loading 
+            if(m_RdIndex < m_AcousticDataChan0.Length)	//Within range for loading 
             {
-                Array.Resize<byte>(ref tel.m_RawData ,4096);
-                Array.Copy(m_AcousticDataChan0,m_RdIndex,tel.m_RawData,0,4096);
-                m_RdIndex+=4096;
-                Array.Resize<byte>(ref tel.m_RawData ,4096);
+                int nBytes = Math.Min(4096, m_AcousticDataChan0.Length - m_RdIndex);
+                Array.Resize<byte>(ref tel.m_RawData ,nBytes);
+                Array.Copy(m_AcousticDataChan0,m_RdIndex,tel.m_RawData,0,nBytes);
+                m_RdIndex+=nBytes;
+                Array.Resize<byte>(ref tel.m_RawData ,nBytes);
 
                 CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_BINARYDATA, tel);
                 // Guarded so the progress value is only updated while the index is still within
                 // the length.
-                if((m_RdIndex <= m_LengthInSamples))
-                    m_Progress.Value= ((int)(((double)m_RdIndex / (double)m_LengthInSamples)* 100.0));
+                if((m_RdIndex <= m_AcousticDataChan0.Length))
+                    m_Progress.Value= ((int)(((double)m_RdIndex / (double)m_AcousticDataChan0.Length)* 100.0));
 
             }
             else
