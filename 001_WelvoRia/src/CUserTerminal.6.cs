@@ -237,6 +237,9 @@ public partial class CUserTerminal : Form
             if (!szKey.StartsWith("%"))
             {
                 WriteToCurrentCommPort(szLine);
+                // A wait on the next line is armed at once, so the reply to this line releases it
+                if (m_ScriptingLineIndex < szLines.Length && szLines[m_ScriptingLineIndex].Trim().ToUpper().StartsWith("WAITFOR"))
+                    continue;
                 ReloadScriptTimer(100);
                 return;
             }

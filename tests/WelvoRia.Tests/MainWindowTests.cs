@@ -212,14 +212,17 @@ public class MainWindowTests : IDisposable
     [Fact]
     public void ScriptRunsToItsEndAndStopsAtAnUnknownKeyword()
     {
+        // On the scripting tab (the settings page's FS is not sent)
+        Get<TabControl>("m_tabControl").SelectedIndex = 1;
         Connect();
         RichTextBox script = Get<RichTextBox>("m_ScriptingText");
         Button run = Get<Button>("m_ScriptingRun");
-        script.Text = "%UNIT\r\nDELAY0.1\r\nWAITFORREPLY5 >FS:\r\nVS";
+        script.Text = "%UNIT\r\nWAITFORREPLY5 >FS:\r\nDELAY0.1\r\nVS";
         Get<TextBox>("m_ScriptNameA").Text = "%UNIT";
         Get<TextBox>("m_ScriptVarA").Text = "FS";
         Click("m_ScriptingStartStopClick");
-        Assert.True(WaitFor(() => run.Text == "Start Script"));
+        // The reply to FS releases the wait: the script ends well before the wait's 5 s
+        Assert.True(WaitFor(() => run.Text == "Start Script", 4000));
         Assert.True(Replied(">VS:1234"));
         Assert.True(Shown().Any(s => s.Contains(">FS:1234")));
         script.Text = "US\r\n%NOSUCH\r\nDIAG";
