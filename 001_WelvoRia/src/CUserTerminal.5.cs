@@ -166,6 +166,10 @@ public partial class CUserTerminal : Form
         }
         // Runs whether or not the position was restored.
         RefreshTabs();
+        // The links open at the last exit are reopened, each comms window where it was
+        if (m_TerminalSettings.GetAutoPortConectionState() && m_TerminalSettings.ma_PortDetails != null)
+            foreach (var details in m_TerminalSettings.ma_PortDetails)
+                ConnectToPort(details, true);
     }
 
     private void m_DeviceMenuClick(object sender, MouseEventArgs e)

@@ -100,10 +100,16 @@ public class MainWindowTests : IDisposable
         HPTTerminalSettings settings = Get<HPTTerminalSettings>("m_TerminalSettings");
         settings.bDisplayReleaseTab = false;
         Get<TextBox>("m_ScriptNameA").Text = "%UNIT";
+        // A link left open, its comms window moved
+        Connect();
+        Get<CSerialCommsDisplay[]>("m_pcCommsDisplay")[0].Location = new System.Drawing.Point(140, 120);
         m_Window.Close();
         Assert.True(File.Exists(settings.GetSettingsFileName()));
         m_Window = Open();
         Assert.Equal("%UNIT", Get<TextBox>("m_ScriptNameA").Text);
+        Assert.Equal(new System.Drawing.Point(140, 120), Get<CSerialCommsDisplay[]>("m_pcCommsDisplay")[0].Location);
+        Type("VS");
+        Assert.True(Replied(">VS:1234"));
         Assert.DoesNotContain(Get<TabPage>("m_TabPageRelease"), Get<TabControl>("m_tabControl").TabPages.Cast<TabPage>());
     }
 
