@@ -401,7 +401,7 @@ public partial class CUserTerminal {
         m_SetUnitTime.Click += m_SetUnitTimeClick;
         m_EnableSetUnitTime.CheckedChanged += m_EnableSetUnitTimeChanged;
         m_ClearTextView.Click += m_ClearTextViewClick;
-        m_DebugOptions.Click += m_DebugOptionsClick;
+        m_DebugOptions.MouseUp += m_DebugOptionsClick;
         m_inputTextBox.Enter += m_inputTextBoxEnter;
         m_inputTextBox.Leave += m_inputTextBoxLeave;
         m_btnSend.Click += SendUserInput;

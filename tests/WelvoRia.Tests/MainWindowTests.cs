@@ -128,6 +128,14 @@ public class MainWindowTests : IDisposable
         Assert.Equal("FS", Get<Button>("m_CustomButton5").Text);
         Call("TriggerCustomButton", Get<Button>("m_CustomButton5"), 5);
         Assert.True(Replied(">FS:1234", 2));
+        // DIAG list: ticking XC then SNR with the mouse sends the options as ticked
+        Get<TabControl>("m_tabControl").SelectedTab = Get<TabPage>("m_manualPage");
+        CheckedListBox diag = Get<CheckedListBox>("m_DebugOptions");
+        foreach (int i in new[] { 0, 1 })
+            foreach (int msg in new[] { 0x201, 0x202 })
+                typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(diag, new object[] {
+                    Message.Create(diag.Handle, msg, (IntPtr)(msg == 0x201 ? 1 : 0), (IntPtr)((diag.GetItemRectangle(i).Y + 5) << 16 | 30)) });
+        Assert.True(Replied(">DIAG:XC,SNR"));
         // Lodestar item and unit time
         Get<ToolStripMenuItem>("m_LodestarToolStripMenuItemSaveSystemSettings").PerformClick();
         Assert.True(Replied("SYS SAVE FLASH"));
