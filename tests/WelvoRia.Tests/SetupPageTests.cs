@@ -152,6 +152,32 @@ public class SetupPageTests : IDisposable
         }
     }
 
+    private static System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+    [Fact]
+    public void SettingsPageLabelsAreDrawn()
+    {
+        CTransponderSetup page = new CTransponderSetup(new HPTTerminalSettings());
+        Form host = new Form();
+        host.Controls.Add(page);
+        try
+        {
+            host.Show();
+            // Every caption with text leaves some pixels of its own colour
+            foreach (Label l in All(page).OfType<Label>().Where(o => o.Text.Trim().Length > 0))
+                using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(l.Width, l.Height))
+                {
+                    l.DrawToBitmap(b, new System.Drawing.Rectangle(0, 0, l.Width, l.Height));
+                    Assert.True(Enumerable.Range(0, b.Width * b.Height).Any(i => b.GetPixel(i % b.Width, i / b.Width).ToArgb() != l.BackColor.ToArgb()), l.Name);
+                }
+        }
+        finally
+        {
+            page.UnsubscribeForCommsReception();
+            host.Close();
+        }
+    }
+
     [Fact]
     public void BootLoadLegacyFlagUsesLegacyBootloader()
     {

@@ -135,7 +135,7 @@ namespace WelvoRia
             this.groupBox2.Text = "Unit Details";
             this.label3.Location = new System.Drawing.Point(6, 23);
             this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(100, 13);
+            this.label3.Size = new System.Drawing.Size(100, 14);
             this.label3.Text = "Serial Number";
             this.m_SerialNumber.ReadOnly = true;
             this.m_SerialNumber.Location = new System.Drawing.Point(110, 20);
@@ -143,7 +143,7 @@ namespace WelvoRia
             this.m_SerialNumber.Size = new System.Drawing.Size(170, 20);
             this.label1.Location = new System.Drawing.Point(6, 49);
             this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(100, 13);
+            this.label1.Size = new System.Drawing.Size(100, 14);
             this.label1.Text = "UID";
             this.m_UID.ReadOnly = true;
             this.m_UID.Location = new System.Drawing.Point(110, 46);
@@ -151,7 +151,7 @@ namespace WelvoRia
             this.m_UID.Size = new System.Drawing.Size(170, 20);
             this.label2.Location = new System.Drawing.Point(6, 75);
             this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(100, 13);
+            this.label2.Size = new System.Drawing.Size(100, 14);
             this.label2.Text = "Acoustic Address";
             this.m_AcousticAddress.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
             this.m_AcousticAddress.Location = new System.Drawing.Point(110, 72);
@@ -164,7 +164,7 @@ namespace WelvoRia
             this.m_AddressSet.Click += new System.EventHandler(this.m_AddressSetClick);
             this.label10.Location = new System.Drawing.Point(6, 101);
             this.label10.Name = "label10";
-            this.label10.Size = new System.Drawing.Size(100, 13);
+            this.label10.Size = new System.Drawing.Size(100, 14);
             this.label10.Text = "Depth Rating (m)";
             this.m_DepthRating.ReadOnly = true;
             this.m_DepthRating.Location = new System.Drawing.Point(110, 98);
@@ -172,7 +172,7 @@ namespace WelvoRia
             this.m_DepthRating.Size = new System.Drawing.Size(170, 20);
             this.label8.Location = new System.Drawing.Point(6, 127);
             this.label8.Name = "label8";
-            this.label8.Size = new System.Drawing.Size(100, 13);
+            this.label8.Size = new System.Drawing.Size(100, 14);
             this.label8.Text = "Transducer";
             this.m_TDR.ReadOnly = true;
             this.m_TDR.Location = new System.Drawing.Point(110, 124);
@@ -180,7 +180,7 @@ namespace WelvoRia
             this.m_TDR.Size = new System.Drawing.Size(170, 20);
             this.label5.Location = new System.Drawing.Point(6, 153);
             this.label5.Name = "label5";
-            this.label5.Size = new System.Drawing.Size(100, 13);
+            this.label5.Size = new System.Drawing.Size(100, 14);
             this.label5.Text = "Firmware Version";
             this.m_FV.ReadOnly = true;
             this.m_FV.Location = new System.Drawing.Point(110, 150);
@@ -188,7 +188,7 @@ namespace WelvoRia
             this.m_FV.Size = new System.Drawing.Size(170, 20);
             this.label7.Location = new System.Drawing.Point(6, 179);
             this.label7.Name = "label7";
-            this.label7.Size = new System.Drawing.Size(100, 13);
+            this.label7.Size = new System.Drawing.Size(100, 14);
             this.label7.Text = "DAS Version";
             this.m_DV.ReadOnly = true;
             this.m_DV.Location = new System.Drawing.Point(110, 176);
@@ -196,7 +196,7 @@ namespace WelvoRia
             this.m_DV.Size = new System.Drawing.Size(170, 20);
             this.label13.Location = new System.Drawing.Point(6, 205);
             this.label13.Name = "label13";
-            this.label13.Size = new System.Drawing.Size(100, 13);
+            this.label13.Size = new System.Drawing.Size(100, 14);
             this.label13.Text = "PV";
             this.m_PV.ReadOnly = true;
             this.m_PV.Location = new System.Drawing.Point(110, 202);
@@ -204,7 +204,7 @@ namespace WelvoRia
             this.m_PV.Size = new System.Drawing.Size(170, 20);
             this.label14.Location = new System.Drawing.Point(6, 231);
             this.label14.Name = "label14";
-            this.label14.Size = new System.Drawing.Size(100, 13);
+            this.label14.Size = new System.Drawing.Size(100, 14);
             this.label14.Text = "Functionality";
             this.m_FL.ReadOnly = true;
             this.m_FL.Multiline = true;
@@ -239,19 +239,19 @@ namespace WelvoRia
             this.m_BatteryPic.Size = new System.Drawing.Size(60, 100);
             this.m_BatteryType.Location = new System.Drawing.Point(75, 20);
             this.m_BatteryType.Name = "m_BatteryType";
-            this.m_BatteryType.Size = new System.Drawing.Size(205, 13);
+            this.m_BatteryType.Size = new System.Drawing.Size(205, 14);
             this.m_BatteryCapacity.Location = new System.Drawing.Point(75, 40);
             this.m_BatteryCapacity.Name = "m_BatteryCapacity";
-            this.m_BatteryCapacity.Size = new System.Drawing.Size(205, 13);
+            this.m_BatteryCapacity.Size = new System.Drawing.Size(205, 14);
             this.m_BatteryVoltage.Location = new System.Drawing.Point(75, 60);
             this.m_BatteryVoltage.Name = "m_BatteryVoltage";
-            this.m_BatteryVoltage.Size = new System.Drawing.Size(205, 13);
+            this.m_BatteryVoltage.Size = new System.Drawing.Size(205, 14);
             this.m_BatteryTemp.Location = new System.Drawing.Point(75, 80);
             this.m_BatteryTemp.Name = "m_BatteryTemp";
-            this.m_BatteryTemp.Size = new System.Drawing.Size(205, 13);
+            this.m_BatteryTemp.Size = new System.Drawing.Size(205, 14);
             this.m_ExternalPwr.Location = new System.Drawing.Point(75, 100);
             this.m_ExternalPwr.Name = "m_ExternalPwr";
-            this.m_ExternalPwr.Size = new System.Drawing.Size(205, 13);
+            this.m_ExternalPwr.Size = new System.Drawing.Size(205, 14);
             this.m_BatteryConnect.Visible = false;
             this.m_BatteryConnect.Location = new System.Drawing.Point(6, 122);
             this.m_BatteryConnect.Name = "m_BatteryConnect";
@@ -278,7 +278,7 @@ namespace WelvoRia
             this.m_ScenarioType.SelectedIndexChanged += new System.EventHandler(this.m_ScenarioTypeChange);
             this.m_VerticalTrackBarLabel.Location = new System.Drawing.Point(59, 52);
             this.m_VerticalTrackBarLabel.Name = "m_VerticalTrackBarLabel";
-            this.m_VerticalTrackBarLabel.Size = new System.Drawing.Size(236, 13);
+            this.m_VerticalTrackBarLabel.Size = new System.Drawing.Size(236, 14);
             this.m_VerticalTrackBarLabel.Text = "In Air Testing";
             this.m_ScenarioPicture.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
             this.m_ScenarioPicture.Location = new System.Drawing.Point(59, 76);
@@ -287,7 +287,7 @@ namespace WelvoRia
             this.m_HorizontalTrackBarLabel.Visible = false;
             this.m_HorizontalTrackBarLabel.Location = new System.Drawing.Point(59, 243);
             this.m_HorizontalTrackBarLabel.Name = "m_HorizontalTrackBarLabel";
-            this.m_HorizontalTrackBarLabel.Size = new System.Drawing.Size(236, 13);
+            this.m_HorizontalTrackBarLabel.Size = new System.Drawing.Size(236, 14);
             this.m_HorizontalTrackBarLabel.Text = "In Air Testing";
             this.m_AboveExpectedRangeNote.ForeColor = System.Drawing.Color.Red;
             this.m_AboveExpectedRangeNote.Visible = false;
@@ -326,7 +326,7 @@ namespace WelvoRia
             this.groupBox3.Text = "Settings";
             this.label12.Location = new System.Drawing.Point(6, 22);
             this.label12.Name = "label12";
-            this.label12.Size = new System.Drawing.Size(100, 13);
+            this.label12.Size = new System.Drawing.Size(100, 14);
             this.label12.Text = "TAT (ms)";
             this.m_TATDisplay.Items.AddRange(new object[] { "80", "120", "160", "240", "320" });
             this.m_TATDisplay.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
@@ -336,7 +336,7 @@ namespace WelvoRia
             this.m_TATDisplay.SelectedIndexChanged += new System.EventHandler(this.m_TATDisplayChanged);
             this.label6.Location = new System.Drawing.Point(6, 49);
             this.label6.Name = "label6";
-            this.label6.Size = new System.Drawing.Size(100, 13);
+            this.label6.Size = new System.Drawing.Size(100, 14);
             this.label6.Text = "PPR Mode";
             this.m_PPRModes.Items.AddRange(new object[] { "NONE", "Depth", "Inclinometer" });
             this.m_PPRModes.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
@@ -400,7 +400,7 @@ namespace WelvoRia
             this.m_CommonInterrogateEnabled.CheckedChanged += new System.EventHandler(this.m_CommonInterrogateEnabledChanged);
             this.label9.Location = new System.Drawing.Point(6, 70);
             this.label9.Name = "label9";
-            this.label9.Size = new System.Drawing.Size(50, 13);
+            this.label9.Size = new System.Drawing.Size(50, 14);
             this.label9.Text = "Channel";
             this.m_CommonInterrogateChannel.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.m_CommonInterrogateChannel.Location = new System.Drawing.Point(60, 67);
@@ -427,7 +427,7 @@ namespace WelvoRia
             this.m_ReleaseOpenClose.Click += new System.EventHandler(this.m_ReleaseOpenCloseClick);
             this.m_ReleaseTimer.Location = new System.Drawing.Point(6, 52);
             this.m_ReleaseTimer.Name = "m_ReleaseTimer";
-            this.m_ReleaseTimer.Size = new System.Drawing.Size(170, 13);
+            this.m_ReleaseTimer.Size = new System.Drawing.Size(170, 14);
             this.m_ReleaseTimer.Text = "0";
             this.m_RangeTestGroupBox.Controls.Add(this.label4);
             this.m_RangeTestGroupBox.Controls.Add(this.m_RangeAddress);
@@ -440,7 +440,7 @@ namespace WelvoRia
             this.m_RangeTestGroupBox.Text = "Range Test";
             this.label4.Location = new System.Drawing.Point(6, 22);
             this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(50, 13);
+            this.label4.Size = new System.Drawing.Size(50, 14);
             this.label4.Text = "Address";
             this.m_RangeAddress.Location = new System.Drawing.Point(60, 19);
             this.m_RangeAddress.Name = "m_RangeAddress";
@@ -457,7 +457,7 @@ namespace WelvoRia
             this.m_PerformRangeTest.Click += new System.EventHandler(this.m_PerformRangeTestClick);
             this.m_RangeTestPassFail.Location = new System.Drawing.Point(112, 52);
             this.m_RangeTestPassFail.Name = "m_RangeTestPassFail";
-            this.m_RangeTestPassFail.Size = new System.Drawing.Size(67, 13);
+            this.m_RangeTestPassFail.Size = new System.Drawing.Size(67, 14);
             this.m_RangeTestPassFail.Text = "Not Tested";
             this.m_DASCalGroupBox.Controls.Add(this.m_DASCalOn);
             this.m_DASCalGroupBox.Controls.Add(this.m_DASCalOff);
@@ -501,11 +501,11 @@ namespace WelvoRia
             this.m_SensorTest.Click += new System.EventHandler(this.m_SensorTestClick);
             this.m_SensorTestPassFail.Location = new System.Drawing.Point(87, 24);
             this.m_SensorTestPassFail.Name = "m_SensorTestPassFail";
-            this.m_SensorTestPassFail.Size = new System.Drawing.Size(97, 13);
+            this.m_SensorTestPassFail.Size = new System.Drawing.Size(97, 14);
             this.m_SensorTestPassFail.Text = "Not Tested";
             this.label11.Location = new System.Drawing.Point(6, 48);
             this.label11.Name = "label11";
-            this.label11.Size = new System.Drawing.Size(100, 13);
+            this.label11.Size = new System.Drawing.Size(100, 14);
             this.label11.Text = "Results";
             this.m_SensorsResults.ReadOnly = true;
             this.m_SensorsResults.Multiline = true;
