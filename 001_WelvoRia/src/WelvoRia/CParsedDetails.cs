@@ -124,9 +124,9 @@ namespace WelvoRia
 		private static bool B(Dictionary<string, string> d, string k) { return I(d, k) != 0; }
 		private static string S(Dictionary<string, string> d, string k) { return d.ContainsKey(k) ? d[k] : ""; }
 
-		private static readonly Dictionary<string, SENSORType> SensorTypes = new Dictionary<string, SENSORType>
+		internal static readonly Dictionary<string, SENSORType> SensorTypes = new Dictionary<string, SENSORType>
 		{
-			{ "TEMP", SENSORType.ST_TEMP }, { "PRES", SENSORType.ST_PRESSURE }, { "SV", SENSORType.ST_SSPEED }, { "USBL", SENSORType.ST_USBL },
+			{ "TEMP", SENSORType.ST_TEMP }, { "PRES", SENSORType.ST_PRESSURE }, { "SSPD", SENSORType.ST_SSPEED }, { "USBL", SENSORType.ST_USBL },
 			{ "GPS", SENSORType.ST_GPS }, { "SSBL", SENSORType.ST_SUPER_SHORT_BASELINE }, { "INCL", SENSORType.ST_INCLINOMETER },
 		};
 
@@ -146,10 +146,10 @@ namespace WelvoRia
 					int nFL;
 					FSCommand.nFL = int.TryParse(FSCommand.szFL, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out nFL) ? nFL : 0;
 					FSCommand.bClassD = FSCommand.szPower.Length > 1;
-					// Sensors the unit carries: "SEN<type>;<low>;<high>;<accuracy>".
-					foreach (string s in szRest.Split(',').Where(x => x.StartsWith("SEN")).Take(FSCommand.cSensors.Length))
+					// Sensors the unit carries: "S<type>;<low>;<high>;<accuracy>".
+					foreach (string s in szRest.Split(',').Where(x => x.StartsWith("S") && x.Contains(";")).Take(FSCommand.cSensors.Length))
 					{
-						string[] p = s.Substring(3).Split(';');
+						string[] p = s.Substring(1).Split(';');
 						CSensorClass c = FSCommand.cSensors[FSCommand.nValidSensors++];
 						c.szSensorType = p[0];
 						SensorTypes.TryGetValue(p[0], out c.eType);

@@ -47,33 +47,13 @@ namespace WelvoRia
                     break;
                 case "FS":
                     szReportFSCmd = szText;
-                    if (bFailed)
+                    // FS is read by CParsedDetails, as every other window reads it
+                    CParsedDetails parsed = new CParsedDetails();
+                    parsed.Parse(szText);
+                    CFSCommand fs = parsed.FSCommand;
+                    if (bFailed || fs == null)
                     {
                         break;
-                    }
-                    CFSCommand fs = new CFSCommand() { nAddress = nAddress, bValid = true };
-                    fs.szUID = Str(f, "UID");
-                    fs.szFV = Str(f, "FV");
-                    fs.szPV = Str(f, "PV");
-                    fs.szTDR = Str(f, "TDR");
-                    fs.szBand = Str(f, "BAND");
-                    fs.szFL = Str(f, "FL");
-                    int.TryParse(fs.szFL, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out fs.nFL);
-                    fs.szPower = Str(f, "PWR").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-                    fs.nElements = (int)Num(f, "EL", 0);
-                    fs.bReleasePresent = Num(f, "REL", 0) != 0;
-                    fs.bReleaseWantsAScrew = Num(f, "REL", 0) == 2;
-                    fs.m_bGC6Present = Num(f, "GC6", 0) != 0;
-                    fs.bClassD = Num(f, "CLD", 0) != 0;
-                    // Sensors: S<type>;<low>;<high>;<accuracy>
-                    foreach (string[] s in f.Where(o => o.StartsWith("S") && o.Contains(";")).Select(o => o.Substring(1).Split(';')).Take(fs.cSensors.Length))
-                    {
-                        CSensorClass c = fs.cSensors[fs.nValidSensors++];
-                        c.eType = SensorType(s[0]);
-                        c.szSensorType = s[0];
-                        c.szLowValue = s.Length > 1 ? s[1] : "";
-                        c.szHighValue = s.Length > 2 ? s[2] : "";
-                        c.szAccuracy = s.Length > 3 ? s[3] : "";
                     }
                     m_LastFSCommand = fs;
                     m_szUnitSettingsUID = fs.szUID;
@@ -163,7 +143,7 @@ namespace WelvoRia
                     foreach (string[] s in f.Where(o => o.Contains(";") && !o.StartsWith("PWR")).Select(o => o.Split(';')).Take(sens.cSensors.Length))
                     {
                         CSensorReadingClass r = sens.cSensors[sens.nValidSensors++];
-                        r.eType = SensorType(s[0]);
+                        CParsedDetails.SensorTypes.TryGetValue(s[0], out r.eType);
                         r.szSensorType = s[0];
                         r.bError = s.Length < 5 || s[1].StartsWith("E");
                         r.nAgeOrError = (int)Num(new[] { s[s.Length - 1].TrimStart('E') }, "", 0);
@@ -331,20 +311,6 @@ namespace WelvoRia
                 }
             }
             return nDefault;
-        }
-
-        private static SENSORType SensorType(string szType)
-        {
-            switch (szType)
-            {
-                case "PRES": return SENSORType.ST_PRESSURE;
-                case "SSPD": return SENSORType.ST_SSPEED;
-                case "USBL": return SENSORType.ST_USBL;
-                case "GPS": return SENSORType.ST_GPS;
-                case "SSBL": return SENSORType.ST_SUPER_SHORT_BASELINE;
-                case "INCL": return SENSORType.ST_INCLINOMETER;
-                default: return SENSORType.ST_TEMP;
-            }
         }
     }
 }
