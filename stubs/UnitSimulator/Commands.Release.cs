@@ -1,6 +1,6 @@
 // Stand-in for the acoustic unit: the release commands of the release tab and the unit settings page.
 // REL:U<uid hex>[,ARM|OPEN|CLOSE|FOPEN|FCLOSE] -> ">REL:1234,UID00A1B2C3,ARM<0|1>,<OPEN|CLOSED>".
-// The UID must be the unit's; opening or closing needs the release armed first and disarms it.
+// The UID must be the unit's; opening or closing needs the release armed in the last 30 s and disarms it.
 // Refused: ">REL:FAILED UID", ">REL:FAILED NO RELEASE" (FS reports REL0), ">REL:FAILED NOT ARMED".
 using System;
 using System.Globalization;
@@ -24,7 +24,7 @@ namespace UnitSimulator
             string szCmd = f.Length > 1 ? f[1] : "";
             if (szCmd == "ARM")
             {
-                u.ReleaseArmed = true;
+                u.ReleaseArmedUntil = DateTime.Now.AddSeconds(30);
             }
             else if (szCmd == "OPEN" || szCmd == "CLOSE" || szCmd == "FOPEN" || szCmd == "FCLOSE")
             {
@@ -33,7 +33,7 @@ namespace UnitSimulator
                     return ">REL:FAILED NOT ARMED";
                 }
                 u.ReleaseOpen = szCmd.EndsWith("OPEN");
-                u.ReleaseArmed = false;
+                u.ReleaseArmedUntil = DateTime.MinValue;
             }
             else if (szCmd != "")
             {

@@ -74,11 +74,13 @@ namespace UnitSimulator
             return $">US:{u.Address},SN{u.Serial}-{u.SubSerial},DR{u.DepthRating},TY{u.Type}";
         }
 
-        // FS -> ">FS:1234,UID00A1B2C3,FV2.6.0.25,PV3,TDROMNI,BANDMF,PWR184;187;190,FL41F,EL5,REL0,GC60"
+        // FS -> ">FS:1234,UID00A1B2C3,FV2.6.0.25,PV3,TDROMNI,BANDMF,PWR184;187;190,FL41F,EL5,REL1,GC60,STEMP;-5;40;0.1,SPRES;0;300;0.5"
+        // (each sensor S<type>;<low>;<high>;<accuracy>)
         private static string FS(UnitState u, string szArgs)
         {
             return $">FS:{u.Address},UID{u.UID:X8},FV{u.FirmwareVersion},PV{u.PcbVersion},TDR{u.Transducer},BAND{u.Band}," +
-                   $"PWR{string.Join(";", u.PowerLevels)},FL{u.Functionality:X},EL{u.Elements},REL{B(u.ReleasePresent)},GC6{B(u.GC6Present)}";
+                   $"PWR{string.Join(";", u.PowerLevels)},FL{u.Functionality:X},EL{u.Elements},REL{B(u.ReleasePresent)},GC6{B(u.GC6Present)}" +
+                   string.Concat(u.SensorRanges.Select(s => $",S{s.Key};{s.Value}"));
         }
 
         // CS -> ">CS:1234,TAT80,BLK100,..."; CS:TAT120,LG30 sets the named settings first.

@@ -19,7 +19,7 @@ namespace UnitSimulator
         public string Band = "MF";
         public int[] PowerLevels = { 184, 187, 190 };
         public int Functionality = 0x41F;           // FL bits: TCVR, HPR, SMS, MODEM, NAV ...
-        public bool ReleasePresent = false;
+        public bool ReleasePresent = true;
         public bool GC6Present = false;
 
         // Acoustic settings (CS); "stored" copy is what SC:...,STR;CS last saved.

@@ -125,6 +125,11 @@ public class SetupPageTests : IDisposable
             Assert.Equal(EUnitType.EOmni, page.m_eUnitType);
             Assert.Equal("Type = TL123456", Field<Label>(page, "m_BatteryType").Text);
             Assert.Equal("85%", Field<Label>(page, "m_BatteryCapacity").Text);
+            // FS lists the unit's sensors (then read by SENS) and its release
+            Assert.Equal(new[] { "TEMP", "PRES" }, page.m_LastFSCommand.cSensors.Take(page.m_LastFSCommand.nValidSensors).Select(c => c.szSensorType));
+            Assert.Equal(SENSORType.ST_PRESSURE, page.m_LastFSCommand.cSensors[1].eType);
+            Assert.Equal(2, page.m_LastSENSCommand.nValidSensors);
+            Assert.True(Field<GroupBox>(page, "m_ReleaseGroupBox").Enabled);
 
             // TAT 80 -> 120 on the page goes to the unit once the refresh is over and is read back.
             ComboBox tat = Field<ComboBox>(page, "m_TATDisplay");

@@ -51,17 +51,24 @@ public class ToolWindowsTests : IDisposable
             release.m_UID.Text = "00A1B2C3";
             button("ARM").PerformClick();
             Assert.True(WaitFor(() => release.m_Replies.Items.Count == 1));
-            Assert.Equal(">REL:FAILED NO RELEASE", release.m_Replies.Items[0]);
+            Assert.Equal(">REL:1234,UID00A1B2C3,ARM1,CLOSED", release.m_Replies.Items[0]);
             release.m_UID.Text = "00A1B2C4";
             release.m_ScrewRelease.Checked = true;
             button("OPEN").PerformClick();
             Assert.True(WaitFor(() => release.m_Replies.Items.Count == 2));
             Assert.Equal(">REL:FAILED UID", release.m_Replies.Items[1]);
+            // Armed, the release opens once; then it is no longer armed.
+            release.m_UID.Text = "00A1B2C3";
+            button("OPEN").PerformClick();
+            Assert.True(WaitFor(() => release.m_Replies.Items.Count == 3));
+            button("CLOSE").PerformClick();
+            Assert.True(WaitFor(() => release.m_Replies.Items.Count == 4));
+            Assert.Equal(new object[] { ">REL:1234,UID00A1B2C3,ARM0,OPEN", ">REL:FAILED NOT ARMED" }, release.m_Replies.Items.Cast<object>().Skip(2));
             // Off the release tab, replies are no longer listed.
             release.UnSubscribeForCommsReception();
             button("STATUS").PerformClick();
             WaitFor(() => false, 1000);
-            Assert.Equal(2, release.m_Replies.Items.Count);
+            Assert.Equal(4, release.m_Replies.Items.Count);
         }
         finally
         {
