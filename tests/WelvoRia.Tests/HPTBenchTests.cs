@@ -142,7 +142,8 @@ public class HPTBenchTests : IDisposable
         Assert.StartsWith("%PDF", text);
         // The results page and the loopback calibration page.
         Assert.Equal(2, Regex.Matches(text, @"/Type\s*/Page(?!s)").Count);
-        Assert.Contains("STST:1", File.ReadAllText(Path.ChangeExtension(pdf, ".txt")));
+        // The comms log holds the commands sent as well as the replies
+        Assert.Contains("STST:1", File.ReadAllLines(Path.ChangeExtension(pdf, ".txt")));
     }
 
     [Fact]

@@ -395,7 +395,7 @@ namespace WelvoRia
             // before any port traffic can reach the form.
             delegatedCallback = new MediatedEventHandler(this.EventHandler);
             CEventMediator.GetInstance().SubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
-            CEventMediator.GetInstance().SubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_SEND_TELEGRAM);
+            CEventMediator.GetInstance().SubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
 			m_szLogFileTxt = "";
 
 			// Serial, drawing and procedure numbers start as non-empty strings, so any text built
