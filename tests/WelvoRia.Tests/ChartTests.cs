@@ -20,11 +20,17 @@ namespace WelvoRia.Tests
         public void ChartIsRefusedByItsLicenceCheck()
         {
             Assert.False(LicenseManager.IsValid(typeof(D2DChartCore)));
+            // 003's event log folder goes under the public folder
+            string pub = Path.Combine(Path.GetTempPath(), "pub" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("PUBLIC", pub);
             using (D2DChartCore chart = new D2DChartCore())
             {
                 object licence = typeof(D2DChartCore).GetField("m_Lc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
                 Assert.Null(licence);
             }
+            Environment.SetEnvironmentVariable("PUBLIC", null);
+            // The refusal is written to the event log
+            Assert.Contains("LicenseException", File.ReadAllText(Directory.GetFiles(pub, "log1.del", SearchOption.AllDirectories).Single()));
         }
 
         private const string Dxf =

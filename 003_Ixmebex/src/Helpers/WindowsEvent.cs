@@ -41,7 +41,13 @@ namespace Ixmebex.Helpers
                 if (!Directory.Exists(s_LoggingPath))
                 {
                     DirectorySecurity security = new DirectorySecurity();
-                    SetUserDirectorySecurity(security);
+                    try
+                    {
+                        SetUserDirectorySecurity(security);
+                    }
+                    catch
+                    {
+                    }
                     Directory.CreateDirectory(s_LoggingPath, security);
                 }
 
