@@ -100,10 +100,16 @@ public class MainWindowTests : IDisposable
         HPTTerminalSettings settings = Get<HPTTerminalSettings>("m_TerminalSettings");
         settings.bDisplayReleaseTab = false;
         Get<TextBox>("m_ScriptNameA").Text = "%UNIT";
+        // A link left open, its comms window moved
+        Connect();
+        Get<CSerialCommsDisplay[]>("m_pcCommsDisplay")[0].Location = new System.Drawing.Point(140, 120);
         m_Window.Close();
         Assert.True(File.Exists(settings.GetSettingsFileName()));
         m_Window = Open();
         Assert.Equal("%UNIT", Get<TextBox>("m_ScriptNameA").Text);
+        Assert.Equal(new System.Drawing.Point(140, 120), Get<CSerialCommsDisplay[]>("m_pcCommsDisplay")[0].Location);
+        Type("VS");
+        Assert.True(Replied(">VS:1234"));
         Assert.DoesNotContain(Get<TabPage>("m_TabPageRelease"), Get<TabControl>("m_tabControl").TabPages.Cast<TabPage>());
     }
 
@@ -122,6 +128,14 @@ public class MainWindowTests : IDisposable
         Assert.Equal("FS", Get<Button>("m_CustomButton5").Text);
         Call("TriggerCustomButton", Get<Button>("m_CustomButton5"), 5);
         Assert.True(Replied(">FS:1234", 2));
+        // DIAG list: ticking XC then SNR with the mouse sends the options as ticked
+        Get<TabControl>("m_tabControl").SelectedTab = Get<TabPage>("m_manualPage");
+        CheckedListBox diag = Get<CheckedListBox>("m_DebugOptions");
+        foreach (int i in new[] { 0, 1 })
+            foreach (int msg in new[] { 0x201, 0x202 })
+                typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(diag, new object[] {
+                    Message.Create(diag.Handle, msg, (IntPtr)(msg == 0x201 ? 1 : 0), (IntPtr)((diag.GetItemRectangle(i).Y + 5) << 16 | 30)) });
+        Assert.True(Replied(">DIAG:XC,SNR"));
         // Lodestar item and unit time
         Get<ToolStripMenuItem>("m_LodestarToolStripMenuItemSaveSystemSettings").PerformClick();
         Assert.True(Replied("SYS SAVE FLASH"));
@@ -212,14 +226,17 @@ public class MainWindowTests : IDisposable
     [Fact]
     public void ScriptRunsToItsEndAndStopsAtAnUnknownKeyword()
     {
+        // On the scripting tab (the settings page's FS is not sent)
+        Get<TabControl>("m_tabControl").SelectedIndex = 1;
         Connect();
         RichTextBox script = Get<RichTextBox>("m_ScriptingText");
         Button run = Get<Button>("m_ScriptingRun");
-        script.Text = "%UNIT\r\nDELAY0.1\r\nWAITFORREPLY5 >FS:\r\nVS";
+        script.Text = "%UNIT\r\nWAITFORREPLY5 >FS:\r\nDELAY0.1\r\nVS";
         Get<TextBox>("m_ScriptNameA").Text = "%UNIT";
         Get<TextBox>("m_ScriptVarA").Text = "FS";
         Click("m_ScriptingStartStopClick");
-        Assert.True(WaitFor(() => run.Text == "Start Script"));
+        // The reply to FS releases the wait: the script ends well before the wait's 5 s
+        Assert.True(WaitFor(() => run.Text == "Start Script", 4000));
         Assert.True(Replied(">VS:1234"));
         Assert.True(Shown().Any(s => s.Contains(">FS:1234")));
         script.Text = "US\r\n%NOSUCH\r\nDIAG";

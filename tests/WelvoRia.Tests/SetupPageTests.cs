@@ -125,6 +125,11 @@ public class SetupPageTests : IDisposable
             Assert.Equal(EUnitType.EOmni, page.m_eUnitType);
             Assert.Equal("Type = TL123456", Field<Label>(page, "m_BatteryType").Text);
             Assert.Equal("85%", Field<Label>(page, "m_BatteryCapacity").Text);
+            // FS lists the unit's sensors (then read by SENS) and its release
+            Assert.Equal(new[] { "TEMP", "PRES" }, page.m_LastFSCommand.cSensors.Take(page.m_LastFSCommand.nValidSensors).Select(c => c.szSensorType));
+            Assert.Equal(SENSORType.ST_PRESSURE, page.m_LastFSCommand.cSensors[1].eType);
+            Assert.Equal(2, page.m_LastSENSCommand.nValidSensors);
+            Assert.True(Field<GroupBox>(page, "m_ReleaseGroupBox").Enabled);
 
             // TAT 80 -> 120 on the page goes to the unit once the refresh is over and is read back.
             ComboBox tat = Field<ComboBox>(page, "m_TATDisplay");
@@ -154,6 +159,32 @@ public class SetupPageTests : IDisposable
             page.UnsubscribeForCommsReception();
             host.Close();
             pc.Close();
+        }
+    }
+
+    private static System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+    [Fact]
+    public void SettingsPageLabelsAreDrawn()
+    {
+        CTransponderSetup page = new CTransponderSetup(new HPTTerminalSettings());
+        Form host = new Form();
+        host.Controls.Add(page);
+        try
+        {
+            host.Show();
+            // Every caption with text leaves some pixels of its own colour
+            foreach (Label l in All(page).OfType<Label>().Where(o => o.Text.Trim().Length > 0))
+                using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(l.Width, l.Height))
+                {
+                    l.DrawToBitmap(b, new System.Drawing.Rectangle(0, 0, l.Width, l.Height));
+                    Assert.True(Enumerable.Range(0, b.Width * b.Height).Any(i => b.GetPixel(i % b.Width, i / b.Width).ToArgb() != l.BackColor.ToArgb()), l.Name);
+                }
+        }
+        finally
+        {
+            page.UnsubscribeForCommsReception();
+            host.Close();
         }
     }
 
