@@ -8,8 +8,8 @@
 //   with ACK and "XR:<bytes>,<CRC>\r\n" (assumed): the length and CRC-16/CCITT of the data received,
 //   trailing 0x1A padding removed.
 // - Acoustic replay sink: a connection whose data starts with a byte that is not text is taken as an
-//   acoustic replay stream (assumed); every full 4096 bytes is answered with 0xBB 0x00, and the end
-//   marker AA 55 AA 55 AA 55 with ">REPLAY:<bytes>,<CRC>\r\n" over the data before the marker.
+//   acoustic replay stream (assumed); every full 4096 bytes is answered with 0xBB 0x00, so is a short
+//   (last) packet once the link has been quiet for 200 ms after it, and the end marker AA 55 AA 55 AA 55 with ">REPLAY:<bytes>,<CRC>\r\n" over the data before the marker.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +28,7 @@ namespace UnitSimulator
         private Mode m_Mode = Mode.Text;
         private readonly List<byte> m_Block = new List<byte>();
         private readonly List<byte> m_Data = new List<byte>();
+        private Timer m_Quiet;
         private volatile bool m_bWaitingFirstBlock;
 
         public BinaryTransfers(Stream stream)
@@ -108,7 +109,14 @@ namespace UnitSimulator
             }
             else if (n % 4096 == 0)
             {
+                m_Quiet?.Change(Timeout.Infinite, Timeout.Infinite);
                 Send(new byte[] { 0xBB, 0x00 });
+            }
+            else
+            {
+                if (m_Quiet == null)
+                    m_Quiet = new Timer(o => { if (m_Mode == Mode.Replay) Send(new byte[] { 0xBB, 0x00 }); });
+                m_Quiet.Change(200, Timeout.Infinite);
             }
         }
 

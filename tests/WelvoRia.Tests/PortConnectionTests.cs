@@ -188,7 +188,7 @@ public class PortConnectionTests : IDisposable
     [Fact]
     public void AcousticReplaySendsPacketsOnUnitAcks()
     {
-        byte[] data = Enumerable.Range(0, 16384).Select(i => (byte)(0x80 + i % 97)).ToArray();
+        byte[] data = Enumerable.Range(0, 10000).Select(i => (byte)(0x80 + i % 97)).ToArray();
         CPortConnection pc = Link(true);
         // What the main window's binary-port handler does with the replay's packets.
         MediatedEventHandler send = (id, o) => pc.Write(((CCommsTelegram)o).m_RawData, null, false, false);
