@@ -136,7 +136,7 @@ namespace UnitSimulator
             return new Complex(0, w * c0) + 1.0 / new Complex(rm, w * lm - 1.0 / (w * cm));
         }
 
-        // ADMR:E<n> (as built) / ADMM:E<n> (measured now) -> ">ADMM:E1,L0.0123;P,C1500.00;P,F45000;P,G0.00123,Q8.1,N0.0001":
+        // ADMR:E<n> (as built) / ADMM:E<n> (measured now) -> ">ADMM:E1,L0.00560;P,C399.52;P,F55980;P,G0.000299,Q20.28,N0.000027":
         // loss factor G/B and capacitance (pF) at the sweep start, resonance (largest G), G there,
         // Q from the half-G width, G at the sweep end. C fails when 5 % off the as-built value.
         private static string AdmResult(UnitState u, string szName, string szArgs, bool bBuilt)
@@ -148,13 +148,20 @@ namespace UnitSimulator
             u.AdmAsBuilt = bBuilt;
             int e = nElement - 1;
             Complex[] y = Enumerable.Range(0, u.AdmSteps).Select(i => Admittance(u, e, u.AdmStart + i * u.AdmStep, bBuilt)).ToArray();
-            int nPeak = Enumerable.Range(0, y.Length).OrderByDescending(i => y[i].Real).First();
-            double dPeakG = y[nPeak].Real, dWidth = u.AdmStep * y.Count(v => v.Real >= dPeakG / 2);
-            double dFreq = u.AdmStart + nPeak * u.AdmStep, dCap = y[0].Imaginary / (2 * Math.PI * u.AdmStart) * 1e12;
+            double[] r = AdmFigures(y, u.AdmStart, u.AdmStep);
             double dBuiltCap = Admittance(u, e, u.AdmStart, true).Imaginary / (2 * Math.PI * u.AdmStart) * 1e12;
-            string szCap = Math.Abs(dCap - dBuiltCap) > 0.05 * dBuiltCap ? "F" : "P";
-            return $">{szName}:E{nElement},L{N(y[0].Real / y[0].Imaginary, "0.00000")};P,C{N(dCap, "0.00")};{szCap},F{N(dFreq, "0")};P," +
-                   $"G{N(dPeakG, "0.000000")},Q{N(dFreq / dWidth, "0.00")},N{N(y[y.Length - 1].Real, "0.000000")}";
+            string szCap = Math.Abs(r[1] - dBuiltCap) > 0.05 * dBuiltCap ? "F" : "P";
+            return $">{szName}:E{nElement},L{N(r[0], "0.00000")};P,C{N(r[1], "0.00")};{szCap},F{N(r[2], "0")};P," +
+                   $"G{N(r[3], "0.000000")},Q{N(r[4], "0.00")},N{N(r[5], "0.000000")}";
+        }
+
+        // The figures of one sweep y: loss factor and capacitance (pF) at the start, resonance (Hz),
+        // G there, Q and G at the end.
+        private static double[] AdmFigures(Complex[] y, int nStart, int nStep)
+        {
+            int nPeak = Enumerable.Range(0, y.Length).OrderByDescending(i => y[i].Real).First();
+            double dPeakG = y[nPeak].Real, dWidth = nStep * y.Count(v => v.Real >= dPeakG / 2), dFreq = nStart + nPeak * nStep;
+            return new[] { y[0].Real / y[0].Imaginary, y[0].Imaginary / (2 * Math.PI * nStart) * 1e12, dFreq, dPeakG, dFreq / dWidth, y[y.Length - 1].Real };
         }
 
         private static string ADMR(UnitState u, string szArgs) => AdmResult(u, "ADMR", szArgs, true);

@@ -2,7 +2,7 @@
 // ':') maps to one handler in Table; a handler gets the unit's state and the text after the ':'
 // and returns the reply line. Add a command by adding a Table entry and its handler.
 // Replies are ">NAME:..." ; a refused command answers ">NAME:FAILED <reason>", an unknown one
-// ">NAME:?".
+// ">NAME:?", unless it is a transfer of the admittance test box's I2C link (Commands.AdmittanceBox.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,7 +47,7 @@ namespace UnitSimulator
             Func<UnitState, string, string> handler;
             if (!Table.TryGetValue(szName, out handler))
             {
-                return ">" + szName + ":?";
+                return BoxTransfer(unit, szCmd) ?? ">" + szName + ":?";
             }
             return handler(unit, szArgs);
         }

@@ -17,11 +17,12 @@ namespace UnitSimulator
         // Receive array admittance (ADM*): a Butterworth-Van Dyke model per element, static
         // capacitance C0 (pF), series resonance (Hz) and Q; the as-built copy is what the array
         // measured when it was made. The sweep defaults are the client's (30 kHz, 60 Hz, 512).
+        // Element D is damaged: it has lost over a quarter of its capacitance since it was built.
         public int AdmStart = 30000, AdmStep = 60, AdmSteps = 512;
-        public double[] AdmC0 = { 1500.0, 1540.0, 1455.0, 1620.0, 1510.0 };
-        public double[] AdmResonance = { 45000.0, 45500.0, 44600.0, 46000.0, 45200.0 };
-        public double[] AdmQ = { 8.0, 7.5, 8.5, 7.0, 8.0 };
-        public double[] AdmBuiltC0 = { 1500.0, 1540.0, 1500.0, 1620.0, 1510.0 };
+        public double[] AdmC0 = { 340.0, 348.0, 330.0, 250.0, 342.0 };
+        public double[] AdmResonance = { 56000.0, 56300.0, 55700.0, 56200.0, 55900.0 };
+        public double[] AdmQ = { 20.0, 19.0, 22.0, 18.0, 20.0 };
+        public double[] AdmBuiltC0 = { 340.0, 348.0, 340.0, 345.0, 342.0 };
         public int AdmElement = 1;                  // element of the last ADMR/ADMM
         public bool AdmAsBuilt = true;
         public double AdmReference = 200000.0;      // calibration resistor, ohms
