@@ -65,8 +65,7 @@ public partial class CAdmittanceTool
     }
 
     /// <summary>
-    /// Stores one element's G or B sweep for the CSV (the frequency axis with element 1's G) and
-    /// plots it on the conductance or susceptance graph.
+    /// Takes one element's G or B sweep from the unit's ADMD reply.
     /// </summary>
     private void DecodeSweepData(Match m)
     {
@@ -80,9 +79,16 @@ public partial class CAdmittanceTool
         {
             pAxis[i] = nStart + i * nStep;
         }
+        StoreSweep(pData, nElement, pAxis, m.Groups["Kind"].Value == "G", nElement == 0);
+    }
 
-        bool bG = m.Groups["Kind"].Value == "G";
-        if (bG && (nElement == 0))
+    /// <summary>
+    /// Stores one element's G or B sweep for the CSV (the frequency axis with the first element's
+    /// G) and plots it on the conductance or susceptance graph.
+    /// </summary>
+    private void StoreSweep(double[] pData, int nElement, double[] pAxis, bool bG, bool bFirst)
+    {
+        if (bG && bFirst)
         {
             SetStoredData(pAxis, 0, true, true, null);
         }
@@ -180,22 +186,104 @@ public partial class CAdmittanceTool
     }
 
     /// <summary>
-    /// The admittance test box is driven over its I2C link through CAdmittanceClient, whose sweep
-    /// and read-out commands for the box are not in this code; the run ends at once.
+    /// The admittance test box's run, on a pool thread, in the HPT run's order: the box calibrates
+    /// and its calibration is read, then each element is swept and read in turn. Tables, graphs,
+    /// progress and the CSV follow as for the unit's ADMC, ADMM and ADMD replies; a cancel stops
+    /// between elements and saves nothing.
     /// </summary>
     private void RunStateAdmittanceTestBoxHardware(object state)
     {
-        AdmittanceTestBoxNotAvailable();
+        ResetStoredData();
+        bool bAnswered = StartAdmittanceTestBox();
+        for (int i = 0; bAnswered && (i < m_nNumberElements) && !m_bForceCancel; i++)
+        {
+            int nElement = m_nCurrentElementNumber + i;
+            double[] pdResults, pdFrequency, pdG, pdB;
+            bAnswered = mc_AdmClient.bMeasureBoxElement(nElement + 1, out pdResults, out pdFrequency, out pdG, out pdB);
+            if (bAnswered)
+            {
+                // The box grades nothing itself: its figures go into an ADMM line flagged N.
+                ShowAdmittanceBoxResult(string.Format(CultureInfo.InvariantCulture, "ADMM:E{0},L{1:0.00000};N,C{2:0.00};N,F{3:0};N,G{4:0.000000},Q{5:0.00},N{6:0.000000}",
+                    nElement + 1, pdResults[0], pdResults[1], pdResults[2], pdResults[3], pdResults[4], pdResults[5]), nElement, pdFrequency, pdG, pdB);
+            }
+            UpdateProgressBar(100 * (i + 1) / (m_nNumberElements + 1));
+        }
+
+        bool bCancelled = m_bForceCancel;
+        m_bForceCancel = false;
+        SetDisplayEnabled(true);
+        if (bAnswered && !bCancelled)
+        {
+            SaveParamatersToFile();
+        }
     }
 
     private void GetCalibrationDataAdmitanceBoxHardware(object state)
     {
-        AdmittanceTestBoxNotAvailable();
+        StartAdmittanceTestBox();
+        SetDisplayEnabled(true);
     }
 
-    private void AdmittanceTestBoxNotAvailable()
+    /// <summary>
+    /// Hands the sweep to the client, has the box calibrate and shows its calibration as an ADMC
+    /// line, each value graded P, W or F by the client's limits. False, after a message, when the
+    /// box does not answer.
+    /// </summary>
+    private bool StartAdmittanceTestBox()
     {
-        MessageBox.Show("The admittance test box sequence is not available; use the HPT hardware.");
-        SetDisplayEnabled(true);
+        double[] c;
+        mc_AdmClient.SetParamaters(m_StartFrequency, m_StepFrequency, m_Steps, m_szHardwareType);
+        mc_AdmClient.ResetI2CAddress();
+        if (!mc_AdmClient.bReadBoxCalibration(out c))
+        {
+            MessageBox.Show("The admittance test box did not answer.");
+            return false;
+        }
+        ShowAdmittanceBoxResult(string.Format(CultureInfo.InvariantCulture, "ADMC:G{0:0.000000E+0};{7},H{1:0.000E+0};{8},V{2:0.00};{9},T{3:0.000};{10},P{4:0.00000};{11},L{5:0.00000};{12},C{6:0.0};{13}",
+            c[0], c[1], c[2], c[3], c[4], c[5], c[6], Grade(mc_AdmClient.eTestGainFactor(c[0])), Grade(mc_AdmClient.eTestFreqGainFactor(c[1])),
+            Grade(mc_AdmClient.eTestGainFactorError(c[2] / 1000000)), Grade(mc_AdmClient.eTestTimeFactor(c[3] / 1000000)),
+            Grade(mc_AdmClient.eTestPhaseFactor(c[4])), Grade(mc_AdmClient.eTestLossFactorError(c[5])), Grade(mc_AdmClient.eTestTemperature(c[6]))), 0, null, null, null);
+        return true;
+    }
+
+    private static string Grade(EAdmTestStatus eStatus)
+    {
+        return (eStatus == EAdmTestStatus.ePass) ? "P" : ((eStatus == EAdmTestStatus.eWarning) ? "W" : "F");
+    }
+
+    /// <summary>
+    /// Shows one read-out of the test box on the UI thread as the unit's replies are: the calibration
+    /// (ADMC) or element (ADMM) line is decoded and kept for the CSV, and an element's sweeps stored
+    /// and plotted.
+    /// </summary>
+    private void ShowAdmittanceBoxResult(string szResult, int nElement, double[] pdFrequency, double[] pdG, double[] pdB)
+    {
+        if (InvokeRequired)
+        {
+            BeginInvoke(new Action<string, int, double[], double[], double[]>(ShowAdmittanceBoxResult), szResult, nElement, pdFrequency, pdG, pdB);
+            return;
+        }
+
+        if (pdG == null)
+        {
+            DecodeCalibrationResult(szResult, true);
+        }
+        else
+        {
+            DecodeMeasurementResult(szResult, false);
+            StoreSweep(pdG, nElement, pdFrequency, true, nElement == m_nCurrentElementNumberReload);
+            StoreSweep(pdB, nElement, pdFrequency, false, false);
+        }
+        SetStoredData(szResult);
+    }
+
+    private void UpdateProgressBar(int progress)
+    {
+        if (InvokeRequired)
+        {
+            BeginInvoke(new UpdateProgressBarUI(UpdateProgressBar), progress);
+            return;
+        }
+        m_Progress.Value = progress;
     }
 }

@@ -248,6 +248,31 @@ public class BenchWindowsTests : IDisposable
     }
 
     [Fact]
+    public void AdmittanceTestBoxRunJudgesElementsOverI2C()
+    {
+        string csv = Path.Combine(m_szDir, "box.csv");
+        CAdmittanceTool tool = new CAdmittanceTool(false, new MpdbClient(m_szDir), true);
+        F<ComboBox>(tool, "m_Hardware").Text = "HPT Admittance test box (8209-149)";
+        Answer(Click("Yes"), ChooseFile(csv));
+        F<Button>(tool, "m_Run").PerformClick();
+        Assert.True(WaitFor(() => File.Exists(csv) && F<Button>(tool, "m_Run").Text == "Calibrate", 60000));
+        ListView measured = F<ListView>(tool, "m_ResultsTable");
+        Assert.Equal("ABCDE", string.Concat(measured.Items.Cast<ListViewItem>().Select(i => i.Text)));
+        // The model's damaged element D fails its capacitance; the others pass loss factor, capacitance and resonance.
+        Assert.Equal(new[] { "GGG", "GGG", "GGG", "GOG", "GGG" }, measured.Items.Cast<ListViewItem>()
+            .Select(i => string.Concat(i.SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Select(s => s.BackColor == System.Drawing.Color.LightGreen ? "G" : "O"))));
+        Assert.Equal("24.5", F<TextBox>(tool, "m_CalTemperature").Text);
+        Assert.Equal(System.Drawing.Color.LightGreen, F<TextBox>(tool, "m_CalGainFactor").BackColor);
+        string[] lines = File.ReadAllLines(csv);
+        Assert.Contains(lines, l => l.StartsWith("ADMC:G2.2") && !l.Contains(";F"));
+        Assert.Equal(5, lines.Count(l => l.StartsWith("ADMM:E")));
+        int header = Array.IndexOf(lines, "Frequency" + string.Concat(Enumerable.Repeat(",Conductance,Susceptance", 5)));
+        Assert.Equal(512, lines.Length - header - 1);
+        Assert.StartsWith("30000.000000,", lines[header + 1]);
+        tool.Close();
+    }
+
+    [Fact]
     public void TelemetryWindowCountsDiagnosticsOfAcousticReplies()
     {
         CTelemDisplay telem = new CTelemDisplay();

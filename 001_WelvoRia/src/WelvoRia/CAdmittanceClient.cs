@@ -117,6 +117,111 @@ namespace WelvoRia
             m_nI2CAddress = 0;
         }
 
+        // The admittance test box (8209-149). Assumed, as the code does not give them: its controller
+        // answers at I2C address 0x1A; a write starts with a register number and reads go on from the
+        // register last written; numbers are big-endian, values IEEE-754 singles.
+        private const Int32 nBoxAddress = 0x1A;
+        private const Int32 nBoxControl = 0x00;      // write 1: sweep the selected element, 2: calibrate
+        private const Int32 nBoxStatus = 0x01;       // 0 busy, 1 done, 2 refused
+        private const Int32 nBoxSweep = 0x02;        // start Hz (3 bytes), step Hz (2), steps (2)
+        private const Int32 nBoxElement = 0x03;      // element, from 1
+        private const Int32 nBoxCalibration = 0x10;  // 7 singles, see bReadBoxCalibration
+        private const Int32 nBoxResults = 0x11;      // 6 singles, see bMeasureBoxElement
+        private const Int32 nBoxData = 0x20;         // the steps' conductance (S), then their susceptance (S)
+
+        /// <summary>
+        /// Has the test box calibrate against its reference over the sweep set by SetParamaters and
+        /// reads the calibration it stores: gain
+        /// factor, frequency gain factor, gain factor error (ppm), timing factor (us), phase factor,
+        /// loss factor error and temperature (C). False when the box does not answer or refuses.
+        /// </summary>
+        public Boolean bReadBoxCalibration(out Double[] pdCalibration)
+        {
+            pdCalibration = null;
+            return bBoxCommand(2) && bReadBoxSingles(nBoxCalibration, 7, out pdCalibration);
+        }
+
+        /// <summary>
+        /// Sweeps one element (from 1) over the sweep set by SetParamaters and reads its results (loss
+        /// factor, capacitance in pF, resonance in Hz, conductance there, Q, conductance at the sweep
+        /// end) and its conductance and susceptance at each frequency. False when the box does not
+        /// answer or refuses.
+        /// </summary>
+        unsafe public Boolean bMeasureBoxElement(Int32 nElement, out Double[] pdResults, out Double[] pdFrequency, out Double[] pdG, out Double[] pdB)
+        {
+            Int32* pnElement = stackalloc Int32[2];
+            Double[] pdData = null;
+            pnElement[0] = nBoxElement;
+            pnElement[1] = nElement;
+            pdResults = null;
+            pdFrequency = Enumerable.Range(0, m_nSteps).Select(i => (Double)(m_nStartFreq + i * m_nStepFreq)).ToArray();
+            pdG = null;
+            pdB = null;
+            if (!Write(nBoxAddress, pnElement, 2) || !bBoxCommand(1)
+                || !bReadBoxSingles(nBoxResults, 6, out pdResults) || !bReadBoxSingles(nBoxData, 2 * m_nSteps, out pdData))
+            {
+                return false;
+            }
+            pdG = pdData.Take(m_nSteps).ToArray();
+            pdB = pdData.Skip(m_nSteps).ToArray();
+            return true;
+        }
+
+        /// <summary>
+        /// Sets the box's sweep, writes a command to its control register and polls its status every
+        /// 100 ms, for up to 10 s, until the command is done (true) or refused (false).
+        /// </summary>
+        unsafe private Boolean bBoxCommand(Int32 nCommand)
+        {
+            Int32[] pnSweep = { nBoxSweep, m_nStartFreq >> 16, (m_nStartFreq >> 8) & 0xFF, m_nStartFreq & 0xFF, m_nStepFreq >> 8, m_nStepFreq & 0xFF, m_nSteps >> 8, m_nSteps & 0xFF };
+            Int32* pnCommand = stackalloc Int32[2];
+            Int32 nRegister = nBoxStatus;
+            Int32 nStatus = 0;
+            pnCommand[0] = nBoxControl;
+            pnCommand[1] = nCommand;
+            fixed (Int32* pSweep = pnSweep)
+            {
+                if (!Write(nBoxAddress, pSweep, pnSweep.Length) || !Write(nBoxAddress, pnCommand, 2))
+                {
+                    return false;
+                }
+            }
+            for (Int32 nPoll = 0; nPoll < 100; nPoll++)
+            {
+                if (!WriteRead(nBoxAddress, &nRegister, 1, &nStatus, 1))
+                {
+                    return false;
+                }
+                if (nStatus != 0)
+                {
+                    return nStatus == 1;
+                }
+                System.Threading.Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Reads nCount singles from a register: with one write-then-read while they fit one reply,
+        /// else by setting the register and reading on in chunks.
+        /// </summary>
+        unsafe private Boolean bReadBoxSingles(Int32 nRegister, Int32 nCount, out Double[] pdValues)
+        {
+            Int32[] pnBytes = new Int32[4 * nCount];
+            pdValues = null;
+            fixed (Int32* pBytes = pnBytes)
+            {
+                if (!((pnBytes.Length <= 64) ? WriteRead(nBoxAddress, &nRegister, 1, pBytes, pnBytes.Length)
+                    : (Write(nBoxAddress, &nRegister, 1) && Read(nBoxAddress, pBytes, pnBytes.Length))))
+                {
+                    return false;
+                }
+            }
+            pdValues = Enumerable.Range(0, nCount).Select(i => (Double)BitConverter.ToSingle(BitConverter.GetBytes(
+                (pnBytes[4 * i] << 24) | (pnBytes[4 * i + 1] << 16) | (pnBytes[4 * i + 2] << 8) | pnBytes[4 * i + 3]), 0)).ToArray();
+            return true;
+        }
+
         /// <summary>
         /// EventHandler
         /// Called when CMediatorEvent.EVENT_RECEIVED_TELEGRAM is posted to the CEventMediator
