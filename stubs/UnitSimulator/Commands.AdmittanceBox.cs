@@ -28,6 +28,10 @@ namespace UnitSimulator
         // One transfer of the box's I2C link, or null when the line is not one.
         private static string BoxTransfer(UnitState u, string szCmd)
         {
+            // S,<...> sets up the box's link (the tool sends S,28,000A,03 around its move to 38400
+            // baud). It is not answered: the client takes the first line after each request as its reply.
+            if (szCmd.StartsWith("S,"))
+                return "";
             if (!I2CTransfer.IsMatch(szCmd))
                 return null;
             char c = szCmd[0];
