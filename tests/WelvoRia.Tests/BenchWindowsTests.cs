@@ -149,6 +149,8 @@ public class BenchWindowsTests : IDisposable
             Assert.True(WaitFor(() => F<TextBox>(win, "m_LoopbackTestAddress").Text == "1234"));
             F<Button>(win, "m_LoopbackTest").PerformClick();
             Assert.True(WaitFor(() => F<Label>(win, "m_LoopbackTestPassFail").Text == "PASS"));
+            // The window's timer sends LBK:0 next; closed before that, it would still send it into the next test.
+            Assert.True(WaitFor(() => !F<bool>(win, "m_bSendLBKOff")));
         });
         Assert.Equal("00A1B2C3", Result(mpdb, "2.01")["result_text"]);
         Assert.Equal(new object[] { true, ">MR:1234,RT136.0" }, new[] { Result(mpdb, "3.02")["pass"], Result(mpdb, "3.02")["result_text"] });
