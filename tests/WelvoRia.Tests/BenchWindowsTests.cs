@@ -149,6 +149,8 @@ public class BenchWindowsTests : IDisposable
             Assert.True(WaitFor(() => F<TextBox>(win, "m_LoopbackTestAddress").Text == "1234"));
             F<Button>(win, "m_LoopbackTest").PerformClick();
             Assert.True(WaitFor(() => F<Label>(win, "m_LoopbackTestPassFail").Text == "PASS"));
+            // The window's timer sends LBK:0 next; closed before that, it would still send it into the next test.
+            Assert.True(WaitFor(() => !F<bool>(win, "m_bSendLBKOff")));
         });
         Assert.Equal("00A1B2C3", Result(mpdb, "2.01")["result_text"]);
         Assert.Equal(new object[] { true, ">MR:1234,RT136.0" }, new[] { Result(mpdb, "3.02")["pass"], Result(mpdb, "3.02")["result_text"] });
@@ -251,6 +253,31 @@ public class BenchWindowsTests : IDisposable
         Assert.Equal(512, lines.Length - header - 1);
         Assert.StartsWith("30000.000000,", lines[header + 1]);
         Assert.Equal(12, lines[header + 1].Split(',').Length);
+        tool.Close();
+    }
+
+    [Fact]
+    public void AdmittanceTestBoxRunJudgesElementsOverI2C()
+    {
+        string csv = Path.Combine(m_szDir, "box.csv");
+        CAdmittanceTool tool = new CAdmittanceTool(false, new MpdbClient(m_szDir), true);
+        F<ComboBox>(tool, "m_Hardware").Text = "HPT Admittance test box (8209-149)";
+        Answer(Click("Yes"), ChooseFile(csv));
+        F<Button>(tool, "m_Run").PerformClick();
+        Assert.True(WaitFor(() => File.Exists(csv) && F<Button>(tool, "m_Run").Text == "Calibrate", 60000));
+        ListView measured = F<ListView>(tool, "m_ResultsTable");
+        Assert.Equal("ABCDE", string.Concat(measured.Items.Cast<ListViewItem>().Select(i => i.Text)));
+        // The model's damaged element D fails its capacitance; the others pass loss factor, capacitance and resonance.
+        Assert.Equal(new[] { "GGG", "GGG", "GGG", "GOG", "GGG" }, measured.Items.Cast<ListViewItem>()
+            .Select(i => string.Concat(i.SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Select(s => s.BackColor == System.Drawing.Color.LightGreen ? "G" : "O"))));
+        Assert.Equal("24.5", F<TextBox>(tool, "m_CalTemperature").Text);
+        Assert.Equal(System.Drawing.Color.LightGreen, F<TextBox>(tool, "m_CalGainFactor").BackColor);
+        string[] lines = File.ReadAllLines(csv);
+        Assert.Contains(lines, l => l.StartsWith("ADMC:G2.2") && !l.Contains(";F"));
+        Assert.Equal(5, lines.Count(l => l.StartsWith("ADMM:E")));
+        int header = Array.IndexOf(lines, "Frequency" + string.Concat(Enumerable.Repeat(",Conductance,Susceptance", 5)));
+        Assert.Equal(512, lines.Length - header - 1);
+        Assert.StartsWith("30000.000000,", lines[header + 1]);
         tool.Close();
     }
 
