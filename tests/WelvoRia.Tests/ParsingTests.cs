@@ -47,9 +47,9 @@ public class ParsingTests
         Assert.Equal(12.0, pd.VSCommand.nBatteryCurrent);
         Assert.True(pd.SCCommand.bAuthenticated && pd.SCCommand.bBatteryConnected && !pd.SCCommand.bLocked);
         Assert.Equal("1234-007", pd.USCommand.szSerialNumber);
-        // The SP fix of beacon 1201 (30, 40, 120 m) comes back through KX/KY at 25.5 kHz.
+        // The SP fix of beacon 1201 (30, 40, 120 m) comes back through KX/KY at its channel's 14.5 kHz.
         pd = new CParsedDetails();
-        Assert.True(pd.Parse(replies[5], 1500, 25500));
+        Assert.True(pd.Parse(replies[5], 1500, 14500));
         Assert.Equal(130, pd.Range);
         Assert.Equal(30.0, pd.X, 0);
         Assert.Equal(40.0, pd.Y, 0);
