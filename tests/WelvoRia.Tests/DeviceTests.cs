@@ -54,7 +54,13 @@ namespace WelvoRia.Tests
             {
                 using (var udp = new UdpClient())
                 {
-                    var to = new IPEndPoint(IPAddress.Loopback, 30000);
+                    // As a device announces itself: to the discovery group (every socket on the port gets it;
+                    // Mono keeps a closed receive socket bound while its receive is pending, and a unicast
+                    // datagram would reach one socket only), on loopback, where the sender's membership delivers it
+                    IPAddress group = IPAddress.Parse("230.229.228.227");
+                    udp.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Loopback.GetAddressBytes());
+                    udp.JoinMulticastGroup(group, IPAddress.Loopback);
+                    var to = new IPEndPoint(group, 30000);
                     udp.Send(Identify("Other"), 152, to);     // wrong maker: ignored
                     udp.Send(Identify("Ixmebex"), 152, to);
                     Assert.True(got.WaitOne(3000));
