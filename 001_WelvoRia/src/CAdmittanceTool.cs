@@ -942,7 +942,7 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
                                 sResponse.bFreqResponse == false ||
                                 sResponse.bLossPass == false)
                             {
-                                szResult = "PASS";
+                                szResult = "FAIL";
                             }
                         }
                     }
@@ -1419,7 +1419,10 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
         tt = item.SubItems.Add(nCap.ToString("F2") + " pF");
         // The value is received in pF and checked in farads. For example, 1500 pF is passed as
         // 1.5E-9.
-        if (mc_AdmClient.eTestCapacitance(nCap / 1E12) == EAdmTestStatus.EAdmTestStatusPass)
+        // As for the loss factor, only a FailTool status clears bCapPass.
+        EAdmTestStatus eCapStatus = mc_AdmClient.eTestCapacitance(nCap / 1E12);
+        bool bCapPass = (eCapStatus != EAdmTestStatus.EAdmTestStatusFailTool);
+        if (eCapStatus == EAdmTestStatus.EAdmTestStatusPass)
         {
             tt.BackColor = Color.LightGreen;
         }
@@ -1430,11 +1433,11 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
 
         if (bAsBuilt == true)
         {
-            sElementResultsAsbuilt[sElementResultsAsbuilt.Length - 1].bCapPass = true;
+            sElementResultsAsbuilt[sElementResultsAsbuilt.Length - 1].bCapPass = bCapPass;
         }
         else
         {
-            sElementResultsAsmeasured[sElementResultsAsmeasured.Length - 1].bCapPass = true;
+            sElementResultsAsmeasured[sElementResultsAsmeasured.Length - 1].bCapPass = bCapPass;
         }
 
         if (bAsBuilt == true)
