@@ -441,12 +441,13 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 					DisplayCommsOutput("Received Binary packet, length " + _local159.ToString() + ",Num Element " + _local166.ToString() + ",Num Samples in packet " + _local167.ToString() +
 					",Attachment Point - " + (m_AttachmentPoint) + ",Variable Gain " + _local171.ToString(), _local52.m_RxTxTime);
 					Int64 _local175;
-					// The running total is kept in the read-only counter. Its Maximum is
-					// 1,000,000,000, so once the total passes it, assigning Value throws
-					// ArgumentOutOfRangeException.
+					// The running total is kept in the read-only counter, whose Maximum is raised
+					// once the total passes it.
 					_local175 = System.Convert.ToInt64(this.m_TotalDataQuantityBytes.Value);
 					_local175 = _local175 + _local52.m_RawData.Length;
 					decimal _local176 = System.Convert.ToDecimal(_local175);
+					if (_local176 > this.m_TotalDataQuantityBytes.Maximum)
+						this.m_TotalDataQuantityBytes.Maximum = _local176;
 					this.m_TotalDataQuantityBytes.Value = _local176;
 
 					double _local173;
