@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Text;
+using System.Globalization;
 using System.Timers;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
@@ -118,7 +119,7 @@ public class CSNAVRadar : System.Windows.Forms.Form
             Decimal sound = m_SpeedOfSound.Value;
             // The telegram has the form SNAV:GPS,SV<speed>,<id>,<id>; with a speed of 1481.0 and
             // beacons C12 and 7 it reads SNAV:GPS,SV1481.0,C12,7.
-            ostringbuilder.AppendFormat("SNAV:GPS,SV{0},", sound);
+            ostringbuilder.AppendFormat(CultureInfo.InvariantCulture, "SNAV:GPS,SV{0},", sound);
             for (index = 0; index < m_BeaconList.Items.Count; index++)
             {
                 ostringbuilder.AppendFormat("{0}", m_BeaconList.Items[index].Text);
@@ -189,11 +190,11 @@ public class CSNAVRadar : System.Windows.Forms.Form
                     if (regex.IsMatch(szSNAVStrings[report]))
                     {
                         Match match = regex.Match(szSNAVStrings[report]);
-                        // double.Parse uses the current culture, so a comma-decimal locale may
-                        // misread these values.
-                        m_easting = double.Parse(match.Groups["Easting"].Value);
-                        m_northing = double.Parse(match.Groups["Norhting"].Value);
-                        double age = double.Parse(match.Groups["Age"].Value);
+                        // The values are parsed with the invariant culture, so a dot is always
+                        // the decimal point.
+                        m_easting = double.Parse(match.Groups["Easting"].Value, CultureInfo.InvariantCulture);
+                        m_northing = double.Parse(match.Groups["Norhting"].Value, CultureInfo.InvariantCulture);
+                        double age = double.Parse(match.Groups["Age"].Value, CultureInfo.InvariantCulture);
                         // The vessel fix is kept in fields so later beacon reports are placed
                         // relative to it.
                         double objEast, objNth;
@@ -238,22 +239,22 @@ public class CSNAVRadar : System.Windows.Forms.Form
                         if (szNavCompattStrings[Field].StartsWith("R"))
                         {
                             szNavCompattStrings[Field] = szNavCompattStrings[Field].Substring(1);
-                            Range = double.Parse(szNavCompattStrings[Field]);
+                            Range = double.Parse(szNavCompattStrings[Field], CultureInfo.InvariantCulture);
                         }
                         else if (szNavCompattStrings[Field].StartsWith("X"))
                         {
                             szNavCompattStrings[Field] = szNavCompattStrings[Field].Substring(1);
-                            East = double.Parse(szNavCompattStrings[Field]);
+                            East = double.Parse(szNavCompattStrings[Field], CultureInfo.InvariantCulture);
                         }
                         else if (szNavCompattStrings[Field].StartsWith("Y"))
                         {
                             szNavCompattStrings[Field] = szNavCompattStrings[Field].Substring(1);
-                            Nth = double.Parse(szNavCompattStrings[Field]);
+                            Nth = double.Parse(szNavCompattStrings[Field], CultureInfo.InvariantCulture);
                         }
                         else if (szNavCompattStrings[Field].StartsWith("Z"))
                         {
                             szNavCompattStrings[Field] = szNavCompattStrings[Field].Substring(1);
-                            double Depth = double.Parse(szNavCompattStrings[Field]);
+                            double Depth = double.Parse(szNavCompattStrings[Field], CultureInfo.InvariantCulture);
                             Vert = true;
                         }
                     }
