@@ -210,6 +210,14 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		{
 			try
 			{
+				if (m_StreamWriter != null)
+				{
+					m_StreamWriter.Close();
+				}
+				if (m_StreamWriterMatlab != null)
+				{
+					m_StreamWriterMatlab.Close();
+				}
 				DisposeComponents();
 			}
 			finally
@@ -859,9 +867,9 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 									this.m_sUnitUSBLData[loop8].nEl = ELValue;
 									this.m_sUnitUSBLData[loop8].nDetectionElement = -1;
 
-									// kx/ky are treated as valid only when both QB sum and kx are
-									// strictly positive.
-									if (( this.m_sUnitUSBLData[loop8].nQB > 0) && (this.m_sUnitUSBLData[loop8].nKX > 0))
+									// kx/ky are treated as valid only when the QB sum is strictly
+									// positive and kx is non-zero.
+									if (( this.m_sUnitUSBLData[loop8].nQB > 0) && (this.m_sUnitUSBLData[loop8].nKX != 0))
 									{
 										m_sUnitUSBLData[loop8].bkxkyvalid = true;
 									}
@@ -888,9 +896,9 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 					}
 					while (loop2 < strtok2.Length);
 				}
-				bUpdate = false;
-				if (this.m_sUnitUSBLData != null)
+				if ((this.m_sUnitUSBLData != null) && !bFirstUnit)
 				{
+					bUpdate = false;
 					//The following tests ensure no duplicate true addresses are added 
 					loop5 = 0;
 					if (0 < this.m_sUnitUSBLData.Length)
