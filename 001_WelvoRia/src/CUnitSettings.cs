@@ -117,9 +117,10 @@ public partial class CUnitSettings : System.Windows.Forms.Form
 
 		for(i = 0; i < m_NumberUnitSettings; i++)
 		{
-			// Convert.ToInt16 throws on a non-numeric or out-of-range entry, so every listed unit
-			// number must parse as a 16-bit integer.
-			if (Convert.ToInt16(m_UnitNumbers[i]) == nUnitNumber)
+			short nEntry;
+			// Entries that do not parse as a 16-bit integer (non-numeric or out of range) are
+			// skipped.
+			if (short.TryParse(m_UnitNumbers[i], out nEntry) && nEntry == nUnitNumber)
 			{
 				tat = m_UnitTATs[i];
 				break;

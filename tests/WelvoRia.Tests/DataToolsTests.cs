@@ -85,6 +85,26 @@ public class DataToolsTests
         }
     }
 
+    // A unit named with letters in the table: the lookup by number passes over it
+    [Fact]
+    public void UnitTatByNumberSkipsNamedUnits()
+    {
+        string szFile = Path.GetTempFileName();
+        File.WriteAllLines(szFile, new[] { "HPR7,60", "101,12.5" });
+        try
+        {
+            using (CUnitSettings settings = new CUnitSettings())
+            {
+                settings.LoadSettings(szFile);
+                Assert.Equal(12.5, settings.GetUnitTAT(101));
+            }
+        }
+        finally
+        {
+            File.Delete(szFile);
+        }
+    }
+
     // Marksman fix (Utilities menu): wrapped reply lines are rejoined and the stripped log holds only the kept lines.
     [Fact]
     public void MarksmanFixRejoinsWrappedLines()
