@@ -249,7 +249,7 @@ public partial class CUserTerminal : Form
                         {
                             nBeaconAddress++;
                         }
-                        if (double.TryParse(szFields[j], out double result))
+                        if (double.TryParse(szFields[j], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out double result))
                         {
                             // Addresses below 1600 go to the WB1 plots with a 0.55 detection
                             // threshold. Sub-channel entries never take this branch, whatever
@@ -473,8 +473,8 @@ public partial class CUserTerminal : Form
             if (regexIncline.IsMatch(szDataInputLine))
             {
                 Match match = regexIncline.Match(szDataInputLine);
-                dXInc = double.Parse(match.Groups["Xinc"].Value);
-                dYInc = double.Parse(match.Groups["Yinc"].Value);
+                dXInc = double.Parse(match.Groups["Xinc"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                dYInc = double.Parse(match.Groups["Yinc"].Value, System.Globalization.CultureInfo.InvariantCulture);
             }
             // One timestamp serves every reply in the line. Hour, minute and second are not
             // zero-padded.
@@ -486,15 +486,15 @@ public partial class CUserTerminal : Form
                     Match match = regexReply.Match(szDataInputLine);
                     int nAddress = int.Parse(match.Groups["BeaconAddress"].Value);
                     int nRange = int.Parse(match.Groups["Range"].Value);
-                    double dKX = double.Parse(match.Groups["KXValue"].Value);
-                    double dKY = double.Parse(match.Groups["KYValue"].Value);
-                    double dQB = double.Parse(match.Groups["QBValue"].Value);
-                    double dCorrelation = double.Parse(match.Groups["Correlation"].Value);
-                    double dSignalToNoise = double.Parse(match.Groups["SignalToNoise"].Value);
-                    double dSignalLevel = double.Parse(match.Groups["SignalLevel"].Value);
-                    double dDoppler = double.Parse(match.Groups["Doppler"].Value);
-                    double dAzimuth = double.Parse(match.Groups["Azimuth"].Value);
-                    double dElevation = double.Parse(match.Groups["Elevation"].Value);
+                    double dKX = double.Parse(match.Groups["KXValue"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    double dKY = double.Parse(match.Groups["KYValue"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    double dQB = double.Parse(match.Groups["QBValue"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    double dCorrelation = double.Parse(match.Groups["Correlation"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    double dSignalToNoise = double.Parse(match.Groups["SignalToNoise"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    double dSignalLevel = double.Parse(match.Groups["SignalLevel"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    double dDoppler = double.Parse(match.Groups["Doppler"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    double dAzimuth = double.Parse(match.Groups["Azimuth"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    double dElevation = double.Parse(match.Groups["Elevation"].Value, System.Globalization.CultureInfo.InvariantCulture);
                     stringBuilder.Remove(0, stringBuilder.Length);
                     stringBuilder.AppendFormat("{0}:{1}:{2},", now.Hour, now.Minute, now.Second);
                     stringBuilder.AppendFormat("{0},", nAddress);
@@ -728,7 +728,7 @@ public partial class CUserTerminal : Form
             // Row i holds nElements samples spaced nSampleCount apart. With N512 and NE3, row 0
             // holds samples 0, 512 and 1024. pSamples needs at least nElements × nSampleCount
             // entries, and when polarityFlag is set each value is written twice.
-            for (int i = 0; i < nSampleCount; i++)
+            for (int i = 0; i < nSampleCount && i < pSamples.Length; i++)
             {
                 stringBuilder.Remove(0, stringBuilder.Length);
                 int nIndex = i;
@@ -737,6 +737,10 @@ public partial class CUserTerminal : Form
                     int nRemaining = nElements;
                     do
                     {
+                        if (nIndex >= pSamples.Length)
+                        {
+                            break;
+                        }
                         stringBuilder.AppendFormat("{0},", pSamples[nIndex]);
                         if (polarityFlag)
                         {

@@ -276,6 +276,26 @@ public class MainWindowTests : IDisposable
         Assert.Equal(271.0, Get<CInstrumentTelegramAttitude[]>("m_AttitudeTelegrams")[0].m_Heading);
     }
 
+    // SP under a comma-decimal culture: the unit's point decimals still place the beacon
+    [Fact]
+    public void SpReplyUnderCommaDecimalCulturePlacesBeacon()
+    {
+        System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Connect();
+            Type("SP");
+            Assert.True(WaitFor(() => m_Posted.OfType<CInstrumentTelegramUSBL>().Any()));
+            CInstrumentTelegramUSBL beacon = m_Posted.OfType<CInstrumentTelegramUSBL>().First();
+            Assert.Equal(new[] { 30.0, 40.0, 120.0 }, new[] { beacon.m_X, beacon.m_Y, beacon.m_Z }.Select(v => Math.Round(v)));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
     [Fact]
     public void EveryMenuItemOpensItsWindow()
     {
