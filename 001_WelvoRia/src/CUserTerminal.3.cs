@@ -14,7 +14,7 @@ public partial class CUserTerminal : Form
   /// <summary>
   /// Parses IT: (transmit) and IR: (receive) signal reports into their lists and echoes BR: lines
   /// to the comms display. Each field after the first comma is handled in order: an EVTn field
-  /// selects channel n and clears its list, so fields that follow belong to that channel.
+  /// selects channel n and clears its cached string, so fields that follow belong to that channel.
   /// </summary>
   private void SonicsReplyHandler(string szDataInputLine)
   {
@@ -27,17 +27,25 @@ public partial class CUserTerminal : Form
       // -1, so nothing is removed and the whole line is parsed as fields.
       string szFields = szDataInputLine.Remove(0, nCommaIndex + 1);
       char[] fieldSeparators = new char[1] { ',' };
+      bool bTxListCleared = false;
       foreach (string szField in szFields.Split(fieldSeparators))
       {
         if (szField.StartsWith("EVT"))
         {
+          if (stringBuilder.Length > 0)
+          {
+            this.m_CurrentTxSonics[nChannel] = stringBuilder.ToString();
+            stringBuilder.Remove(0, stringBuilder.Length);
+          }
           string szChannel = szField.Remove(0, 3);
           // Throws on a non-numeric channel. The channel also indexes the cached-string arrays, so
           // it has to fall within their length.
           nChannel = int.Parse(szChannel, NumberStyles.Integer);
           if (m_CurrentTxSonics[nChannel] != null)
             m_CurrentTxSonics[nChannel] = m_CurrentTxSonics[nChannel].Remove(0, m_CurrentTxSonics[nChannel].Length);
-          this.m_SonicsTxList.Items.Clear();
+          if (!bTxListCleared)
+            this.m_SonicsTxList.Items.Clear();
+          bTxListCleared = true;
         }
         else
         {
@@ -83,15 +91,23 @@ public partial class CUserTerminal : Form
       int nCommaIndex = szDataInputLine.IndexOf(",");
       string szFields = szDataInputLine.Remove(0, nCommaIndex + 1);
       char[] fieldSeparators = new char[1] { ',' };
+      bool bRxListCleared = false;
       foreach (string szField in szFields.Split(fieldSeparators))
       {
         if (szField.StartsWith("EVT"))
         {
+          if (stringBuilder.Length > 0)
+          {
+            this.m_CurrentRxSonics[nChannel] = stringBuilder.ToString();
+            stringBuilder.Remove(0, stringBuilder.Length);
+          }
           string szChannel = szField.Remove(0, 3);
           nChannel = int.Parse(szChannel, NumberStyles.Integer);
           if (m_CurrentRxSonics[nChannel] != null)
             m_CurrentRxSonics[nChannel] = m_CurrentRxSonics[nChannel].Remove(0, m_CurrentRxSonics[nChannel].Length);
-          this.m_SonicsRxList.Items.Clear();
+          if (!bRxListCleared)
+            this.m_SonicsRxList.Items.Clear();
+          bRxListCleared = true;
         }
         else
         {
