@@ -701,6 +701,8 @@ public partial class CUserTerminal : Form
     {
         if (m_CPingerTracking == null || m_CPingerTracking.Visible == false)
         {
+            if (GetCurrentPort() == null)
+                return;
             string port = GetCurrentPort().GetName();
 
             // Serial links below 38400 baud are refused. Port names containing UDP or TCP skip the
@@ -796,6 +798,7 @@ public partial class CUserTerminal : Form
                             {
                                 // Answering No leaves the method here, before the bootload dialog
                                 // opens and before the baud rate is restored.
+                                GetCurrentPort().EnableBootLoaderComms(false);
                                 return;
                             }
                         }
