@@ -120,8 +120,6 @@ public class CWaterfallGraph : PictureBox
 		for (int i = 0; i < numPoints; i++)
 		{
 			m_Data[m_DrawSliceIndex, i] = pData[i];
-			// Row 0 is overwritten with every incoming slice, whatever the current write index.
-			m_Data[0, i] = pData[i];
 		}
 		Invalidate();
 		Refresh();
@@ -131,10 +129,10 @@ public class CWaterfallGraph : PictureBox
 	{
 		if (slices != m_numslices)
 		{
-			// The new width keeps the per-slice pixel width taken from the original slice count.
+			// The new width keeps the per-slice pixel width taken from the current slice count.
 			// Reallocating m_Data clears the history, but m_DrawSliceIndex and b_endslice keep
 			// their old values.
-			int width = GetWidth() / m_originalslices * slices;
+			int width = GetWidth() / m_numslices * slices;
 			m_numslices = slices;
 			Size = new Size(width, base.Height);
 			m_Data = new int[slices, m_numPoints];
@@ -199,16 +197,20 @@ public class CWaterfallGraph : PictureBox
 				Rectangle rect = new Rectangle(num4, base.Height - j, num2, 1);
 				Color color = cColorMapCALROTIA.GetColor(array[j + 1], m_maxvalue, 2);
 				Color color2 = cColorMapCALROTIA.GetColor(array[j], m_maxvalue, 2);
-				LinearGradientBrush brush = new LinearGradientBrush(rect, color2, color, LinearGradientMode.Vertical);
-				e.Graphics.FillRectangle(brush, rect);
+				using (LinearGradientBrush brush = new LinearGradientBrush(rect, color2, color, LinearGradientMode.Vertical))
+				{
+					e.Graphics.FillRectangle(brush, rect);
+				}
 			}
 			// This final bar uses num * num2 for its x position rather than num4, so after
 			// wrap-around it can land in a different column from the rest of the slice.
 			Rectangle rect2 = new Rectangle(num * num2, base.Height - j, num2, 1);
 			Color color3 = cColorMapCALROTIA.GetColor(array[j], m_maxvalue, 2);
 			Color color4 = cColorMapCALROTIA.GetColor(array[j], m_maxvalue, 2);
-			LinearGradientBrush brush2 = new LinearGradientBrush(rect2, color4, color3, LinearGradientMode.Vertical);
-			e.Graphics.FillRectangle(brush2, rect2);
+			using (LinearGradientBrush brush2 = new LinearGradientBrush(rect2, color4, color3, LinearGradientMode.Vertical))
+			{
+				e.Graphics.FillRectangle(brush2, rect2);
+			}
 			num++;
 			num = ((num >= m_numslices) ? 0 : num);
 			num4 = num2 + num4;
