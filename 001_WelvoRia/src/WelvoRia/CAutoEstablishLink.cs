@@ -140,7 +140,7 @@ namespace WelvoRia
 							arg_1F5_0 = 100;
 						}
 						num3 = arg_1F5_0;
-						m_HPTsnr.Value = num3;
+						m_HPTsnr.Value = Math.Max(num3, 0);
 						m_ToolTip.SetToolTip(m_HPTsnr, "Signal to noise ratio = " + cParsedDetails.nSNR().ToString("f0") + "dB");
 						// Level is scaled so that 0 dBV fills the bar and -60 dBV or lower empties
 						// it. For example, -30 dBV gives 50, so the bar shows 100-50 = 50.
@@ -347,9 +347,9 @@ namespace WelvoRia
                         // request is in effect before the range request goes out.
                         Thread.Sleep(300);
 						CCommsTelegram cCommsTelegram2 = new CCommsTelegram("MR:" + this.m_BeaconAddress + ";W1;W2");
+						this.m_State = 1;
                         CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, cCommsTelegram2);
                         Thread.Sleep(300);
-						this.m_State = 1;
 					}
 				break;
 			case 1:
