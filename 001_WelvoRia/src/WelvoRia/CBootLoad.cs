@@ -113,13 +113,21 @@ namespace WelvoRia
 
         private void UpdateBootloader_ClickThread(Object o)
         {
-            // Unlike the application download, an exception here is not caught on this pool
+            // As with the application download, an exception here is caught on this pool
             // thread.
-            m_iBootLoader.UpdateBootloader("BOOTLOADER_UPDATE_KEY", m_szDownloadfile, m_CommsDevice);
-            SetProgrammingState(false, true);
+            try
+            {
+                m_iBootLoader.UpdateBootloader("BOOTLOADER_UPDATE_KEY", m_szDownloadfile, m_CommsDevice);
+                SetProgrammingState(false, true);
 
-            Thread.Sleep(200);
-            PopulateBootloaderDetails();
+                Thread.Sleep(200);
+                PopulateBootloaderDetails();
+            }
+            catch (Exception)
+            {
+                SetProgrammingState( false, true );
+                UpdateProgStatus("Port Error - close bootloader and reconnect port");
+            }
         }
 
 
