@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -185,6 +186,27 @@ public class MainWindowTests : IDisposable
         Assert.Equal(1201, beacon.m_UniqueID);
         // Where the unit placed it: 30 m east, 40 m north, 120 m down
         Assert.Equal(new[] { 30.0, 40.0, 120.0 }, new[] { beacon.m_X, beacon.m_Y, beacon.m_Z }.Select(v => Math.Round(v)));
+    }
+
+    // A PC set to a comma-decimal language still reads the unit's dot-decimal CALL reply as sent
+    [Fact]
+    public void CalibrationReplyReadsAsSentUnderCommaDecimalCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Connect();
+            Click("OffsetCalibrationClick");
+            Assert.True(WaitFor(() => Get<ListView>("m_CalOffsetView").Items.Count == 9));
+            Assert.Equal("20000", Get<ListView>("m_CalOffsetView").Items[0].Text);
+            Assert.Equal("CAL Temp =37,5", Get<TextBox>("m_CALCPUTemperature").Text);
+        }
+        finally
+        {
+            CultureInfo.DefaultThreadCurrentCulture = null;
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // Binary acquisition: the stream tab starts a logged capture on an acoustic-capture link, whose window

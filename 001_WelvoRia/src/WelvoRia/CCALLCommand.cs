@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -82,7 +83,7 @@ namespace WelvoRia
                 if (isTemp1 >= 0)
                 {
                     pElements1[0] = pElements1[0].Substring(isTemp1+4);
-                    double.TryParse(pElements1[0], out m_CPUTemperature);
+                    double.TryParse(pElements1[0], NumberStyles.Float, CultureInfo.InvariantCulture, out m_CPUTemperature);
                     startOfData = 1;    //New Layout with TEMP;
                 }
 
@@ -94,7 +95,7 @@ namespace WelvoRia
 
                 pElements2 = pElements1[startOfData].Split(new char[] { ';' });
 
-                nElements = pElements2.Length - 5;
+                nElements = Math.Max(0, pElements2.Length - 5);
                 pPhaseOffset = new double[nElements, (pElements1.Length - startOfData)];
 
 
@@ -147,51 +148,51 @@ namespace WelvoRia
                         continue;
                     }
 
-                    Double.TryParse(MC.Groups["Freq"].Value, out pFreq[i]);
-                    Double.TryParse(MC.Groups["Time"].Value, out pTimeOffset[i]);
-                    Double.TryParse(MC.Groups["XC"].Value, out pXCValue[i]);
-                    Double.TryParse(MC.Groups["SNR"].Value, out pSNRValue[i]);
-                    Double.TryParse(MC.Groups["DBV"].Value, out pDBVValue[i]);
+                    Double.TryParse(MC.Groups["Freq"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pFreq[i]);
+                    Double.TryParse(MC.Groups["Time"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pTimeOffset[i]);
+                    Double.TryParse(MC.Groups["XC"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pXCValue[i]);
+                    Double.TryParse(MC.Groups["SNR"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pSNRValue[i]);
+                    Double.TryParse(MC.Groups["DBV"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pDBVValue[i]);
 
-                    Double.TryParse(MC.Groups["A"].Value, out pPhaseOffset[0, i]);
+                    Double.TryParse(MC.Groups["A"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[0, i]);
 
                     if (bElement2 || bElement3 || bElement4 || bElement5 || bElement7 || bElement10 || bElement13)
                     {
-                        Double.TryParse(MC.Groups["B"].Value, out pPhaseOffset[1, i]);
+                        Double.TryParse(MC.Groups["B"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[1, i]);
 
                         if (bElement3 || bElement4 || bElement5 || bElement7 || bElement10 || bElement13)
                         {
-                            Double.TryParse(MC.Groups["C"].Value, out pPhaseOffset[2, i]);
+                            Double.TryParse(MC.Groups["C"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[2, i]);
 
                             if (bElement4 || bElement5 || bElement7 || bElement10 || bElement13)
                             {
-                                Double.TryParse(MC.Groups["D"].Value, out pPhaseOffset[3, i]);
+                                Double.TryParse(MC.Groups["D"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[3, i]);
 
                                 if (bElement5 || bElement7 || bElement10 || bElement13)
                                 {
-                                    Double.TryParse(MC.Groups["E"].Value, out pPhaseOffset[4, i]);
+                                    Double.TryParse(MC.Groups["E"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[4, i]);
 
                                     if (bElement7 || bElement10 || bElement13)
                                     {
-                                        Double.TryParse(MC.Groups["F"].Value, out pPhaseOffset[5, i]);
+                                        Double.TryParse(MC.Groups["F"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[5, i]);
 
-                                        Double.TryParse(MC.Groups["G"].Value, out pPhaseOffset[6, i]);
+                                        Double.TryParse(MC.Groups["G"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[6, i]);
 
                                         if (bElement10 || bElement13)
                                         {
-                                            Double.TryParse(MC.Groups["H"].Value, out pPhaseOffset[7, i]);
+                                            Double.TryParse(MC.Groups["H"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[7, i]);
 
-                                            Double.TryParse(MC.Groups["I"].Value, out pPhaseOffset[8, i]);
+                                            Double.TryParse(MC.Groups["I"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[8, i]);
 
-                                            Double.TryParse(MC.Groups["J"].Value, out pPhaseOffset[9, i]);
+                                            Double.TryParse(MC.Groups["J"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[9, i]);
 
                                             if (bElement13)
                                             {
-                                                Double.TryParse(MC.Groups["K"].Value, out pPhaseOffset[10, i]);
+                                                Double.TryParse(MC.Groups["K"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[10, i]);
 
-                                                Double.TryParse(MC.Groups["L"].Value, out pPhaseOffset[11, i]);
+                                                Double.TryParse(MC.Groups["L"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[11, i]);
 
-                                                Double.TryParse(MC.Groups["M"].Value, out pPhaseOffset[12, i]);
+                                                Double.TryParse(MC.Groups["M"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out pPhaseOffset[12, i]);
                                             }
                                         }
 

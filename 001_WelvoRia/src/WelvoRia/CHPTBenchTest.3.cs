@@ -710,7 +710,7 @@ namespace WelvoRia
                             {
                                 temp = temp.Substring(0, iTmpIndex);
                             }
-                            double.TryParse(temp, out szTemperature);
+                            double.TryParse(temp, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out szTemperature);
                         }
 
 						m_CALLResult.Text ="Passed @"+ szTemperature.ToString("f2") + " degrees";
