@@ -404,6 +404,11 @@ namespace WelvoRia
             {
                 --m_TimerTicks;
             }
+
+            if (m_bRunning)
+            {
+                m_Timer.Start();
+            }
         }
 
         private void Status(string txt)
@@ -426,7 +431,7 @@ namespace WelvoRia
 
         private void m_TimerTick(object sender, EventArgs e)
         {
-            RunNextState(null);
+            RunNextState(new CParsedDetails());
         }
     }
 }
