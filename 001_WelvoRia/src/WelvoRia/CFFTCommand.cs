@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Globalization;
 
 namespace WelvoRia
 { //27-Sep-2022 - Complete Rewrite to support legacy+current+future versions
@@ -78,12 +79,17 @@ namespace WelvoRia
                     }
                     else if (pArray[k].Contains("SF"))
                     {
-                        double.TryParse(pArray[k].Replace("SF", ""), out m_nMinFrequency);
+                        double.TryParse(pArray[k].Replace("SF", ""), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out m_nMinFrequency);
                     }
                     else if (pArray[k].Contains("EF"))
                     {
-                        double.TryParse(pArray[k].Replace("EF", ""), out m_nMaxFrequency);
+                        double.TryParse(pArray[k].Replace("EF", ""), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out m_nMaxFrequency);
                     }
+                }
+
+                if (nDataStart >= pArray.Length)
+                {
+                    return false;
                 }
 
                 pArray2 = pArray[nDataStart].Split(new char[] { ';' });
@@ -98,7 +104,7 @@ namespace WelvoRia
                     try
                     {
                         double TempValue = 0;
-                        if (Double.TryParse(pArray2[i], out TempValue))
+                        if (Double.TryParse(pArray2[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out TempValue))
                         {
                             pFFT[nCount] = TempValue;
                             nAverageNoise += pFFT[nCount];
