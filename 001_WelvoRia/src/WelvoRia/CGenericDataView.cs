@@ -106,8 +106,8 @@ namespace WelvoRia
 							// If the decimal form fails to parse, the match is retried without the
 							// fractional part; a value is stored only when one of the two parses
 							// succeeds.
-							if((double.TryParse(m.Groups["GenericValue"].Value,out Value ))||					//Grab up to 3 Fields
-								(double.TryParse((new Regex(m_Field1.Text+@"(?<GenericValue>[^a-zA-Z][-+]?\d*)", RegexOptions.Compiled|RegexOptions.CultureInvariant)).Match(classname).Groups["GenericValue"].Value,out Value )))
+							if((double.TryParse(m.Groups["GenericValue"].Value,NumberStyles.Float|NumberStyles.AllowThousands,CultureInfo.InvariantCulture,out Value ))||					//Grab up to 3 Fields
+								(double.TryParse((new Regex(m_Field1.Text+@"(?<GenericValue>[^a-zA-Z][-+]?\d*)", RegexOptions.Compiled|RegexOptions.CultureInvariant)).Match(classname).Groups["GenericValue"].Value,NumberStyles.Float|NumberStyles.AllowThousands,CultureInfo.InvariantCulture,out Value )))
 							{
 								if(m_pData1==null) m_pData1 = new double[1]; //Create buffers
 								else				//Shuffle buffer data along
@@ -138,8 +138,8 @@ namespace WelvoRia
 								Match m = r2.Match(classname);
 								double Value = 0.0;
 								
-								if((double.TryParse(m.Groups["GenericValue"].Value,out Value ))||					//Grab up to 3 Fields
-									(double.TryParse((new Regex(m_Field2.Text+@"(?<GenericValue>[^a-zA-Z][-+]?\d*)", RegexOptions.Compiled|RegexOptions.CultureInvariant)).Match(classname).Groups["GenericValue"].Value,out Value )))
+								if((double.TryParse(m.Groups["GenericValue"].Value,NumberStyles.Float|NumberStyles.AllowThousands,CultureInfo.InvariantCulture,out Value ))||					//Grab up to 3 Fields
+									(double.TryParse((new Regex(m_Field2.Text+@"(?<GenericValue>[^a-zA-Z][-+]?\d*)", RegexOptions.Compiled|RegexOptions.CultureInvariant)).Match(classname).Groups["GenericValue"].Value,NumberStyles.Float|NumberStyles.AllowThousands,CultureInfo.InvariantCulture,out Value )))
 								{
 									if(m_pData2==null) m_pData2 = new double[1]; //Create buffers
 									else				//Shuffle buffer data along
@@ -168,8 +168,8 @@ namespace WelvoRia
 								Match m = r3.Match(classname);
 								double Value = 0.0;
 								
-								if((double.TryParse(m.Groups["GenericValue"].Value,out Value ))||					//Grab up to 3 Fields
-									(double.TryParse((new Regex(m_Field3.Text+@"(?<GenericValue>[^a-zA-Z][-+]?\d*)", RegexOptions.Compiled|RegexOptions.CultureInvariant)).Match(classname).Groups["GenericValue"].Value,out Value )))
+								if((double.TryParse(m.Groups["GenericValue"].Value,NumberStyles.Float|NumberStyles.AllowThousands,CultureInfo.InvariantCulture,out Value ))||					//Grab up to 3 Fields
+									(double.TryParse((new Regex(m_Field3.Text+@"(?<GenericValue>[^a-zA-Z][-+]?\d*)", RegexOptions.Compiled|RegexOptions.CultureInvariant)).Match(classname).Groups["GenericValue"].Value,NumberStyles.Float|NumberStyles.AllowThousands,CultureInfo.InvariantCulture,out Value )))
 								{
 									if(m_pData3==null) m_pData3 = new double[1]; //Create buffers
 									else				//Shuffle buffer data along
@@ -277,7 +277,8 @@ namespace WelvoRia
 						{
 							// Every occurrence of the prefix is removed from the field, not just
 							// the leading one.
-							FieldValues[j]=FieldValues[j].Replace(m_PrefixText.Text,"");
+							if(m_PrefixText.Text.Length>0)
+								FieldValues[j]=FieldValues[j].Replace(m_PrefixText.Text,"");
 							Values=FieldValues[j].Split(m_ValueSeperator.Text.ToCharArray());
 							// GO is the count already collected, so values from later matching
 							// fields are appended after earlier ones in one series.
@@ -300,7 +301,7 @@ namespace WelvoRia
 								}
 								else
 								{
-									if((double.TryParse(Values[i],out d)))
+									if((double.TryParse(Values[i],NumberStyles.Float|NumberStyles.AllowThousands,CultureInfo.InvariantCulture,out d)))
 										Data[i+GO] = d;
 									else Data[i+GO] = 0;
 								}
