@@ -231,6 +231,22 @@ public class BenchWindowsTests : IDisposable
         tool.Close();
     }
 
+    // Receive rules ahead of the port's command, judged on a decimal reading: the 3.3 V rail reads 3.31
+    [Fact]
+    public void ScriptingToolJudgesDecimalConditionWithRulesBeforeCommand()
+    {
+        string script = Path.Combine(m_szDir, "rails.txt");
+        File.WriteAllLines(script, new[] { "TEST,Rails,RXPORT1,WAIT3,FAILED,,,,,3V3>3.3,TXPORT1,PSU" });
+        CGenericTest tool = new CGenericTest(new[] { m_Port, null, null, null, null, null }, m_szDir);
+        tool.Show();
+        Answer(ChooseFile(script));
+        F<Button>(tool, "m_LoadScript").PerformClick();
+        F<Button>(tool, "m_RunScript").PerformClick();
+        Assert.True(WaitFor(() => F<Button>(tool, "m_RunScript").Text == "Run Script"));
+        Assert.Equal("Passed", F<ListView>(tool, "m_ScriptList").Items[0].SubItems[2].Text);
+        tool.Close();
+    }
+
     [Fact]
     public void AdmittanceSweepFillsTablesAndSavesCsv()
     {

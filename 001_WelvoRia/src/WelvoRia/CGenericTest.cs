@@ -14,6 +14,7 @@ namespace WelvoRia
 	public partial class CGenericTest : System.Windows.Forms.Form
 	{
 		bool m_bReEnableTimer = false;
+		int m_nAdvancePending = 0;
 		bool m_bSkipState = false;
 		bool bTed = false;
 		
@@ -408,10 +409,10 @@ namespace WelvoRia
 						}
 					}
 					
-					if (false == bError)
+					if (false == bError && 0 == System.Threading.Interlocked.Exchange(ref m_nAdvancePending, 1))
 					{
-						// The timer is stopped before moving on so its Elapsed event cannot also
-						// advance the same step.
+						// m_nAdvancePending lets only one of this telegram, a later one or the
+						// timer's Elapsed event advance the same step.
 						m_Timer.Stop();
 						m_bReEnableTimer = false;
 						// If the first call returns false, RunScript is tried once more.
@@ -473,6 +474,7 @@ namespace WelvoRia
 						szInQuotes = szInQuotes.Replace(",", "$%*");
 						szTestText = szTestText.Remove(index, count+1);
 						szTestText = szTestText.Insert(index, szInQuotes);
+						endQuoteIndex = index + szInQuotes.Length - 1;
 						
 					}
 					else if(endQuoteIndex < 0)
@@ -621,7 +623,8 @@ namespace WelvoRia
 							{
 								if (IsKeyWord(szWordsMod[i]))
 								{
-									i = i - 2;
+									nParseMode = 0;
+									i = i - 1;
 									break;
 								}
 								
@@ -1012,6 +1015,7 @@ namespace WelvoRia
 				// down.
 				m_Progress.Value = (m_CurrentTest*100)/m_NumberOfTests;
 				m_bDelayState = false;
+				System.Threading.Interlocked.Exchange(ref m_nAdvancePending, 0);
 
 				if (m_CurrentTest < m_NumberOfTests)
 				{
@@ -1284,7 +1288,7 @@ namespace WelvoRia
       			 // Only "[" is escaped. Other regex characters in the parameter still act as regex
       			 // syntax.
       			 szParameter = szParameter.Replace(@"[", @"\[");
-      			 szParameter = szParameter + @"(?<Value>[-+]?\d*\.?\d*?)";
+      			 szParameter = szParameter + @"(?<Value>[-+]?\d*\.?\d*)";
                   Regex regexConditionalParsing = new Regex(szParameter, RegexOptions.ExplicitCapture|RegexOptions.Compiled|RegexOptions.CultureInvariant);
 
                   double dValue;
@@ -1809,6 +1813,7 @@ namespace WelvoRia
 		/// </summary>
 		void m_TimerTick(object sender, System.Timers.ElapsedEventArgs e)
 		{
+			if (0 != System.Threading.Interlocked.Exchange(ref m_nAdvancePending, 1)) return;
 			m_bInDelayState = false;
 			m_Timer.Stop();
 			m_bReEnableTimer = false;
