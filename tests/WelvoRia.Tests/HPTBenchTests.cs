@@ -40,13 +40,13 @@ public class HPTBenchTests : IDisposable
     private static T F<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
     // The store the window reads: the unit's assembly, the bench procedure with its limits
-    // (noise A from noiseLowA), calibrated transducers.
-    private MpdbClient Store(double noiseLowA)
+    // (noise A from noiseLowA, any extra tests), calibrated transducers.
+    private MpdbClient Store(double noiseLowA, string[] extra)
     {
         string[] tests = { "1.05", "1.1", "1.2", "1.3", "1.3a", "1.4", "1.5", "1.6", "1.8", "1.9", "1.10", "1.11", "1.12", "6.0:3.2:3.5", "6.1:4.7:5.2",
             "6.2:-5.27:-4.8", "6.3", "6.4", "6.5", "6.6", "2.0", "2.11:" + noiseLowA + ":100", "2.12:5:100", "2.13:5:100", "2.14:5:100", "2.15:5:100", "2.16", "2.17", "2.1:-210:-190", "3.0", "3.1", "4.0", "4.1" };
         string xml = "<Mpdb><Assembly SerialNumber='1234-007' Drawing='8142-000-01'/><TestProcedure Uid='1' Name='BT-8142-000-01' Revision='1'>"
-            + string.Concat(tests.Select((t, i) => { string[] f = (t + ":0:1").Split(':'); return $"<Test Uid='{100 + i}' Number='{f[0]}' Lower='{f[1]}' Upper='{f[2]}'/>"; }))
+            + string.Concat(tests.Concat(extra).Select((t, i) => { string[] f = (t + ":0:1").Split(':'); return $"<Test Uid='{100 + i}' Number='{f[0]}' Lower='{f[1]}' Upper='{f[2]}'/>"; }))
             + "</TestProcedure>" + string.Concat(new[] { "eHydrophone", "eProjectorLMI" }.SelectMany(t => new[] { $"<Transducer Name='{t}1' Type='{t}' Calibration='-200'/>", $"<Transducer Name='{t}2' Type='{t}' Calibration='140'/>" }))
             + "</Mpdb>";
         File.WriteAllText(Path.Combine(m_szDir, "mpdb.xml"), xml);
@@ -55,7 +55,7 @@ public class HPTBenchTests : IDisposable
 
     // Opens the window as the main window does (modal, on the port to the unit), identifies the
     // unit, runs the bench chain to its end and saves the report; gives the last stored results.
-    private DataTable RunBenchChain(double noiseLowA, out string pdf, out string status, Action<CHPTBenchTest> tank = null)
+    private DataTable RunBenchChain(double noiseLowA, out string pdf, out string status, Action<CHPTBenchTest> tank = null, params string[] extra)
     {
         ICommunicationDevice dev = m_Factory.ConnectToPort("127.0.0.1:" + m_nPort);
         Assert.True(WaitFor(() => dev.Connected == ConnectionStatus.CONNECTED, 60000));
@@ -66,7 +66,7 @@ public class HPTBenchTests : IDisposable
         CEventMediator.GetInstance().SubscribeToEvent(send, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
         // The tank's pinger: over TCP its ping is the BR command on the link (the main window pulses RTS on a serial CALTX port).
         CEventMediator.GetInstance().SubscribeToEvent(send, CMediatorEvent.EVENT_SEND_TELEGRAM_CAL_TX_PORTS);
-        MpdbClient mpdb = Store(noiseLowA);
+        MpdbClient mpdb = Store(noiseLowA, extra);
         // The operator: heard the pulses (Yes), does not retry a failed noise test (the warning: No), does not
         // save the admittance results (No), takes note of any other message (OK), cancels any file dialog, and
         // closes the admittance tool once nothing is open over it.
@@ -159,6 +159,22 @@ public class HPTBenchTests : IDisposable
         Assert.Equal(2, Regex.Matches(text, @"/Type\s*/Page(?!s)").Count);
         // The comms log holds the commands sent as well as the replies
         Assert.Contains("STST:1", File.ReadAllLines(Path.ChangeExtension(pdf, ".txt")));
+    }
+
+    [Fact]
+    public void NavTestFailedAt12OClockStoresAFail()
+    {
+        // The beacon is heard at 12 o'clock with a correlation (XC 90) under the procedure's lower limit of 95.
+        DataTable dt = RunBenchChain(5, out _, out _, win =>
+        {
+            F<TabControl>(win, "m_TabControl").SelectedTab = F<TabPage>(win, "m_TabTankTest");
+            F<TabControl>(win, "tabControl1").SelectedIndex = 3;
+            Assert.True(WaitFor(() => F<TextBox>(win, "m_NavXC").Text == "90", 30000));
+            F<Button>(win, "m_NavConfirmTest1").PerformClick();
+            Assert.Equal("Fail", F<TextBox>(win, "m_NavTest1PassFail").Text);
+        }, "3.11", "3.12:95:100", "3.13:0:100", "3.14:-100:0");
+        Assert.False(Pass(dt, "3.12"));
+        Assert.False(Pass(dt, "3.11"));
     }
 
     [Fact]

@@ -79,7 +79,7 @@ namespace WelvoRia
                         {
                             m_NavTest1PassFail.Text = "Fail";
                             m_NavTest1PassFail.BackColor = Color.Red;
-                            StoreTankTestResult("3.11", "Nav Test 12 O'Clock Position", num, m_LastNavText);
+                            StoreTankTestResultForceFail("3.11", "Nav Test 12 O'Clock Position", num, m_LastNavText);
                         }
                         break;
                     }
