@@ -53,8 +53,8 @@ namespace WelvoRia
                         {
                             m_NoiseTestCurrentElement=0;
                             // A "7" anywhere in the TDR field selects the 7-element test and
-                            // enables the F and G results. Otherwise the element count is left as
-                            // it was, and only F and G are disabled.
+                            // enables the F and G results. Otherwise the 5-element test is
+                            // selected, and F and G are disabled.
                             if (parsedDetailsFS.FSCommand.szTDR.Contains("7"))
                             {
                                 m_NumberElementsForNoiseTest = 7;
@@ -63,6 +63,7 @@ namespace WelvoRia
                             }
                             else
                             {
+                                m_NumberElementsForNoiseTest = 5;
                                 m_NoiseResultF.Enabled = false;
                                 m_NoiseResultG.Enabled = false;
                             }
