@@ -92,16 +92,14 @@ namespace WelvoRia
                         m_PDFtable.Cell(0, 10).SetContent("F   ");
                         m_PDFtable.Cell(0, 11).SetContent("G   ");
                     }
-                    else if (m_CalibrationResults.nElements > 7)
+                    if (m_CalibrationResults.nElements > 7)
                     {
-                        m_PDFtable.Cell(0, 10).SetContent("H   ");
-                        m_PDFtable.Cell(0, 11).SetContent("I   ");
-                        m_PDFtable.Cell(0, 12).SetContent("J   ");
-                        m_PDFtable.Cell(0, 13).SetContent("K   ");
-                        m_PDFtable.Cell(0, 14).SetContent("L   ");
-                        m_PDFtable.Cell(0, 15).SetContent("M   ");
-                        m_PDFtable.Cell(0, 16).SetContent("N   ");
-                        m_PDFtable.Cell(0, 17).SetContent("O   ");
+                        m_PDFtable.Cell(0, 12).SetContent("H   ");
+                        m_PDFtable.Cell(0, 13).SetContent("I   ");
+                        m_PDFtable.Cell(0, 14).SetContent("J   ");
+                        m_PDFtable.Cell(0, 15).SetContent("K   ");
+                        m_PDFtable.Cell(0, 16).SetContent("L   ");
+                        m_PDFtable.Cell(0, 17).SetContent("M   ");
                     }
 
                     for (int i = 0; i < m_CalibrationResults.pFreq.Length; i++)
