@@ -251,9 +251,10 @@ namespace WelvoRia
 
         private void ClosingDown(object sender, FormClosingEventArgs e)
         {
-            // Only the bench handler is unsubscribed here. The tank handler is removed only when
-            // the bench tab is selected again.
+            // Both the bench handler and the tank handler are unsubscribed here.
             CEventMediator.GetInstance().UnSubscribeToEvent(this.delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+            CEventMediator.GetInstance().UnSubscribeToEvent(this.delegatedCallbackTankTest, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+            CEventMediator.GetInstance().UnSubscribeToEvent(this.delegatedCallbackTankTest, CMediatorEvent.EVENT_ATTITUDE);
         }
 
         private void m_TabTankTestRx_Click(object sender, EventArgs e)
@@ -547,13 +548,6 @@ namespace WelvoRia
                         m_TPText.Text = "TT-8243-000-01";
                     }
                 }
-
-                // This re-runs the sub-test setup so that the current tank sub-tab's timer and
-                // limits are started again.
-                if (m_TabTankTest.Enabled == true)
-                {
-                    m_TabTankTestSelectedIndexChanged(sender, e);
-                }
             }
 
             string szTP = m_TPText.Text;
@@ -572,6 +566,13 @@ namespace WelvoRia
                 {
                     m_LocalResultsHolder = dt;
                 }
+            }
+
+            // This re-runs the sub-test setup so that the current tank sub-tab's timer and
+            // limits are started again.
+            if (m_TabControl.SelectedIndex != 0 && m_TabTankTest.Enabled == true)
+            {
+                m_TabTankTestSelectedIndexChanged(sender, e);
             }
         }
 
