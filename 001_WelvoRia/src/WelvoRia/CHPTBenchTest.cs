@@ -522,6 +522,7 @@ namespace WelvoRia
 		private void ReleaseResources()
 			{
 			CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+			CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT);
 
 			CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallbackTankTest, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
 			CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallbackTankTest, CMediatorEvent.EVENT_ATTITUDE);
