@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.ExceptionServices;
@@ -189,7 +190,7 @@ namespace WelvoRia
                             Match m = m_regexDop.Match(word);
                             try
                             {
-                                Double dop = Double.Parse(m.Groups["dop"].Value);
+                                Double dop = Double.Parse(m.Groups["dop"].Value, CultureInfo.InvariantCulture);
                                 m_CurrentReading.nDop = dop;
 
                             }
@@ -211,7 +212,10 @@ namespace WelvoRia
                                     fecWords[x] = fecWords[x].Replace("FEC", "");
                                     fecWords[x] = fecWords[x].Replace("]", "");
                                     ref int fec=ref m_CurrentReading.nFEC[x];
-                                    fec = int.Parse(fecWords[x]);
+                                    if (int.TryParse(fecWords[x], out int fecValue))
+                                    {
+                                        fec = fecValue;
+                                    }
                                     x++;
                                 } while (x < fecWords.Length && x < m_CurrentReading.nFEC.Length);
                             }
@@ -270,9 +274,9 @@ namespace WelvoRia
                     
                     m_TelemDiagnostics[nMatch].nDBV= m_CurrentReading.nDBV;
                     m_TelemDiagnostics[nMatch].nDop = m_CurrentReading.nDop;
-                    // After this the entry shares the current reading's array instead of its own
-                    // 16-element one, so the copy loop below writes into that same array.
-                    m_TelemDiagnostics[nMatch].nFEC = m_CurrentReading.nFEC;
+                    // After this the entry holds its own copy of the current reading's array
+                    // instead of its 16-element one, so the copy loop below writes into that copy.
+                    m_TelemDiagnostics[nMatch].nFEC = (int[])m_CurrentReading.nFEC.Clone();
                     m_TelemDiagnostics[nMatch].nSNR = m_CurrentReading.nSNR;
                     m_TelemDiagnostics[nMatch].nXC = m_CurrentReading.nXC;
                     m_TelemDiagnostics[nMatch].nTypeString = m_CurrentReading.nTypeString;
