@@ -122,7 +122,7 @@ public class SetupPageTests : IDisposable
             Assert.True(WaitFor(() => page.m_LastCSCommand != null && page.m_nIDSReplyExpected == 0 && page.m_szIDSCommand != null));
             Assert.Equal("1234", Field<Label>(page, "m_AcousticAddress").Text);
             Assert.Equal("00A1B2C3", Field<TextBox>(page, "m_UID").Text);
-            Assert.Equal(EUnitType.EOmni, page.m_eUnitType);
+            Assert.Equal(EUnitType.ETrx12, page.m_eUnitType);
             Assert.Equal("Type = TL123456", Field<Label>(page, "m_BatteryType").Text);
             Assert.Equal("85%", Field<Label>(page, "m_BatteryCapacity").Text);
             // FS lists the unit's sensors (then read by SENS) and its release

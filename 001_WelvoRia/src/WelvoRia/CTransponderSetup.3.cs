@@ -438,10 +438,9 @@ namespace WelvoRia
                 m_eUnitType = (((nFunctionality & 1) != 0) ? EUnitType.ETrx12 : EUnitType.ETrx6);
                 m_AlwaysON.Visible = false;
             }
-            // This if/else chain is separate from the 8262 test above. A type string containing
-            // 8262 but not 8366 still falls into the later branches, which can replace ETrx6 or
-            // ETrx12. m_AlwaysON stays hidden in that case, though.
-            if (szType.Contains("8366"))
+            // This if/else chain continues the 8262 test above, so a type string containing
+            // 8262 keeps ETrx6 or ETrx12 and is not replaced by the later branches.
+            else if (szType.Contains("8366"))
             {
                 m_eUnitType = EUnitType.EProsOTL;
             }
