@@ -56,10 +56,10 @@ namespace WelvoRia {
 							}
 						}
 
-						// This reads m_LastCSCommand, not the SC reply checked above, and has no
-						// null check of its own. Answering No only queues DET0 for the next
+						// This reads m_LastCSCommand, not the SC reply checked above, and is
+						// skipped while no CS reply exists. Answering No only queues DET0 for the next
 						// batched CS telegram; it is not sent here.
-						if (m_LastCSCommand.nDET != 0) {
+						if (m_LastCSCommand != null && m_LastCSCommand.nDET != 0) {
 							string szMsg = "The unit is not set to an automatic detection level, do you want to keep the non-standard detection level ? (may result in acoustic problems)";
 							if (MessageBox.Show(szMsg, "Warning", MessageBoxButtons.YesNo) == DialogResult.No)
 							{
