@@ -665,7 +665,7 @@ namespace WelvoRia
                         nYPos += 36.0;
 
                         // Battery table
-                        if (m_LastVSCommand.szBatteryType != "")
+                        if (m_LastVSCommand != null && m_LastVSCommand.szBatteryType != "")
                         {
                             cellMargin = 2;
 
