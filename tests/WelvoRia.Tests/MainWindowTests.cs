@@ -129,6 +129,11 @@ public class MainWindowTests : IDisposable
         Assert.Equal("FS", Get<Button>("m_CustomButton5").Text);
         Call("TriggerCustomButton", Get<Button>("m_CustomButton5"), 5);
         Assert.True(Replied(">FS:1234", 2));
+        // Read back from its file, as at start, the button sends the same command
+        Call("LoadCustomButtons");
+        Call("TriggerCustomButton", Get<Button>("m_CustomButton5"), 5);
+        Assert.True(Replied("<FS", 3));
+        Assert.DoesNotContain(Shown(), s => s.Contains("<\"FS\""));
         // DIAG list: ticking XC then SNR with the mouse sends the options as ticked
         Get<TabControl>("m_tabControl").SelectedTab = Get<TabPage>("m_manualPage");
         CheckedListBox diag = Get<CheckedListBox>("m_DebugOptions");

@@ -356,7 +356,7 @@ using Ixmebex.Communication;
             int ibootIndex = 0;
             foreach (CPortConnection portbooter in m_PortConnections)
             {
-                if (portbooter.m_bBinaryPort == true)
+                if ((portbooter != null) && (portbooter.m_bBinaryPort == true))
                 {
                     return m_PortConnections[ibootIndex];
                 }
@@ -610,16 +610,19 @@ using Ixmebex.Communication;
                     m_szNSHConnected.Text = "ESH Connection Lost";
                     m_szNSHConnected.Visible = true;
 
-                    // The same ESH sweep as for NSH, but without the row-count guard, so a port
-                    // with no matching list row would index past the list.
+                    // The same ESH sweep as for NSH, with the same row-count guard, so a port
+                    // with no matching list row is skipped.
                     for (int i = 0; i < m_PortConnections.Length; i++)
                     {
                         if (m_PortConnections[i] != null)
                         {
                             if (m_PortConnections[i].GetPortName().Contains("ESH"))
                             {
-                                m_ConnectionView.Items[i].Selected = true;
-                                DisconnectDevice();
+                                if (m_ConnectionView.Items.Count > i)
+                                {
+                                    m_ConnectionView.Items[i].Selected = true;
+                                    DisconnectDevice();
+                                }
                             }
                         }
                     }
@@ -785,10 +788,10 @@ using Ixmebex.Communication;
                                 sw_Temp = sw_Temp.Insert(i_Quote1, sz_Host);
                             }
 
-                            // Resumes after the closing quote's original position. The line has
-                            // since shrunk by two characters, so the scan may skip ahead, but it
-                            // still finds later quotes.
-                            iLoop = i_Quote2 + 1;
+                            // Resumes two before the closing quote's original position. The two
+                            // quotes have been removed, so this lies within or just past the
+                            // unquoted field, and the next quote found is a later one.
+                            iLoop = i_Quote2 - 1;
                         }
 
                         i_Comma = sw_Temp.IndexOf(',');
