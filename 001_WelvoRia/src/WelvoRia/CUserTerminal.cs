@@ -578,6 +578,13 @@ using Ixmebex.Communication         ;
 
                             m_DeviceListViewItem[iIndex].ToolTipText += (" Device Connected on " + sshAddress);
                         }
+                        else
+                        {
+                            MessageBox.Show("Could not connect");
+                            bConnectedOK = false;
+                            m_sshInterface.Close();
+                            m_PortConnections[iIndex] = null;
+                        }
                     }
                     else
                     {
