@@ -130,7 +130,15 @@ namespace WelvoRia
 				cc2 = System.Convert.ToDouble(m_MinXCValue.Value);
 				// Scales correlation to a 0-100 colour-map index over the max-min range. With max
 				// 1, min 0 and correlation 0.45, the index is 45.
-				nIndex = (int)((nCorr * 100) / (dd - cc2));
+				if (dd > cc2)
+				{
+					nIndex = (int)(((nCorr - cc2) * 100) / (dd - cc2));
+				}
+				else
+				{
+					nIndex = (nCorr >= dd) ? 100 : 0;
+				}
+				nIndex = Math.Max(0, Math.Min(100, nIndex));
 				colorFound = m_ColorMapCALROTIA.GetColor(nIndex, 100, m_nColorMapType);
 				strMessage.AppendFormat("Correlation level = {0}", nCorr);
 			}
