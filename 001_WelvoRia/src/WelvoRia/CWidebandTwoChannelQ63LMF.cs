@@ -49,11 +49,13 @@ namespace WelvoRia
 					if (m_DiscoveryCellInterrogations[j,i] != null)
 					{
 						m_DiscoveryCellInterrogations [j, i].BackColor = Color.LightGray;
+						m_DiscoveryCellInterrogations [j, i].colormapindex = 0;
 						toolTip1.SetToolTip(m_DiscoveryCellInterrogations [j, i], "");
 					}
 					if (m_DiscoveryCellReplies[j,i] != null)
 					{
 						m_DiscoveryCellReplies [j, i].BackColor = Color.LightGray;
+						m_DiscoveryCellReplies [j, i].colormapindex = 0;
 						toolTip1.SetToolTip(m_DiscoveryCellReplies [j, i], "");
 					}
 					j++;
@@ -68,6 +70,7 @@ namespace WelvoRia
 			do
 			{
 				m_DiscoveryCellCIS[j].BackColor = Color.Gray;
+				m_DiscoveryCellCIS[j].colormapindex = 0;
 				toolTip1.SetToolTip(m_DiscoveryCellCIS [j], "");
 				j++;
 
@@ -78,6 +81,7 @@ namespace WelvoRia
 			do
 			{
 				m_DiscoveryCellCRS[j].BackColor = Color.DarkGray;
+				m_DiscoveryCellCRS[j].colormapindex = 0;
 				toolTip1.SetToolTip(m_DiscoveryCellCRS [j], "");
 				j++;
 
