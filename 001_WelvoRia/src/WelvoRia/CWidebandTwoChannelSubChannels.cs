@@ -74,8 +74,9 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 		{
 			// Scales nCorr by the min/max span to a 0..100 colour index; for example, with a span
 			// of 0.5, a correlation of 0.25 gives 50. If the two values are equal, the span is
-			// zero and the index is undefined.
-			num = (int)(nCorr * 100.0 / (Convert.ToDouble(m_MaxXCValue.Value) - Convert.ToDouble(m_MinXCValue.Value)));
+			// zero and the index is set to the top of the 0..100 range.
+			double span = Convert.ToDouble(m_MaxXCValue.Value) - Convert.ToDouble(m_MinXCValue.Value);
+			num = (span != 0.0) ? (int)(nCorr * 100.0 / span) : 100;
 			color = m_ColorMapCALROTIA.GetColor(num, 100, m_nColorMapType);
 			text += $"Correlation level = {nCorr}";
 		}
