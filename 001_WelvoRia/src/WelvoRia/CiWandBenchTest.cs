@@ -223,7 +223,8 @@ namespace WelvoRia
             // not it matched.
             for (int i = 0; i < m_Seek.CollectedDevices.Length; i++)
             {
-                if (m_Seek.CollectedDevices[i].DeviceName.Contains(m_UID.Text))
+                if (m_UID.Text.Length > 0 &&
+                    m_Seek.CollectedDevices[i].DeviceName.Contains(m_UID.Text))
                 {
                     m_BlueToothCommsPassFail.Text = "PASS";
 			        m_BlueToothCommsPassFail.ForeColor=System.Drawing.Color.Green;
