@@ -137,8 +137,9 @@ namespace WelvoRia
                 //Must not divide by zero
                 if (nA - nB == 0)
                 {
-                    nA = nA * 0.5 + nA;
-                    nB = nB - nA * 0.5;
+                    double nHalf = (nA == 0) ? 1.0 : Math.Abs(nA) * 0.5;
+                    nA = nA + nHalf;
+                    nB = nB - nHalf;
                 }
 
                 //Rationalise A and B to be the same distance away from 0
