@@ -223,10 +223,9 @@ public partial class CWidebandOneChannel : GroupBox
             double num2 = Convert.ToDouble(m_MaxXCValue.Value);
             double num3 = Convert.ToDouble(m_MinXCValue.Value);
             // This scales the correlation to the 0..100 index used by the colour map and the fade.
-            // With max 0.8 and min 0.2, nCorr 0.3 gives 0.3*100/0.6 = 50. Above 100, types 0 and 1
-            // pass Color.FromArgb a component over 255, which throws ArgumentException, and type 2
-            // falls through to Azure.
-            num1 = (int)((nCorr * 100.0) / (num2 - num3));
+            // With max 0.8 and min 0.2, nCorr 0.3 gives 0.3*100/0.6 = 50. Results above 100 are
+            // held at 100, the top of the colour map range.
+            num1 = Math.Min((int)((nCorr * 100.0) / (num2 - num3)), 100);
             color = m_ColorMapCALROTIA.GetColor(num1, 100, m_nColorMapType);
             stringBuilder.AppendFormat("Correlation level = {0}", nCorr);
         }
