@@ -44,26 +44,29 @@ public class CEventMediator
     /// <param name="eventId">This event's Enum value</param>
     public void SubscribeToEvent(MediatedEventHandler eventHandler, Enum eventId)
     {
-        // find event in our list
-        foreach (SMediatorEventData subscriber in m_subscribers)
+        lock (m_subscribers)
         {
-            // Only one entry exists per event id; every later subscription is combined into that
-            // entry's delegate.
-            if (subscriber.eventId.CompareTo(eventId) == 0)
+            // find event in our list
+            foreach (SMediatorEventData subscriber in m_subscribers)
             {
-                // @important - += doesn't link .net native delegates to events well.
+                // Only one entry exists per event id; every later subscription is combined into that
+                // entry's delegate.
+                if (subscriber.eventId.Equals(eventId))
+                {
+                    // @important - += doesn't link .net native delegates to events well.
 
-                // add this one right into the invocation list
-                subscriber.eventHandler = (MediatedEventHandler)Delegate.Combine(subscriber.eventHandler, eventHandler);
-                return;
+                    // add this one right into the invocation list
+                    subscriber.eventHandler = (MediatedEventHandler)Delegate.Combine(subscriber.eventHandler, eventHandler);
+                    return;
+                }
             }
-        }
 
-        // no, add the event.
-        SMediatorEventData event_d = new SMediatorEventData();
-        event_d.eventId = eventId;
-        event_d.eventHandler = eventHandler;
-        m_subscribers.Add(event_d);
+            // no, add the event.
+            SMediatorEventData event_d = new SMediatorEventData();
+            event_d.eventId = eventId;
+            event_d.eventHandler = eventHandler;
+            m_subscribers.Add(event_d);
+        }
     }
 
     /// <summary>
@@ -76,7 +79,7 @@ public class CEventMediator
         // find the event
         foreach (SMediatorEventData subscriber in m_subscribers)
         {
-            if (subscriber.eventId.CompareTo(eventId) == 0)
+            if (subscriber.eventId.Equals(eventId))
             {
                 // take this event off the invocation list.
                 subscriber.eventHandler = (MediatedEventHandler)Delegate.Remove(subscriber.eventHandler, eventHandler);
@@ -93,12 +96,16 @@ public class CEventMediator
     /// <param name="dataObj">Event use (optional)</param>
     public void PostEvent(Enum eventId, Object dataObj)
     {
-        // Find subscriber(s)
-        foreach (SMediatorEventData subscriber in this.m_subscribers)
+        SMediatorEventData[] snapshot;
+        lock (this.m_subscribers)
         {
-            // CompareTo throws if the ids are of different enum types, so posting one enum type
-            // while another type is subscribed stops the post.
-            if (0 != subscriber.eventId.CompareTo(eventId))
+            snapshot = this.m_subscribers.ToArray();
+        }
+        // Find subscriber(s)
+        foreach (SMediatorEventData subscriber in snapshot)
+        {
+            // Ids of different enum types never match, so they are skipped.
+            if (!subscriber.eventId.Equals(eventId))
                 continue;
             // Unsubscribing the last handler leaves the entry in the list with a null delegate, so
             // that entry is skipped here.
@@ -145,8 +152,8 @@ public class CEventMediator
     /// </summary>
     private static CEventMediator instance = new CEventMediator();
     /// <summary>
-    /// Not locked; subscribing or unsubscribing from another thread during a post can break the
-    /// foreach.
+    /// Additions are made under a lock on this list; PostEvent iterates a snapshot taken under
+    /// the same lock.
     /// </summary>
     private readonly List<SMediatorEventData> m_subscribers = new List<SMediatorEventData>();
     private CEventMediator() { }
