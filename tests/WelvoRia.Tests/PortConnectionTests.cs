@@ -137,6 +137,40 @@ public class PortConnectionTests : IDisposable
         }
     }
 
+    // A send cancelled before the unit asks for a block, its dialog closed as the script closes it: the
+    // next send on the link still reaches the unit.
+    [Fact]
+    public void XModemSendsAfterCancelledSend()
+    {
+        string file = Path.Combine(m_szDir, "c.bin");
+        File.WriteAllBytes(file, new byte[1024]);
+        int nDone = 0;
+        bool bPass = false;
+        MediatedEventHandler done = (id, o) => { bPass = ((CXModemTelegram)o).m_bPass; nDone++; };
+        CEventMediator.GetInstance().SubscribeToEvent(done, CMediatorEvent.EVENT_XMODEM_SEND_FILE_COMPLETE);
+        CPortConnection pc = Link(false);
+        xmodem.CXModem xm = new xmodem.CXModem(pc.GetCommsDevice());
+        try
+        {
+            xm.Show();
+            xm.ScriptedSendFile(file);
+            xm.Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+            Assert.True(WaitFor(() => nDone == 1) && !bPass);
+            xm.Close();
+            xm = new xmodem.CXModem(pc.GetCommsDevice());
+            xm.Show();
+            pc.Write("XMODEM", null, true, true);
+            xm.ScriptedSendFile(file);
+            Assert.True(WaitFor(() => nDone == 2, 30000) && bPass);
+        }
+        finally
+        {
+            CEventMediator.GetInstance().UnSubscribeToEvent(done, CMediatorEvent.EVENT_XMODEM_SEND_FILE_COMPLETE);
+            xm.Close();
+            pc.Close();
+        }
+    }
+
     // Connect → NETWORK DISCOVER - TCP: the dialog's list shows the unit as it announces itself, and the link made
     // from the list reaches it; a configure message renames it, and a break on the link is the magic-packet reset.
     [Fact]

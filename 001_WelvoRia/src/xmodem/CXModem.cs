@@ -16,6 +16,7 @@ namespace xmodem
         private ICommunicationDevice m_CommsInterface;
         private ReceiveData m_ReceiveData;
         private volatile bool m_bCancelFileSend = false;
+        private volatile bool m_bDisposed = false;
         private int m_State;
         private BinaryReader m_BinaryReader;
         byte m_PacketNumber;
@@ -106,6 +107,8 @@ namespace xmodem
             m_bEndOfFile = false;
 
             m_SelectFile.Enabled = false;
+            m_bCancelFileSend = false;
+            m_bError = false;
             m_bScriptedSend = true;
             m_FileName.Text = szFilename;
             m_SendFile.Text = "Cancel";
@@ -129,7 +132,11 @@ namespace xmodem
 
         private void UnSubscribeForReceptionOnDevice()
         {
-            this.m_CommsInterface.UnSubscribeForReception(m_ReceiveData);
+            if (m_ReceiveData != null)
+            {
+                this.m_CommsInterface.UnSubscribeForReception(m_ReceiveData);
+                m_ReceiveData = null;
+            }
         }
         
         #region XModem
@@ -299,6 +306,11 @@ namespace xmodem
             {
             }
 
+            if (m_bDisposed)
+            {
+                return;
+            }
+
             FinishFileSend();
         }
 
@@ -333,6 +345,7 @@ namespace xmodem
             CXModemTelegram telegram = new CXModemTelegram(!m_bError);
             CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_XMODEM_SEND_FILE_COMPLETE, telegram); 
 
+            UnSubscribeForReceptionOnDevice();
             m_SelectFile.Enabled = true;
             m_State = 0;
             // Closes the reader, and through it the file opened when the send started.
@@ -528,6 +541,8 @@ namespace xmodem
                 m_bEndOfFile = false;
 
                 m_SelectFile.Enabled = false;
+                m_bCancelFileSend = false;
+                m_bError = false;
                 m_bScriptedSend = false;
                 m_SendFile.Text = "Cancel";
 
@@ -558,6 +573,13 @@ namespace xmodem
 
         private void InternalDispose()
         {
+            UnSubscribeForReceptionOnDevice();
+            m_bDisposed = true;
+            m_bCancelFileSend = true;
+            if (m_BinaryReader != null)
+            {
+                m_BinaryReader.Close();
+            }
             if (this.components != null)
             {
                 this.components.Dispose();
