@@ -510,7 +510,7 @@ namespace Bootloader
 
 							if (0 != SendDownLoadPacket(nAddress, pData))
 							{
-								attempts = ATTEMPTS;
+								attempts = (m_CommsInterface.GetType() == typeof (Ixmebex.Communication.UDPPort) || m_CommsInterface.GetType() == typeof (AsynchronousNetworkClient)) ? NUM_PACKET_RETRIES_WIFI : ATTEMPTS;
 								break;
 							}
 
@@ -605,6 +605,7 @@ namespace Bootloader
 						{
 							nSector--;
 							nSectorOffset = nSectorOffset - 65536;
+							nAddress = (uint)(nSectorOffset + 65536);
 						
 							SendProgressMessage("Retrying sector download");
 							--SecRetry;
