@@ -34,8 +34,8 @@ namespace Ixmebex.Dxf
                 float radiusX = (float)dxfMajorRadius;
                 float radiusY = (float)dxfMinorRadius;
 
-                // Uses the raw span, decided before the full-ellipse adjustment below.
-                bool useLargeArc = System.Math.Abs(data.StartRadians - data.EndRadians) > Math.PI;
+                // Uses the forward span from start to end; the full-ellipse case below overrides it.
+                bool useLargeArc = (((data.EndRadians - data.StartRadians) % (2.0 * Math.PI)) + (2.0 * Math.PI)) % (2.0 * Math.PI) > Math.PI;
                 double angle = Math.PI;
 
                 var startRadians = data.StartRadians;
@@ -55,9 +55,10 @@ namespace Ixmebex.Dxf
                     }
                     else
                     {
-                        startRadians -= (Math.PI / 180);
+                        endRadians -= (Math.PI / 180);
                     }
                     closed = true;
+                    useLargeArc = true;
                 }
 
                 // This π shift and the negated terms below cancel, since -cos(a+π) = cos a and
