@@ -435,22 +435,23 @@ namespace Ixmebex.Dxf
                                 {
                                     // Each grid cell's origin is the parent offset plus the insert
                                     // point converted from model units, plus x column spacings and
-                                    // y row spacings. For example, with insert X 10 (already
-                                    // internal), column spacing 5 and x = 2, the cell origin X is
-                                    // xOffset + 10 + 10. The spacings are added without unit
-                                    // conversion, and the result is narrowed to float.
-                                    PointF offset = new PointF((float)(xOffset + ChartUnits.ConvertDisplayToInternalValue(modelUnits, insert.InsertLocationX) + x * colSpace), (float)(yOffset + ChartUnits.ConvertDisplayToInternalValue(modelUnits, insert.InsertLocationY) + y * rowSpace));
+                                    // y row spacings, scaled by the parent's scale as the block's
+                                    // other entities are. For example, with insert X 10 and column
+                                    // spacing 5 (both already internal), x = 2 and a parent scale
+                                    // of 1, the cell origin X is xOffset + 10 + 10. The result is
+                                    // narrowed to float.
+                                    PointF offset = new PointF((float)(xOffset + (ChartUnits.ConvertDisplayToInternalValue(modelUnits, insert.InsertLocationX) + x * ChartUnits.ConvertDisplayToInternalValue(modelUnits, colSpace)) * xScale), (float)(yOffset + (ChartUnits.ConvertDisplayToInternalValue(modelUnits, insert.InsertLocationY) + y * ChartUnits.ConvertDisplayToInternalValue(modelUnits, rowSpace)) * yScale));
                                     // The rotation pivots on this cell's own origin, not on the
                                     // block origin, so each copy in a grid turns in place rather
                                     // than the whole array swinging around one point.
                                     Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Matrix3x2F transform = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Matrix3x2F.Rotation((float)insert.AngleDegrees, new Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Point2F(offset.X, offset.Y));
                                     // The block's entities are built with this cell's origin as
                                     // their offset and the insert's own scale. Those scales
-                                    // replace the parent's scale and do not multiply it, so nested
-                                    // inserts do not compound scaling. The recursion has no depth
+                                    // multiply the parent's scale, so nested inserts compound
+                                    // scaling. The recursion has no depth
                                     // limit and assumes a block never contains an insert of
                                     // itself.
-                                    Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry geo = this.CreateGeometry(d2DFactory, insert.Block.EntityContainer, offset.X, offset.Y, insert.ScaleX, insert.ScaleY, modelUnits);
+                                    Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry geo = this.CreateGeometry(d2DFactory, insert.Block.EntityContainer, offset.X, offset.Y, xScale * insert.ScaleX, yScale * insert.ScaleY, modelUnits);
 
                                     if (geo != null)
                                     {
