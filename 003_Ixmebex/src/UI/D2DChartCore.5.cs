@@ -519,6 +519,7 @@ namespace Ixmebex.UI
                 this.m_PulsedAcousticPaths.Clear();
                 this.m_RangeBearingLines.Clear();
                 this.m_RunLineTemplates.Clear();
+                this.m_Regions.Clear();
 
                 // Now load from xml
                 foreach (System.Xml.XmlElement childElement in element.ChildNodes)
