@@ -195,9 +195,9 @@ namespace Ixmebex.UI
             {
                 // One wheel notch is 120 delta. With a banner font height of 12, Factor is
                 // 120*0.1/12 = 1, so the scale doubles. Scrolling the other way gives a Factor of
-                // -1 and a rescale of 0, which the clamp below catches.
+                // -1 and a rescale of 1/2, so the scale halves.
                 float Factor = e.Delta * 0.1f / BannerFontHeight;
-                float RescaleFactor = Factor + 1.0f;
+                float RescaleFactor = (Factor >= 0.0f) ? (Factor + 1.0f) : (1.0f / (1.0f - Factor));
 
                 float NewPixelsPerMetre = m_PixelsPerMetre * RescaleFactor;
 
@@ -214,8 +214,6 @@ namespace Ixmebex.UI
                     LimitScale = this.ClientRectangle.Width / NewPixelsPerMetre;
                 }
 
-                // A rescale factor of zero or below gives a span that is infinite or negative. The
-                // lower clamp turns the negative case into 1 m, so it zooms fully in.
                 if (LimitScale < 1.0f /*metre*/)
                 {
                     LimitScale = 1.0f;
@@ -922,11 +920,12 @@ namespace Ixmebex.UI
                         }
                         else if (RenderModes.BitmapRenderTargetOnPaint == m_RenderMode)
                         {
-                            // In OnPaint bitmap mode the DC target is bound and an empty draw pass
-                            // is run. The scene itself is rendered into the bitmap target
-                            // elsewhere.
+                            // In OnPaint bitmap mode the DC target is bound and the bitmap target's
+                            // contents are drawn onto it. The scene itself is rendered into the
+                            // bitmap target elsewhere.
                             m_DCRenderTarget.BindDC(e.Graphics.GetHdc(), new Rect(0, 0, this.Width, this.Height));
                             m_DCRenderTarget.BeginDraw();
+                            m_DCRenderTarget.DrawBitmap(m_BitmapRenderTarget.Bitmap, 1.0f, BitmapInterpolationMode.Linear, new RectF(0, 0, this.Width, this.Height));
                             m_DCRenderTarget.EndDraw();
                             e.Graphics.ReleaseHdc();
                         }
