@@ -32,6 +32,7 @@ namespace Ixmebex.UI
                 // Trim is needed because a combined flags value formats as "A, B", leaving a
                 // leading space on every part after the first.
                 FieldInfo fi = enumValue.GetType().GetField(itemState.ToString());
+                if (fi == null) continue;
                 DescriptionAttribute[] attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
                 if (attributes.Length > 0)
