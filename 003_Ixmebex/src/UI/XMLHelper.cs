@@ -1194,9 +1194,9 @@ namespace Ixmebex.UI
             // First check if we can set the attribute as a double
             if ((e.Attributes[sName] != null))
             {
-                // Parsing follows the current culture, so on a machine whose decimal separator is
-                // ',' the text "1.5", as written by SaveAttribute, does not parse as 1.5.
-                bPresent = Double.TryParse(e.Attributes[sName].Value, out dValue);
+                // Parsing uses the invariant culture, so the text "1.5", as written by
+                // SaveAttribute, parses as 1.5 whatever the machine's decimal separator.
+                bPresent = Double.TryParse(e.Attributes[sName].Value, NumberStyles.Float | NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out dValue);
             }
             return dValue;
         }
