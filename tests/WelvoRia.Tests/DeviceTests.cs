@@ -62,6 +62,7 @@ namespace WelvoRia.Tests
                     udp.JoinMulticastGroup(group, IPAddress.Loopback);
                     var to = new IPEndPoint(group, 30000);
                     udp.Send(Identify("Other"), 152, to);     // wrong maker: ignored
+                    udp.Send(new byte[4], 4, to);             // too short to decode: the throw must not end reception
                     udp.Send(Identify("Ixmebex"), 152, to);
                     Assert.True(got.WaitOne(3000));
                     udp.Send(Identify("Ixmebex").Take(104).ToArray(), 104, to); // repeat without UDP blocks

@@ -352,7 +352,14 @@ namespace Ixmebex.Communication
                         {
                             if (unicastAddress.Address.AddressFamily == AddressFamily.InterNetwork)
                             {
-                                udpClient.JoinMulticastGroup(ipMulticastAddress, unicastAddress.Address);
+                                try
+                                {
+                                    udpClient.JoinMulticastGroup(ipMulticastAddress, unicastAddress.Address);
+                                }
+                                catch (SocketException ex)
+                                {
+                                    WindowsEvent.Log(ex.Message);
+                                }
                             }
                         }
                     }
@@ -384,13 +391,32 @@ namespace Ixmebex.Communication
                 if (m_DataReceivedEvent != null)
                 {
                     DataPacket dp = new DataPacket(DataBytes);
+                    try
+                    {
                     	m_DataReceivedEvent(this, new ReceivedDataEventArgs(dp));
+                    }
+                    catch (Exception ex)
+                    {
+                        WindowsEvent.Log(ex.Message);
+                    }
                 }
 
                 // The next receive is armed only after handlers return, so a slow handler delays
-                // reception; if anything above throws, the catch skips this call and reception
-                // stops until Open is called again.
+                // reception; handler exceptions are logged and a failed receive is re-armed, but
+                // any other exception skips this call and reception stops until Open is called again.
                 m_UDPReceiveObj.BeginReceive(new AsyncCallback(DataReceived), ar.AsyncState);
+            }
+            catch (SocketException ex)
+            {
+                WindowsEvent.Log(ex.Message);
+                try
+                {
+                    m_UDPReceiveObj.BeginReceive(new AsyncCallback(DataReceived), ar.AsyncState);
+                }
+                catch (Exception exRearm)
+                {
+                    WindowsEvent.Log(exRearm.Message);
+                }
             }
             catch(Exception ex)
             {
