@@ -134,6 +134,11 @@ namespace Ixmebex.EthernetPorts
         public void Dispose()
         {
             m_bServiceByteStream = false;
+            if (m_TXScheduler.IsRunning)
+            {
+                m_TXScheduler.Stop();
+            }
+            Close();
         }
         #endregion IDisposable Members
 
@@ -587,7 +592,7 @@ namespace Ixmebex.EthernetPorts
 
         public bool SubscribeForReception(Ixmebex.Communication.ReceiveData RXDataHandler)
         {
-            m_ReceiveDataEvent += new Ixmebex.Communication.ReceiveData(RXDataHandler);
+            m_ReceiveDataEvent += RXDataHandler;
 
             m_CConnectionCount++;
 
