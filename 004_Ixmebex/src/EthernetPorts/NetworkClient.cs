@@ -340,11 +340,11 @@ namespace Ixmebex.EthernetPorts
                         {
                             if (tcpClient != null && tcpClient.Client != null)
                             {
-                                // Connected is checked before EndConnect. A failed attempt skips
-                                // EndConnect and leaves the status in progress.
+                                // EndConnect is called first. A failed attempt throws here and
+                                // sets the status to not connected.
+                                tcpClient.EndConnect(asyncResult);
                                 if (tcpClient.Connected)
                                 {
-                                    tcpClient.EndConnect(asyncResult);
 
                                     m_TCPStream = tcpClient.GetStream();
 
@@ -411,6 +411,7 @@ namespace Ixmebex.EthernetPorts
                     {
                         listener = (TcpListener)asyncResult.AsyncState;
                         tcpClient = listener.EndAcceptTcpClient(asyncResult);
+                        m_TCPClient = tcpClient;
 
                         if (tcpClient.Connected)
                         {
@@ -466,6 +467,10 @@ namespace Ixmebex.EthernetPorts
                         }
                         // A zero-byte read, meaning the peer closed, or a failed EndRead ends the
                         // read chain without raising any event.
+                        if (nBytesread <= 0)
+                        {
+                            m_Connected = Ixmebex.Communication.ConnectionStatus.eNOT_CONNECTED;
+                        }
                         if (nBytesread > 0)
                         {
                             byte[] bData = new byte[nBytesread];
@@ -574,7 +579,7 @@ namespace Ixmebex.EthernetPorts
 
         public string GetName()
         {
-            return string.Format("{0}:{1}", m_ServerAddress.ToString(), m_ServerPortNumber.ToString());
+            return string.Format("{0}:{1}", m_ServerAddress, m_ServerPortNumber.ToString());
         }
 
         public string GetPortType()
@@ -636,7 +641,7 @@ namespace Ixmebex.EthernetPorts
 
         public bool SubscribeForReception(Ixmebex.Communication.ReceiveData RXDataHandler)
         {
-            m_ReceiveDataEvent += new Ixmebex.Communication.ReceiveData(RXDataHandler);
+            m_ReceiveDataEvent += RXDataHandler;
 
             return true;
         }
