@@ -482,9 +482,8 @@ namespace Ixmebex.Communication
 
 
                     case ControllerType.NavigationController:
-                        // A navigation hub is registered even though bAdded is never set for this
-                        // case. The method returns false here even on success, so callers cannot
-                        // use the result to detect a hub add.
+                        // A navigation hub is registered and subscribed to the factory's handlers,
+                        // and bAdded reports whether it was stored.
                         INavigationController NavController = new Ixmebex.NSH.NavigationSensorHub(
                             (ControllerID as NavControllerDeviceUID),
                             m_TimeProvider,
@@ -497,6 +496,7 @@ namespace Ixmebex.Communication
                             NavController.SubscribeTo_DeviceEvents(new BaseDelegate(NavControllerEventUpdateHandler), 0);
                             NavController.SubscribeTo_NavControllerPropertyChanged(new BaseDelegate(NavControllerPropertyUpdateHandler), 0);
                             m_CommunicationControllers.Add(ControllerID, (ICommunicationsController)NavController);
+                            bAdded = true;
                         }
                         break;
                 }             
