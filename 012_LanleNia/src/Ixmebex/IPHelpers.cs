@@ -221,12 +221,14 @@ namespace Ixmebex
                                 n64_BestBitRate = adapter.Speed;
                                 bestAdapter = adapter;
 
-                                // Every unicast address overwrites the previous one, so the last
-                                // address in the collection is kept, and it may be IPv6 even
-                                // though only IPv4 support was checked.
+                                // The first IPv4 unicast address in the collection is kept.
                                 foreach (System.Net.NetworkInformation.UnicastIPAddressInformation unicast in properties.UnicastAddresses)
                                 {
-                                    bestIPAddress = unicast.Address;
+                                    if (unicast.Address.AddressFamily == AddressFamily.InterNetwork)
+                                    {
+                                        bestIPAddress = unicast.Address;
+                                        break;
+                                    }
                                 }
                             }
                         }
