@@ -125,6 +125,7 @@ namespace Ixmebex
 		/// </summary> 
 		public void Dispose()
 		{
+			if (m_MulticastReceiveSocket != null) Stop();
 		}
 
 		/// <summary>
