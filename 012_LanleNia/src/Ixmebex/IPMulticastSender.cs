@@ -115,6 +115,14 @@ namespace Ixmebex
 		/// </summary> 
 		public void Dispose()
 		{
+			lock(m_MulticastSendSocketList)
+			{
+				foreach ( SocketInfo si in m_MulticastSendSocketList )
+				{
+					si.Socket.Close();
+				}
+				m_MulticastSendSocketList.Clear();
+			}
 		}
 
 		/// <summary>
@@ -257,6 +265,7 @@ namespace Ixmebex
 			// The TTL is read when the socket is created, so changing MulticastTTL later only
 			// affects sockets added afterwards.
 			multicastSendSocket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastTimeToLive, m_MulticastSendTTL);
+			multicastSendSocket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastInterface, ipAddr.GetAddressBytes());
 			m_MulticastSendSocketList.Add(new SocketInfo(multicastSendSocket, ipAddr));
 		}
 		
