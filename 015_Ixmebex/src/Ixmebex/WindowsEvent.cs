@@ -75,10 +75,17 @@ namespace Ixmebex
             const string sSource = "Ixmebex";
 
             // Creating an event source needs administrative rights. Without them the check or the
-            // create throws, and Log itself fails.
-            if (!System.Diagnostics.EventLog.SourceExists(sSource))
-                System.Diagnostics.EventLog.CreateEventSource(sSource, "Application");
-            EventLog.WriteEntry(sSource, sEvent, EventLogEntryType.Error, nID);
+            // create throws, and the event is written to Trace instead.
+            try
+            {
+                if (!System.Diagnostics.EventLog.SourceExists(sSource))
+                    System.Diagnostics.EventLog.CreateEventSource(sSource, "Application");
+                EventLog.WriteEntry(sSource, sEvent, EventLogEntryType.Error, nID);
+            }
+            catch (System.Security.SecurityException)
+            {
+                Trace.WriteLine(sEvent);
+            }
         }
         
         private static string GetStackTrace(int nMaxDepth)
