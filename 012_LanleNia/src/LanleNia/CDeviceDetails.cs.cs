@@ -414,7 +414,7 @@ namespace LanleNia
 			n32_ByteOffset += 4;
 
 			// Get UDP port & IP address, only if we haven't reached the end of the message with no msg type further message versions
-			if (n32_ByteOffset < aby_ReceivedData.Length) {
+			if (n32_ByteOffset + n32_offsetIndex < aby_ReceivedData.Length) {
 
 				// Get UDP device status
 				Array.Copy(aby_ReceivedData, n32_ByteOffset + n32_offsetIndex, by_ShortByteArray, 0, 4);
