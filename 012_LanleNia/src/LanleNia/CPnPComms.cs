@@ -247,11 +247,10 @@ namespace LanleNia
         {
             if (((CPnPDeviceDetails)x).UniqueID > ((CPnPDeviceDetails)y).UniqueID)
             {
-                // Returns a truncated UniqueID instead of a sign, so the order it produces does
-                // not depend only on which ID is larger.
-                return ((Int32)((CPnPDeviceDetails)x).UniqueID);
+                // Returns a sign, so the order it produces depends only on which ID is larger.
+                return 1;
             }
-            return ((Int32)((CPnPDeviceDetails)y).UniqueID);
+            return (((CPnPDeviceDetails)x).UniqueID < ((CPnPDeviceDetails)y).UniqueID) ? -1 : 0;
         }
     }
 
