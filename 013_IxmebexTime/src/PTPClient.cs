@@ -200,6 +200,13 @@ namespace Ixmebex.Time {
             // Starting only when not already alive and not started avoids a ThreadStateException
             // from starting the same thread twice.
             if (!m_PTPClientThread.IsAlive && !IsPTPStarted()) {
+                // A finished thread cannot be restarted, so a fresh one is built after a stop.
+                if ((m_PTPClientThread.ThreadState & ThreadState.Unstarted) == 0) {
+                    m_PTPRunningEvent.Reset();
+                    m_PTPClientThread = new Thread(ThreadProc);
+                    m_PTPClientThread.Name = "PTPThread";
+                    m_PTPClientThread.IsBackground = true;
+                }
                 m_PTPClientThread.Start();
             }
         }
@@ -208,6 +215,9 @@ namespace Ixmebex.Time {
             if (IsPTPStarted()) {
                 Stop();
                 m_bPTPStarted = false;
+                // Release the parked client thread so a later StartPTP can run a new one.
+                m_PTPRunningEvent.Set();
+                m_PTPClientThread.Join();
             }
         }
 

@@ -61,6 +61,22 @@ namespace WelvoRia.Tests
         }
 
         [Fact]
+        public void PTPStartsAgainAfterStop()
+        {
+            // PTP switched off and on again from the NSH menu: each start runs the client (started but
+            // not established is not stable), each stop ends it.
+            for (int i = 0; i < 2; i++)
+            {
+                s_tp.StartPTP("127.0.0.1");
+                Stopwatch sw = Stopwatch.StartNew();
+                while (s_tp.IsTimeStable() && sw.ElapsedMilliseconds < 5000) Thread.Sleep(50);
+                Assert.False(s_tp.IsTimeStable());
+                s_tp.StopPTP();
+                Assert.True(s_tp.IsTimeStable());
+            }
+        }
+
+        [Fact]
         public void UnknownOriginatorsAndSentinelsGiveNoTime()
         {
             Assert.Equal(CommonTime.MinValue, s_tp.ConvertToCommonTime(new InstrumentTime(DateTime.UtcNow.Ticks, 999)));
