@@ -72,7 +72,17 @@ namespace BthWrapper
             AsyncDiscovery d = (AsyncDiscovery)ar.AsyncState;
             if (d != null && d.Client != null)
             {
-                foreach (BluetoothDeviceInfo info in d.Client.EndDiscoverDevices(ar))
+                BluetoothDeviceInfo[] found;
+                try
+                {
+                    found = d.Client.EndDiscoverDevices(ar);
+                }
+                catch (Exception)
+                {
+                    // The inquiry failed (e.g. radio turned off); nothing to report.
+                    return;
+                }
+                foreach (BluetoothDeviceInfo info in found)
                 {
                     d.UpdateDevice(info);                    
                 }
