@@ -124,6 +124,8 @@ namespace Ixmebex.Generic.DataTypes.Primitives {
 
         public void UnSubscribeTo(BaseDelegate eh, long nMinFireIntervalMS) {
             lock (m_FiringTable) {
+                if ((nMinFireIntervalMS & 0x01L) != 0)
+                    nMinFireIntervalMS--;
 
                 bool bShouldFireAsynchronously = false;
                 long key = GenerateKey(eh, nMinFireIntervalMS, false, out bShouldFireAsynchronously);
