@@ -354,6 +354,7 @@ namespace NanoDockDriver
                     // Clears the length before sending so that a timeout shows up as 0 here and
                     // not as the previous reply.
                     m_nRxDataLen = 0;
+                    m_stopWaitHandle.Reset();
 
                     m_NanoDockingStation.SendMessage(aby_msg);
 
@@ -448,14 +449,14 @@ namespace NanoDockDriver
             for (int i = 0; i < nNumberBlocksPayload; i++)
             {
                 Array.Copy(aby_Payload, nBytesCounter, aby_EEPROMBlock, 0, NANO_RFID_DEFINITIONS.NUMBER_BYTES_IN_BLOCK);
-                // Write failures are added to nStatusWrite but do not stop the sequence.
+                // Write failures are added to nStatusWrite, and any failure stops the command being sent.
                 nStatusWrite += WriteNanoEEPROM(u16_Address, aby_EEPROMBlock, nTimeoutms);
                 u16_Address++;
                 nBytesCounter += NANO_RFID_DEFINITIONS.NUMBER_BYTES_IN_BLOCK;
             }
             // The reply header is latched before the command is sent, so polling can tell a new
             // reply apart from the one already in the tag.
-            if (LatchReplyHeader(out aby_LatchedReplyHeader))
+            if ((nStatusWrite == 0) && LatchReplyHeader(out aby_LatchedReplyHeader))
             {   // RFID comms seemed to work
                 SendRfidCommand(eRFIDCommand.DATA_TRANSFER_STD, bySequenceId, out sCommandText, u32_PayloadLength);
                 nStatusRead += PollForReplyHeader(bySequenceId, out sPollingResult, nTimeoutms, aby_LatchedReplyHeader, out nReplyPayloadLength);

@@ -124,6 +124,7 @@ namespace WelvoRia.Tests
             public byte[] Eeprom = new byte[64 * 32 * 4];
             public byte ReplyStatus = 3;
             public bool CorruptReplyCrc;
+            public int FailWriteBlock = -1;
             public List<byte[]> Commands = new List<byte[]>();
             bool m_bConnected;
             public FakeDock() : base(0x2775, 0xD0D0) { }
@@ -136,7 +137,8 @@ namespace WelvoRia.Tests
                 int a = (m[2] | m[3] << 8) * 4;
                 if (m[1] == 2) new byte[] { 6, 1, 1, 0, 0x34, 0x12, 5 }.CopyTo(r, 2);
                 if (m[1] == 5) { r[2] = 4; Array.Copy(Eeprom, a, r, 3, 4); }
-                if (m[1] == 6) { Array.Copy(m, 4, Eeprom, a, 4); if (a == 224 * 4) Instrument(); }
+                if (m[1] == 6 && a == FailWriteBlock * 4) r[1] = 253; // the tag write fails (RFID error)
+                else if (m[1] == 6) { Array.Copy(m, 4, Eeprom, a, 4); if (a == 224 * 4) Instrument(); }
                 RaiseDataReceived(r);
                 return true;
             }
@@ -200,6 +202,16 @@ namespace WelvoRia.Tests
             // The driver then asks for a session: command type 0 with the next sequence id.
             Assert.Equal(3, dock.Commands.Last()[0]);
             Assert.Equal(3, dock.Commands.Count);
+        }
+
+        [Fact]
+        public void NanoTagCommandIsNotSentWhenAPayloadWriteFails()
+        {
+            // The second payload block (257) cannot be written to the tag: nothing goes to the instrument.
+            var dock = new FakeDock { FailWriteBlock = 257 };
+            CNanoDockDriver drv = DockedDriver(dock);
+            Assert.False(drv.Transmit(Encoding.ASCII.GetBytes("SID\r\n"), 400));
+            Assert.Empty(dock.Commands);
         }
         static void Run(string file, string args)
         {
