@@ -233,6 +233,14 @@ namespace Ixmebex.UIControls
             this.m_NavChartAX.OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("m_NavChartAX.OcxState")));
             this.m_NavChartAX.Size = new System.Drawing.Size(617, 667);
             this.m_NavChartAX.TabIndex = 2;
+            this.m_NavChartAX.LeftButtonDown += this.m_NavChartAX_LeftButtonDown;
+            this.m_NavChartAX.LeftButtonUp += this.m_NavChartAX_LeftButtonUp;
+            this.m_NavChartAX.LineAdded += this.m_NavChartAX_LineAdded;
+            this.m_NavChartAX.RightClickOnCentreObject += this.m_NavChartAX_RightClickOnCentreObject;
+            this.m_NavChartAX.RightClickOnInfoText += this.m_NavChartAX_RightClickOnInfoText;
+            this.m_NavChartAX.RightClickOnNonCentreObject += this.m_NavChartAX_RightClickOnNonCentreObject;
+            this.m_NavChartAX.RightClickOnRadar += this.m_NavChartAX_RightClickOnRadar;
+            this.m_NavChartAX.ChartRecentred += this.m_NavChartAX_ChartRecentred;
             // 
             // m_SliderPad
             // 

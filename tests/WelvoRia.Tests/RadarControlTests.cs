@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -70,6 +71,40 @@ namespace WelvoRia.Tests
                 Assert.NotNull(autoScale.Image);
                 nav.SetObjectPosition(1, 30.0, 40.0);
                 Assert.Equal(600.0, nav.RadarRange, 6);
+            }
+        }
+
+        /// <summary>
+        /// Measure, then a drag on the chart from the HPT to a beacon: the line ends the pick mode and
+        /// its help, and the Measure button becomes the remove button, whose click takes the line away.
+        /// </summary>
+        [Fact]
+        public void NavChart_MeasureLineTurnsMeasureIntoRemove()
+        {
+            using (Form form = new Form())
+            using (NavChartControl nav = new NavChartControl())
+            {
+                form.Controls.Add(nav);
+                form.Show();
+                ToolStripItem measure = nav.Controls.OfType<ToolStrip>().Single().Items["Measure"];
+                AxNavChartAX chart = Field<AxNavChartAX>(nav, "m_NavChartAX");
+                nav.AddObject(0, 0, 2, "HPT", 0.0, 0.0);
+                nav.AddObject(1, 0, 1, "B1", nav.RadarRange / 2, 0.0);
+                measure.PerformClick();
+
+                // The HPT is drawn at the chart's centre, B1 half the range to its right.
+                int x = chart.ClientSize.Width / 2, y = chart.ClientSize.Height / 2, d = Math.Min(x, y) / 2;
+                MethodInfo down = typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic);
+                MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic);
+                down.Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+                up.Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x + d, y, 0) });
+                Assert.True(chart.MeasurementLineVisible);
+                Assert.Equal(NAVCHARTAXLib.ENavChartAXControlInteraction.NAVCHARTAX_INTERACTION_NONE, chart.InteractionMode);
+                Assert.Equal("Remove Measurement Line", measure.ToolTipText);
+
+                measure.PerformClick();
+                Assert.False(chart.MeasurementLineVisible);
+                Assert.Equal("Measure between Objects", measure.ToolTipText);
             }
         }
 
