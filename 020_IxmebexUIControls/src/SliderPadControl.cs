@@ -145,9 +145,9 @@ namespace Ixmebex.UIControls
                 if (value < 0.0)
                     value = 0.0;
 
-                // Unlike SliderPosition, this setter stores the converted position without the
-                // 0..1 clamp. Only negative ranges are raised to 0.
-                m_dSliderPosition = ConvertRangeToSliderPosition(value);
+                // Like SliderPosition, this setter clamps the converted position to 0..1.
+                // Negative ranges are raised to 0.
+                m_dSliderPosition = Math.Min(1.0, Math.Max(0.0, ConvertRangeToSliderPosition(value)));
                 // The text is built from the requested range, not from the value read back through
                 // the position.
                 UpdateSliderRange(value);
@@ -501,8 +501,8 @@ namespace Ixmebex.UIControls
             if(m_bHorizontal)
             {
                 // Draw track bar
-                rectSlider.X = 0;
-                // The horizontal fill starts at X = 0 and covers SliderPosition of the track
+                rectSlider.X = rectThis.X;
+                // The horizontal fill starts at the track start and covers SliderPosition of the track
                 // width, e.g. 0.5 of a 200-pixel track fills 100 pixels.
                 rectSlider.Width = (int)Math.Round(rectThis.Width * m_dSliderPosition);
                 graphics.FillRectangle(brushBar,rectSlider);
@@ -582,13 +582,13 @@ namespace Ixmebex.UIControls
 
                     if (m_bActive)
                     {
-                        graphics.DrawString(m_SliderRange, m_SliderRangeFont, new SolidBrush(m_ButtonColourActive), (RectangleF)TextRect, format);
-                        graphics.DrawString(m_sDisplayedUnitsString, m_SliderRangeUnitsFont, new SolidBrush(m_ButtonColourActive), (RectangleF)UnitsRect, format);
+                        graphics.DrawString(m_SliderRange, m_SliderRangeFont ?? this.Font, new SolidBrush(m_ButtonColourActive), (RectangleF)TextRect, format);
+                        graphics.DrawString(m_sDisplayedUnitsString, m_SliderRangeUnitsFont ?? this.Font, new SolidBrush(m_ButtonColourActive), (RectangleF)UnitsRect, format);
                     }
                     else
                     {
-                        graphics.DrawString(m_SliderRange, m_SliderRangeFont, new SolidBrush(m_SliderRangeColour), (RectangleF)TextRect, format);
-                        graphics.DrawString(m_sDisplayedUnitsString, m_SliderRangeUnitsFont, new SolidBrush(m_SliderRangeColour), (RectangleF)UnitsRect, format);
+                        graphics.DrawString(m_SliderRange, m_SliderRangeFont ?? this.Font, new SolidBrush(m_SliderRangeColour), (RectangleF)TextRect, format);
+                        graphics.DrawString(m_sDisplayedUnitsString, m_SliderRangeUnitsFont ?? this.Font, new SolidBrush(m_SliderRangeColour), (RectangleF)UnitsRect, format);
                     }
 
                 }
