@@ -301,10 +301,12 @@ namespace Ixmebex.UI
             if (Address == m_AODCAddresses[0])
             {
                 iAddress = AODC_BASE;
+                bResult = true;
             }
             else if (Address == m_AODCAddresses[1])
             {
                 iAddress = AODC_BASE + 1;
+                bResult = true;
             }
             else if (Address.StartsWith("A"))
             {
