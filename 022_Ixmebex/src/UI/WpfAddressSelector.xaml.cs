@@ -40,9 +40,16 @@ namespace Ixmebex.UI
             // WB1 logic
             m_WpfAddressSelectorWB1.SelectionChangedEvent += new AddressCell.SelectionChangedDelegate(SelectionChangedEventHandler);
             // This is a static event, so every instance shows its warning when any grid reaches
-            // the limit. The handler stays attached for the life of the process, which also keeps
-            // this control referenced.
+            // the limit. The handler is attached from construction, so cells preselected before
+            // the control is shown still set the warning, and again on each load; unloading
+            // detaches it, so a discarded control is not kept referenced.
             FastAddressGridElement.BeaconLimitWarningEvent += FastAddressGridElement_BeaconLimitWarningEvent;
+            Loaded += (s, e) =>
+            {
+                FastAddressGridElement.BeaconLimitWarningEvent -= FastAddressGridElement_BeaconLimitWarningEvent;
+                FastAddressGridElement.BeaconLimitWarningEvent += FastAddressGridElement_BeaconLimitWarningEvent;
+            };
+            Unloaded += (s, e) => FastAddressGridElement.BeaconLimitWarningEvent -= FastAddressGridElement_BeaconLimitWarningEvent;
             // WB2 logic
             m_WpfAddressSelectorWB2.SelectionChangedEvent += new AddressCell.SelectionChangedDelegate(SelectionChangedEventHandler);
             // WB2+ logic
