@@ -133,7 +133,7 @@ namespace Ixmebex.UIControls
 								// The list holds offsets from HPR_BASE, not full addresses.
 								if (AddressCell.HPRSpecificAddressList.Contains(cv.AddressCell.AddressAsNumber() - AddressCell.HPR_BASE))
 								{
-									if (cv.AddressCellState == Status.Unused && m_bAllowHPR300)
+									if (cv.AddressCellState == Status.Invalid && m_bAllowHPR300)
 									{
 										cv.AddressCellState = Status.Unused;
 									}
