@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -128,6 +129,11 @@ public class MainWindowTests : IDisposable
         Assert.Equal("FS", Get<Button>("m_CustomButton5").Text);
         Call("TriggerCustomButton", Get<Button>("m_CustomButton5"), 5);
         Assert.True(Replied(">FS:1234", 2));
+        // Read back from its file, as at start, the button sends the same command
+        Call("LoadCustomButtons");
+        Call("TriggerCustomButton", Get<Button>("m_CustomButton5"), 5);
+        Assert.True(Replied("<FS", 3));
+        Assert.DoesNotContain(Shown(), s => s.Contains("<\"FS\""));
         // DIAG list: ticking XC then SNR with the mouse sends the options as ticked
         Get<TabControl>("m_tabControl").SelectedTab = Get<TabPage>("m_manualPage");
         CheckedListBox diag = Get<CheckedListBox>("m_DebugOptions");
@@ -185,6 +191,27 @@ public class MainWindowTests : IDisposable
         Assert.Equal(1201, beacon.m_UniqueID);
         // Where the unit placed it: 30 m east, 40 m north, 120 m down
         Assert.Equal(new[] { 30.0, 40.0, 120.0 }, new[] { beacon.m_X, beacon.m_Y, beacon.m_Z }.Select(v => Math.Round(v)));
+    }
+
+    // A PC set to a comma-decimal language still reads the unit's dot-decimal CALL reply as sent
+    [Fact]
+    public void CalibrationReplyReadsAsSentUnderCommaDecimalCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Connect();
+            Click("OffsetCalibrationClick");
+            Assert.True(WaitFor(() => Get<ListView>("m_CalOffsetView").Items.Count == 9));
+            Assert.Equal("20000", Get<ListView>("m_CalOffsetView").Items[0].Text);
+            Assert.Equal("CAL Temp =37,5", Get<TextBox>("m_CALCPUTemperature").Text);
+        }
+        finally
+        {
+            CultureInfo.DefaultThreadCurrentCulture = null;
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // Binary acquisition: the stream tab starts a logged capture on an acoustic-capture link, whose window
@@ -274,6 +301,26 @@ public class MainWindowTests : IDisposable
         attitude.Stop();
         Assert.Equal(-1.0, m_Posted.OfType<CInstrumentTelegramGPS>().First().m_fLong, 6);
         Assert.Equal(271.0, Get<CInstrumentTelegramAttitude[]>("m_AttitudeTelegrams")[0].m_Heading);
+    }
+
+    // SP under a comma-decimal culture: the unit's point decimals still place the beacon
+    [Fact]
+    public void SpReplyUnderCommaDecimalCulturePlacesBeacon()
+    {
+        System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Connect();
+            Type("SP");
+            Assert.True(WaitFor(() => m_Posted.OfType<CInstrumentTelegramUSBL>().Any()));
+            CInstrumentTelegramUSBL beacon = m_Posted.OfType<CInstrumentTelegramUSBL>().First();
+            Assert.Equal(new[] { 30.0, 40.0, 120.0 }, new[] { beacon.m_X, beacon.m_Y, beacon.m_Z }.Select(v => Math.Round(v)));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 
     [Fact]
