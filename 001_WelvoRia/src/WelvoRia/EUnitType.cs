@@ -3,7 +3,7 @@ namespace WelvoRia
     /// <summary>
     /// The kind of unit on the settings page (CTransponderSetup). SetUnitType picks the 6G kinds
     /// from the unit's replies; the third-party kinds choose the power/gain tables. The report
-    /// (CTransponderSetup.5.cs, where this enum is spelt EUNITTYPE) adds the product names; a name
+    /// (CTransponderSetup.Report.cs, where this enum is spelt EUNITTYPE) adds the product names; a name
     /// that means a kind already listed shares its value.
     /// </summary>
     public enum EUnitType
