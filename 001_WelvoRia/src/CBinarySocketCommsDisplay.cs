@@ -38,11 +38,9 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 				CMediatorEvent.EVENT_PORT_CLOSED,
 				CMediatorEvent.EVENT_SENT_BINARYDATA,
 			};
-			MediatedEventHandler _local0 = new MediatedEventHandler(this.EventHandler);
-			
-			this.delegatedCallback = _local0;
+			this.delegatedCallback = new MediatedEventHandler(this.EventHandler);
 			// All six events go to the same handler, which checks the event id itself.
-			CEventMediator.GetInstance().SubscribeToEvent(_local0, _localArray[0]);
+			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[0]);
 			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[1]);
 			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[2]);
 			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[3]);
@@ -57,41 +55,30 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 			this.m_TotalDataQuantityBytes = new global::System.Windows.Forms.NumericUpDown();
 			this.m_TotalDataQuantityBytes.ReadOnly = true;
 			this.m_TotalDataQuantityBytes.Minimum = 0;
-			decimal _local30 = (decimal)1000000000;
-			this.m_TotalDataQuantityBytes.Maximum = _local30;
+			this.m_TotalDataQuantityBytes.Maximum = 1000000000;
 			this.m_TotalDataQuantityBytes.Value = 0;
-			global::System.Drawing.Point _local31 = new Point(10, 220);
-			this.m_TotalDataQuantityBytes.Location = _local31;
+			this.m_TotalDataQuantityBytes.Location = new Point(10, 220);
 			this.m_TotalDataQuantityBytesLabel = new Label();
-			global::System.Drawing.Point _local32 = new Point(10, 200);
-			this.m_TotalDataQuantityBytesLabel.Location = _local32;
+			this.m_TotalDataQuantityBytesLabel.Location = new Point(10, 200);
 			this.m_TotalDataQuantityBytesLabel.Text = "Number of Bytes Uploaded";
-			global::System.Drawing.Size _local33 = new Size(150, 23);
-			this.m_TotalDataQuantityBytesLabel.Size = _local33;
+			this.m_TotalDataQuantityBytesLabel.Size = new Size(150, 23);
 			this.m_TotalTimeAcquired = new global::System.Windows.Forms.TextBox();
 			this.m_TotalTimeAcquired.ReadOnly = true;
 			this.m_TotalTimeAcquired.Text = "0";
-			global::System.Drawing.Point _local34 = new Point(160, 220);
-			this.m_TotalTimeAcquired.Location = _local34;
+			this.m_TotalTimeAcquired.Location = new Point(160, 220);
 			this.m_TotalTimeAcquiredLabel = new Label();
-			global::System.Drawing.Point _local35 = new Point(160, 200);
-			this.m_TotalTimeAcquiredLabel.Location = _local35;
+			this.m_TotalTimeAcquiredLabel.Location = new Point(160, 200);
 			this.m_TotalTimeAcquiredLabel.Text = "Amount of time captured";
-			global::System.Drawing.Size _local36 = new Size(150, 23);
-			this.m_TotalTimeAcquiredLabel.Size = _local36;
-			global::System.Drawing.Point _local37 = new Point(260, 220);
-			this.m_bDisplayGraph.Location = _local37;
+			this.m_TotalTimeAcquiredLabel.Size = new Size(150, 23);
+			this.m_bDisplayGraph.Location = new Point(260, 220);
 			this.m_bDisplayGraph.Text = "Display realtime data";
-			global::System.Drawing.Size _local38 = new Size(160, 23);
-			this.m_bDisplayGraph.Size = _local38;
+			this.m_bDisplayGraph.Size = new Size(160, 23);
 			this.m_bDisplayGraph.Checked = true;
 			this.m_bDisplayGraph.Click += new EventHandler(this.m_bDisplayGraphClick);
 			this.m_bLogFrameworkDataDisplay = new CheckBox();
-			global::System.Drawing.Point _local39 = new Point(420, 220);
-			this.m_bLogFrameworkDataDisplay.Location = _local39;
+			this.m_bLogFrameworkDataDisplay.Location = new Point(420, 220);
 			this.m_bLogFrameworkDataDisplay.Text = "Log Framework Data";
-			global::System.Drawing.Size _local40 = new Size(160, 23);
-			this.m_bLogFrameworkDataDisplay.Size = _local40;
+			this.m_bLogFrameworkDataDisplay.Size = new Size(160, 23);
 			this.m_bLogFrameworkDataDisplay.Checked = false;
 			this.m_bLogFrameworkDataDisplay.Click += new EventHandler(this.m_bLogFrameworkDataDisplayClick);
 			this.m_bLogFrameworkData = false;
@@ -125,8 +112,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 
 	public void ResetStats()
 	{
-		decimal _local0 = 0;
-		this.m_TotalDataQuantityBytes.Value = _local0;
+		this.m_TotalDataQuantityBytes.Value = 0;
 		this.m_TotalTimeAcquired.Text = "0";
 		return;
 	}
@@ -138,9 +124,8 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 	public void NewLogFiles()
 	{
 		object[] _local42;
-		bool hasBeenChecked = true;
 
-		if ((this.m_bLogToFile.Checked == hasBeenChecked) &&
+		if (this.m_bLogToFile.Checked &&
 			(this.m_StreamWriter != null))
 		{
 
@@ -261,8 +246,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 					// The base name is cut at the first dot in the whole path, so a dot in a
 					// folder name also shortens it. A path with no dot makes IndexOf return -1,
 					// Substring throws, and the empty catch below swallows it.
-					int _local174 = _local170.IndexOf('.');
-					_local170 = _local170.Substring(0, _local174);
+					_local170 = _local170.Substring(0, _local170.IndexOf('.'));
 					_local84.Append(_local170);
 					{
 						int _local113 = 0;
@@ -400,7 +384,6 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 	private void EventHandler(System.Enum eventId, Object dataObj)
 	{
 
-		bool boolDisplayRealtimeData = true;
 		// This is a direct cast, so a payload that is not a CCommsTelegram throws
 		// InvalidCastException. Only a null payload is skipped.
 		CCommsTelegram _local52 = ((CCommsTelegram)dataObj);
@@ -412,8 +395,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 			{
 				if (0 == eventId.CompareTo(CMediatorEvent.EVENT_RECEIVED_TELEGRAM))
 				{
-					System.Drawing.Color _local112 = System.Drawing.Color.Aquamarine;
-					DisplayCommsInput(_local52.m_Text, _local52.m_RxTxTime, false, _local112);
+					DisplayCommsInput(_local52.m_Text, _local52.m_RxTxTime, false, System.Drawing.Color.Aquamarine);
 				}
 
 				if (0 == eventId.CompareTo(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT))
@@ -428,18 +410,13 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 
 				if (0 == eventId.CompareTo(CMediatorEvent.EVENT_SENT_BINARYDATA))
 				{
-					int _loca170 = _local52.m_RawData.Length;
-					DisplayCommsOutput("Transmitted Binary packet, length " + _loca170.ToString(), _local52.m_RxTxTime);
+					DisplayCommsOutput("Transmitted Binary packet, length " + _local52.m_RawData.Length.ToString(), _local52.m_RxTxTime);
 				}
 
 				if (0 == eventId.CompareTo(CMediatorEvent.EVENT_RECEIVED_BINARY_DATA))
 				{
-					int _local171 = this.m_Gain;
-					int _local167 = this.m_NumberSamples;
-					int _local166 = this.m_NumberElements;
-					int _local159 = _local52.m_RawData.Length;
-					DisplayCommsOutput("Received Binary packet, length " + _local159.ToString() + ",Num Element " + _local166.ToString() + ",Num Samples in packet " + _local167.ToString() +
-					",Attachment Point - " + (m_AttachmentPoint) + ",Variable Gain " + _local171.ToString(), _local52.m_RxTxTime);
+					DisplayCommsOutput("Received Binary packet, length " + _local52.m_RawData.Length.ToString() + ",Num Element " + this.m_NumberElements.ToString() + ",Num Samples in packet " + this.m_NumberSamples.ToString() +
+					",Attachment Point - " + (m_AttachmentPoint) + ",Variable Gain " + this.m_Gain.ToString(), _local52.m_RxTxTime);
 					Int64 _local175;
 					// The running total is kept in the read-only counter, whose Maximum is raised
 					// once the total passes it.
@@ -470,10 +447,9 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 						_local173 = _local173 * (0.5d) / (15625d);
 					}
 
-					double _local178 = _local173;
-					this.m_TotalTimeAcquired.Text = _local178.ToString();
+					this.m_TotalTimeAcquired.Text = _local173.ToString();
 
-					if (this.m_bDisplayGraph.Checked == boolDisplayRealtimeData)
+					if (this.m_bDisplayGraph.Checked)
 					{
 						this.DisplayRawData(_local52.m_RawData);
 					}
@@ -494,9 +470,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 
 	private void m_bDisplayGraphClick(Object sender, EventArgs e)
 	{
-		bool hasBeenChecked = true;
-
-		if (this.m_bDisplayGraph.Checked == hasBeenChecked)
+		if (this.m_bDisplayGraph.Checked)
 		{
 			this.m_Realtimegraph.Enabled = true;
 		}
@@ -510,8 +484,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 
 	private void m_bLogFrameworkDataDisplayClick(object sender, EventArgs e)
 	{
-		bool hasBeenChecked = true;
-		if (this.m_bLogFrameworkDataDisplay.Checked == hasBeenChecked)
+		if (this.m_bLogFrameworkDataDisplay.Checked)
 		{
 			this.m_bLogFrameworkData = true;
 		}
