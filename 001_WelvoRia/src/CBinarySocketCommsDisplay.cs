@@ -272,7 +272,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 						_local178 = _local178 * 2;
 					}
 
-					Array.Resize<byte>(ref _local187, (int)_local178);
+					Array.Resize<byte>(ref _local187, _local178);
 					{
 						_local163 = 1;
 						// The read loop stops only after a full pass over every element. Reads
@@ -347,7 +347,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 					// ADC samples are big-endian 16-bit values, high byte first. Only the first
 					// 1/m_NumberElements of the packet is plotted, which is the first element's
 					// share.
-					this.m_data[_local79] = (double)(short)(rawdata[_local69 + 1] | (rawdata[_local69] << 8));
+					this.m_data[_local79] = (short)(rawdata[_local69 + 1] | (rawdata[_local69] << 8));
 					_local79 = (_local79 + 1);
 					_local69 = (_local69 + 2);
 
@@ -367,7 +367,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 					// Other attachment points give 4-byte samples. Only the low two bytes are
 					// read, little-endian. The stride of 4 walks the first element's share of the
 					// packet.
-					this.m_data[_local70] = (double)(short)((rawdata[_local68 + 1] << 8) | rawdata[_local68]);
+					this.m_data[_local70] = (short)((rawdata[_local68 + 1] << 8) | rawdata[_local68]);
 					_local70 = (_local70 + 1);
 					_local68 = (_local68 + 4);
 
@@ -431,7 +431,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 					// Captured time counts bytes over all elements at two bytes per sample, using
 					// integer division. Example: 1,250,000 bytes over 5 elements gives 125,000
 					// samples, which is 1 second at ADC or 2 seconds at MIXER1.
-					_local173 = (double)(_local175 / (this.m_NumberElements * 2));
+					_local173 = _local175 / (this.m_NumberElements * 2);
 					if (this.m_AttachmentPoint == "ADC")
 					{
 						_local173 = _local173 / (125000d);
