@@ -29,7 +29,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 			// this.
 			Array.Resize<FileStream>(ref this.m_FileStreamBinaryChannels, 10);
 
-			CMediatorEvent[] _localArray = new[]
+			CMediatorEvent[] subscribedEvents = new[]
 			{
 				CMediatorEvent.EVENT_RECEIVED_TELEGRAM,
 				CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT,
@@ -40,12 +40,12 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 			};
 			this.delegatedCallback = new MediatedEventHandler(this.EventHandler);
 			// All six events go to the same handler, which checks the event id itself.
-			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[0]);
-			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[1]);
-			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[2]);
-			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[3]);
-			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[4]);
-			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, _localArray[5]);		
+			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, subscribedEvents[0]);
+			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, subscribedEvents[1]);
+			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, subscribedEvents[2]);
+			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, subscribedEvents[3]);
+			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, subscribedEvents[4]);
+			CEventMediator.GetInstance().SubscribeToEvent(this.delegatedCallback, subscribedEvents[5]);		
 							
 			//Adjust for the subclassed size
 			this.m_CommsDialog.Anchor = ((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right);
@@ -123,7 +123,7 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 	/// </summary>
 	public void NewLogFiles()
 	{
-		object[] _local42;
+		object[] stampFields;
 
 		if (this.m_bLogToFile.Checked &&
 			(this.m_StreamWriter != null))
@@ -139,25 +139,25 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 				this.m_FileName.Text = this.m_FileName.Text.Remove(0);
 				this.m_bBinaryfileopen = false;
 
-				DateTime _local10 = DateTime.Now;
-				StringBuilder _local87 = new StringBuilder();
-				_local87.Append("c:\\temp");
-				_local42 = new Object[6];
-				_local42[0] = _local10.Year;
-				_local42[1] = _local10.Month;
-				_local42[2] = _local10.Day;
-				_local42[3] = _local10.Hour;
-				_local42[4] = _local10.Minute;
-				_local42[5] = _local10.Second;
-				_local87.AppendFormat(@"\{0}{1}{2}{3}{4}{5}commslog.txt", _local42);
-				string _local11 = _local87.ToString();
-				this.m_FileName.Text = _local11;
-				if (File.Exists(_local11))
-					this.m_StreamWriter = File.AppendText(_local11);
+				DateTime now = DateTime.Now;
+				StringBuilder nameBuilder = new StringBuilder();
+				nameBuilder.Append("c:\\temp");
+				stampFields = new Object[6];
+				stampFields[0] = now.Year;
+				stampFields[1] = now.Month;
+				stampFields[2] = now.Day;
+				stampFields[3] = now.Hour;
+				stampFields[4] = now.Minute;
+				stampFields[5] = now.Second;
+				nameBuilder.AppendFormat(@"\{0}{1}{2}{3}{4}{5}commslog.txt", stampFields);
+				string logFileName = nameBuilder.ToString();
+				this.m_FileName.Text = logFileName;
+				if (File.Exists(logFileName))
+					this.m_StreamWriter = File.AppendText(logFileName);
 				else
-					this.m_StreamWriter = File.CreateText(_local11);
+					this.m_StreamWriter = File.CreateText(logFileName);
 
-				this.m_StreamWriter.WriteLine("File Recording started at {0} on the {1}", _local10.ToLongTimeString(), _local10.ToLongDateString());
+				this.m_StreamWriter.WriteLine("File Recording started at {0} on the {1}", now.ToLongTimeString(), now.ToLongDateString());
 			}
 		}
 		return;
@@ -176,22 +176,22 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 		}
 		if (this.m_FileStreamBinaryChannels != null)
 		{
-			System.IO.FileStream[] _local15 = this.m_FileStreamBinaryChannels;
-			int _local16 = 0;
-			if (_local16 < _local15.Length)
+			System.IO.FileStream[] channelStreams = this.m_FileStreamBinaryChannels;
+			int channelIndex = 0;
+			if (channelIndex < channelStreams.Length)
 			{
 				do
 				{
-					System.IO.FileStream _local22 = _local15[_local16];
-					if (_local22 != null)
+					System.IO.FileStream channelStream = channelStreams[channelIndex];
+					if (channelStream != null)
 					{
-						_local22.Close();
+						channelStream.Close();
 					}
-					_local16 = (_local16 + 1);
-					_local15 = this.m_FileStreamBinaryChannels;
+					channelIndex = (channelIndex + 1);
+					channelStreams = this.m_FileStreamBinaryChannels;
 
 				}
-				while (_local16 < _local15.Length);
+				while (channelIndex < channelStreams.Length);
 			}
 		}
 		return;
@@ -234,73 +234,73 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 			{
 				if (this.m_szLastBinaryFile != null)
 				{
-					System.Text.StringBuilder _local84;
-					System.Text.StringBuilder _local111;
-					int _local163;
-					System.IO.FileStream _local173;
-					_local173 = System.IO.File.Open(this.m_szLastBinaryFile, System.IO.FileMode.Open);
+					System.Text.StringBuilder baseNameBuilder;
+					System.Text.StringBuilder channelNameBuilder;
+					int bytesRead;
+					System.IO.FileStream masterFile;
+					masterFile = System.IO.File.Open(this.m_szLastBinaryFile, System.IO.FileMode.Open);
 
-					string _local170 = this.m_szLastBinaryFile;
-					_local84 = new StringBuilder();
-					byte[] _local187 = null;
+					string baseName = this.m_szLastBinaryFile;
+					baseNameBuilder = new StringBuilder();
+					byte[] block = null;
 					// The base name is cut at the first dot in the whole path, so a dot in a
 					// folder name also shortens it. A path with no dot makes IndexOf return -1,
 					// Substring throws, and the empty catch below swallows it.
-					_local170 = _local170.Substring(0, _local170.IndexOf('.'));
-					_local84.Append(_local170);
+					baseName = baseName.Substring(0, baseName.IndexOf('.'));
+					baseNameBuilder.Append(baseName);
 					{
-						int _local113 = 0;
-						while (_local113 < this.m_NumberElements)
+						int channel = 0;
+						while (channel < this.m_NumberElements)
 						{
-						_local111 = new StringBuilder();
-						_local111.Append(_local84.ToString());
-						_local111.AppendFormat("Channel{0}.dat", (Object)_local113);
+						channelNameBuilder = new StringBuilder();
+						channelNameBuilder.Append(baseNameBuilder.ToString());
+						channelNameBuilder.AppendFormat("Channel{0}.dat", (Object)channel);
 						// Channel files go into the array created with ten slots, so
 						// m_NumberElements above 10 throws and is swallowed silently. A file
 						// opened before the throw also stays open.
-						this.m_FileStreamBinaryChannels[_local113] = (System.IO.File.Create(_local111.ToString()));
-						_local113 = (_local113 + 1);
+						this.m_FileStreamBinaryChannels[channel] = (System.IO.File.Create(channelNameBuilder.ToString()));
+						channel = (channel + 1);
 						}
 					}
 
 					// One block per channel is m_NumberSamples 16-bit values. Example: 16384
 					// samples give 32768 bytes at ADC, and 65536 bytes at other attachment points,
 					// which carry four bytes per sample.
-					int _local178 = this.m_NumberSamples * 2;
+					int blockSize = this.m_NumberSamples * 2;
 					if (this.m_AttachmentPoint != "ADC")
 					{
-						_local178 = _local178 * 2;
+						blockSize = blockSize * 2;
 					}
 
-					Array.Resize<byte>(ref _local187, _local178);
+					Array.Resize<byte>(ref block, blockSize);
 					{
-						_local163 = 1;
+						bytesRead = 1;
 						// The read loop stops only after a full pass over every element. Reads
 						// keep rotating between channel files, so each file receives one block in
 						// turn, and any element after the end of the file gets a zero-length
 						// write.
-						while (_local163 > 0)
+						while (bytesRead > 0)
 						{
 							{
-								int _local150 = 0;
-								while (_local150 < this.m_NumberElements)
+								int channel = 0;
+								while (channel < this.m_NumberElements)
 								{
-								_local163 = _local173.Read(_local187, 0, _local178);
-								this.m_FileStreamBinaryChannels[_local150].Write(_local187, 0, _local163);
-								_local150 = (_local150 + 1);
+								bytesRead = masterFile.Read(block, 0, blockSize);
+								this.m_FileStreamBinaryChannels[channel].Write(block, 0, bytesRead);
+								channel = (channel + 1);
 								}
 							}
 						}
 					}
 					{
-						int _local167 = 0;
-						while (_local167 < this.m_NumberElements)
+						int channel = 0;
+						while (channel < this.m_NumberElements)
 						{
-							this.m_FileStreamBinaryChannels[_local167].Close();
-							_local167 = (_local167 + 1);
+							this.m_FileStreamBinaryChannels[channel].Close();
+							channel = (channel + 1);
 						}
 					}
-					_local173.Close();
+					masterFile.Close();
 				}
 			}
 			catch (Exception)
@@ -330,49 +330,49 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 
 	private void DisplayRawData(byte[] rawdata)
 	{
-		int _local68;
-		int _local69;
-		int _local70;
+		int wideByteIndex;
+		int adcByteIndex;
+		int wideSampleIndex;
 		if (this.m_AttachmentPoint == "ADC")
 		{
 			// The array is sized to one element's sample count. Example: a 163840-byte packet with
 			// 5 elements gives 16384 doubles.
 			Array.Resize<double>(ref this.m_data, (rawdata.Length / (this.m_NumberElements * 2)));
-			int _local79 = 0;
-			_local69 = 0;
-			if (_local69 < ((rawdata.Length / this.m_NumberElements) - 1))
+			int adcSampleIndex = 0;
+			adcByteIndex = 0;
+			if (adcByteIndex < ((rawdata.Length / this.m_NumberElements) - 1))
 			{
 				do
 				{
 					// ADC samples are big-endian 16-bit values, high byte first. Only the first
 					// 1/m_NumberElements of the packet is plotted, which is the first element's
 					// share.
-					this.m_data[_local79] = (short)(rawdata[_local69 + 1] | (rawdata[_local69] << 8));
-					_local79 = (_local79 + 1);
-					_local69 = (_local69 + 2);
+					this.m_data[adcSampleIndex] = (short)(rawdata[adcByteIndex + 1] | (rawdata[adcByteIndex] << 8));
+					adcSampleIndex = (adcSampleIndex + 1);
+					adcByteIndex = (adcByteIndex + 2);
 
 				}
-				while (_local69 < ((rawdata.Length / this.m_NumberElements) - 1));
+				while (adcByteIndex < ((rawdata.Length / this.m_NumberElements) - 1));
 			}
 		}
 		else
 		{
 			Array.Resize<double>(ref this.m_data, (rawdata.Length / (this.m_NumberElements * 4)));
-			_local70 = 0;
-			_local68 = 0;
-			if (_local68 < (rawdata.Length / this.m_NumberElements))
+			wideSampleIndex = 0;
+			wideByteIndex = 0;
+			if (wideByteIndex < (rawdata.Length / this.m_NumberElements))
 			{
 				do
 				{
 					// Other attachment points give 4-byte samples. Only the low two bytes are
 					// read, little-endian. The stride of 4 walks the first element's share of the
 					// packet.
-					this.m_data[_local70] = (short)((rawdata[_local68 + 1] << 8) | rawdata[_local68]);
-					_local70 = (_local70 + 1);
-					_local68 = (_local68 + 4);
+					this.m_data[wideSampleIndex] = (short)((rawdata[wideByteIndex + 1] << 8) | rawdata[wideByteIndex]);
+					wideSampleIndex = (wideSampleIndex + 1);
+					wideByteIndex = (wideByteIndex + 4);
 
 				}
-				while (_local68 < (rawdata.Length / this.m_NumberElements));
+				while (wideByteIndex < (rawdata.Length / this.m_NumberElements));
 			}
 		}
 
@@ -386,21 +386,21 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 
 		// This is a direct cast, so a payload that is not a CCommsTelegram throws
 		// InvalidCastException. Only a null payload is skipped.
-		CCommsTelegram _local52 = ((CCommsTelegram)dataObj);
-		if (_local52 != null)
+		CCommsTelegram telegram = ((CCommsTelegram)dataObj);
+		if (telegram != null)
 		{
 			// Events raised for other ports are ignored, so several terminals can share the one
 			// mediator.
-			if (this.m_PortConnection == _local52.m_PortConnection)
+			if (this.m_PortConnection == telegram.m_PortConnection)
 			{
 				if (0 == eventId.CompareTo(CMediatorEvent.EVENT_RECEIVED_TELEGRAM))
 				{
-					DisplayCommsInput(_local52.m_Text, _local52.m_RxTxTime, false, System.Drawing.Color.Aquamarine);
+					DisplayCommsInput(telegram.m_Text, telegram.m_RxTxTime, false, System.Drawing.Color.Aquamarine);
 				}
 
 				if (0 == eventId.CompareTo(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT))
 				{
-					DisplayCommsOutput(_local52.m_Text, _local52.m_RxTxTime);
+					DisplayCommsOutput(telegram.m_Text, telegram.m_RxTxTime);
 				}
 
 				if (0 == eventId.CompareTo(CMediatorEvent.EVENT_RECEIVED_CHARACTOR))
@@ -410,50 +410,50 @@ public partial class CBinarySocketCommsDisplay : CSerialCommsDisplay
 
 				if (0 == eventId.CompareTo(CMediatorEvent.EVENT_SENT_BINARYDATA))
 				{
-					DisplayCommsOutput("Transmitted Binary packet, length " + _local52.m_RawData.Length.ToString(), _local52.m_RxTxTime);
+					DisplayCommsOutput("Transmitted Binary packet, length " + telegram.m_RawData.Length.ToString(), telegram.m_RxTxTime);
 				}
 
 				if (0 == eventId.CompareTo(CMediatorEvent.EVENT_RECEIVED_BINARY_DATA))
 				{
-					DisplayCommsOutput("Received Binary packet, length " + _local52.m_RawData.Length.ToString() + ",Num Element " + this.m_NumberElements.ToString() + ",Num Samples in packet " + this.m_NumberSamples.ToString() +
-					",Attachment Point - " + (m_AttachmentPoint) + ",Variable Gain " + this.m_Gain.ToString(), _local52.m_RxTxTime);
-					Int64 _local175;
+					DisplayCommsOutput("Received Binary packet, length " + telegram.m_RawData.Length.ToString() + ",Num Element " + this.m_NumberElements.ToString() + ",Num Samples in packet " + this.m_NumberSamples.ToString() +
+					",Attachment Point - " + (m_AttachmentPoint) + ",Variable Gain " + this.m_Gain.ToString(), telegram.m_RxTxTime);
+					Int64 totalBytes;
 					// The running total is kept in the read-only counter, whose Maximum is raised
 					// once the total passes it.
-					_local175 = System.Convert.ToInt64(this.m_TotalDataQuantityBytes.Value);
-					_local175 = _local175 + _local52.m_RawData.Length;
-					decimal _local176 = System.Convert.ToDecimal(_local175);
-					if (_local176 > this.m_TotalDataQuantityBytes.Maximum)
-						this.m_TotalDataQuantityBytes.Maximum = _local176;
-					this.m_TotalDataQuantityBytes.Value = _local176;
+					totalBytes = System.Convert.ToInt64(this.m_TotalDataQuantityBytes.Value);
+					totalBytes = totalBytes + telegram.m_RawData.Length;
+					decimal newTotal = System.Convert.ToDecimal(totalBytes);
+					if (newTotal > this.m_TotalDataQuantityBytes.Maximum)
+						this.m_TotalDataQuantityBytes.Maximum = newTotal;
+					this.m_TotalDataQuantityBytes.Value = newTotal;
 
-					double _local173;
+					double secondsCaptured;
 					// Captured time counts bytes over all elements at two bytes per sample, using
 					// integer division. Example: 1,250,000 bytes over 5 elements gives 125,000
 					// samples, which is 1 second at ADC or 2 seconds at MIXER1.
-					_local173 = _local175 / (this.m_NumberElements * 2);
+					secondsCaptured = totalBytes / (this.m_NumberElements * 2);
 					if (this.m_AttachmentPoint == "ADC")
 					{
-						_local173 = _local173 / (125000d);
+						secondsCaptured = secondsCaptured / (125000d);
 					} 
 					else if (this.m_AttachmentPoint == "MIXER1")
 					{
 						// Any attachment point other than ADC has twice the bytes per sample, so
 						// the sample count is halved before dividing by the rate.
-						_local173 = _local173 * (0.5d) / (31250d);
+						secondsCaptured = secondsCaptured * (0.5d) / (31250d);
 					}
 					else
 					{
-						_local173 = _local173 * (0.5d) / (15625d);
+						secondsCaptured = secondsCaptured * (0.5d) / (15625d);
 					}
 
-					this.m_TotalTimeAcquired.Text = _local173.ToString();
+					this.m_TotalTimeAcquired.Text = secondsCaptured.ToString();
 
 					if (this.m_bDisplayGraph.Checked)
 					{
-						this.DisplayRawData(_local52.m_RawData);
+						this.DisplayRawData(telegram.m_RawData);
 					}
-					this.LogRawData(_local52.m_RawData);
+					this.LogRawData(telegram.m_RawData);
 
 				}
 
