@@ -213,25 +213,25 @@ public partial class CWidebandOneChannel : GroupBox
         int index1 = 0;
         StringBuilder stringBuilder = new StringBuilder();
         Color color = new Color();
-        int num1 = 0;
+        int colorIndex = 0;
         // Every detection restarts the fade for the whole grid, not just this cell, giving ten
         // more fading ticks.
         this.bFadeOn = true;
         this.nFadeCount = 10;
         if (nCorr > 0.0)
         {
-            double num2 = Convert.ToDouble(m_MaxXCValue.Value);
-            double num3 = Convert.ToDouble(m_MinXCValue.Value);
+            double maxCorr = Convert.ToDouble(m_MaxXCValue.Value);
+            double minCorr = Convert.ToDouble(m_MinXCValue.Value);
             // This scales the correlation to the 0..100 index used by the colour map and the fade.
             // With max 0.8 and min 0.2, nCorr 0.3 gives 0.3*100/0.6 = 50. Results above 100 are
             // held at 100, the top of the colour map range.
-            num1 = Math.Min((int)((nCorr * 100.0) / (num2 - num3)), 100);
-            color = m_ColorMapCALROTIA.GetColor(num1, 100, m_nColorMapType);
+            colorIndex = Math.Min((int)((nCorr * 100.0) / (maxCorr - minCorr)), 100);
+            color = m_ColorMapCALROTIA.GetColor(colorIndex, 100, m_nColorMapType);
             stringBuilder.AppendFormat("Correlation level = {0}", nCorr);
         }
         else
         {
-            // A non-positive correlation paints the index-1 colour but leaves num1 at 0. The
+            // A non-positive correlation paints the index-1 colour but leaves colorIndex at 0. The
             // cell's colormapindex is therefore not raised, and no tooltip is written.
             color = m_ColorMapCALROTIA.GetColor(1, 100, m_nColorMapType);
         }
@@ -245,25 +245,25 @@ public partial class CWidebandOneChannel : GroupBox
                     {
                         // Interrogation cells always hold digits, so this conversion is not
                         // guarded.
-                        int int32 = Convert.ToInt32(m_DiscoveryCellInterrogations[index2, index1].Text);
-                        if (int32 == nAddress)
+                        int cellAddress = Convert.ToInt32(m_DiscoveryCellInterrogations[index2, index1].Text);
+                        if (cellAddress == nAddress)
                         {
-                            bool flag = true;
+                            bool repaint = true;
                             string toolTip = toolTip1.GetToolTip(m_DiscoveryCellInterrogations[index2, index1]);
-                            int num2 = toolTip.IndexOf("Correlation level =");
-                            if (num2 >= 0)
+                            int levelPos = toolTip.IndexOf("Correlation level =");
+                            if (levelPos >= 0)
                             {
-                                double num3 = Convert.ToDouble(toolTip.Substring(num2 + 20));
+                                double storedCorr = Convert.ToDouble(toolTip.Substring(levelPos + 20));
                                 // A detection weaker than the stored one leaves both the colour
                                 // and the tooltip unchanged.
-                                if (num3 > nCorr)
-                                    flag = false;
+                                if (storedCorr > nCorr)
+                                    repaint = false;
                             }
                             // The index is raised even when the colour is kept, so the next fade
                             // tick repaints from the higher level.
-                            if (num1 > m_DiscoveryCellInterrogations[index2, index1].colormapindex)
-                                m_DiscoveryCellInterrogations[index2, index1].colormapindex = num1;
-                            if (flag)
+                            if (colorIndex > m_DiscoveryCellInterrogations[index2, index1].colormapindex)
+                                m_DiscoveryCellInterrogations[index2, index1].colormapindex = colorIndex;
+                            if (repaint)
                             {
                                 m_DiscoveryCellInterrogations[index2, index1].BackColor = color;
                                 if (nCorr > 0.0)
@@ -281,7 +281,7 @@ public partial class CWidebandOneChannel : GroupBox
         }
         else if (eType == EChannelType.InterrogationReply)
         {
-            int int32 = 0;
+            int cellAddress = 0;
             for (index1 = 0; index1 < 14; ++index1)
             {
                 for (int index2 = 0; index2 < 16; ++index2)
@@ -291,25 +291,25 @@ public partial class CWidebandOneChannel : GroupBox
                         // The catch covers reply text that is not a number.
                         try
                         {
-                            int32 = Convert.ToInt32(m_DiscoveryCellReplies[index2, index1].Text);
+                            cellAddress = Convert.ToInt32(m_DiscoveryCellReplies[index2, index1].Text);
                         }
                         catch (Exception)
                         {
                         }
-                        if (int32 == nAddress)
+                        if (cellAddress == nAddress)
                         {
-                            bool flag = true;
+                            bool repaint = true;
                             string toolTip = toolTip1.GetToolTip(m_DiscoveryCellReplies[index2, index1]);
-                            int num2 = toolTip.IndexOf("Correlation level =");
-                            if (num2 >= 0)
+                            int levelPos = toolTip.IndexOf("Correlation level =");
+                            if (levelPos >= 0)
                             {
-                                double num3 = Convert.ToDouble(toolTip.Substring(num2 + 20));
-                                if (num3 > nCorr)
-                                    flag = false;
+                                double storedCorr = Convert.ToDouble(toolTip.Substring(levelPos + 20));
+                                if (storedCorr > nCorr)
+                                    repaint = false;
                             }
-                            if (num1 > m_DiscoveryCellReplies[index2, index1].colormapindex)
-                                m_DiscoveryCellReplies[index2, index1].colormapindex = num1;
-                            if (!flag)
+                            if (colorIndex > m_DiscoveryCellReplies[index2, index1].colormapindex)
+                                m_DiscoveryCellReplies[index2, index1].colormapindex = colorIndex;
+                            if (!repaint)
                                 return;
                             m_DiscoveryCellReplies[index2, index1].BackColor = color;
                             if (nCorr <= 0.0)
@@ -327,25 +327,25 @@ public partial class CWidebandOneChannel : GroupBox
             {
                 // CRS and CIS entries are not null-checked here, so CreateDiscoveryDisplay must
                 // have run first.
-                int int32 = Convert.ToInt32(m_DiscoveryCellCRS[index1].Text);
-                if (int32 == nAddress)
+                int cellAddress = Convert.ToInt32(m_DiscoveryCellCRS[index1].Text);
+                if (cellAddress == nAddress)
                 {
-                    bool flag = true;
+                    bool repaint = true;
                     string toolTip = toolTip1.GetToolTip(m_DiscoveryCellCRS[index1]);
-                    int num2 = toolTip.IndexOf("Correlation level =");
-                    if (num2 >= 0)
+                    int levelPos = toolTip.IndexOf("Correlation level =");
+                    if (levelPos >= 0)
                     {
-                        double num3 = Convert.ToDouble(toolTip.Substring(num2 + 20));
-                        if (num3 > nCorr)
-                            flag = false;
+                        double storedCorr = Convert.ToDouble(toolTip.Substring(levelPos + 20));
+                        if (storedCorr > nCorr)
+                            repaint = false;
                     }
                     CChannelBox discoveryCell = m_DiscoveryCellCRS[index1];
-                    if (num1 > discoveryCell.colormapindex)
-                        discoveryCell.colormapindex = num1;
-                    if (flag)
+                    if (colorIndex > discoveryCell.colormapindex)
+                        discoveryCell.colormapindex = colorIndex;
+                    if (repaint)
                     {
                         m_DiscoveryCellCRS[index1].BackColor = color;
-                        m_DiscoveryCellCRS[index1].colormapindex = num1;
+                        m_DiscoveryCellCRS[index1].colormapindex = colorIndex;
                         if (nCorr > 0.0)
                             toolTip1.SetToolTip(m_DiscoveryCellCRS[index1], stringBuilder.ToString());
                         break;
@@ -358,22 +358,22 @@ public partial class CWidebandOneChannel : GroupBox
         {
             for (index1 = 0; index1 < 15; ++index1)
             {
-                int int32 = Convert.ToInt32(m_DiscoveryCellCIS[index1].Text);
-                if (int32 == nAddress)
+                int cellAddress = Convert.ToInt32(m_DiscoveryCellCIS[index1].Text);
+                if (cellAddress == nAddress)
                 {
-                    bool flag = true;
+                    bool repaint = true;
                     string toolTip = toolTip1.GetToolTip(m_DiscoveryCellCIS[index1]);
-                    int num2 = toolTip.IndexOf("Correlation level =");
-                    if (num2 >= 0)
+                    int levelPos = toolTip.IndexOf("Correlation level =");
+                    if (levelPos >= 0)
                     {
-                        double num3 = Convert.ToDouble(toolTip.Substring(num2 + 20));
-                        if (num3 > nCorr)
-                            flag = false;
+                        double storedCorr = Convert.ToDouble(toolTip.Substring(levelPos + 20));
+                        if (storedCorr > nCorr)
+                            repaint = false;
                     }
                     CChannelBox discoveryCell = m_DiscoveryCellCIS[index1];
-                    if (num1 > discoveryCell.colormapindex)
-                        discoveryCell.colormapindex = num1;
-                    if (flag)
+                    if (colorIndex > discoveryCell.colormapindex)
+                        discoveryCell.colormapindex = colorIndex;
+                    if (repaint)
                     {
                         m_DiscoveryCellCIS[index1].BackColor = color;
                         if (nCorr > 0.0)
@@ -389,13 +389,13 @@ public partial class CWidebandOneChannel : GroupBox
     public void CreateDiscoveryDisplay()
     {
         StringBuilder stringBuilder = new StringBuilder();
-        int num1 = 17;
+        int hundreds = 17;
         int index1 = 1;
         for (int index2 = 0; index2 < 14; ++index2)
         {
-            // Starting from 17 makes the first column begin at 0. Since 16 row steps bring num1
+            // Starting from 17 makes the first column begin at 0. Since 16 row steps bring hundreds
             // back to its start, each later column begins one lower: 15, 14, and so on.
-            num1 = (num1 - 1) & 15;
+            hundreds = (hundreds - 1) & 15;
             for (int index3 = 0; index3 < 16; ++index3)
             {
                 if (index3 != index2)
@@ -405,13 +405,13 @@ public partial class CWidebandOneChannel : GroupBox
                     m_DiscoveryCellInterrogations[index3, index2].TabIndex = 0;
                     m_DiscoveryCellInterrogations[index3, index2].AutoSize = false;
                     // Interrogation addresses are hundreds*100 + column+1, where the hundreds
-                    // digit is (row - column) mod 16. num1 restarts one lower in each column and
+                    // digit is (row - column) mod 16. hundreds restarts one lower in each column and
                     // steps once per row. For example, column 2, row 0 gives 14*100 + 3 = 1403,
                     // and the diagonal (row == column) always lands on hundreds 0.
-                    int num2 = index2 + (num1 * 100) + 1;
-                    num1 = (num1 + 1) & 15;
+                    int address = index2 + (hundreds * 100) + 1;
+                    hundreds = (hundreds + 1) & 15;
                     stringBuilder.Remove(0, stringBuilder.Length);
-                    stringBuilder.AppendFormat("{0}", num2);
+                    stringBuilder.AppendFormat("{0}", address);
                     m_DiscoveryCellInterrogations[index3, index2].Text = stringBuilder.ToString();
                     m_DiscoveryCellInterrogations[index3, index2].BackColor = Color.LightGray;
                     m_DiscoveryCellInterrogations[index3, index2].ForeColor = Color.White;
@@ -427,10 +427,10 @@ public partial class CWidebandOneChannel : GroupBox
                     // The diagonal slot becomes a CIS cell with hundreds 0, so CIS[1..14] hold
                     // addresses 1..14 in column order. ReSizeDiscoveryCells places them in this
                     // same order.
-                    int num2 = index2 + (num1 * 100) + 1;
-                    num1 = (num1 + 1) & 15;
+                    int address = index2 + (hundreds * 100) + 1;
+                    hundreds = (hundreds + 1) & 15;
                     stringBuilder.Remove(0, stringBuilder.Length);
-                    stringBuilder.AppendFormat("{0}", num2);
+                    stringBuilder.AppendFormat("{0}", address);
                     m_DiscoveryCellCIS[index1].Text = stringBuilder.ToString();
                     m_DiscoveryCellCIS[index1].BackColor = Color.Gray;
                     m_DiscoveryCellCIS[index1].ForeColor = Color.White;
@@ -474,12 +474,12 @@ public partial class CWidebandOneChannel : GroupBox
                 this.Controls.Add(m_DiscoveryCellCRS[index3]);
             }
         }
-        int num3 = 2;
+        int replyHundreds = 2;
         int index4 = 0;
-        int num4 = 14;
-        for (; num4 > 0; --num4)
+        int replyEnding = 14;
+        for (; replyEnding > 0; --replyEnding)
         {
-            num3 = (num3 + 1) & 15;
+            replyHundreds = (replyHundreds + 1) & 15;
             int index3 = 0;
             for (int index2 = 13; index2 > -3; --index2)
             {
@@ -493,11 +493,11 @@ public partial class CWidebandOneChannel : GroupBox
                     // k + row) mod 16. Column 0, row 0 gives 14 + 300 = 314. The skipped slot is
                     // row 13 - k, which is exactly where the hundreds digit would be 0, so every
                     // created reply cell gets a number.
-                    int num2 = (num4 & 15) + (num3 * 100);
-                    num3 = (num3 + 1) & 15;
+                    int address = (replyEnding & 15) + (replyHundreds * 100);
+                    replyHundreds = (replyHundreds + 1) & 15;
                     stringBuilder.Remove(0, stringBuilder.Length);
-                    if (num2 > 14)
-                        stringBuilder.AppendFormat("{0}", num2);
+                    if (address > 14)
+                        stringBuilder.AppendFormat("{0}", address);
                     else
                         stringBuilder.Append("-");
                     m_DiscoveryCellReplies[index3, index4].Text = stringBuilder.ToString();
@@ -507,7 +507,7 @@ public partial class CWidebandOneChannel : GroupBox
                     this.Controls.Add(m_DiscoveryCellReplies[index3, index4]);
                 }
                 else
-                    num3 = (num3 + 1) & 15;
+                    replyHundreds = (replyHundreds + 1) & 15;
                 ++index3;
             }
             ++index4;
@@ -525,9 +525,9 @@ public partial class CWidebandOneChannel : GroupBox
             return;
         // The tick that brings the count to 0 still fades, so each restart gives exactly ten fade
         // steps.
-        int num1 = this.nFadeCount - 1;
-        this.nFadeCount = num1;
-        if (num1 == 0)
+        int fadesLeft = this.nFadeCount - 1;
+        this.nFadeCount = fadesLeft;
+        if (fadesLeft == 0)
             this.bFadeOn = false;
         for (index3 = 0; index3 < 14; ++index3)
         {
@@ -618,59 +618,59 @@ public partial class CWidebandOneChannel : GroupBox
         // The layout is 16 rows by 31 column slots: interrogations in slots 0-13, the CIS/CRS
         // column in slot 15, replies in 17-30, with slots 14 and 16 empty. A 640 x 420 box gives
         // slots (640-20)/31 = 20 by (420-20)/16 = 25 pixels.
-        int num1 = (this.Height - 20) / 16;
-        int num2 = (this.Width - 20) / 31;
+        int rowHeight = (this.Height - 20) / 16;
+        int columnWidth = (this.Width - 20) / 31;
         Font font;
         // Slot [0,0] is on the diagonal and always null, so [1,0] is the first real interrogation
         // cell and shows whether CreateDiscoveryDisplay has run.
         if (m_DiscoveryCellInterrogations[1, 0] != null)
         {
-            if (num1 < 20)
+            if (rowHeight < 20)
                 font = new Font("Arial", 6f);
-            else if (num1 < 30)
+            else if (rowHeight < 30)
                 font = new Font("Arial", 7f);
             else
                 font = new Font("Arial", 8f);
             // CIS cells are placed in the same diagonal order they were created in, starting from
             // CIS[1].
-            int num3 = 1;
-            int num4 = 25;
+            int cisIndex = 1;
+            int left = 25;
             for (int index2 = 0; index2 < 14; ++index2)
             {
-                int num5 = 25;
+                int top = 25;
                 for (int index3 = 0; index3 < 16; ++index3)
                 {
                     if (index3 != index2)
                     {
-                        Point point = new Point(num4, num5);
+                        Point point = new Point(left, top);
                         m_DiscoveryCellInterrogations[index3, index2].Location = point;
                         // Each cell is one pixel narrower and two shorter than its slot, leaving a
                         // gap between neighbours.
-                        Size size = new Size(num2 - 1, num1 - 2);
+                        Size size = new Size(columnWidth - 1, rowHeight - 2);
                         m_DiscoveryCellInterrogations[index3, index2].Size = size;
                         m_DiscoveryCellInterrogations[index3, index2].Font = font;
                     }
                     else
                     {
-                        Point point = new Point(num4, num5);
-                        m_DiscoveryCellCIS[num3].Location = point;
-                        Size size = new Size(num2 - 1, num1 - 2);
-                        m_DiscoveryCellCIS[num3].Size = size;
-                        m_DiscoveryCellCIS[num3].Font = font;
-                        ++num3;
+                        Point point = new Point(left, top);
+                        m_DiscoveryCellCIS[cisIndex].Location = point;
+                        Size size = new Size(columnWidth - 1, rowHeight - 2);
+                        m_DiscoveryCellCIS[cisIndex].Size = size;
+                        m_DiscoveryCellCIS[cisIndex].Font = font;
+                        ++cisIndex;
                     }
-                    num5 += num1;
+                    top += rowHeight;
                 }
-                num4 += num2;
+                left += columnWidth;
             }
             for (int index2 = 0; index2 < 16; ++index2)
             {
                 if (index2 == 0)
                 {
-                    int num5 = 25;
-                    Point point = new Point(num2 * 15 + 25, num5);
+                    int top = 25;
+                    Point point = new Point(columnWidth * 15 + 25, top);
                     m_DiscoveryCellCIS[0].Location = point;
-                    Size size = new Size(num2 - 1, num1 - 2);
+                    Size size = new Size(columnWidth - 1, rowHeight - 2);
                     m_DiscoveryCellCIS[0].Size = size;
                     m_DiscoveryCellCIS[0].Font = font;
                 }
@@ -678,37 +678,37 @@ public partial class CWidebandOneChannel : GroupBox
                 {
                     int index3 = index2 - 1;
                     // CRS cells fill rows 1..15 of slot 15, below CIS[0] in row 0.
-                    Point point = new Point(num2 * 15 + 25, index2 * num1 + 25);
+                    Point point = new Point(columnWidth * 15 + 25, index2 * rowHeight + 25);
                     m_DiscoveryCellCRS[index3].Location = point;
-                    Size size = new Size(num2 - 1, num1 - 2);
+                    Size size = new Size(columnWidth - 1, rowHeight - 2);
                     m_DiscoveryCellCRS[index3].Size = size;
                     m_DiscoveryCellCRS[index3].Font = font;
                 }
             }
             int index4 = 0;
-            int num6 = num2 * 17 + 25;
+            int replyLeft = columnWidth * 17 + 25;
             for (int index5 = 0; index5 < 14; ++index5)
             {
                 int index2 = 0;
-                int num7 = 25;
-                int num8 = 13;
-                for (; num8 > -3; --num8)
+                int top = 25;
+                int mirroredRow = 13;
+                for (; mirroredRow > -3; --mirroredRow)
                 {
                     // This skips the same row 13 - k that was left empty when the reply cells were
                     // created.
-                    if (num8 != index4)
+                    if (mirroredRow != index4)
                     {
-                        Point point = new Point(num6, num7);
+                        Point point = new Point(replyLeft, top);
                         m_DiscoveryCellReplies[index2, index4].Location = point;
-                        Size size = new Size(num2 - 1, num1 - 2);
+                        Size size = new Size(columnWidth - 1, rowHeight - 2);
                         m_DiscoveryCellReplies[index2, index4].Size = size;
                         m_DiscoveryCellReplies[index2, index4].Font = font;
                     }
                     ++index2;
-                    num7 += num1;
+                    top += rowHeight;
                 }
                 ++index4;
-                num6 += num2;
+                replyLeft += columnWidth;
             }
         }
     }
