@@ -538,8 +538,7 @@ public partial class CWidebandOneChannel : GroupBox
                     int index4 = PerformFade(m_DiscoveryCellInterrogations[index1, index3].colormapindex);
                     if (index4 >= 0)
                     {
-                        Color color = m_ColorMapCALROTIA.GetColor(index4, 100, m_nColorMapType);
-                        m_DiscoveryCellInterrogations[index1, index3].BackColor = color;
+                        m_DiscoveryCellInterrogations[index1, index3].BackColor = m_ColorMapCALROTIA.GetColor(index4, 100, m_nColorMapType);
                         m_DiscoveryCellInterrogations[index1, index3].colormapindex = index4;
                     }
                 }
@@ -554,8 +553,7 @@ public partial class CWidebandOneChannel : GroupBox
                     int index4 = PerformFade(m_DiscoveryCellReplies[index1, index2].colormapindex);
                     if (index4 >= 0)
                     {
-                        Color color = m_ColorMapCALROTIA.GetColor(index4, 100, m_nColorMapType);
-                        m_DiscoveryCellReplies[index1, index2].BackColor = color;
+                        m_DiscoveryCellReplies[index1, index2].BackColor = m_ColorMapCALROTIA.GetColor(index4, 100, m_nColorMapType);
                         m_DiscoveryCellReplies[index1, index2].colormapindex = index4;
                     }
                 }
@@ -569,8 +567,7 @@ public partial class CWidebandOneChannel : GroupBox
                 int index4 = PerformFade(cchannelBox.colormapindex);
                 if (index4 >= 0)
                 {
-                    Color color = m_ColorMapCALROTIA.GetColor(index4, 100, m_nColorMapType);
-                    m_DiscoveryCellCRS[index1].BackColor = color;
+                    m_DiscoveryCellCRS[index1].BackColor = m_ColorMapCALROTIA.GetColor(index4, 100, m_nColorMapType);
                     m_DiscoveryCellCRS[index1].colormapindex = index4;
                 }
             }
@@ -583,8 +580,7 @@ public partial class CWidebandOneChannel : GroupBox
                 int index4 = PerformFade(cchannelBox.colormapindex);
                 if (index4 >= 0)
                 {
-                    Color color = m_ColorMapCALROTIA.GetColor(index4, 100, m_nColorMapType);
-                    m_DiscoveryCellCIS[index2].BackColor = color;
+                    m_DiscoveryCellCIS[index2].BackColor = m_ColorMapCALROTIA.GetColor(index4, 100, m_nColorMapType);
                     m_DiscoveryCellCIS[index2].colormapindex = index4;
                 }
             }
@@ -642,20 +638,16 @@ public partial class CWidebandOneChannel : GroupBox
                 {
                     if (index3 != index2)
                     {
-                        Point point = new Point(left, top);
-                        m_DiscoveryCellInterrogations[index3, index2].Location = point;
+                        m_DiscoveryCellInterrogations[index3, index2].Location = new Point(left, top);
                         // Each cell is one pixel narrower and two shorter than its slot, leaving a
                         // gap between neighbours.
-                        Size size = new Size(columnWidth - 1, rowHeight - 2);
-                        m_DiscoveryCellInterrogations[index3, index2].Size = size;
+                        m_DiscoveryCellInterrogations[index3, index2].Size = new Size(columnWidth - 1, rowHeight - 2);
                         m_DiscoveryCellInterrogations[index3, index2].Font = font;
                     }
                     else
                     {
-                        Point point = new Point(left, top);
-                        m_DiscoveryCellCIS[cisIndex].Location = point;
-                        Size size = new Size(columnWidth - 1, rowHeight - 2);
-                        m_DiscoveryCellCIS[cisIndex].Size = size;
+                        m_DiscoveryCellCIS[cisIndex].Location = new Point(left, top);
+                        m_DiscoveryCellCIS[cisIndex].Size = new Size(columnWidth - 1, rowHeight - 2);
                         m_DiscoveryCellCIS[cisIndex].Font = font;
                         ++cisIndex;
                     }
@@ -667,21 +659,16 @@ public partial class CWidebandOneChannel : GroupBox
             {
                 if (index2 == 0)
                 {
-                    int top = 25;
-                    Point point = new Point(columnWidth * 15 + 25, top);
-                    m_DiscoveryCellCIS[0].Location = point;
-                    Size size = new Size(columnWidth - 1, rowHeight - 2);
-                    m_DiscoveryCellCIS[0].Size = size;
+                    m_DiscoveryCellCIS[0].Location = new Point(columnWidth * 15 + 25, 25);
+                    m_DiscoveryCellCIS[0].Size = new Size(columnWidth - 1, rowHeight - 2);
                     m_DiscoveryCellCIS[0].Font = font;
                 }
                 else
                 {
                     int index3 = index2 - 1;
                     // CRS cells fill rows 1..15 of slot 15, below CIS[0] in row 0.
-                    Point point = new Point(columnWidth * 15 + 25, index2 * rowHeight + 25);
-                    m_DiscoveryCellCRS[index3].Location = point;
-                    Size size = new Size(columnWidth - 1, rowHeight - 2);
-                    m_DiscoveryCellCRS[index3].Size = size;
+                    m_DiscoveryCellCRS[index3].Location = new Point(columnWidth * 15 + 25, index2 * rowHeight + 25);
+                    m_DiscoveryCellCRS[index3].Size = new Size(columnWidth - 1, rowHeight - 2);
                     m_DiscoveryCellCRS[index3].Font = font;
                 }
             }
@@ -698,10 +685,8 @@ public partial class CWidebandOneChannel : GroupBox
                     // created.
                     if (mirroredRow != index4)
                     {
-                        Point point = new Point(replyLeft, top);
-                        m_DiscoveryCellReplies[index2, index4].Location = point;
-                        Size size = new Size(columnWidth - 1, rowHeight - 2);
-                        m_DiscoveryCellReplies[index2, index4].Size = size;
+                        m_DiscoveryCellReplies[index2, index4].Location = new Point(replyLeft, top);
+                        m_DiscoveryCellReplies[index2, index4].Size = new Size(columnWidth - 1, rowHeight - 2);
                         m_DiscoveryCellReplies[index2, index4].Font = font;
                     }
                     ++index2;
