@@ -20,15 +20,15 @@ class CColorMapCALROTIA : IDisposable
         switch (type)
         {
             case 0:
-                return Color.FromArgb(0, (int)(((double)index / (double)max) * 255.0), 0);
+                return Color.FromArgb(0, (int)(((double)index / max) * 255.0), 0);
             case 1:
-                return Color.FromArgb((int)(((double)index / (double)max) * 255.0), 0, 0);
+                return Color.FromArgb((int)(((double)index / max) * 255.0), 0, 0);
         }
         if (type == 2)
         {
             // The index is scaled to a palette position from 0 to 63; index 50 of max 100 gives
             // entry 32. An index equal to max gives 64, which has no entry.
-            switch ((int)(((double)index / (double)max) * 64.0))
+            switch ((int)(((double)index / max) * 64.0))
             {
                 case 0: return Color.FromArgb(0, 0, 0);
                 case 1: return Color.FromArgb(0, 0, 20);
