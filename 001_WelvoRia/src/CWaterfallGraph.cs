@@ -73,11 +73,11 @@ public class CWaterfallGraph : PictureBox
 	/// </summary>
 	public void SetData(double[] pData, double maximum, bool bRefresh)
 	{
-		int num = pData.Length;
-		if (num != m_numPoints)
+		int pointCount = pData.Length;
+		if (pointCount != m_numPoints)
 		{
-			m_numPoints = num;
-			m_Data = new int[m_numslices, num];
+			m_numPoints = pointCount;
+			m_Data = new int[m_numslices, pointCount];
 		}
 		int drawSliceIndex = m_DrawSliceIndex + 1;
 		m_DrawSliceIndex = drawSliceIndex;
@@ -151,72 +151,72 @@ public class CWaterfallGraph : PictureBox
 		{
 			return;
 		}
-		int num = 0;
+		int slice = 0;
 		int numslices = m_numslices;
-		int num2 = base.Width / numslices;
-		int num3;
+		int sliceWidth = base.Width / numslices;
+		int lastColumn;
 		if (b_endslice)
 		{
 			// Once the buffer has wrapped, drawing starts just after the newest slice, so the
 			// oldest slice is drawn leftmost and the newest rightmost.
-			num3 = numslices;
-			num = m_DrawSliceIndex + 1;
-			if (num >= numslices)
+			lastColumn = numslices;
+			slice = m_DrawSliceIndex + 1;
+			if (slice >= numslices)
 			{
-				num = 0;
+				slice = 0;
 			}
 		}
 		else
 		{
-			num = 0;
-			num3 = m_DrawSliceIndex;
+			slice = 0;
+			lastColumn = m_DrawSliceIndex;
 		}
-		if (num3 < 0)
+		if (lastColumn < 0)
 		{
 			return;
 		}
-		int num4 = 0;
-		int num5 = num3 + 1;
+		int x = 0;
+		int columnsLeft = lastColumn + 1;
 		do
 		{
-			int[] array = null;
-			Array.Resize(ref array, base.Height);
+			int[] rowValues = null;
+			Array.Resize(ref rowValues, base.Height);
 			for (int i = 0; i < base.Height; i++)
 			{
-				int num6;
+				int point;
 				// Maps each pixel row to a data point by proportional index; with 80 points and a
 				// height of 600, row 300 reads point 40.
-				num6 = (int)((double)m_numPoints / (double)base.Height * (double)i);
-				array[i] = m_Data[num, num6];
+				point = (int)((double)m_numPoints / (double)base.Height * (double)i);
+				rowValues[i] = m_Data[slice, point];
 			}
 			int j;
 			for (j = 0; j < base.Height - 1; j++)
 			{
 				// Rows are drawn bottom-up, so low point indices sit at the bottom. Each one-pixel
 				// bar blends between adjacent samples.
-				Rectangle rect = new Rectangle(num4, base.Height - j, num2, 1);
-				Color color = cColorMapCALROTIA.GetColor(array[j + 1], m_maxvalue, 2);
-				Color color2 = cColorMapCALROTIA.GetColor(array[j], m_maxvalue, 2);
+				Rectangle rect = new Rectangle(x, base.Height - j, sliceWidth, 1);
+				Color color = cColorMapCALROTIA.GetColor(rowValues[j + 1], m_maxvalue, 2);
+				Color color2 = cColorMapCALROTIA.GetColor(rowValues[j], m_maxvalue, 2);
 				using (LinearGradientBrush brush = new LinearGradientBrush(rect, color2, color, LinearGradientMode.Vertical))
 				{
 					e.Graphics.FillRectangle(brush, rect);
 				}
 			}
-			// This final bar uses num * num2 for its x position rather than num4, so after
+			// This final bar uses slice * sliceWidth for its x position rather than x, so after
 			// wrap-around it can land in a different column from the rest of the slice.
-			Rectangle rect2 = new Rectangle(num * num2, base.Height - j, num2, 1);
-			Color color3 = cColorMapCALROTIA.GetColor(array[j], m_maxvalue, 2);
-			Color color4 = cColorMapCALROTIA.GetColor(array[j], m_maxvalue, 2);
+			Rectangle rect2 = new Rectangle(slice * sliceWidth, base.Height - j, sliceWidth, 1);
+			Color color3 = cColorMapCALROTIA.GetColor(rowValues[j], m_maxvalue, 2);
+			Color color4 = cColorMapCALROTIA.GetColor(rowValues[j], m_maxvalue, 2);
 			using (LinearGradientBrush brush2 = new LinearGradientBrush(rect2, color4, color3, LinearGradientMode.Vertical))
 			{
 				e.Graphics.FillRectangle(brush2, rect2);
 			}
-			num++;
-			num = ((num >= m_numslices) ? 0 : num);
-			num4 = num2 + num4;
-			num5--;
+			slice++;
+			slice = ((slice >= m_numslices) ? 0 : slice);
+			x = sliceWidth + x;
+			columnsLeft--;
 		}
-		while (num5 != 0);
+		while (columnsLeft != 0);
 	}
 
 	private void Graph_PaintHandler(object sender, PaintEventArgs e)
