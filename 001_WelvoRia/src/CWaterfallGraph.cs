@@ -90,7 +90,7 @@ public class CWaterfallGraph : PictureBox
 		}
 		for (int k = 0; k < m_numPoints; k++)
 		{
-			m_Data[m_DrawSliceIndex, k] = (int)(pData[k] / maximum * (double)m_maxvalue);
+			m_Data[m_DrawSliceIndex, k] = (int)(pData[k] / maximum * m_maxvalue);
 		}
 		if (bRefresh)
 		{
@@ -186,7 +186,7 @@ public class CWaterfallGraph : PictureBox
 				int point;
 				// Maps each pixel row to a data point by proportional index; with 80 points and a
 				// height of 600, row 300 reads point 40.
-				point = (int)((double)m_numPoints / (double)base.Height * (double)i);
+				point = (int)((double)m_numPoints / base.Height * i);
 				rowValues[i] = m_Data[slice, point];
 			}
 			int j;
