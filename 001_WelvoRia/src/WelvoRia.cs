@@ -130,18 +130,18 @@ public partial class CUserTerminal : Form
 
 	private void m_StreamSamplesValChanged(object sender, System.EventArgs e)
 	{
-		int num = Convert.ToInt32(m_StreamSamples.Value);
+		int samples = Convert.ToInt32(m_StreamSamples.Value);
 		// Sample counts are rounded down to a multiple of 256, with a minimum of 256. For example,
 		// 700 becomes 512 and 100 becomes 256. Writing Value raises this handler again, but the
 		// second pass sees a zero low byte and leaves the value alone.
-		if ((num & 0xFF) != 0)
+		if ((samples & 0xFF) != 0)
 		{
-			num &= -256;
-			if (num == 0)
+			samples &= -256;
+			if (samples == 0)
 			{
-				num = 256;
+				samples = 256;
 			}
-			decimal val = Convert.ToDecimal(num);
+			decimal val = Convert.ToDecimal(samples);
 			m_StreamSamples.Value = val;
 		}
 	}
@@ -328,31 +328,31 @@ public partial class CUserTerminal : Form
 				}
 				while (streamReader.EndOfStream != flag);
 			}
-			int num = 0;
+			int pointCount = 0;
 			StreamReader streamReader2 = File.OpenText(openFileDialog.FileName);
 			string fileName = openFileDialog.FileName;
 			// Splits at the last folder separator into folder and name. For example,
 			// "C:\logs\run.txt" gives the output "C:\logs\runUTMGPS Output.csv", which is appended to
 			// if it already exists.
-			int num2 = fileName.LastIndexOf(Path.DirectorySeparatorChar);
-			if (num2 > 0)
+			int splitAt = fileName.LastIndexOf(Path.DirectorySeparatorChar);
+			if (splitAt > 0)
 			{
-				string text = fileName.Remove(0, num2 + 1);
-				fileName = fileName.Remove(num2 + 1, fileName.Length - num2 - 1);
-				num2 = text.LastIndexOf(".");
-				if (num2 > 0)
+				string outputName = fileName.Remove(0, splitAt + 1);
+				fileName = fileName.Remove(splitAt + 1, fileName.Length - splitAt - 1);
+				splitAt = outputName.LastIndexOf(".");
+				if (splitAt > 0)
 				{
-					text = text.Remove(num2, text.Length - num2);
-					text = text + "UTMGPS Output" + ".csv";
+					outputName = outputName.Remove(splitAt, outputName.Length - splitAt);
+					outputName = outputName + "UTMGPS Output" + ".csv";
 				}
-				text = fileName + "\\" + text;
-				if (File.Exists(text))
+				outputName = fileName + "\\" + outputName;
+				if (File.Exists(outputName))
 				{
-					streamWriter = File.AppendText(text);
+					streamWriter = File.AppendText(outputName);
 				}
 				else
 				{
-					streamWriter = File.CreateText(text);
+					streamWriter = File.CreateText(outputName);
 				}
 			}
 			while (streamReader2.EndOfStream != flag)
@@ -363,7 +363,7 @@ public partial class CUserTerminal : Form
 				{
 					// KMLCoordinates takes longitude first, then latitude.
 					coordinates.Add(new WelvoRia.KMLCoordinates(cGPSDecoder.m_fLong, cGPSDecoder.m_fLat, cGPSDecoder.m_fAlt));
-					num++;
+					pointCount++;
 					try
 					{
 						// Each decoded line is written as the original line followed by
@@ -377,20 +377,20 @@ public partial class CUserTerminal : Form
 				}
 			}
 			streamWriter.Close();
-			if (num > 0)
+			if (pointCount > 0)
 			{
 				// The track goes next to the source as "<name>.kml", for example
 				// "C:\logs\run.kml".
 				string kmlPath = openFileDialog.FileName;
-				int num3 = kmlPath.LastIndexOf(Path.DirectorySeparatorChar);
-				if (num3 > 0)
+				int kmlSplitAt = kmlPath.LastIndexOf(Path.DirectorySeparatorChar);
+				if (kmlSplitAt > 0)
 				{
-					string kmlName = kmlPath.Remove(0, num3 + 1);
-					kmlPath = kmlPath.Remove(num3 + 1, kmlPath.Length - num3 - 1);
-					num3 = kmlName.LastIndexOf(".");
-					if (num3 > 0)
+					string kmlName = kmlPath.Remove(0, kmlSplitAt + 1);
+					kmlPath = kmlPath.Remove(kmlSplitAt + 1, kmlPath.Length - kmlSplitAt - 1);
+					kmlSplitAt = kmlName.LastIndexOf(".");
+					if (kmlSplitAt > 0)
 					{
-						kmlName = kmlName.Remove(num3, kmlName.Length - num3);
+						kmlName = kmlName.Remove(kmlSplitAt, kmlName.Length - kmlSplitAt);
 						kmlName = kmlName + ".kml";
 						new WelvoRia.KMLLine(coordinates, "TrackOutput", "Track output", kmlPath, kmlName).Save();
 						MessageBox.Show(kmlPath + kmlName, "File saved as", MessageBoxButtons.OK, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
@@ -427,39 +427,39 @@ public partial class CUserTerminal : Form
 		{
 			StreamReader streamReader = File.OpenText(openFileDialog.FileName);
 			string fileName = openFileDialog.FileName;
-			int length = fileName.IndexOf(".");
-			fileName = fileName.Remove(length);
+			int dotAt = fileName.IndexOf(".");
+			fileName = fileName.Remove(dotAt);
 			fileName += "NoSXC.txt";
 			StreamWriter streamWriter = File.Exists(fileName) ? File.AppendText(fileName) : File.CreateText(fileName);
 			while (streamReader.EndOfStream != flag)
 			{
-				string text;
-				text = streamReader.ReadLine();
+				string line;
+				line = streamReader.ReadLine();
 				// Repeatedly cuts text starting at an "SXC" match, up to the next comma, or up to
 				// the next ']' when there is no comma. The loop ends when no
 				// match is found past the start of the line or no delimiter follows it. A match at
 				// index 0 is kept.
 				while (true)
 				{
-					int num = text.IndexOf("SXC");
-					if (num <= 0)
+					int sxcAt = line.IndexOf("SXC");
+					if (sxcAt <= 0)
 					{
 						break;
 					}
-					int num2 = text.IndexOf(",", num);
-					if (num2 < 0)
+					int endAt = line.IndexOf(",", sxcAt);
+					if (endAt < 0)
 					{
-						num2 = text.IndexOf("]", num);
-						if (num2 < 0)
+						endAt = line.IndexOf("]", sxcAt);
+						if (endAt < 0)
 						{
 							break;
 						}
 					}
-					text = text.Remove(num, num2 - num);
+					line = line.Remove(sxcAt, endAt - sxcAt);
 				}
 				try
 				{
-					streamWriter.WriteLine(text);
+					streamWriter.WriteLine(line);
 				}
 				catch (Exception)
 				{
@@ -500,20 +500,20 @@ public partial class CUserTerminal : Form
 	/// </summary>
 	private void m_ShowAccuracyToolClick(object sender, System.EventArgs e)
 	{
-		int num = 0;
+		int portIndex = 0;
 		if (0 < m_PortConnections.Length)
 		{
 			do
 			{
-				CPortConnection cPortConnection = m_PortConnections[num];
+				CPortConnection cPortConnection = m_PortConnections[portIndex];
 				if (cPortConnection != null)
 				{
 					cPortConnection.GetPortType(bDummy: true);
-					m_PortConnections[num].GetPortType(bDummy: true);
+					m_PortConnections[portIndex].GetPortType(bDummy: true);
 				}
-				num++;
+				portIndex++;
 			}
-			while (num < m_PortConnections.Length);
+			while (portIndex < m_PortConnections.Length);
 		}
 
 		WelvoRia.CAccuracyTool mAccuracyTool = m_AccuracyTool;
@@ -607,9 +607,9 @@ public partial class CUserTerminal : Form
 	{
 		if (m_ScriptPause.Text == "Pause Script")
 		{
-			string text = m_ScriptingText.Lines[m_ScriptingLineIndex];
+			string scriptLine = m_ScriptingText.Lines[m_ScriptingLineIndex];
 			int firstCharIndexFromLine = m_ScriptingText.GetFirstCharIndexFromLine(m_ScriptingLineIndex);
-			int length = text.Length;
+			int length = scriptLine.Length;
 			m_ScriptingText.Select(firstCharIndexFromLine, length);
 			Color color = Color.Red;
 			m_ScriptingText.SelectionBackColor = color;
