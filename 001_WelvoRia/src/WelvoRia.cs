@@ -141,8 +141,7 @@ public partial class CUserTerminal : Form
 			{
 				samples = 256;
 			}
-			decimal val = Convert.ToDecimal(samples);
-			m_StreamSamples.Value = val;
+			m_StreamSamples.Value = Convert.ToDecimal(samples);
 		}
 	}
 
@@ -293,8 +292,7 @@ public partial class CUserTerminal : Form
 
 	private void m_PTPenabledClick(object sender, System.EventArgs e)
 	{
-		bool flag = true;
-		if (PTPEnabledNSHToolStripMenuItem.Checked == flag)
+		if (PTPEnabledNSHToolStripMenuItem.Checked)
 		{
 			m_CommsFactoryInterface.EnablePTP(enable: true);
 		}
@@ -310,7 +308,6 @@ public partial class CUserTerminal : Form
 	/// </summary>
 	private void m_convertNMEAGGALogToklmClick(object sender, System.EventArgs e)
 	{
-		bool flag = true;
 		OpenFileDialog openFileDialog = new OpenFileDialog();
 		StreamWriter streamWriter = null;
 		CGPSDecoder cGPSDecoder = new CGPSDecoder();
@@ -318,7 +315,7 @@ public partial class CUserTerminal : Form
 		if (openFileDialog.ShowDialog(this) == DialogResult.OK)
 		{
 			StreamReader streamReader = File.OpenText(openFileDialog.FileName);
-			if (streamReader.EndOfStream != flag)
+			if (!streamReader.EndOfStream)
 			{
 				string message;
 				do
@@ -326,7 +323,7 @@ public partial class CUserTerminal : Form
 					message = streamReader.ReadLine();
 					cGPSDecoder.DecodeGGA(message);
 				}
-				while (streamReader.EndOfStream != flag);
+				while (!streamReader.EndOfStream);
 			}
 			int pointCount = 0;
 			StreamReader streamReader2 = File.OpenText(openFileDialog.FileName);
@@ -355,7 +352,7 @@ public partial class CUserTerminal : Form
 					streamWriter = File.CreateText(outputName);
 				}
 			}
-			while (streamReader2.EndOfStream != flag)
+			while (!streamReader2.EndOfStream)
 			{
 				string message;
 				message = streamReader2.ReadLine();
@@ -420,7 +417,6 @@ public partial class CUserTerminal : Form
 	/// </summary>
 	private void RemoveSXCClick(object sender, System.EventArgs e)
 	{
-		bool flag = true;
 		OpenFileDialog openFileDialog = new OpenFileDialog();
 		new CGPSDecoder();
 		if (openFileDialog.ShowDialog(this) == DialogResult.OK)
@@ -431,7 +427,7 @@ public partial class CUserTerminal : Form
 			fileName = fileName.Remove(dotAt);
 			fileName += "NoSXC.txt";
 			StreamWriter streamWriter = File.Exists(fileName) ? File.AppendText(fileName) : File.CreateText(fileName);
-			while (streamReader.EndOfStream != flag)
+			while (!streamReader.EndOfStream)
 			{
 				string line;
 				line = streamReader.ReadLine();
@@ -609,18 +605,15 @@ public partial class CUserTerminal : Form
 		{
 			string scriptLine = m_ScriptingText.Lines[m_ScriptingLineIndex];
 			int firstCharIndexFromLine = m_ScriptingText.GetFirstCharIndexFromLine(m_ScriptingLineIndex);
-			int length = scriptLine.Length;
-			m_ScriptingText.Select(firstCharIndexFromLine, length);
-			Color color = Color.Red;
-			m_ScriptingText.SelectionBackColor = color;
+			m_ScriptingText.Select(firstCharIndexFromLine, scriptLine.Length);
+			m_ScriptingText.SelectionBackColor = Color.Red;
 			m_ScriptPause.Text = "Resume Script";
 			m_ScriptingTimer.Enabled = false;
 		}
 		else
 		{
 			m_ScriptingText.SelectAll();
-			Color color = Color.White;
-			m_ScriptingText.SelectionBackColor = color;
+			m_ScriptingText.SelectionBackColor = Color.White;
 			m_ScriptPause.Text = "Pause Script";
 			m_ScriptingTimer.Enabled = true;
 		}
@@ -667,8 +660,7 @@ public partial class CUserTerminal : Form
 	/// </summary>
 	private void m_EnableSetUnitTimeChanged(object sender, System.EventArgs e)
 	{
-		bool flag = true;
-		if (m_EnableSetUnitTime.Checked == flag)
+		if (m_EnableSetUnitTime.Checked)
 		{
 			WelvoRia.CGenericEntry cGenericEntry = new WelvoRia.CGenericEntry("Enter interval in seconds", this);
 			int result = 0;
@@ -677,8 +669,7 @@ public partial class CUserTerminal : Form
 				result = Math.Max(10, result);
 				m_SetTimeInterval = result;
 				m_SetTimeIntervalReload = result;
-				int num2 = result;
-				m_EnableSetUnitTime.Text = "Periodic " + num2 + "s";
+				m_EnableSetUnitTime.Text = "Periodic " + result + "s";
 			}
 			else
 			{
@@ -716,9 +707,7 @@ public partial class CUserTerminal : Form
 				{
 					for (int j = 1; j <= 8; j++)
 					{
-						int j2 = j;
-						int num = i;
-						m_SonicsTypeExtendedList.Items.Add("B" + num + j2);
+						m_SonicsTypeExtendedList.Items.Add("B" + i + j);
 					}
 				}
 				m_SonicsTypeExtendedList.Text = "B45";
@@ -729,8 +718,7 @@ public partial class CUserTerminal : Form
 			m_SonicsTypeExtendedList.Items.Clear();
 			for (int k = 1; k <= 410; k++)
 			{
-				int num2 = k;
-				m_SonicsTypeExtendedList.Items.Add(num2.ToString());
+				m_SonicsTypeExtendedList.Items.Add(k.ToString());
 			}
 			m_SonicsTypeExtendedList.Text = "1";
 		}
