@@ -429,7 +429,7 @@ namespace xmodem
             
             // Shows the percentage of file bytes read so far, not bytes acknowledged. For example,
             // 2048 of 5000 bytes gives 40.
-            m_ProgressBar.Value = (int)(((double)m_BytesSent / (double)m_SizeOfFile) * 100.0);
+            m_ProgressBar.Value = (int)(((double)m_BytesSent / m_SizeOfFile) * 100.0);
         }
         #endregion
 
