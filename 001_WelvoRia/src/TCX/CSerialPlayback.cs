@@ -914,8 +914,8 @@ namespace TCX
                 groupBox2.Visible = true;
                 // Bottom is dropped from file 1's anchor so its list stays 120 high when the form
                 // grows. Without this it would stretch down over the panels below it.
-                m_CommsDialog1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                                | System.Windows.Forms.AnchorStyles.Right)));
+                m_CommsDialog1.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                                | System.Windows.Forms.AnchorStyles.Right);
                 m_CommsDialog1.Height = 120;
             }
         }
@@ -931,8 +931,8 @@ namespace TCX
                 Height = 474;
                 nMaxFileInUse = 3;
                 groupBox1.Visible = true;
-                m_CommsDialog1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                                | System.Windows.Forms.AnchorStyles.Right)));
+                m_CommsDialog1.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                                | System.Windows.Forms.AnchorStyles.Right);
                 m_CommsDialog1.Height = 120;
             }
         }
