@@ -558,9 +558,9 @@ public partial class CUserTerminal : Form
                 m_FFTGraph.SetData(cFFTCommand.pFFT, cFFTCommand.pFreq, cFFTCommand.m_nPoints, false);
                 m_WaterfallFFT.SetData(cFFTCommand.pFFT, cFFTCommand.nMaxNoiseSpike, true);
                 // Frequencies arrive in Hz, so 20000 shows as "20.0kHz".
-                double dMinFrequency = (double)cFFTCommand.m_nMinFrequency / 1000.0;
+                double dMinFrequency = cFFTCommand.m_nMinFrequency / 1000.0;
                 string szYAxisMin = dMinFrequency.ToString("f1") + "kHz";
-                double dMaxFrequency = (double)cFFTCommand.m_nMaxFrequency / 1000.0;
+                double dMaxFrequency = cFFTCommand.m_nMaxFrequency / 1000.0;
                 toolTip1.SetToolTip(m_WaterfallFFT, szYAxisMin + " - " + dMaxFrequency.ToString("f1") + "kHz");
                 // The FFT log opens on the first valid spectrum and stays open, so later spectra
                 // append to the same file under one header.
