@@ -475,7 +475,7 @@ using Ixmebex.Communication;
                 CCommsTelegram ereturn = (CCommsTelegram)dataObj;
 
                 // Is this a telegram from the port not expected
-                if ((mgb_WaitForAnyPort == false) && (GetCurrentPort() != (CPortConnection)ereturn.m_PortConnection))
+                if ((mgb_WaitForAnyPort == false) && (GetCurrentPort() != ereturn.m_PortConnection))
                 {   // This telegram is from another port no need to check further 
                     return;
                 }
@@ -508,7 +508,7 @@ using Ixmebex.Communication;
 
                 CEventMediator eventMediator = CEventMediator.GetInstance();
                 // Unsubscribing first means a single transfer completion is handled only once.
-                eventMediator.UnSubscribeToEvent((MediatedEventHandler)delegatedCallbackScripting, CMediatorEvent.EVENT_XMODEM_SEND_FILE_COMPLETE);
+                eventMediator.UnSubscribeToEvent(delegatedCallbackScripting, CMediatorEvent.EVENT_XMODEM_SEND_FILE_COMPLETE);
 
                 m_CXModem.Close();
 
