@@ -771,7 +771,7 @@ using Ixmebex.Communication         ;
                         // when added, is inside the checksummed text.
                         for (iIndex = 0; iIndex < szTelegramSend.Length && szTelegramSend[iIndex] >= 0x20; iIndex++)
                         {
-                            ushortChecksum = Module1.CRC16_SingleByte((UInt16)ushortChecksum, szTelegramSend[iIndex]);
+                            ushortChecksum = Module1.CRC16_SingleByte(ushortChecksum, szTelegramSend[iIndex]);
                         }
                         // "{{" is a format string, so AppendFormat writes a single '{'. The result
                         // is "{XXXX}" with four upper-case hex digits, for example a CRC of 0x1A2B
