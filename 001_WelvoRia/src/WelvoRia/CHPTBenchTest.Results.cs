@@ -192,20 +192,20 @@ namespace WelvoRia
 
         private bool StoreTankTestResult(string szTest, string Description, double result, string szResultText)
         {
-            double dUpperThreshold;
             double dLowerThreshold;
+            double dUpperThreshold;
             int iTestUid;
             bool bTestResult;
-            dUpperThreshold = 0.0;
             dLowerThreshold = 0.0;
+            dUpperThreshold = 0.0;
             bTestResult = true;
 
             // When there is no database connection, thresholds are not read and the result stays a
             // pass.
             if (m_MPDB != null && m_MPDB.IsConnectedToDataBase() == true)
             {
-                MpdbHelpers.GetTestProcThresholds(m_LocalResultsHolder, szTest, out dUpperThreshold, out dLowerThreshold);
-                if (result >= dUpperThreshold && result <= dLowerThreshold)
+                MpdbHelpers.GetTestProcThresholds(m_LocalResultsHolder, szTest, out dLowerThreshold, out dUpperThreshold);
+                if (result >= dLowerThreshold && result <= dUpperThreshold)
                 {
                     bTestResult = true;
                 }
