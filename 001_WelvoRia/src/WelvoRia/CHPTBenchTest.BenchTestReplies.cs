@@ -889,21 +889,21 @@ namespace WelvoRia
                     {
 
                         bool bResult = true;
-                        var valHigh = 3.2;
-                        var valLow = 3.5;
+                        var valLow = 3.2;
+                        var valHigh = 3.5;
                         if (m_MPDB != null && m_MPDB.IsConnectedToDataBase())
-                            MpdbHelpers.GetTestProcThresholds(m_LocalResultsHolder, "6.0" , out valHigh, out valLow);
+                            MpdbHelpers.GetTestProcThresholds(m_LocalResultsHolder, "6.0" , out valLow, out valHigh);
                         else
                         {
-                            valHigh = 3.2;
-                            valLow = 3.5;
+                            valLow = 3.2;
+                            valHigh = 3.5;
                         }
                         m_3V3.Text = decodedstuff.PSUCommand.n3V3.ToString();
 						var curValue = decodedstuff.PSUCommand.n3V3;
 						// Each rail passes only when the reading lies strictly between the two
 						// limits. With the fallback values for 3V3, that means strictly between
 						// 3.2 and 3.5.
-						if (curValue < valLow && curValue > valHigh)
+						if (curValue < valHigh && curValue > valLow)
                         {
                             bRes = true;
                             m_3V3.BackColor = Color.LightGreen;
@@ -918,16 +918,16 @@ namespace WelvoRia
                         StoreTestResult("6.0", "3V3 Power Supply", bRes ? 1 : 0, decodedstuff.PSUCommand.n3V3, m_3V3.Text);
 
                         if (m_MPDB != null && m_MPDB.IsConnectedToDataBase())
-                            MpdbHelpers.GetTestProcThresholds(m_LocalResultsHolder, "6.1", out valHigh, out valLow);
+                            MpdbHelpers.GetTestProcThresholds(m_LocalResultsHolder, "6.1", out valLow, out valHigh);
                         else
                         {
-                            valHigh = 4.7;
-                            valLow = 5.2;
+                            valLow = 4.7;
+                            valHigh = 5.2;
                         }
 
                         m_5V.Text = decodedstuff.PSUCommand.n5V.ToString();
 						curValue = decodedstuff.PSUCommand.n5V;
-						if (curValue < valLow && curValue> valHigh)
+						if (curValue < valHigh && curValue> valLow)
                         {
                             bRes = true;
                             m_5V.BackColor = Color.LightGreen;
@@ -942,16 +942,16 @@ namespace WelvoRia
                         StoreTestResult("6.1", "5V Power Supply", bRes ? 1 : 0, decodedstuff.PSUCommand.n5V, m_5V.Text);
 
                         if (m_MPDB != null && m_MPDB.IsConnectedToDataBase())
-                            MpdbHelpers.GetTestProcThresholds(m_LocalResultsHolder, "6.2", out valHigh, out valLow);
+                            MpdbHelpers.GetTestProcThresholds(m_LocalResultsHolder, "6.2", out valLow, out valHigh);
                         else
                         {
-                            valHigh = -5.27;
-                            valLow = -4.8;
+                            valLow = -5.27;
+                            valHigh = -4.8;
                         }
 
                         m_Minus5V.Text = decodedstuff.PSUCommand.nMinus5V.ToString();
 						curValue = decodedstuff.PSUCommand.nMinus5V; 
-						if (curValue < valLow && curValue > valHigh)
+						if (curValue < valHigh && curValue > valLow)
                         {
                             bRes = true;
                             m_Minus5V.BackColor = Color.LightGreen;
