@@ -22,13 +22,13 @@ namespace WelvoRia
         {
             // The heading stays 0.0 unless the drawing number matches one of the three below.
             // Other units therefore show and store a heading of 0.0 at every position.
-            double num = 0.0;
-            bool flag = true;
-            bool flag2 = true;
-            num = 0.0;
+            double dHeading = 0.0;
+            bool bVectorPass = true;
+            bool bHeadingPass = true;
+            dHeading = 0.0;
             if (m_DrawingNo.Text.Contains("8084") || m_DrawingNo.Text.Contains("8243") || m_DrawingNo.Text.Contains("8317"))
             {
-                num = m_LastHeadingValue;
+                dHeading = m_LastHeadingValue;
             }
             // Test is 1-based, with 1 to 4 being the 12, 3, 6 and 9 o'clock positions. Any other
             // value matches no case, so nothing is shown or stored.
@@ -38,8 +38,8 @@ namespace WelvoRia
                     {
                         // The later positions measure their heading offset from this value, so the
                         // 12 o'clock test must run before tests 2 to 4 give a meaningful angle.
-                        m_HeadingValuePoistionA = num;
-                        m_NavPosition1Heading.Text = num.ToString("f1");
+                        m_HeadingValuePoistionA = dHeading;
+                        m_NavPosition1Heading.Text = dHeading.ToString("f1");
                         double headingValuePoistionA = m_HeadingValuePoistionA;
                         // Position A is stored in the range 90 to under 450, so later differences
                         // are taken against that shifted value. For example, a reading of 30 is
@@ -50,176 +50,176 @@ namespace WelvoRia
                         }
                         // The XC, SNR and DBV readings are stored as sub-results 3.12 to 3.14.
                         // Each returned flag feeds the overall result stored as 3.11 below.
-                        bool flag8 = StoreTankTestResult("3.12", "Nav Test 12 O'Clock Position", m_LastNavXC);
-                        bool flag9 = StoreTankTestResult("3.13", "Nav Test 12 O'Clock Position", m_LastNavSNR);
-                        bool flag10 = StoreTankTestResult("3.14", "Nav Test 12 O'Clock Position", m_LastNavDBV);
+                        bool bXCPass = StoreTankTestResult("3.12", "Nav Test 12 O'Clock Position", m_LastNavXC);
+                        bool bSNRPass = StoreTankTestResult("3.13", "Nav Test 12 O'Clock Position", m_LastNavSNR);
+                        bool bDBVPass = StoreTankTestResult("3.14", "Nav Test 12 O'Clock Position", m_LastNavDBV);
                         CParsedDetails parsedDetailsNavigationReult5 = m_parsedDetailsNavigationReult;
                         // At 12 o'clock the parsed vector must point along +Y, with X no more than
                         // 0.1 and Y at least 0.8.
                         if (parsedDetailsNavigationReult5.X > 0.1)
                         {
-                            flag = false;
+                            bVectorPass = false;
                         }
                         if (parsedDetailsNavigationReult5.Y < 0.8)
                         {
-                            flag = false;
+                            bVectorPass = false;
                         }
                         // A pass requires all three sub-results to pass and the vector to fall in
-                        // its window. Position 1 has no heading window, so flag2 is not part of
+                        // its window. Position 1 has no heading window, so bHeadingPass is not part of
                         // this test.
-                        if (flag8 && flag9 && flag10 && flag)
+                        if (bXCPass && bSNRPass && bDBVPass && bVectorPass)
                         {
                             m_NavTest1PassFail.Text = "Pass";
                             m_NavTest1PassFail.BackColor = Color.LightGreen;
                             // The overall item stores the heading and the last navigation text,
                             // with its verdict forced to match the grading above.
-                            StoreTankTestResultForcePass("3.11", "Nav Test 12 O'Clock Position", num, m_LastNavText);
+                            StoreTankTestResultForcePass("3.11", "Nav Test 12 O'Clock Position", dHeading, m_LastNavText);
                         }
                         else
                         {
                             m_NavTest1PassFail.Text = "Fail";
                             m_NavTest1PassFail.BackColor = Color.Red;
-                            StoreTankTestResultForceFail("3.11", "Nav Test 12 O'Clock Position", num, m_LastNavText);
+                            StoreTankTestResultForceFail("3.11", "Nav Test 12 O'Clock Position", dHeading, m_LastNavText);
                         }
                         break;
                     }
                 case 1:
                     {
-                        m_NavPosition2Heading.Text = num.ToString("f1");
+                        m_NavPosition2Heading.Text = dHeading.ToString("f1");
                         // The heading window is applied only to 8084 and 8243. For 8317 a heading
-                        // is shown and stored, but flag2 stays true.
+                        // is shown and stored, but bHeadingPass stays true.
                         if (m_DrawingNo.Text.Contains("8084") || m_DrawingNo.Text.Contains("8243"))
                         {
                             // This is the offset from position A. For example, A held as 100 with
                             // a reading of 190 gives 90, which is inside the 80 to 100 window.
-                            double num2 = Math.Abs(m_HeadingValuePoistionA - num);
+                            double dTurn = Math.Abs(m_HeadingValuePoistionA - dHeading);
                             // One subtraction of 360 is enough because the heading range is
                             // bounded. For example, A held as 400 with a reading of 30 gives 370,
                             // which becomes 10.
-                            if (num2 > 360.0)
+                            if (dTurn > 360.0)
                             {
-                                num2 -= 360.0;
+                                dTurn -= 360.0;
                             }
                             // At 3 o'clock the unit must have turned 80 to 100 degrees from
                             // position A.
-                            if (num2 < 80.0 || num2 > 100.0)
+                            if (dTurn < 80.0 || dTurn > 100.0)
                             {
-                                flag2 = false;
+                                bHeadingPass = false;
                             }
                         }
-                        bool flag14 = StoreTankTestResult("3.22", "Nav Test 3 O'Clock Position", m_LastNavXC);
-                        bool flag3 = StoreTankTestResult("3.23", "Nav Test 3 O'Clock Position", m_LastNavSNR);
-                        bool flag4 = StoreTankTestResult("3.24", "Nav Test 3 O'Clock Position", m_LastNavDBV);
+                        bool bXCPass = StoreTankTestResult("3.22", "Nav Test 3 O'Clock Position", m_LastNavXC);
+                        bool bSNRPass = StoreTankTestResult("3.23", "Nav Test 3 O'Clock Position", m_LastNavSNR);
+                        bool bDBVPass = StoreTankTestResult("3.24", "Nav Test 3 O'Clock Position", m_LastNavDBV);
                         CParsedDetails parsedDetailsNavigationReult4 = m_parsedDetailsNavigationReult;
                         // At 3 o'clock the vector must point along +X, with X at least 0.8 and Y
                         // no more than 0.1.
                         if (parsedDetailsNavigationReult4.X < 0.8)
                         {
-                            flag = false;
+                            bVectorPass = false;
                         }
                         if (parsedDetailsNavigationReult4.Y > 0.1)
                         {
-                            flag = false;
+                            bVectorPass = false;
                         }
-                        // The heading window result (flag2) is included from this position on.
-                        if (flag14 && flag3 && flag4 && flag && flag2)
+                        // The heading window result (bHeadingPass) is included from this position on.
+                        if (bXCPass && bSNRPass && bDBVPass && bVectorPass && bHeadingPass)
                         {
                             m_NavTest2PassFail.Text = "Pass";
                             m_NavTest2PassFail.BackColor = Color.LightGreen;
-                            StoreTankTestResultForcePass("3.21", "Nav Test 3 O'Clock Position", num, m_LastNavText);
+                            StoreTankTestResultForcePass("3.21", "Nav Test 3 O'Clock Position", dHeading, m_LastNavText);
                         }
                         else
                         {
                             m_NavTest2PassFail.Text = "Fail";
                             m_NavTest2PassFail.BackColor = Color.Red;
-                            StoreTankTestResultForceFail("3.21", "Nav Test 3 O'Clock Position", num, m_LastNavText);
+                            StoreTankTestResultForceFail("3.21", "Nav Test 3 O'Clock Position", dHeading, m_LastNavText);
                         }
                         break;
                     }
                 case 2:
                     {
-                        m_NavPosition3Heading.Text = num.ToString("f1");
+                        m_NavPosition3Heading.Text = dHeading.ToString("f1");
                         if (m_DrawingNo.Text.Contains("8084") || m_DrawingNo.Text.Contains("8243"))
                         {
-                            double num3 = Math.Abs(m_HeadingValuePoistionA - num);
-                            if (num3 > 360.0)
+                            double dTurn = Math.Abs(m_HeadingValuePoistionA - dHeading);
+                            if (dTurn > 360.0)
                             {
-                                num3 -= 360.0;
+                                dTurn -= 360.0;
                             }
                             // At 6 o'clock the turn from position A must be 170 to 190 degrees.
-                            if (num3 < 170.0 || num3 > 190.0)
+                            if (dTurn < 170.0 || dTurn > 190.0)
                             {
-                                flag2 = false;
+                                bHeadingPass = false;
                             }
                         }
-                        bool flag5 = StoreTankTestResult("3.32", "Nav Test 6 O'Clock Position", m_LastNavXC);
-                        bool flag6 = StoreTankTestResult("3.33", "Nav Test 6 O'Clock Position", m_LastNavSNR);
-                        bool flag7 = StoreTankTestResult("3.34", "Nav Test 6 O'Clock Position", m_LastNavDBV);
+                        bool bXCPass = StoreTankTestResult("3.32", "Nav Test 6 O'Clock Position", m_LastNavXC);
+                        bool bSNRPass = StoreTankTestResult("3.33", "Nav Test 6 O'Clock Position", m_LastNavSNR);
+                        bool bDBVPass = StoreTankTestResult("3.34", "Nav Test 6 O'Clock Position", m_LastNavDBV);
                         CParsedDetails parsedDetailsNavigationReult3 = m_parsedDetailsNavigationReult;
                         // At 6 o'clock Y must be -0.8 or lower. Only the upper bound of X is
                         // checked here.
                         if (parsedDetailsNavigationReult3.X > 0.1)
                         {
-                            flag = false;
+                            bVectorPass = false;
                         }
                         if (parsedDetailsNavigationReult3.Y > -0.8)
                         {
-                            flag = false;
+                            bVectorPass = false;
                         }
-                        if (flag5 && flag6 && flag7 && flag && flag2)
+                        if (bXCPass && bSNRPass && bDBVPass && bVectorPass && bHeadingPass)
                         {
                             m_NavTest3PassFail.Text = "Pass";
                             m_NavTest3PassFail.BackColor = Color.LightGreen;
-                            StoreTankTestResultForcePass("3.31", "Nav Test 6 O'Clock Position", num, m_LastNavText);
+                            StoreTankTestResultForcePass("3.31", "Nav Test 6 O'Clock Position", dHeading, m_LastNavText);
                         }
                         else
                         {
                             m_NavTest3PassFail.Text = "Fail";
                             m_NavTest3PassFail.BackColor = Color.Red;
-                            StoreTankTestResultForceFail("3.31", "Nav Test 6 O'Clock Position", num, m_LastNavText);
+                            StoreTankTestResultForceFail("3.31", "Nav Test 6 O'Clock Position", dHeading, m_LastNavText);
                         }
                         break;
                     }
                 case 3:
                     {
-                        m_NavPosition4Heading.Text = num.ToString("f1");
+                        m_NavPosition4Heading.Text = dHeading.ToString("f1");
                         if (m_DrawingNo.Text.Contains("8084") || m_DrawingNo.Text.Contains("8243"))
                         {
-                            double num4 = Math.Abs(m_HeadingValuePoistionA - num);
-                            if (num4 > 360.0)
+                            double dTurn = Math.Abs(m_HeadingValuePoistionA - dHeading);
+                            if (dTurn > 360.0)
                             {
-                                num4 -= 360.0;
+                                dTurn -= 360.0;
                             }
                             // At 9 o'clock the turn from position A must be 260 to 280 degrees.
-                            if (num4 < 260.0 || num4 > 280.0)
+                            if (dTurn < 260.0 || dTurn > 280.0)
                             {
-                                flag2 = false;
+                                bHeadingPass = false;
                             }
                         }
-                        bool flag11 = StoreTankTestResult("3.42", "Nav Test 9 O'Clock Position", m_LastNavXC);
-                        bool flag12 = StoreTankTestResult("3.43", "Nav Test 9 O'Clock Position", m_LastNavSNR);
-                        bool flag13 = StoreTankTestResult("3.44", "Nav Test 9 O'Clock Position", m_LastNavDBV);
+                        bool bXCPass = StoreTankTestResult("3.42", "Nav Test 9 O'Clock Position", m_LastNavXC);
+                        bool bSNRPass = StoreTankTestResult("3.43", "Nav Test 9 O'Clock Position", m_LastNavSNR);
+                        bool bDBVPass = StoreTankTestResult("3.44", "Nav Test 9 O'Clock Position", m_LastNavDBV);
                         CParsedDetails parsedDetailsNavigationReult = m_parsedDetailsNavigationReult;
                         // At 9 o'clock X must be -0.8 or lower, with Y no more than 0.1.
                         if (parsedDetailsNavigationReult.X > -0.8)
                         {
-                            flag = false;
+                            bVectorPass = false;
                         }
                         if (parsedDetailsNavigationReult.Y > 0.1)
                         {
-                            flag = false;
+                            bVectorPass = false;
                         }
-                        if (flag11 && flag12 && flag13 && flag && flag2)
+                        if (bXCPass && bSNRPass && bDBVPass && bVectorPass && bHeadingPass)
                         {
                             m_NavTest4PassFail.Text = "Pass";
                             m_NavTest4PassFail.BackColor = Color.LightGreen;
-                            StoreTankTestResultForcePass("3.41", "Nav Test 9 O'Clock Position", num, m_LastNavText);
+                            StoreTankTestResultForcePass("3.41", "Nav Test 9 O'Clock Position", dHeading, m_LastNavText);
                         }
                         else
                         {
                             m_NavTest4PassFail.Text = "Fail";
                             m_NavTest4PassFail.BackColor = Color.Red;
-                            StoreTankTestResultForceFail("3.41", "Nav Test 9 O'Clock Position", num, m_LastNavText);
+                            StoreTankTestResultForceFail("3.41", "Nav Test 9 O'Clock Position", dHeading, m_LastNavText);
                         }
                         break;
                     }
@@ -406,19 +406,19 @@ namespace WelvoRia
             // keep their previous state.
             if (m_MPDB != null && m_MPDB.IsConnectedToDataBase())
             {
-                string[] array = m_MPDB.ListCalibratedTDCRs(MpdbClient.eTDCRType.eHydrophone);
-                int num = 0;
+                string[] szTDCRs = m_MPDB.ListCalibratedTDCRs(MpdbClient.eTDCRType.eHydrophone);
+                int iFirst = 0;
                 // The loop stops at Length - 2, so the final element returned is never added to
                 // the list.
-                int num2 = array.Length - 2;
-                int num3 = num;
-                while (num3 <= num2)
+                int iLast = szTDCRs.Length - 2;
+                int i = iFirst;
+                while (i <= iLast)
                 {
-                    m_TxSourceHydrophone.Items.Add(array[num3].ToString());
-                    num3 = num3 + 1;
+                    m_TxSourceHydrophone.Items.Add(szTDCRs[i].ToString());
+                    i = i + 1;
                 }
                 // Selecting entry 0 assumes the list is non-empty. An empty result throws here.
-                m_TxSourceHydrophone.Text = array[0].ToString();
+                m_TxSourceHydrophone.Text = szTDCRs[0].ToString();
                 // The hydrophone selection must be set first because the check reads
                 // m_TxSourceHydrophone.Text.
                 CheckProjectorCal();
@@ -428,32 +428,32 @@ namespace WelvoRia
                 {
                     if (m_DrawingNo.Text.Contains("8221"))
                     {
-                        array = m_MPDB.ListCalibratedTDCRs(MpdbClient.eTDCRType.eProjectorHVR);
+                        szTDCRs = m_MPDB.ListCalibratedTDCRs(MpdbClient.eTDCRType.eProjectorHVR);
                         // The projector type is stored so that CheckHydrophoneCal validates
                         // against the same type that was listed.
                         m_eProjectorCalType = MpdbClient.eTDCRType.eProjectorHVR;
                     }
                     else
                     {
-                        array = m_MPDB.ListCalibratedTDCRs(MpdbClient.eTDCRType.eProjectorLMI);
+                        szTDCRs = m_MPDB.ListCalibratedTDCRs(MpdbClient.eTDCRType.eProjectorLMI);
                         m_eProjectorCalType = MpdbClient.eTDCRType.eProjectorLMI;
                     }
                 }
                 else
                 {
-                    array = m_MPDB.ListCalibratedTDCRs(MpdbClient.eTDCRType.eProjector);
+                    szTDCRs = m_MPDB.ListCalibratedTDCRs(MpdbClient.eTDCRType.eProjector);
                     m_eProjectorCalType = MpdbClient.eTDCRType.eProjector;
                 }
-                num = 0;
-                num2 = array.Length - 2;
-                num3 = num;
-                while (num3 <= num2)
+                iFirst = 0;
+                iLast = szTDCRs.Length - 2;
+                i = iFirst;
+                while (i <= iLast)
                 {
-                    m_RxSensProjector.Items.Add(array[num3].ToString());
-                    num3 = num3 + 1;
+                    m_RxSensProjector.Items.Add(szTDCRs[i].ToString());
+                    i = i + 1;
                 }
                 // An empty projector result throws here in the same way as the hydrophone list.
-                m_RxSensProjector.Text = array[0].ToString();
+                m_RxSensProjector.Text = szTDCRs[0].ToString();
                 // This runs last because it depends on m_eProjectorCalType and on the projector
                 // text set just above.
                 CheckHydrophoneCal();
