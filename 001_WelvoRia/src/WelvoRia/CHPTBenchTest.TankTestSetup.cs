@@ -40,27 +40,25 @@ namespace WelvoRia
                         // 12 o'clock test must run before tests 2 to 4 give a meaningful angle.
                         m_HeadingValuePoistionA = dHeading;
                         m_NavPosition1Heading.Text = dHeading.ToString("f1");
-                        double headingValuePoistionA = m_HeadingValuePoistionA;
                         // Position A is stored in the range 90 to under 450, so later differences
                         // are taken against that shifted value. For example, a reading of 30 is
                         // held as 390.
-                        if (headingValuePoistionA < 90.0)
+                        if (m_HeadingValuePoistionA < 90.0)
                         {
-                            m_HeadingValuePoistionA = headingValuePoistionA + 360.0;
+                            m_HeadingValuePoistionA = m_HeadingValuePoistionA + 360.0;
                         }
                         // The XC, SNR and DBV readings are stored as sub-results 3.12 to 3.14.
                         // Each returned flag feeds the overall result stored as 3.11 below.
                         bool bXCPass = StoreTankTestResult("3.12", "Nav Test 12 O'Clock Position", m_LastNavXC);
                         bool bSNRPass = StoreTankTestResult("3.13", "Nav Test 12 O'Clock Position", m_LastNavSNR);
                         bool bDBVPass = StoreTankTestResult("3.14", "Nav Test 12 O'Clock Position", m_LastNavDBV);
-                        CParsedDetails parsedDetailsNavigationReult5 = m_parsedDetailsNavigationReult;
                         // At 12 o'clock the parsed vector must point along +Y, with X no more than
                         // 0.1 and Y at least 0.8.
-                        if (parsedDetailsNavigationReult5.X > 0.1)
+                        if (m_parsedDetailsNavigationReult.X > 0.1)
                         {
                             bVectorPass = false;
                         }
-                        if (parsedDetailsNavigationReult5.Y < 0.8)
+                        if (m_parsedDetailsNavigationReult.Y < 0.8)
                         {
                             bVectorPass = false;
                         }
@@ -110,14 +108,13 @@ namespace WelvoRia
                         bool bXCPass = StoreTankTestResult("3.22", "Nav Test 3 O'Clock Position", m_LastNavXC);
                         bool bSNRPass = StoreTankTestResult("3.23", "Nav Test 3 O'Clock Position", m_LastNavSNR);
                         bool bDBVPass = StoreTankTestResult("3.24", "Nav Test 3 O'Clock Position", m_LastNavDBV);
-                        CParsedDetails parsedDetailsNavigationReult4 = m_parsedDetailsNavigationReult;
                         // At 3 o'clock the vector must point along +X, with X at least 0.8 and Y
                         // no more than 0.1.
-                        if (parsedDetailsNavigationReult4.X < 0.8)
+                        if (m_parsedDetailsNavigationReult.X < 0.8)
                         {
                             bVectorPass = false;
                         }
-                        if (parsedDetailsNavigationReult4.Y > 0.1)
+                        if (m_parsedDetailsNavigationReult.Y > 0.1)
                         {
                             bVectorPass = false;
                         }
@@ -155,14 +152,13 @@ namespace WelvoRia
                         bool bXCPass = StoreTankTestResult("3.32", "Nav Test 6 O'Clock Position", m_LastNavXC);
                         bool bSNRPass = StoreTankTestResult("3.33", "Nav Test 6 O'Clock Position", m_LastNavSNR);
                         bool bDBVPass = StoreTankTestResult("3.34", "Nav Test 6 O'Clock Position", m_LastNavDBV);
-                        CParsedDetails parsedDetailsNavigationReult3 = m_parsedDetailsNavigationReult;
                         // At 6 o'clock Y must be -0.8 or lower. Only the upper bound of X is
                         // checked here.
-                        if (parsedDetailsNavigationReult3.X > 0.1)
+                        if (m_parsedDetailsNavigationReult.X > 0.1)
                         {
                             bVectorPass = false;
                         }
-                        if (parsedDetailsNavigationReult3.Y > -0.8)
+                        if (m_parsedDetailsNavigationReult.Y > -0.8)
                         {
                             bVectorPass = false;
                         }
@@ -199,13 +195,12 @@ namespace WelvoRia
                         bool bXCPass = StoreTankTestResult("3.42", "Nav Test 9 O'Clock Position", m_LastNavXC);
                         bool bSNRPass = StoreTankTestResult("3.43", "Nav Test 9 O'Clock Position", m_LastNavSNR);
                         bool bDBVPass = StoreTankTestResult("3.44", "Nav Test 9 O'Clock Position", m_LastNavDBV);
-                        CParsedDetails parsedDetailsNavigationReult = m_parsedDetailsNavigationReult;
                         // At 9 o'clock X must be -0.8 or lower, with Y no more than 0.1.
-                        if (parsedDetailsNavigationReult.X > -0.8)
+                        if (m_parsedDetailsNavigationReult.X > -0.8)
                         {
                             bVectorPass = false;
                         }
-                        if (parsedDetailsNavigationReult.Y > 0.1)
+                        if (m_parsedDetailsNavigationReult.Y > 0.1)
                         {
                             bVectorPass = false;
                         }
