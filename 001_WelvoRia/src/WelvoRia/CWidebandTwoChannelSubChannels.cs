@@ -65,8 +65,8 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 	/// </summary>
 	public void SetDiscoveryCellFound(int nAddress, double nCorr, EChannelType eType)
 	{
-		int num = 1;
-		string text = "";
+		int nIndex = 1;
+		string strMessage = "";
 		Color color = default(Color);
 		bFadeOn = true;
 		nFadeCount = 10;
@@ -76,9 +76,9 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 			// of 0.5, a correlation of 0.25 gives 50. If the two values are equal, the span is
 			// zero and the index is set to the top of the 0..100 range.
 			double span = Convert.ToDouble(m_MaxXCValue.Value) - Convert.ToDouble(m_MinXCValue.Value);
-			num = (span != 0.0) ? (int)(nCorr * 100.0 / span) : 100;
-			color = m_ColorMapCALROTIA.GetColor(num, 100, m_nColorMapType);
-			text += $"Correlation level = {nCorr}";
+			nIndex = (span != 0.0) ? (int)(nCorr * 100.0 / span) : 100;
+			color = m_ColorMapCALROTIA.GetColor(nIndex, 100, m_nColorMapType);
+			strMessage += $"Correlation level = {nCorr}";
 		}
 		else
 		{
@@ -90,58 +90,58 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 		{
 			if (i + 1 == nAddress)
 			{
-				bool flag = true;
-				string text2 = toolTip1.GetToolTip(m_DiscoveryCellSubscriptionWBV2[i]);
-				int num2 = text2.IndexOf("Correlation level =");
-				if (num2 >= 0)
+				bool bSet = true;
+				string strText = toolTip1.GetToolTip(m_DiscoveryCellSubscriptionWBV2[i]);
+				int nMarker = strText.IndexOf("Correlation level =");
+				if (nMarker >= 0)
 				{
 					// Offset 20 skips the 19-character marker plus the following space, leaving
 					// just the number that was written into the tooltip.
-					text2 = text2.Substring(num2 + 20);
+					strText = strText.Substring(nMarker + 20);
 					// A cell keeps its colour and tooltip if a stronger correlation was already
 					// recorded. colormapindex is still raised to the new maximum.
-					if (Convert.ToDouble(text2) > nCorr)
+					if (Convert.ToDouble(strText) > nCorr)
 					{
-						flag = false;
+						bSet = false;
 					}
 				}
-				if (num > m_DiscoveryCellSubscriptionWBV2[i].colormapindex)
+				if (nIndex > m_DiscoveryCellSubscriptionWBV2[i].colormapindex)
 				{
-					m_DiscoveryCellSubscriptionWBV2[i].colormapindex = num;
+					m_DiscoveryCellSubscriptionWBV2[i].colormapindex = nIndex;
 				}
-				if (flag)
+				if (bSet)
 				{
 					m_DiscoveryCellSubscriptionWBV2[i].BackColor = color;
 					if (nCorr > 0.0)
 					{
-						toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2[i], text.ToString());
+						toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2[i], strMessage.ToString());
 					}
 				}
 				break;
 			}
 			if (i + 129 == nAddress)
 			{
-				bool flag2 = true;
-				string text3 = toolTip1.GetToolTip(m_DiscoveryCellSubscriptionWBV2Plus[i]);
-				int num3 = text3.IndexOf("Correlation level =");
-				if (num3 >= 0)
+				bool bSet = true;
+				string strText = toolTip1.GetToolTip(m_DiscoveryCellSubscriptionWBV2Plus[i]);
+				int nMarker = strText.IndexOf("Correlation level =");
+				if (nMarker >= 0)
 				{
-					text3 = text3.Substring(num3 + 20);
-					if (Convert.ToDouble(text3) > nCorr)
+					strText = strText.Substring(nMarker + 20);
+					if (Convert.ToDouble(strText) > nCorr)
 					{
-						flag2 = false;
+						bSet = false;
 					}
 				}
-				if (num > m_DiscoveryCellSubscriptionWBV2Plus[i].colormapindex)
+				if (nIndex > m_DiscoveryCellSubscriptionWBV2Plus[i].colormapindex)
 				{
-					m_DiscoveryCellSubscriptionWBV2Plus[i].colormapindex = num;
+					m_DiscoveryCellSubscriptionWBV2Plus[i].colormapindex = nIndex;
 				}
-				if (flag2)
+				if (bSet)
 				{
 					m_DiscoveryCellSubscriptionWBV2Plus[i].BackColor = color;
 					if (nCorr > 0.0)
 					{
-						toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2Plus[i], text.ToString());
+						toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2Plus[i], strMessage.ToString());
 					}
 				}
 				break;
@@ -157,8 +157,8 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 			m_DiscoveryCellSubscriptionWBV2[i].Name = "m_DiscoveryCellInterrogations";
 			m_DiscoveryCellSubscriptionWBV2[i].TabIndex = 0;
 			m_DiscoveryCellSubscriptionWBV2[i].AutoSize = false;
-			int num = i + 1;
-			m_DiscoveryCellSubscriptionWBV2[i].Text = "N" + num;
+			int nCellAddress = i + 1;
+			m_DiscoveryCellSubscriptionWBV2[i].Text = "N" + nCellAddress;
 			Color gray = Color.Gray;
 			m_DiscoveryCellSubscriptionWBV2[i].BackColor = gray;
 			Color white = Color.White;
@@ -172,8 +172,8 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 			m_DiscoveryCellSubscriptionWBV2Plus[j].Name = "m_DiscoveryCellSubscriptionWBV2Plus";
 			m_DiscoveryCellSubscriptionWBV2Plus[j].TabIndex = 0;
 			m_DiscoveryCellSubscriptionWBV2Plus[j].AutoSize = false;
-			int num2 = j + 129;
-			m_DiscoveryCellSubscriptionWBV2Plus[j].Text = "N" + num2;
+			int nCellAddress = j + 129;
+			m_DiscoveryCellSubscriptionWBV2Plus[j].Text = "N" + nCellAddress;
 			Color gray2 = Color.Gray;
 			m_DiscoveryCellSubscriptionWBV2Plus[j].BackColor = gray2;
 			Color white2 = Color.White;
@@ -198,14 +198,14 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 		}
 		// The cell grid is 19 rows by 28 columns of cell pitch, with a 20-pixel margin. The font
 		// shrinks as rows get shorter.
-		int num = (base.Height - 20) / 19;
-		int num2 = (base.Width - 20) / 28;
+		int boxheight = (base.Height - 20) / 19;
+		int boxwidth = (base.Width - 20) / 28;
 		Font font;
-		if (num < 20)
+		if (boxheight < 20)
 		{
 			font = new Font("Arial", 6f);
 		}
-		else if (num < 30)
+		else if (boxheight < 30)
 		{
 			font = new Font("Arial", 7f);
 		}
@@ -213,33 +213,33 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 		{
 			font = new Font("Arial", 8f);
 		}
-		int num3 = 0;
-		int num4 = 0;
-		int num5 = num2 * 2;
-		int num6 = 25;
+		int rown = 0;
+		int indx = 0;
+		int colpitch = boxwidth * 2;
+		int xoffset = 25;
 		do
 		{
-			Point location = new Point(num6, (num3 + 1) * num + 25);
-			m_DiscoveryCellSubscriptionWBV2[num4].Location = location;
-			Size size = new Size(num2 - 1, num - 2);
-			m_DiscoveryCellSubscriptionWBV2[num4].Size = size;
-			m_DiscoveryCellSubscriptionWBV2[num4].Font = font;
+			Point location = new Point(xoffset, (rown + 1) * boxheight + 25);
+			m_DiscoveryCellSubscriptionWBV2[indx].Location = location;
+			Size size = new Size(boxwidth - 1, boxheight - 2);
+			m_DiscoveryCellSubscriptionWBV2[indx].Size = size;
+			m_DiscoveryCellSubscriptionWBV2[indx].Font = font;
 			// The second bank sits 9 rows below the first. Each bank is 8 rows by 14 columns,
 			// which makes 112 cells, and columns advance by two cell widths.
-			Point location2 = new Point(num6, (num3 + 10) * num + 25);
-			m_DiscoveryCellSubscriptionWBV2Plus[num4].Location = location2;
-			Size size2 = new Size(num2 - 1, num - 2);
-			m_DiscoveryCellSubscriptionWBV2Plus[num4].Size = size2;
-			m_DiscoveryCellSubscriptionWBV2Plus[num4].Font = font;
-			num3++;
-			if (num3 == 8)
+			Point location2 = new Point(xoffset, (rown + 10) * boxheight + 25);
+			m_DiscoveryCellSubscriptionWBV2Plus[indx].Location = location2;
+			Size size2 = new Size(boxwidth - 1, boxheight - 2);
+			m_DiscoveryCellSubscriptionWBV2Plus[indx].Size = size2;
+			m_DiscoveryCellSubscriptionWBV2Plus[indx].Font = font;
+			rown++;
+			if (rown == 8)
 			{
-				num3 = 0;
-				num6 = num5 + num6;
+				rown = 0;
+				xoffset = colpitch + xoffset;
 			}
-			num4++;
+			indx++;
 		}
-		while (num4 < 112);
+		while (indx < 112);
 	}
 
 	/// <summary>
@@ -277,26 +277,26 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 			{
 				bFadeOn = false;
 			}
-			for (int num = 0; num < 112; num++)
+			for (int indx = 0; indx < 112; indx++)
 			{
-				if (m_DiscoveryCellSubscriptionWBV2[num] != null)
+				if (m_DiscoveryCellSubscriptionWBV2[indx] != null)
 				{
-					int num3 = PerformFade(m_DiscoveryCellSubscriptionWBV2[num].colormapindex);
-					if (num3 >= 0)
+					int cindx = PerformFade(m_DiscoveryCellSubscriptionWBV2[indx].colormapindex);
+					if (cindx >= 0)
 					{
-						Color color = m_ColorMapCALROTIA.GetColor(num3, 100, m_nColorMapType);
-						m_DiscoveryCellSubscriptionWBV2[num].BackColor = color;
-						m_DiscoveryCellSubscriptionWBV2[num].colormapindex = num3;
+						Color color = m_ColorMapCALROTIA.GetColor(cindx, 100, m_nColorMapType);
+						m_DiscoveryCellSubscriptionWBV2[indx].BackColor = color;
+						m_DiscoveryCellSubscriptionWBV2[indx].colormapindex = cindx;
 					}
 				}
-				if (m_DiscoveryCellSubscriptionWBV2Plus[num] != null)
+				if (m_DiscoveryCellSubscriptionWBV2Plus[indx] != null)
 				{
-					int num4 = PerformFade(m_DiscoveryCellSubscriptionWBV2Plus[num].colormapindex);
-					if (num4 >= 0)
+					int cindx = PerformFade(m_DiscoveryCellSubscriptionWBV2Plus[indx].colormapindex);
+					if (cindx >= 0)
 					{
-						Color color2 = m_ColorMapCALROTIA.GetColor(num4, 100, m_nColorMapType);
-						m_DiscoveryCellSubscriptionWBV2Plus[num].BackColor = color2;
-						m_DiscoveryCellSubscriptionWBV2Plus[num].colormapindex = num4;
+						Color color2 = m_ColorMapCALROTIA.GetColor(cindx, 100, m_nColorMapType);
+						m_DiscoveryCellSubscriptionWBV2Plus[indx].BackColor = color2;
+						m_DiscoveryCellSubscriptionWBV2Plus[indx].colormapindex = cindx;
 					}
 				}
 			}
