@@ -50,11 +50,9 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 	{
 		for (int i = 0; i < 112; i++)
 		{
-			Color darkGray = Color.DarkGray;
-			m_DiscoveryCellSubscriptionWBV2[i].BackColor = darkGray;
+			m_DiscoveryCellSubscriptionWBV2[i].BackColor = Color.DarkGray;
 			toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2[i], "");
-			darkGray = Color.DarkGray;
-			m_DiscoveryCellSubscriptionWBV2Plus[i].BackColor = darkGray;
+			m_DiscoveryCellSubscriptionWBV2Plus[i].BackColor = Color.DarkGray;
 			toolTip1.SetToolTip(m_DiscoveryCellSubscriptionWBV2Plus[i], "");
 		}
 	}
@@ -159,10 +157,8 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 			m_DiscoveryCellSubscriptionWBV2[i].AutoSize = false;
 			int nCellAddress = i + 1;
 			m_DiscoveryCellSubscriptionWBV2[i].Text = "N" + nCellAddress;
-			Color gray = Color.Gray;
-			m_DiscoveryCellSubscriptionWBV2[i].BackColor = gray;
-			Color white = Color.White;
-			m_DiscoveryCellSubscriptionWBV2[i].ForeColor = white;
+			m_DiscoveryCellSubscriptionWBV2[i].BackColor = Color.Gray;
+			m_DiscoveryCellSubscriptionWBV2[i].ForeColor = Color.White;
 			m_DiscoveryCellSubscriptionWBV2[i].ReadOnly = true;
 			Controls.Add(m_DiscoveryCellSubscriptionWBV2[i]);
 		}
@@ -174,10 +170,8 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 			m_DiscoveryCellSubscriptionWBV2Plus[j].AutoSize = false;
 			int nCellAddress = j + 129;
 			m_DiscoveryCellSubscriptionWBV2Plus[j].Text = "N" + nCellAddress;
-			Color gray2 = Color.Gray;
-			m_DiscoveryCellSubscriptionWBV2Plus[j].BackColor = gray2;
-			Color white2 = Color.White;
-			m_DiscoveryCellSubscriptionWBV2Plus[j].ForeColor = white2;
+			m_DiscoveryCellSubscriptionWBV2Plus[j].BackColor = Color.Gray;
+			m_DiscoveryCellSubscriptionWBV2Plus[j].ForeColor = Color.White;
 			m_DiscoveryCellSubscriptionWBV2Plus[j].ReadOnly = true;
 			Controls.Add(m_DiscoveryCellSubscriptionWBV2Plus[j]);
 		}
@@ -219,17 +213,13 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 		int xoffset = 25;
 		do
 		{
-			Point location = new Point(xoffset, (rown + 1) * boxheight + 25);
-			m_DiscoveryCellSubscriptionWBV2[indx].Location = location;
-			Size size = new Size(boxwidth - 1, boxheight - 2);
-			m_DiscoveryCellSubscriptionWBV2[indx].Size = size;
+			m_DiscoveryCellSubscriptionWBV2[indx].Location = new Point(xoffset, (rown + 1) * boxheight + 25);
+			m_DiscoveryCellSubscriptionWBV2[indx].Size = new Size(boxwidth - 1, boxheight - 2);
 			m_DiscoveryCellSubscriptionWBV2[indx].Font = font;
 			// The second bank sits 9 rows below the first. Each bank is 8 rows by 14 columns,
 			// which makes 112 cells, and columns advance by two cell widths.
-			Point location2 = new Point(xoffset, (rown + 10) * boxheight + 25);
-			m_DiscoveryCellSubscriptionWBV2Plus[indx].Location = location2;
-			Size size2 = new Size(boxwidth - 1, boxheight - 2);
-			m_DiscoveryCellSubscriptionWBV2Plus[indx].Size = size2;
+			m_DiscoveryCellSubscriptionWBV2Plus[indx].Location = new Point(xoffset, (rown + 10) * boxheight + 25);
+			m_DiscoveryCellSubscriptionWBV2Plus[indx].Size = new Size(boxwidth - 1, boxheight - 2);
 			m_DiscoveryCellSubscriptionWBV2Plus[indx].Font = font;
 			rown++;
 			if (rown == 8)
@@ -271,9 +261,8 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 	{
 		if (bFadeOn)
 		{
-			int num2 = nFadeCount - 1;
-			nFadeCount = num2;
-			if (num2 == 0)
+			nFadeCount--;
+			if (nFadeCount == 0)
 			{
 				bFadeOn = false;
 			}
@@ -284,8 +273,7 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 					int cindx = PerformFade(m_DiscoveryCellSubscriptionWBV2[indx].colormapindex);
 					if (cindx >= 0)
 					{
-						Color color = m_ColorMapCALROTIA.GetColor(cindx, 100, m_nColorMapType);
-						m_DiscoveryCellSubscriptionWBV2[indx].BackColor = color;
+						m_DiscoveryCellSubscriptionWBV2[indx].BackColor = m_ColorMapCALROTIA.GetColor(cindx, 100, m_nColorMapType);
 						m_DiscoveryCellSubscriptionWBV2[indx].colormapindex = cindx;
 					}
 				}
@@ -294,8 +282,7 @@ public partial class CWidebandTwoChannelSubChannels : GroupBox
 					int cindx = PerformFade(m_DiscoveryCellSubscriptionWBV2Plus[indx].colormapindex);
 					if (cindx >= 0)
 					{
-						Color color2 = m_ColorMapCALROTIA.GetColor(cindx, 100, m_nColorMapType);
-						m_DiscoveryCellSubscriptionWBV2Plus[indx].BackColor = color2;
+						m_DiscoveryCellSubscriptionWBV2Plus[indx].BackColor = m_ColorMapCALROTIA.GetColor(cindx, 100, m_nColorMapType);
 						m_DiscoveryCellSubscriptionWBV2Plus[indx].colormapindex = cindx;
 					}
 				}
