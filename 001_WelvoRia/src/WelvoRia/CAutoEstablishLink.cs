@@ -18,7 +18,7 @@ namespace WelvoRia
 		private ImageList imageList4;
 		public CAutoEstablishLink()
 		{
-			bool flag = false;
+			bool bConstructed = false;
 			try
 			{
 				this.InitializeComponent();
@@ -51,13 +51,13 @@ namespace WelvoRia
 				this.m_State = 0;
 				this.sLocalSettings = new ELKUnitSettings();
 				this.sRemoteSettings = new ELKUnitSettings();
-				flag = true;
+				bConstructed = true;
 			}
 			finally
 			{
 				// If any step of construction throws, for example a missing bitmap under "images",
 				// the partially built control is disposed before the exception propagates.
-				if (!flag)
+				if (!bConstructed)
 				{
 					base.Dispose(true);
 				}
@@ -73,35 +73,35 @@ namespace WelvoRia
 				bool flag2 = cCommsTelegram.m_Text.Contains("DISC:");
 				if (flag2)
 				{
-					bool flag3 = false;
-					string[] array = cCommsTelegram.m_Text.Split(new char[]
+					bool bMoreToDiscover = false;
+					string[] szFields = cCommsTelegram.m_Text.Split(new char[]
 					{
 						','
 					});
-					int num = 0;
+					int nField = 0;
 					do
 					{
-						string text = array[num];
-						bool flag4 = CAutoEstablishLink.ParseDISCAddr.IsMatch(text);
+						string szField = szFields[nField];
+						bool flag4 = CAutoEstablishLink.ParseDISCAddr.IsMatch(szField);
 						if (flag4)
 						{
-							Match match = CAutoEstablishLink.ParseDISCAddr.Match(text);
-							int num2 = 0;
-							bool flag5 = int.TryParse(match.Groups["Address"].Value, out num2);
+							Match match = CAutoEstablishLink.ParseDISCAddr.Match(szField);
+							int nAddress = 0;
+							bool flag5 = int.TryParse(match.Groups["Address"].Value, out nAddress);
 							if (flag5)
 							{
-								this.m_DiscoveredAddresses.Items.Add(num2.ToString());
-								this.m_DiscoveredAddresses.Text = num2.ToString();
+								this.m_DiscoveredAddresses.Items.Add(nAddress.ToString());
+								this.m_DiscoveredAddresses.Text = nAddress.ToString();
 							}
 						}
 						// A "WBV2" token in the reply means more units may answer a "WBV2+" query,
 						// so discovery is repeated in that mode. Otherwise the panel stops
 						// listening for telegrams.
-						flag3 |= text.Equals("WBV2");
-						num++;
+						bMoreToDiscover |= szField.Equals("WBV2");
+						nField++;
 					}
-					while (num < array.Length);
-					bool flag6 = flag3;
+					while (nField < szFields.Length);
+					bool flag6 = bMoreToDiscover;
 					if (flag6)
 					{
 						this.SendDiscoveryCommand(true);
@@ -129,28 +129,28 @@ namespace WelvoRia
 						m_ToolTip.SetToolTip(m_HPTxc, "Cross Correlation = " + cParsedDetails.nXC().ToString("f0") + "%");
 						// SNR is doubled onto the 0..100 bar and capped at 100. For example, 30 dB
 						// shows as 60, and anything from 50 dB up shows full.
-						int num3 = (int)(cParsedDetails.nSNR() * 2.0);
-						int arg_1F5_0;
-						if (num3 <= 100)
+						int nSNRBar = (int)(cParsedDetails.nSNR() * 2.0);
+						int nCappedSNRBar;
+						if (nSNRBar <= 100)
 						{
-							arg_1F5_0 = num3;
+							nCappedSNRBar = nSNRBar;
 						}
 						else
 						{
-							arg_1F5_0 = 100;
+							nCappedSNRBar = 100;
 						}
-						num3 = arg_1F5_0;
-						m_HPTsnr.Value = Math.Max(num3, 0);
+						nSNRBar = nCappedSNRBar;
+						m_HPTsnr.Value = Math.Max(nSNRBar, 0);
 						m_ToolTip.SetToolTip(m_HPTsnr, "Signal to noise ratio = " + cParsedDetails.nSNR().ToString("f0") + "dB");
 						// Level is scaled so that 0 dBV fills the bar and -60 dBV or lower empties
 						// it. For example, -30 dBV gives 50, so the bar shows 100-50 = 50.
-						double num4 = cParsedDetails.nDBV() / -60.0 * 100.0;
-						bool flag9 = num4 > 100.0;
+						double dLevelBar = cParsedDetails.nDBV() / -60.0 * 100.0;
+						bool flag9 = dLevelBar > 100.0;
 						if (flag9)
 						{
-							num4 = 100.0;
+							dLevelBar = 100.0;
 						}
-						m_HPTdbv.Value = 100 - (int)num4;
+						m_HPTdbv.Value = 100 - (int)dLevelBar;
 						m_ToolTip.SetToolTip(m_HPTdbv, "Signal level relative to full scale = " + cParsedDetails.nDBV().ToString("f0") + "dBV");
 						// This advances the state machine only after a range has been parsed. A
 						// failed parse leaves the state where it was.
@@ -202,25 +202,25 @@ namespace WelvoRia
 				// A plain discovery first resets the local unit to default levels.
 				this.SetConfigurableStatusLocal(true);
 			}
-			string text = "DISC:";
+			string szCommand = "DISC:";
 			bool flag2 = bWBV2Plus;
 			if (flag2)
 			{
-				text += "WBV2+";
+				szCommand += "WBV2+";
 			}
 			else
 			{
 				// The address list is cleared only for the first, plain WBV2 query. The WBV2+
 				// follow-up adds its results to it.
 				this.m_DiscoveredAddresses.Items.Clear();
-				text += "WBV2";
+				szCommand += "WBV2";
 			}
 			CCommsTelegram cCommsTelegram;
 			checked
 			{
                 int nRXWms = this.m_nRXWms;
-				text = text + ",RXW" + nRXWms.ToString();
-				cCommsTelegram = new CCommsTelegram(text);
+				szCommand = szCommand + ",RXW" + nRXWms.ToString();
+				cCommsTelegram = new CCommsTelegram(szCommand);
 			}
 			CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, cCommsTelegram);
 		}
@@ -228,18 +228,18 @@ namespace WelvoRia
 		{
 			szRangeString = szRangeString.Replace("m", "");
 			szRangeString = szRangeString.Replace("<", "");
-			int num2;
-			int num = 0;
-			bool flag = int.TryParse(szRangeString, out num);
+			int nRXWms;
+			int nRange = 0;
+			bool flag = int.TryParse(szRangeString, out nRange);
 			if (flag)
 			{
 				// The receive window grows with the estimated range, with integer division applied
 				// after the multiply. For "100m", 100*2000 = 200000, 200000/1500 = 133, and
 				// 133+640 = 773. For "<20m", 40000/1500 = 26, giving 666. Text that still fails to
 				// parse after the 'm' and '<' are stripped leaves m_nRXWms unchanged.
-				num2 = num * 2000 / 1500 + 640;
-                m_nRXWms = num2;
-				m_ToolTip.SetToolTip(m_EstimatedRange, "RXW Used is " + num2);
+				nRXWms = nRange * 2000 / 1500 + 640;
+                m_nRXWms = nRXWms;
+				m_ToolTip.SetToolTip(m_EstimatedRange, "RXW Used is " + nRXWms);
 			}
 		}
 		private void StartELK()
@@ -257,7 +257,7 @@ namespace WelvoRia
 		private void SetConfigurableStatusLocal([MarshalAs(UnmanagedType.U1)] bool bDefault)
 		{
             m_bExpectingLocal = true;
-            string text;
+            string szCommand;
 
 			if (bDefault == true)
             {
@@ -265,10 +265,10 @@ namespace WelvoRia
 
 				// These are the fixed default levels sent before any range is known. The RXW value
 				// is appended from the current estimate.
-				text = "CS:" + "NPL" + "199" + ",TPL" + szDefaultLevel + ",SPL" + szDefaultLevel + ",LG" + "50";
+				szCommand = "CS:" + "NPL" + "199" + ",TPL" + szDefaultLevel + ",SPL" + szDefaultLevel + ",LG" + "50";
 
 				int nRXWms2 = m_nRXWms;
-				text = text + ",RXW" + nRXWms2.ToString();
+				szCommand = szCommand + ",RXW" + nRXWms2.ToString();
             }
             else
             {
@@ -306,16 +306,16 @@ namespace WelvoRia
                     int nSPL = cCSDetails.cCSDetails.nSPL;
                     int nTPL = cCSDetails.cCSDetails.nTPL;
                     int nNPL = cCSDetails.cCSDetails.nNPL;
-                    text = "CS:" + "NPL" + nNPL.ToString() + ",TPL" + nTPL.ToString() + ",SPL" + nSPL.ToString() + ",LG" + nLG.ToString();
+                    szCommand = "CS:" + "NPL" + nNPL.ToString() + ",TPL" + nTPL.ToString() + ",SPL" + nSPL.ToString() + ",LG" + nLG.ToString();
                     int nRXWms = m_nRXWms;
-                    text = text + ",RXW" + nRXWms.ToString();
+                    szCommand = szCommand + ",RXW" + nRXWms.ToString();
                 }
             }
 
 
 
 
-            CCommsTelegram cCommsTelegram = new CCommsTelegram(text);
+            CCommsTelegram cCommsTelegram = new CCommsTelegram(szCommand);
 			CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, cCommsTelegram);
             Thread.Sleep(300);
 
