@@ -66,12 +66,10 @@ namespace WelvoRia
 		private void EventHandler(Enum eventId, object dataObj)
 		{
 			CCommsTelegram cCommsTelegram = (CCommsTelegram)dataObj;
-			bool flag = eventId.CompareTo(CMediatorEvent.EVENT_RECEIVED_TELEGRAM) == 0;
-			if (flag)
+			if (eventId.CompareTo(CMediatorEvent.EVENT_RECEIVED_TELEGRAM) == 0)
 			{
 				CParsedDetails cParsedDetails = new CParsedDetails();
-				bool flag2 = cCommsTelegram.m_Text.Contains("DISC:");
-				if (flag2)
+				if (cCommsTelegram.m_Text.Contains("DISC:"))
 				{
 					bool bMoreToDiscover = false;
 					string[] szFields = cCommsTelegram.m_Text.Split(new char[]
@@ -82,13 +80,11 @@ namespace WelvoRia
 					do
 					{
 						string szField = szFields[nField];
-						bool flag4 = CAutoEstablishLink.ParseDISCAddr.IsMatch(szField);
-						if (flag4)
+						if (CAutoEstablishLink.ParseDISCAddr.IsMatch(szField))
 						{
 							Match match = CAutoEstablishLink.ParseDISCAddr.Match(szField);
 							int nAddress = 0;
-							bool flag5 = int.TryParse(match.Groups["Address"].Value, out nAddress);
-							if (flag5)
+							if (int.TryParse(match.Groups["Address"].Value, out nAddress))
 							{
 								this.m_DiscoveredAddresses.Items.Add(nAddress.ToString());
 								this.m_DiscoveredAddresses.Text = nAddress.ToString();
@@ -101,8 +97,7 @@ namespace WelvoRia
 						nField++;
 					}
 					while (nField < szFields.Length);
-					bool flag6 = bMoreToDiscover;
-					if (flag6)
+					if (bMoreToDiscover)
 					{
 						this.SendDiscoveryCommand(true);
 					}
@@ -111,13 +106,11 @@ namespace WelvoRia
 						CEventMediator.GetInstance().UnSubscribeToEvent(this.delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
 					}
 				}
-				bool flag7 = cCommsTelegram.m_Text.Contains("MR:");
-				if (flag7)
+				if (cCommsTelegram.m_Text.Contains("MR:"))
 				{
 					// Every parse uses a sound speed of 1490 m/s and the beacon frequency found in
 					// state 0.
-					bool flag8 = cParsedDetails.Parse(cCommsTelegram.m_Text, 1490.0, this.m_BeaconFrequency, 0.32, false);
-					if (flag8)
+					if (cParsedDetails.Parse(cCommsTelegram.m_Text, 1490.0, this.m_BeaconFrequency, 0.32, false))
 					{
 						this.m_ActualRange.Text = cParsedDetails.RangeInMeters.ToString("f1") + " m";
 						this.m_RangeInMeters = cParsedDetails.RangeInMeters;
@@ -145,8 +138,7 @@ namespace WelvoRia
 						// Level is scaled so that 0 dBV fills the bar and -60 dBV or lower empties
 						// it. For example, -30 dBV gives 50, so the bar shows 100-50 = 50.
 						double dLevelBar = cParsedDetails.nDBV() / -60.0 * 100.0;
-						bool flag9 = dLevelBar > 100.0;
-						if (flag9)
+						if (dLevelBar > 100.0)
 						{
 							dLevelBar = 100.0;
 						}
@@ -161,14 +153,12 @@ namespace WelvoRia
 				{
 	                cParsedDetails.Parse(cCommsTelegram.m_Text, 1490.0, this.m_BeaconFrequency, 0.32, false);
 					CCSCommand cSCommand = cParsedDetails.CSCommand;
-					bool flag10 = cSCommand != null;
-					if (flag10)
+					if (cSCommand != null)
 					{
 						// CS and FS replies carry no source unit. m_bExpectingLocal decides
 						// whether they are stored as local or remote settings, so it must be set
 						// before each query is sent.
-						bool bExpectingLocal = this.m_bExpectingLocal;
-						if (bExpectingLocal)
+						if (this.m_bExpectingLocal)
 						{
 	                        sLocalSettings.cCSDetails = cSCommand;
 						}
@@ -178,11 +168,9 @@ namespace WelvoRia
 						}
 					}
 					CFSCommand fSCommand = cParsedDetails.FSCommand;
-					bool flag11 = fSCommand != null;
-					if (flag11)
+					if (fSCommand != null)
 					{
-						bool bExpectingLocal2 = this.m_bExpectingLocal;
-						if (bExpectingLocal2)
+						if (this.m_bExpectingLocal)
 						{
 	                        sLocalSettings.cFSDetails = fSCommand;
 						}
@@ -196,15 +184,13 @@ namespace WelvoRia
 		}
 		private void SendDiscoveryCommand([MarshalAs(UnmanagedType.U1)] bool bWBV2Plus)
 		{
-			bool flag = !bWBV2Plus;
-			if (flag)
+			if (!bWBV2Plus)
 			{
 				// A plain discovery first resets the local unit to default levels.
 				this.SetConfigurableStatusLocal(true);
 			}
 			string szCommand = "DISC:";
-			bool flag2 = bWBV2Plus;
-			if (flag2)
+			if (bWBV2Plus)
 			{
 				szCommand += "WBV2+";
 			}
@@ -218,8 +204,7 @@ namespace WelvoRia
 			CCommsTelegram cCommsTelegram;
 			checked
 			{
-                int nRXWms = this.m_nRXWms;
-				szCommand = szCommand + ",RXW" + nRXWms.ToString();
+				szCommand = szCommand + ",RXW" + this.m_nRXWms.ToString();
 				cCommsTelegram = new CCommsTelegram(szCommand);
 			}
 			CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, cCommsTelegram);
@@ -230,8 +215,7 @@ namespace WelvoRia
 			szRangeString = szRangeString.Replace("<", "");
 			int nRXWms;
 			int nRange = 0;
-			bool flag = int.TryParse(szRangeString, out nRange);
-			if (flag)
+			if (int.TryParse(szRangeString, out nRange))
 			{
 				// The receive window grows with the estimated range, with integer division applied
 				// after the multiply. For "100m", 100*2000 = 200000, 200000/1500 = 133, and
@@ -267,8 +251,7 @@ namespace WelvoRia
 				// is appended from the current estimate.
 				szCommand = "CS:" + "NPL" + "199" + ",TPL" + szDefaultLevel + ",SPL" + szDefaultLevel + ",LG" + "50";
 
-				int nRXWms2 = m_nRXWms;
-				szCommand = szCommand + ",RXW" + nRXWms2.ToString();
+				szCommand = szCommand + ",RXW" + m_nRXWms.ToString();
             }
             else
             {
@@ -307,8 +290,7 @@ namespace WelvoRia
                     int nTPL = cCSDetails.cCSDetails.nTPL;
                     int nNPL = cCSDetails.cCSDetails.nNPL;
                     szCommand = "CS:" + "NPL" + nNPL.ToString() + ",TPL" + nTPL.ToString() + ",SPL" + nSPL.ToString() + ",LG" + nLG.ToString();
-                    int nRXWms = m_nRXWms;
-                    szCommand = szCommand + ",RXW" + nRXWms.ToString();
+                    szCommand = szCommand + ",RXW" + m_nRXWms.ToString();
                 }
             }
 
@@ -336,8 +318,7 @@ namespace WelvoRia
 					this.SetConfigurableStatusLocal(true);
 					// With no beacon address the state stays at 0, so no range is requested and
 					// the sequence stops here.
-					bool flag = !string.IsNullOrEmpty(this.m_BeaconAddress);
-					if (flag)
+					if (!string.IsNullOrEmpty(this.m_BeaconAddress))
 					{
 						CBeacon cBeacon = new CBeacon("MII" + this.m_BeaconAddress);
 						this.m_BeaconFrequency = cBeacon.GetFrequency();
@@ -424,8 +405,7 @@ namespace WelvoRia
 		[HandleProcessCorruptedStateExceptions]
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing)
 			{
 				try
 				{
