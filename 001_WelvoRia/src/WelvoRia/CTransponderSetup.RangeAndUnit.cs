@@ -24,7 +24,7 @@ namespace WelvoRia
         {
             // Both outputs start at 1000, so any unit type or power level that no branch handles
             // reports 1000 m for range and baseline.
-            int num = 1000;
+            int nRange = 1000;
             *baseline = 1000;
             switch (eType)
             {
@@ -62,32 +62,32 @@ namespace WelvoRia
                     }
                     if (nSPL <= 169)
                     {
-                        num = ((nLG <= 6) ? 25 : 50);
+                        nRange = ((nLG <= 6) ? 25 : 50);
                     }
                     else if (nSPL <= 187)
                     {
                         if (nLG <= 6)
                         {
-                            num = 100;
+                            nRange = 100;
                         }
                         else
                         {
-                            num = ((nLG <= 14) ? 500 : 1000);
+                            nRange = ((nLG <= 14) ? 500 : 1000);
                         }
                     }
                     else
                     {
                         if (nSPL <= 190)
                         {
-                            num = 2000;
+                            nRange = 2000;
                         }
                         else if (nSPL <= 193)
                         {
-                            num = 3000;
+                            nRange = 3000;
                         }
                         else
                         {
-                            num = 5000;
+                            nRange = 5000;
                         }
 
                     }
@@ -123,26 +123,26 @@ namespace WelvoRia
                     }
                     if (nSPL <= 169)
                     {
-                        num = ((nLG <= 6) ? 25 : 50);
+                        nRange = ((nLG <= 6) ? 25 : 50);
                     }
                     else if (nSPL <= 190)
                     {
                         if (nLG <= 0)
                         {
-                            num = 100;
+                            nRange = 100;
                         }
                         else if (nLG <= 6)
                         {
-                            num = 500;
+                            nRange = 500;
                         }
                         else
                         {
-                            num = ((nLG <= 14) ? 1000 : 2000);
+                            nRange = ((nLG <= 14) ? 1000 : 2000);
                         }
                     }
                     else
                     {
-                        num = ((nSPL <= 196) ? ((nLG <= 26) ? 3000 : 4000) : ((nSPL > 199) ? 7000 : 5000));
+                        nRange = ((nSPL <= 196) ? ((nLG <= 26) ? 3000 : 4000) : ((nSPL > 199) ? 7000 : 5000));
                     }
                     break;
                 // Omni units with NPL or SPL above 187 keep the 1000 m default set at the top.
@@ -175,28 +175,28 @@ namespace WelvoRia
                     }
                     if (nSPL <= 169)
                     {
-                        num = ((nLG <= 6) ? 25 : 50);
+                        nRange = ((nLG <= 6) ? 25 : 50);
                     }
                     else if (nSPL <= 181)
                     {
                         if (nLG <= 6)
                         {
-                            num = 100;
+                            nRange = 100;
                         }
                         else
                         {
-                            num = ((nLG <= 14) ? 500 : 1000);
+                            nRange = ((nLG <= 14) ? 500 : 1000);
                         }
                     }
                     else if (nSPL <= 187)
                     {
                         if (nLG <= 26)
                         {
-                            num = 2000;
+                            nRange = 2000;
                         }
                         else
                         {
-                            num = ((nLG <= 34) ? 3000 : 4000);
+                            nRange = ((nLG <= 34) ? 3000 : 4000);
                         }
                     }
                     break;
@@ -235,32 +235,32 @@ namespace WelvoRia
                     }
                     if (nSPL <= 169)
                     {
-                        num = ((nLG <= 6) ? 25 : 50);
+                        nRange = ((nLG <= 6) ? 25 : 50);
                     }
                     else if (nSPL <= 187)
                     {
                         if (nLG < 6)
                         {
-                            num = 100;
+                            nRange = 100;
                         }
                         else if (nLG <= 6)
                         {
-                            num = 500;
+                            nRange = 500;
                         }
                         else
                         {
-                            num = ((nLG <= 14) ? 1000 : 2000);
+                            nRange = ((nLG <= 14) ? 1000 : 2000);
                         }
                     }
                     else if (nSPL <= 193)
                     {
                         if (nLG <= 26)
                         {
-                            num = 3000;
+                            nRange = 3000;
                         }
                         else
                         {
-                            num = ((nLG <= 34) ? 4000 : 5000);
+                            nRange = ((nLG <= 34) ? 4000 : 5000);
                         }
                     }
                     break;
@@ -270,34 +270,34 @@ namespace WelvoRia
                 case EUnitType.EPa5:
                     if (nNPL <= 169)
                     {
-                        num = ((nLG <= 6) ? 25 : 50);
+                        nRange = ((nLG <= 6) ? 25 : 50);
                     }
                     else if (nNPL <= 178)
                     {
-                        num = ((nLG != 20) ? ((nLG <= 14) ? 100 : 500) : 0);
+                        nRange = ((nLG != 20) ? ((nLG <= 14) ? 100 : 500) : 0);
                     }
                     else if (nNPL <= 184)
                     {
-                        num = ((nLG <= 34) ? 1000 : 2000);
+                        nRange = ((nLG <= 34) ? 1000 : 2000);
                     }
                     else if (nNPL <= 190)
                     {
-                        num = 3000;
+                        nRange = 3000;
                     }
                     else if (nNPL <= 196)
                     {
-                        num = ((nLG <= 46) ? 4000 : ((nLG > 54) ? 6000 : 5000));
+                        nRange = ((nLG <= 46) ? 4000 : ((nLG > 54) ? 6000 : 5000));
                     }
                     else
                     {
-                        num = 7000;
+                        nRange = 7000;
                     }
-                    *baseline = num;
+                    *baseline = nRange;
                     break;
                 // IWand has no power or gain settings, so both values are fixed at 50 m.
                 case EUnitType.EPat7IWand:
                     *baseline = 50;
-                    num = 50;
+                    nRange = 50;
                     break;
                 // In the NiMH tables the returned range follows NPL. SPL is not read for these
                 // types.
@@ -307,28 +307,28 @@ namespace WelvoRia
                         if (nLG <= 6)
                         {
                             *baseline = 25;
-                            num = 25;
+                            nRange = 25;
                         }
                         else
                         {
                             *baseline = 50;
-                            num = 50;
+                            nRange = 50;
                         }
                     }
                     else if (nNPL <= 178)
                     {
                         *baseline = 100;
-                        num = 100;
+                        nRange = 100;
                     }
                     else if (nNPL <= 181)
                     {
                         *baseline = 500;
-                        num = 500;
+                        nRange = 500;
                     }
                     else if (nNPL <= 187)
                     {
                         *baseline = 2000;
-                        num = 2000;
+                        nRange = 2000;
                     }
                     else if (nNPL <= 190)
                     {
@@ -339,7 +339,7 @@ namespace WelvoRia
                         else
                         {
                             *baseline = 500;
-                            num = 3000;
+                            nRange = 3000;
                         }
                     }
                     break;
@@ -349,28 +349,28 @@ namespace WelvoRia
                         if (nLG <= 6)
                         {
                             *baseline = 25;
-                            num = 25;
+                            nRange = 25;
                         }
                         else
                         {
                             *baseline = 50;
-                            num = 50;
+                            nRange = 50;
                         }
                     }
                     else if (nNPL <= 178)
                     {
                         *baseline = 100;
-                        num = 100;
+                        nRange = 100;
                     }
                     else if (nNPL <= 181)
                     {
                         *baseline = 500;
-                        num = 500;
+                        nRange = 500;
                     }
                     else if (nNPL <= 187)
                     {
                         *baseline = 2000;
-                        num = 2000;
+                        nRange = 2000;
                     }
                     else if (nNPL <= 193)
                     {
@@ -381,7 +381,7 @@ namespace WelvoRia
                         else
                         {
                             *baseline = 500;
-                            num = 3000;
+                            nRange = 3000;
                         }
                     }
                     else if (nNPL <= 196)
@@ -393,7 +393,7 @@ namespace WelvoRia
                         else
                         {
                             *baseline = 500;
-                            num = 4000;
+                            nRange = 4000;
                         }
                     }
                     break;
@@ -405,21 +405,21 @@ namespace WelvoRia
                     if (nNPL <= 172)
                     {
                         *baseline = 50;
-                        num = 50;
+                        nRange = 50;
                     }
                     else
                     {
                         *baseline = 1000;
-                        num = 1000;
+                        nRange = 1000;
                     }
                     break;
                 // VA5 has no power or gain settings, so both values are fixed at 500 m.
                 case EUnitType.EVa5:
-                    num = 500;
+                    nRange = 500;
                     *baseline = 500;
                     break;
             }
-            return num;
+            return nRange;
         }
 
         /// <summary>
@@ -530,11 +530,11 @@ namespace WelvoRia
         /// </summary>
         public void SetTrackBarRange(int nRange, int baseline)
         {
-            int num = RangeToIndex(nRange);
+            int nRangeIndex = RangeToIndex(nRange);
             int value;
-            int num2 = (value = RangeToIndex(baseline));
+            int nBaselineIndex = (value = RangeToIndex(baseline));
             m_TrackBarHorizontal.Value = value;
-            if (num2 == 0)
+            if (nBaselineIndex == 0)
             {
                 m_HorizontalTrackBarLabel.Text = "In Air Testing";
             }
@@ -544,8 +544,8 @@ namespace WelvoRia
             }
             // The vertical slider is inverted. For example, a 500 m range gives index 4, so the
             // slider value is 11 - 4 = 7.
-            m_TrackBarVertical.Value = 11 - num;
-            if (num == 0)
+            m_TrackBarVertical.Value = 11 - nRangeIndex;
+            if (nRangeIndex == 0)
             {
                 m_VerticalTrackBarLabel.Text = "In Air Testing";
             }
@@ -584,7 +584,7 @@ namespace WelvoRia
             }
             // Set when the battery can be disconnected and currently is, so the "dis" variants of
             // the images are shown.
-            bool flag = false;
+            bool bShowDisconnected = false;
             m_BatteryType.Text = "Type = " + m_LastVSCommand.szBatteryType;
             if (m_LastVSCommand.nBatteryCapacityLeft != -1.0)
             {
@@ -620,7 +620,7 @@ namespace WelvoRia
                 else
                 {
                     m_BatteryConnect.Text = "Connect";
-                    flag = true;
+                    bShowDisconnected = true;
                 }
             }
             else
@@ -652,7 +652,7 @@ namespace WelvoRia
             else if (m_LastVSCommand.nBatteryCapacityLeft < 25.0)
             {
                 m_ToolTip.SetToolTip(m_BatteryPic, "Battery image is an indication of level only");
-                if (flag)
+                if (bShowDisconnected)
                 {
                     m_BatteryPic.Image = Image.FromFile(Application.StartupPath + "/" + "images/Battery25dis.jpg");
                 }
@@ -664,7 +664,7 @@ namespace WelvoRia
             else if (m_LastVSCommand.nBatteryCapacityLeft < 50.0)
             {
                 m_ToolTip.SetToolTip(m_BatteryPic, "Battery image is an indication of level only");
-                if (flag)
+                if (bShowDisconnected)
                 {
                     m_BatteryPic.Image = Image.FromFile(Application.StartupPath + "/" + "images/Battery50dis.jpg");
                 }
@@ -676,7 +676,7 @@ namespace WelvoRia
             else
             {
                 m_ToolTip.SetToolTip(m_BatteryPic, "Battery image is an indication of level only");
-                if (flag)
+                if (bShowDisconnected)
                 {
                     m_BatteryPic.Image = Image.FromFile(Application.StartupPath + "/" + "images/Battery75dis.jpg");
                 }
@@ -823,13 +823,13 @@ namespace WelvoRia
         public void PopulateCISSettings(int nCISValue)
         {
             bool flag = true;
-            int result = 0;
-            // Non-numeric text leaves result at 0, which falls through to the CIS00 list.
-            _ = int.TryParse(m_AcousticAddress.Text, out result);
+            int nAddress = 0;
+            // Non-numeric text leaves nAddress at 0, which falls through to the CIS00 list.
+            _ = int.TryParse(m_AcousticAddress.Text, out nAddress);
             m_CommonInterrogateChannel.Items.Clear();
             // Addresses 1701 to 3199 use the CIS16 channels and 3201 to 6399 use CIS48. Every
             // other value, including 1700, 3200 and 6400, uses CIS00.
-            if (result >= 1701 && result <= 3199)
+            if (nAddress >= 1701 && nAddress <= 3199)
             {
                 // LMF units get fewer channels: 11 in the CIS16 and CIS48 bands and 4 in CIS00,
                 // against 15 otherwise.
@@ -854,7 +854,7 @@ namespace WelvoRia
                 m_CommonInterrogateChannel.Text = "CIS16" + nCISValue.ToString("D2");
                 return;
             }
-            if (result >= 3201 && result <= 6399)
+            if (nAddress >= 3201 && nAddress <= 6399)
             {
                 if (m_bLMF == flag)
                 {
@@ -996,60 +996,60 @@ namespace WelvoRia
         /// </summary>
         public string GetFunctionalityList(int nFL)
         {
-            string text = "";
+            string szFunctionality = "";
             if (nFL == 0)
             {
-                text = "No Functionality";
+                szFunctionality = "No Functionality";
             }
             if ((nFL & 1) != 0)
             {
-                text += "Transceiver \r\n";
+                szFunctionality += "Transceiver \r\n";
             }
             if ((nFL & 2) != 0)
             {
-                text += "HPR400 \r\n";
+                szFunctionality += "HPR400 \r\n";
             }
             if ((nFL & 4) != 0)
             {
-                text += "SMS \r\n";
+                szFunctionality += "SMS \r\n";
             }
             if ((nFL & 8) != 0)
             {
-                text += "Modem \r\n";
+                szFunctionality += "Modem \r\n";
             }
             if ((nFL & 0x10) != 0)
             {
-                text += "Navigation \r\n";
+                szFunctionality += "Navigation \r\n";
             }
             if ((nFL & 0x20) != 0)
             {
-                text += "Generation 5 Commands \r\n";
+                szFunctionality += "Generation 5 Commands \r\n";
             }
             if ((nFL & 0x40) != 0)
             {
-                text += "Generation 6 Commands \r\n";
+                szFunctionality += "Generation 6 Commands \r\n";
             }
             if ((nFL & 0x100) != 0)
             {
-                text += "Ixmebex Navigation \r\n";
+                szFunctionality += "Ixmebex Navigation \r\n";
             }
             if ((nFL & 0x200) != 0)
             {
-                text += "Subscription Navigation \r\n";
+                szFunctionality += "Subscription Navigation \r\n";
             }
             if ((nFL & 0x400) != 0)
             {
-                text += "USBL Enabled \r\n";
+                szFunctionality += "USBL Enabled \r\n";
             }
             if ((nFL & 0x800) != 0)
             {
-                text += "Authentication Possible \r\n";
+                szFunctionality += "Authentication Possible \r\n";
             }
             if ((nFL & 0x1000) != 0)
             {
-                text += "Autonomous Logging \r\n";
+                szFunctionality += "Autonomous Logging \r\n";
             }
-            return text;
+            return szFunctionality;
         }
 
         public void SetPortTypeToNanoNeedsConnecting([MarshalAs(UnmanagedType.U1)] bool bNano)
