@@ -531,9 +531,8 @@ namespace WelvoRia
         public void SetTrackBarRange(int nRange, int baseline)
         {
             int nRangeIndex = RangeToIndex(nRange);
-            int value;
-            int nBaselineIndex = (value = RangeToIndex(baseline));
-            m_TrackBarHorizontal.Value = value;
+            int nBaselineIndex = RangeToIndex(baseline);
+            m_TrackBarHorizontal.Value = nBaselineIndex;
             if (nBaselineIndex == 0)
             {
                 m_HorizontalTrackBarLabel.Text = "In Air Testing";
@@ -822,7 +821,6 @@ namespace WelvoRia
         /// </summary>
         public void PopulateCISSettings(int nCISValue)
         {
-            bool flag = true;
             int nAddress = 0;
             // Non-numeric text leaves nAddress at 0, which falls through to the CIS00 list.
             _ = int.TryParse(m_AcousticAddress.Text, out nAddress);
@@ -833,7 +831,7 @@ namespace WelvoRia
             {
                 // LMF units get fewer channels: 11 in the CIS16 and CIS48 bands and 4 in CIS00,
                 // against 15 otherwise.
-                if (m_bLMF == flag)
+                if (m_bLMF)
                 {
                     m_CommonInterrogateChannel.Items.AddRange(new object[11]
                     {
@@ -856,7 +854,7 @@ namespace WelvoRia
             }
             if (nAddress >= 3201 && nAddress <= 6399)
             {
-                if (m_bLMF == flag)
+                if (m_bLMF)
                 {
                     m_CommonInterrogateChannel.Items.AddRange(new object[11]
                     {
@@ -875,7 +873,7 @@ namespace WelvoRia
                 m_CommonInterrogateChannel.Text = "CIS48" + nCISValue.ToString("D2");
                 return;
             }
-            if (m_bLMF == flag)
+            if (m_bLMF)
             {
                 m_CommonInterrogateChannel.Items.AddRange(new object[4] { "CIS0000", "CIS0001", "CIS0002", "CIS0003" });
             }
