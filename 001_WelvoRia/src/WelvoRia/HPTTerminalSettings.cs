@@ -185,7 +185,7 @@ namespace WelvoRia
 
 		public HPTTerminalSettings()
 		{
-			bool flag = false;
+			bool bConstructed = false;
 			try
 			{
 				InitializeComponent();
@@ -219,13 +219,13 @@ namespace WelvoRia
 				Height = 300;
 				MaximumSize = Size;
 				MinimumSize = Size;
-				flag = true;
+				bConstructed = true;
 			}
 			finally
 			{
-				// flag is set only when every step above succeeded, so a throw during construction
+				// bConstructed is set only when every step above succeeded, so a throw during construction
 				// disposes the partly built form.
-				if (!flag)
+				if (!bConstructed)
 				{
 					base.Dispose(true);
 				}
@@ -356,13 +356,13 @@ namespace WelvoRia
 		public string GetPublicFolderPath()
 		{
 			OperatingSystem oSVersion = Environment.OSVersion;
-			string text = Environment.SystemDirectory;
-			text = text.Substring(0, text.IndexOf('\\'));
+			string szDriveRoot = Environment.SystemDirectory;
+			szDriveRoot = szDriveRoot.Substring(0, szDriveRoot.IndexOf('\\'));
 			// Drive root is the part of the system directory before its first backslash, e.g.
 			// "C:\Windows\system32" gives "C:". Versions 6.0, 6.1 and 6.2 map to
 			// Users\Public\Documents, 5.1 and later 5.x to the All Users documents folder, and any
 			// other version yields an empty string.
-			string result = ((oSVersion.Version.Major != 6 || oSVersion.Version.Minor != 2) ? ((oSVersion.Version.Major != 6 || oSVersion.Version.Minor != 1) ? ((oSVersion.Version.Major != 6 || oSVersion.Version.Minor != 0) ? ((oSVersion.Version.Major != 5 || oSVersion.Version.Minor < 1) ? "" : (text + "\\Documents and Settings\\All Users\\Documents")) : (text + "\\Users\\Public\\Documents")) : (text + "\\Users\\Public\\Documents")) : (text + "\\Users\\Public\\Documents"));
+			string result = ((oSVersion.Version.Major != 6 || oSVersion.Version.Minor != 2) ? ((oSVersion.Version.Major != 6 || oSVersion.Version.Minor != 1) ? ((oSVersion.Version.Major != 6 || oSVersion.Version.Minor != 0) ? ((oSVersion.Version.Major != 5 || oSVersion.Version.Minor < 1) ? "" : (szDriveRoot + "\\Documents and Settings\\All Users\\Documents")) : (szDriveRoot + "\\Users\\Public\\Documents")) : (szDriveRoot + "\\Users\\Public\\Documents")) : (szDriveRoot + "\\Users\\Public\\Documents"));
 			return result;
 		}
 
@@ -834,10 +834,10 @@ namespace WelvoRia
 		private void m_BreakTimeChanged(object sender, EventArgs e)
 		{
 			// A zero break length is ignored and the previous value is kept.
-			int num = decimal.ToInt32(m_BreakTime.Value);
-			if (num > 0)
+			int nBreakTime = decimal.ToInt32(m_BreakTime.Value);
+			if (nBreakTime > 0)
 			{
-				nSerialBreakTime = num;
+				nSerialBreakTime = nBreakTime;
 			}
 		}
 
@@ -845,25 +845,25 @@ namespace WelvoRia
 		{
 			// The control allows up to 5000 but only 1..4999 is stored, so choosing 5000 leaves
 			// the previous speed in place.
-			int num = decimal.ToInt32(m_SpeedOfSound.Value);
-			if (num >= 1 && num < 5000)
+			int nSpeed = decimal.ToInt32(m_SpeedOfSound.Value);
+			if (nSpeed >= 1 && nSpeed < 5000)
 			{
-				nSpeedOfSound = num;
+				nSpeedOfSound = nSpeed;
 			}
 		}
 
 		private void m_WakeupTone_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			// Items are "W1".."W4", so removing "W" leaves a digit to parse, e.g. "W3" gives 3.
-			string text = m_6GSetupWakeupTone.Text;
-			text = text.Replace("W", "");
-			int num = int.Parse(text);
-			if (num >= 1 && num <= 4)
+			string szTone = m_6GSetupWakeupTone.Text;
+			szTone = szTone.Replace("W", "");
+			int nTone = int.Parse(szTone);
+			if (nTone >= 1 && nTone <= 4)
 			{
-				nDisplayWakeup = num;
+				nDisplayWakeup = nTone;
 			}
 			// Tones 3 and 4 are still stored; the warning only informs the user.
-			if (num >= 3 && num <= 4)
+			if (nTone >= 3 && nTone <= 4)
 			{
 				MessageBox.Show(this, "Warning, WKT3 and WKT4 are reserved for special applications such as BOP and are not compatible with standard systems, so should only be used for these cases");
 			}
@@ -873,8 +873,8 @@ namespace WelvoRia
 		{
 			// The control range is 0..14, so the unsigned conversion cannot fail here; e.g. the
 			// default 8 shows "16 hours".
-			int num = (int)decimal.ToUInt32(m_6GSetupAT.Value);
-			switch (num)
+			int nATValue = (int)decimal.ToUInt32(m_6GSetupAT.Value);
+			switch (nATValue)
 			{
 			case 0:
 				m_6GSetupATInTime.Text = "2 seconds";
@@ -923,7 +923,7 @@ namespace WelvoRia
 				break;
 			}
 			// The value is stored even if no case matched, leaving the previous text in the label.
-			m_nATValue = num;
+			m_nATValue = nATValue;
 		}
 
 		private void m_DefaultIPChanged(object sender, EventArgs e)
