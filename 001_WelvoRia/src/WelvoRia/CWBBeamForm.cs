@@ -34,16 +34,16 @@ public partial class CWBBeamForm : Form
 	{
 		for (int i = 0; i < taps; i++)
 		{
-			double num = 1.0;
+			double weight = 1.0;
 			for (int j = 0; j < taps; j++)
 			{
 				if (j != i)
 				{
-					double num2 = j;
-					num = ((double)taps * 0.5 + f32_delay - num2) / ((double)i - num2) * num;
+					double dj = j;
+					weight = ((double)taps * 0.5 + f32_delay - dj) / ((double)i - dj) * weight;
 				}
 			}
-			coeffs[i] = num;
+			coeffs[i] = weight;
 		}
 	}
 
@@ -52,14 +52,14 @@ public partial class CWBBeamForm : Form
 	/// </summary>
 	private unsafe void RotateCodes(double* QReal, double* QImag, double Angle, int len)
 	{
-		double num = Math.Cos(Angle);
-		double num2 = Math.Sin(Angle);
+		double cosAngle = Math.Cos(Angle);
+		double sinAngle = Math.Sin(Angle);
 		for (int i = 0; i < len; i++)
 		{
-			double num5 = QReal[i];
-			double num6 = QImag[i];
-			QReal[i] = num5 * num - num6 * num2;
-			QImag[i] = num5 * num2 + num6 * num;
+			double re = QReal[i];
+			double im = QImag[i];
+			QReal[i] = re * cosAngle - im * sinAngle;
+			QImag[i] = re * sinAngle + im * cosAngle;
 		}
 	}
 
@@ -80,7 +80,7 @@ public partial class CWBBeamForm : Form
 			return;
 		}
 		int* ptr = code_data + order - 5;
-		for (int num3 = chips - order; num3 != 0; num3--)
+		for (int remaining = chips - order; remaining != 0; remaining--)
 		{
 			if (order == 7)
 			{
@@ -188,15 +188,15 @@ public partial class CWBBeamForm : Form
 		// Keeps `lags` outputs centred on index len, which is taken to be the zero-lag point.
 		// IResult and QResult need room for lags values; for example, with len 1000 and lags 64,
 		// indices 968..1031 are kept.
-		int num = lags / 2;
-		int num2 = len - num;
-		int num3 = len + num;
-		for (int i = num2; i < num3; i++)
+		int halfLags = lags / 2;
+		int first = len - halfLags;
+		int end = len + halfLags;
+		for (int i = first; i < end; i++)
 		{
 			// Combines the four real correlations into the real and imaginary parts of a complex
 			// correlation of signal 2 against the conjugate of signal 1.
-			IResult[i - num2] = imagImag[i] + realReal[i];
-			QResult[i - num2] = realImag[i] - imagReal[i];
+			IResult[i - first] = imagImag[i] + realReal[i];
+			QResult[i - first] = realImag[i] - imagReal[i];
 		}
 		Marshal.FreeHGlobal((IntPtr)realReal);
 		Marshal.FreeHGlobal((IntPtr)realImag);
