@@ -19,8 +19,8 @@ public partial class CWBBeamForm : Form
 		InitializeComponent();
 		// Creates a 600-pixel square plot with 80 slices and 80 points, where 65535 is the
 		// full-scale value.
-		CWaterfallGraph obj = (m_BeamPlot = new CWaterfallGraph(0, 0, 600, 600, 80, 80, 65535));
-		Controls.Add(obj);
+		m_BeamPlot = new CWaterfallGraph(0, 0, 600, 600, 80, 80, 65535);
+		Controls.Add(m_BeamPlot);
 		Init();
 		Show();
 	}
@@ -39,8 +39,7 @@ public partial class CWBBeamForm : Form
 			{
 				if (j != i)
 				{
-					double dj = j;
-					weight = ((double)taps * 0.5 + f32_delay - dj) / ((double)i - dj) * weight;
+					weight = ((double)taps * 0.5 + f32_delay - j) / ((double)i - j) * weight;
 				}
 			}
 			coeffs[i] = weight;
