@@ -110,12 +110,12 @@ namespace WelvoRia
                         // Worked example: a DET of 50 gives 0.5 squared = 0.25, then
                         // 10*log10(0.25/0.75) + 20.9 = -4.77 + 20.9, shown as "50% ( 16.1dB )". At
                         // exactly 100 the ratio divides by zero and the dB part becomes infinity.
-                        double dProp = ((double)iDET) / 100.0;
+                        double dProp = iDET / 100.0;
                         double dDET;
                         dDET = dProp * dProp;
                         double dDEC;
                         dDEC = (Math.Log10(dDET / (1.0 - dDET)) * 10.0) + 20.9;
-                        m_DET.Text = ((int)iDET).ToString() + "% " + "( " + dDEC.ToString("f1") + "dB )";
+                        m_DET.Text = iDET.ToString() + "% " + "( " + dDEC.ToString("f1") + "dB )";
                     }
                     else
                     {
