@@ -576,7 +576,7 @@ namespace Ixmebex.UIControls
         }
 
         /// <summary>
-        /// Make sure we have dropped out of the measurement mode as per CR 119636
+        /// Make sure we have dropped out of the measurement mode
         /// </summary>
         private void m_NavChartAX_LineAdded(object sender, AxNAVCHARTAXLib._DNavChartAXEvents_LineAddedEvent e)
         {
@@ -669,7 +669,7 @@ namespace Ixmebex.UIControls
         }
 
         /// <summary>
-        /// TP9251. Right-click Radar Menu
+        /// Right-click Radar Menu
         /// Custom menu to include WayPoints functionality
         /// </summary>
         private void m_NavChartAX_AddWayPoint(object sender, AxNAVCHARTAXLib._DNavChartAXEvents_AddWayPointEvent e)
