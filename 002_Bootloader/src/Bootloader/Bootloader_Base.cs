@@ -135,7 +135,7 @@ namespace Bootloader
             // The result is a whole percentage with the fraction truncated. total must be
             // non-zero, because the double division would otherwise give infinity or NaN before
             // the int cast.
-            BootloaderProgressEventArgs evntargs = new BootloaderProgressEventArgs((int)((current * 100.0) / ((double)total)));
+            BootloaderProgressEventArgs evntargs = new BootloaderProgressEventArgs((int)((current * 100.0) / total));
             if (this.m_ProgressEvent != null)
             {
                 this.m_ProgressEvent(this, evntargs);
