@@ -187,7 +187,7 @@ namespace Bootloader
 
 						// A shorter final chunk only overwrites the start of vChunk; the full
 						// 128-byte buffer is still transmitted.
-						Array.Copy(vData, (int)nLoop, vChunk, 0, nDataToSend);
+						Array.Copy(vData, nLoop, vChunk, 0, nDataToSend);
 
 						commsdevice.Transmit(vChunk);
 
