@@ -1096,7 +1096,7 @@ namespace Bootloader
 						}
 					case 4:
 						{
-							m_PacketSize = ((int) data[index]) | m_PacketSize;
+							m_PacketSize = data[index] | m_PacketSize;
 
 							m_PacketCRC = m_ucCRC8Table[data[index] ^ m_PacketCRC];
 
