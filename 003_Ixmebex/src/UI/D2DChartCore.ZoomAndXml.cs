@@ -59,8 +59,8 @@ namespace Ixmebex.UI
                     // Calculate new PixelsPerMetre, using the max extents of all the objects
                     float newPixelsPerMetre_X;
                     float newPixelsPerMetre_Y;
-                    newPixelsPerMetre_X = (float)((double)this.Width / newWidthMetres);
-                    newPixelsPerMetre_Y = (float)((double)this.Height / newHeightMetres);
+                    newPixelsPerMetre_X = (float)(this.Width / newWidthMetres);
+                    newPixelsPerMetre_Y = (float)(this.Height / newHeightMetres);
                     // Take the smaller one of the above, to ensure all objects are in view
                     if (newPixelsPerMetre_X < newPixelsPerMetre_Y)
                     {
@@ -76,8 +76,8 @@ namespace Ixmebex.UI
 
                     // Calculate m_ClientSizeMetres, which is the size of the control in Metres
                     m_ClientSizeMetres = new Microsoft.WindowsAPICodePack.DirectX.Direct2D1.SizeF(
-                        (float)((double)this.Width / (double)m_PixelsPerMetre),
-                        (float)((double)this.Height / (double)m_PixelsPerMetre)
+                        (float)((double)this.Width / m_PixelsPerMetre),
+                        (float)((double)this.Height / m_PixelsPerMetre)
                         );
 
                     // Calculate a new value for the variable that stores the client origin, 
@@ -141,8 +141,8 @@ namespace Ixmebex.UI
             {
                 // Calculate the mouse position relative to the control, using the WIN API mouse drag point
                 m_ZRelPixels = new Point2F(
-                    (float)clientPoint.X,
-                    (float)((this.ClientRectangle.Height) - clientPoint.Y));
+                    clientPoint.X,
+                    this.ClientRectangle.Height - clientPoint.Y);
 
                 // We need to convert m_ZRelPixels to a value relative to the client area
                 Point2F ZRelXYMetres = new Point2F(m_ZRelPixels.X / m_PixelsPerMetre, m_ZRelPixels.Y / m_PixelsPerMetre);
@@ -162,8 +162,8 @@ namespace Ixmebex.UI
                 m_ClientOriginRelMetres.Y = m_ZAbsMetres.Y - ZRelXYMetresNewLevel.Y;
 
                 // Calculate m_ClientSizeMetres, which is the size of the control in meters
-                m_ClientSizeMetres.Width = (float)((double)this.ClientRectangle.Width / (double)m_PixelsPerMetre);
-                m_ClientSizeMetres.Height = (float)((double)this.ClientRectangle.Height / (double)m_PixelsPerMetre);
+                m_ClientSizeMetres.Width = (float)((double)this.ClientRectangle.Width / m_PixelsPerMetre);
+                m_ClientSizeMetres.Height = (float)((double)this.ClientRectangle.Height / m_PixelsPerMetre);
 
                 // Calculate m_PanPositionPixels from m_ClientOriginRelMetres.
                 ReCalculatePanPositionPixelsFromClientOriginRelMetres();
@@ -342,12 +342,12 @@ namespace Ixmebex.UI
                 XMLHelper.SaveAttribute(ref doc, ref element, "SelectedRunLineSpacingMetres", this.m_SelectedRunLineSpacingMetres);
                 XMLHelper.SaveAttribute(ref doc, ref element, "SelectedRunLineCount", this.m_SelectedRunLineCount);
                 XMLHelper.SaveAttribute(ref doc, ref element, "ErrorEllipseScaleFactor", this.m_ErrorEllipseScaleFactor);
-                XMLHelper.SaveAttribute(ref doc, ref element, "BackdropGeometryLineWidth", (double)this.m_BackdropGeometryLineWidth);
+                XMLHelper.SaveAttribute(ref doc, ref element, "BackdropGeometryLineWidth", this.m_BackdropGeometryLineWidth);
 
                 // The view geometry below is saved unconditionally. On load it is only restored
                 // when the pinned uid refers to an existing chart object.
                 XMLHelper.SaveAttribute(ref doc, ref element, "PinnedObject", this.m_PinnedObject);
-                XMLHelper.SaveAttribute(ref doc, ref element, "PixelsPerUnit", (double)this.m_PixelsPerMetre);
+                XMLHelper.SaveAttribute(ref doc, ref element, "PixelsPerUnit", this.m_PixelsPerMetre);
                 XMLHelper.SavePoint2D(ref doc, ref element, "MouseCoordinateMetres", this.m_MouseCoordinateMetres);
                 XMLHelper.SavePoint2F(ref doc, ref element, "MouseCoordinatePixels", this.m_MouseCoordinatePixels);
                 XMLHelper.SavePoint2F(ref doc, ref element, "PanPositionPixels", this.m_PanPositionPixels);
@@ -406,48 +406,48 @@ namespace Ixmebex.UI
             {
                 // This sets the property rather than the field, so any logic in the setter runs
                 // during a load.
-                this.MaximumHistoryForAllObjects = (int)XMLHelper.LoadAttribute(element, "MaximumHistoryForAllObjects", (int)200, bLogEventIfAttributeNotPresent);
-                this.m_TopLeftLabel = (string)XMLHelper.LoadAttribute(element, "TopLeftLabel", string.Empty, bLogEventIfAttributeNotPresent);
-                this.m_TopRightLabel = (string)XMLHelper.LoadAttribute(element, "TopRightLabel", string.Empty, bLogEventIfAttributeNotPresent);
-                this.m_BottomLeftLabel = (string)XMLHelper.LoadAttribute(element, "BottomLeftLabel", string.Empty, bLogEventIfAttributeNotPresent);
-                this.m_BottomRightLabel = (string)XMLHelper.LoadAttribute(element, "BottomRightLabel", string.Empty, bLogEventIfAttributeNotPresent);
-                this.m_bHighQualityRendering = (bool)XMLHelper.LoadAttribute(element, "HighQualityRendering", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowBackdrop = (bool)XMLHelper.LoadAttribute(element, "ShowBackdrop", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowHistory = (bool)XMLHelper.LoadAttribute(element, "ShowHistory", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowCourseMadeGoodArrows = (bool)XMLHelper.LoadAttribute(element, "ShowCourseMadeGoodArrows", false, bLogEventIfAttributeNotPresent);
-                this.m_bShowHeadingArrows = (bool)XMLHelper.LoadAttribute(element, "ShowHeadingArrows", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowRangeBearingLines = (bool)XMLHelper.LoadAttribute(element, "ShowRangeBearingLines", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowRangeBearingLargeFont = (bool)XMLHelper.LoadAttribute(element, "ShowRangeBearingLargeFont", false, bLogEventIfAttributeNotPresent);
-                this.m_bShowPulsedAcousticPaths = (bool)XMLHelper.LoadAttribute(element, "ShowPulsedAcousticPaths", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowAcousticPaths = (bool)XMLHelper.LoadAttribute(element, "ShowAcousticPaths", false, bLogEventIfAttributeNotPresent);
-                this.m_bShowWatchCircles = (bool)XMLHelper.LoadAttribute(element, "ShowWatchCircles", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowWayPoints = (bool)XMLHelper.LoadAttribute(element, "ShowWayPoints", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowVehicleReferencePoints = (bool)XMLHelper.LoadAttribute(element, "ShowVehicleReferencePoints", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowRunLines = (bool)XMLHelper.LoadAttribute(element, "ShowRunLines", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowInfoText = (bool)XMLHelper.LoadAttribute(element, "ShowInfoText", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowPolarGrid = (bool)XMLHelper.LoadAttribute(element, "ShowPolarGrid", false, bLogEventIfAttributeNotPresent);
-                this.m_bShowPolarCompassRing = (bool)XMLHelper.LoadAttribute(element, "ShowPolarCompassRing", false, bLogEventIfAttributeNotPresent);
-                this.m_bShowPolarNSEWAxes = (bool)XMLHelper.LoadAttribute(element, "ShowPolarNSEWAxes", false, bLogEventIfAttributeNotPresent);
-                this.m_bShowMiniNorthUpSymbol = (bool)XMLHelper.LoadAttribute(element, "ShowMiniNorthUpSymbol", true, bLogEventIfAttributeNotPresent);
+                this.MaximumHistoryForAllObjects = XMLHelper.LoadAttribute(element, "MaximumHistoryForAllObjects", 200, bLogEventIfAttributeNotPresent);
+                this.m_TopLeftLabel = XMLHelper.LoadAttribute(element, "TopLeftLabel", string.Empty, bLogEventIfAttributeNotPresent);
+                this.m_TopRightLabel = XMLHelper.LoadAttribute(element, "TopRightLabel", string.Empty, bLogEventIfAttributeNotPresent);
+                this.m_BottomLeftLabel = XMLHelper.LoadAttribute(element, "BottomLeftLabel", string.Empty, bLogEventIfAttributeNotPresent);
+                this.m_BottomRightLabel = XMLHelper.LoadAttribute(element, "BottomRightLabel", string.Empty, bLogEventIfAttributeNotPresent);
+                this.m_bHighQualityRendering = XMLHelper.LoadAttribute(element, "HighQualityRendering", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowBackdrop = XMLHelper.LoadAttribute(element, "ShowBackdrop", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowHistory = XMLHelper.LoadAttribute(element, "ShowHistory", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowCourseMadeGoodArrows = XMLHelper.LoadAttribute(element, "ShowCourseMadeGoodArrows", false, bLogEventIfAttributeNotPresent);
+                this.m_bShowHeadingArrows = XMLHelper.LoadAttribute(element, "ShowHeadingArrows", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowRangeBearingLines = XMLHelper.LoadAttribute(element, "ShowRangeBearingLines", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowRangeBearingLargeFont = XMLHelper.LoadAttribute(element, "ShowRangeBearingLargeFont", false, bLogEventIfAttributeNotPresent);
+                this.m_bShowPulsedAcousticPaths = XMLHelper.LoadAttribute(element, "ShowPulsedAcousticPaths", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowAcousticPaths = XMLHelper.LoadAttribute(element, "ShowAcousticPaths", false, bLogEventIfAttributeNotPresent);
+                this.m_bShowWatchCircles = XMLHelper.LoadAttribute(element, "ShowWatchCircles", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowWayPoints = XMLHelper.LoadAttribute(element, "ShowWayPoints", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowVehicleReferencePoints = XMLHelper.LoadAttribute(element, "ShowVehicleReferencePoints", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowRunLines = XMLHelper.LoadAttribute(element, "ShowRunLines", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowInfoText = XMLHelper.LoadAttribute(element, "ShowInfoText", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowPolarGrid = XMLHelper.LoadAttribute(element, "ShowPolarGrid", false, bLogEventIfAttributeNotPresent);
+                this.m_bShowPolarCompassRing = XMLHelper.LoadAttribute(element, "ShowPolarCompassRing", false, bLogEventIfAttributeNotPresent);
+                this.m_bShowPolarNSEWAxes = XMLHelper.LoadAttribute(element, "ShowPolarNSEWAxes", false, bLogEventIfAttributeNotPresent);
+                this.m_bShowMiniNorthUpSymbol = XMLHelper.LoadAttribute(element, "ShowMiniNorthUpSymbol", true, bLogEventIfAttributeNotPresent);
 
                 // The enum attributes are read under the same "m_" names that SaveJobSpecifiXML
                 // writes.
                 this.m_ChartOrientation = XMLHelper.LoadEnumAttribute<ChartOrientation>(element, "m_ChartOrientation", ChartOrientation.NorthUp, bLogEventIfAttributeNotPresent);
                 this.m_GridStyle = XMLHelper.LoadEnumAttribute<GridStyle>(element, "m_GridStyle", GridStyle.None, bLogEventIfAttributeNotPresent);
-                this.m_bShowCurvedAcousticPaths = (bool)XMLHelper.LoadAttribute(element, "ShowCurvedAcousticPaths", false, bLogEventIfAttributeNotPresent);
-                this.m_bShowAnimatedAcousticPaths = (bool)XMLHelper.LoadAttribute(element, "ShowAnimatedAcousticPaths", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowBeaconLabels = (bool)XMLHelper.LoadAttribute(element, "ShowBeaconLabels", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowWayPointLabels = (bool)XMLHelper.LoadAttribute(element, "ShowWayPointLabels", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowVehicleReferencePointLabels = (bool)XMLHelper.LoadAttribute(element, "ShowVehicleReferencePointLabels", true, bLogEventIfAttributeNotPresent);
-                this.m_bShowCalibratingBeaconAnimation = (bool)XMLHelper.LoadAttribute(element, "ShowCalibratingBeaconAnimation", true, bLogEventIfAttributeNotPresent);
-                this.m_bAllowPanning = (bool)XMLHelper.LoadAttribute(element, "AllowPanning", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowCurvedAcousticPaths = XMLHelper.LoadAttribute(element, "ShowCurvedAcousticPaths", false, bLogEventIfAttributeNotPresent);
+                this.m_bShowAnimatedAcousticPaths = XMLHelper.LoadAttribute(element, "ShowAnimatedAcousticPaths", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowBeaconLabels = XMLHelper.LoadAttribute(element, "ShowBeaconLabels", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowWayPointLabels = XMLHelper.LoadAttribute(element, "ShowWayPointLabels", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowVehicleReferencePointLabels = XMLHelper.LoadAttribute(element, "ShowVehicleReferencePointLabels", true, bLogEventIfAttributeNotPresent);
+                this.m_bShowCalibratingBeaconAnimation = XMLHelper.LoadAttribute(element, "ShowCalibratingBeaconAnimation", true, bLogEventIfAttributeNotPresent);
+                this.m_bAllowPanning = XMLHelper.LoadAttribute(element, "AllowPanning", true, bLogEventIfAttributeNotPresent);
                 // Always start in pan mode
                 this.m_InteractionMode = UIMode.Pan;
                 this.m_SelectedRunLineType = XMLHelper.LoadEnumAttribute<RunLineType>(element, "SelectedRunLineType", RunLineType.Circle, bLogEventIfAttributeNotPresent);
-                this.m_SelectedRunLineSpacingMetres = (double)XMLHelper.LoadAttribute(element, "SelectedRunLineSpacingMetres", (double)20, bLogEventIfAttributeNotPresent);
+                this.m_SelectedRunLineSpacingMetres = XMLHelper.LoadAttribute(element, "SelectedRunLineSpacingMetres", (double)20, bLogEventIfAttributeNotPresent);
 
-                this.m_SelectedRunLineCount = (int)XMLHelper.LoadAttribute(element, "SelectedRunLineCount", 12, bLogEventIfAttributeNotPresent);
-                this.m_ErrorEllipseScaleFactor = (double)XMLHelper.LoadAttribute(element, "ErrorEllipseScaleFactor", (double)10, bLogEventIfAttributeNotPresent);
+                this.m_SelectedRunLineCount = XMLHelper.LoadAttribute(element, "SelectedRunLineCount", 12, bLogEventIfAttributeNotPresent);
+                this.m_ErrorEllipseScaleFactor = XMLHelper.LoadAttribute(element, "ErrorEllipseScaleFactor", (double)10, bLogEventIfAttributeNotPresent);
                 // The width is saved as a double, so it is read back with a double default before
                 // narrowing to float.
                 this.m_BackdropGeometryLineWidth = (float)XMLHelper.LoadAttribute(element, "BackdropGeometryLineWidth", (double)1, bLogEventIfAttributeNotPresent);
@@ -456,7 +456,7 @@ namespace Ixmebex.UI
                 // because if we attempt to zoom and 
                 // we can't retrieve the current position of the pinned vehicle it will cause 
                 // an exception and trash the Trace Listener's log file :(
-                long nPinnedObject = (long)XMLHelper.LoadAttribute(element, "PinnedObject", (long)-1, bLogEventIfAttributeNotPresent);
+                long nPinnedObject = XMLHelper.LoadAttribute(element, "PinnedObject", (long)-1, bLogEventIfAttributeNotPresent);
                 // Without a valid pinned object, none of the zoom, pan or offset values below are
                 // loaded. The chart keeps its current view instead.
                 if (nPinnedObject != -1 && this.m_ChartObjects.ContainsKey(nPinnedObject) == true)
