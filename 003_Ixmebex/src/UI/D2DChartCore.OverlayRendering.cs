@@ -215,8 +215,8 @@ namespace Ixmebex.UI
                     // to the parent container. We must do simple rotation
                     // because we don't want to compensate for the mirror effect.
                     Matrix3x2F rotation = CalculateRotationCorrectionMatrix(midPointMetres);
-                    Matrix3x2F invertYMatrix = new Matrix3x2F(1, 0, 0, (float)-1, 0f, ClientRectangle.Height);
-                    Matrix3x2F invertXMatrix = new Matrix3x2F(1, 0, 0, (float)-1, 0f, 0f);
+                    Matrix3x2F invertYMatrix = new Matrix3x2F(1, 0, 0, -1, 0f, ClientRectangle.Height);
+                    Matrix3x2F invertXMatrix = new Matrix3x2F(1, 0, 0, -1, 0f, 0f);
 
                     // Must also account for our y flip correction because DirectX text doesn't work if flipped.
                     Matrix3x2F finalMatrix = invertXMatrix * rotation * invertYMatrix;
@@ -472,7 +472,7 @@ namespace Ixmebex.UI
             try
             {
                 Matrix3x2F rotation = CalculateRotationCorrectionMatrix(co.PrimaryPositionMetres);
-                Matrix3x2F invertYMatrix = new Matrix3x2F(1, 0, 0, (float)-1, 0f, ClientRectangle.Height);
+                Matrix3x2F invertYMatrix = new Matrix3x2F(1, 0, 0, -1, 0f, ClientRectangle.Height);
                 // The ellipse is turned by its own theta first, then by the chart rotation
                 // correction about the object, and finally y-flipped to window coordinates.
                 Matrix3x2F ellipseThetaRotation = Matrix3x2F.Rotation((float)-(co.ErrorEllipseTheta));
@@ -531,9 +531,9 @@ namespace Ixmebex.UI
                 // First of all, make the whole transformation matrix object and reuse it rather
                 // than create a new one each time through the loop because it absolutely kills
                 // performance when this is repeatedly created.
-                Point2F centre = new Point2F((float)(Width / 2), (float)60);
+                Point2F centre = new Point2F(Width / 2, 60);
 
-                Matrix3x2F invertYMatrix = new Matrix3x2F(1, 0, 0, (float)-1, 0f, 0);
+                Matrix3x2F invertYMatrix = new Matrix3x2F(1, 0, 0, -1, 0f, 0);
                 Matrix3x2F yFlipRotation = CalculateChartPositiveRotationMatrix(pinnedObject);
                 // The source geometry is shrunk to a fifth and centred 60 px below the top edge,
                 // in the middle of the width.
