@@ -55,42 +55,42 @@ namespace Ixmebex.UI
                             // The outer ring has radius 10, the inner ring radius 6, and the cross
                             // arms then reach 6 px on each side.
                             size += 2;
-                            renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush as Brush, 2);
+                            renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush, 2);
                             size -= 4;
-                            renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush as Brush, 2);
+                            renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush, 2);
                             renderTarget.AntiAliasMode = AntiAliasMode.Aliased;
-                            renderTarget.DrawLine(new Point2F(-size, 0), new Point2F(size, 0), brush as Brush, 1);
-                            renderTarget.DrawLine(new Point2F(0, -size), new Point2F(0, size), brush as Brush, 1);
+                            renderTarget.DrawLine(new Point2F(-size, 0), new Point2F(size, 0), brush, 1);
+                            renderTarget.DrawLine(new Point2F(0, -size), new Point2F(0, size), brush, 1);
                         }
                         if (type2 == AdditionalType.A)
                         {
                             renderTarget.AntiAliasMode = m_bHighQualityRendering ? AntiAliasMode.PerPrimitive : AntiAliasMode.Aliased;
-                            renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush as Brush, 2);
+                            renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush, 2);
                         }
                         if (type2 == AdditionalType.B)
                         {
                             renderTarget.AntiAliasMode = m_bHighQualityRendering ? AntiAliasMode.PerPrimitive : AntiAliasMode.Aliased;
-                            renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush as Brush, 2);
+                            renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush, 2);
                             renderTarget.AntiAliasMode = AntiAliasMode.Aliased;
-                            renderTarget.DrawLine(new Point2F(-size, -size), new Point2F(size, size), brush as Brush, 1);
-                            renderTarget.DrawLine(new Point2F(size, -size), new Point2F(-size, size), brush as Brush, 1);
+                            renderTarget.DrawLine(new Point2F(-size, -size), new Point2F(size, size), brush, 1);
+                            renderTarget.DrawLine(new Point2F(size, -size), new Point2F(-size, size), brush, 1);
                         }
                         break;
 
                     case ObjectType.MobileBeacon:
                         renderTarget.AntiAliasMode = m_bHighQualityRendering ? AntiAliasMode.PerPrimitive : AntiAliasMode.Aliased;
-                        renderTarget.FillGeometry(m_MobileBeaconGeometry, brush as Brush);
+                        renderTarget.FillGeometry(m_MobileBeaconGeometry, brush);
                         break;
 
                     case ObjectType.ArrayBeacon:
                         renderTarget.AntiAliasMode = m_bHighQualityRendering ? AntiAliasMode.PerPrimitive : AntiAliasMode.Aliased;
-                        renderTarget.FillGeometry(m_ReferenceBeaconGeometry, brush as Brush);
+                        renderTarget.FillGeometry(m_ReferenceBeaconGeometry, brush);
                         break;
 
                     case ObjectType.WayPoint:
                         renderTarget.AntiAliasMode = AntiAliasMode.Aliased;
-                        renderTarget.DrawLine(new Point2F(-size, 0), new Point2F(size, 0), brush as Brush, 3);
-                        renderTarget.DrawLine(new Point2F(0, -size), new Point2F(0, size), brush as Brush, 3);
+                        renderTarget.DrawLine(new Point2F(-size, 0), new Point2F(size, 0), brush, 3);
+                        renderTarget.DrawLine(new Point2F(0, -size), new Point2F(0, size), brush, 3);
                         break;
 
                     case ObjectType.VehicleReferencePoint:
@@ -98,9 +98,9 @@ namespace Ixmebex.UI
                         // Dividing by √2 puts the cross ends on the circle of radius size. For
                         // example, with size 8, h ≈ 5.66.
                         float h = (float)(size / Math.Sqrt(2));
-                        renderTarget.DrawLine(new Point2F(-h, -h), new Point2F(h, h), brush as Brush, 2);
-                        renderTarget.DrawLine(new Point2F(h, -h), new Point2F(-h, h), brush as Brush, 2);
-                        renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush as Brush, 2);
+                        renderTarget.DrawLine(new Point2F(-h, -h), new Point2F(h, h), brush, 2);
+                        renderTarget.DrawLine(new Point2F(h, -h), new Point2F(-h, h), brush, 2);
+                        renderTarget.DrawEllipse(new Ellipse(new Point2F(0, 0), size, size), brush, 2);
                         break;
 
                     case ObjectType.CalibratingBeacon:
@@ -110,7 +110,7 @@ namespace Ixmebex.UI
                             // Without animation, or with no animatable beacon, a calibrating
                             // beacon gets no symbol, only the beacon body drawn below. The index
                             // must stay within m_CalibratingBeaconGeometries.
-                            renderTarget.FillGeometry(m_CalibratingBeaconGeometries[m_CalibrateBeaconAnimationIndex], brush as Brush);
+                            renderTarget.FillGeometry(m_CalibratingBeaconGeometries[m_CalibrateBeaconAnimationIndex], brush);
                         }
                         break;
                 }
