@@ -148,7 +148,7 @@ namespace Ixmebex.UI
 
                         Point2F drawPoint = new Point2F(0, 0);
 
-                        using (TextLayout tl = m_DirectWriteFactory.CreateTextLayout(scaleText, ocf, (float)Width, (float)Height))
+                        using (TextLayout tl = m_DirectWriteFactory.CreateTextLayout(scaleText, ocf, Width, Height))
                         {
                             // Centres the label horizontally on the ring and places it just
                             // outside the ring, on the side where y increases.
@@ -180,7 +180,7 @@ namespace Ixmebex.UI
                         renderTarget.SaveDrawingState(m_DrawingStateBlock);
                         renderTarget.Transform = m3x2P5;
                         renderTarget.DrawText(scaleText, ocf,
-                            new RectF(0.0f, 0.0f, (float)Width, (float)Height),
+                            new RectF(0.0f, 0.0f, Width, Height),
                             m_GridTextBrush,
                             DrawTextOptions.None, MeasuringMode.Natural);
 
@@ -264,7 +264,7 @@ namespace Ixmebex.UI
                 }
 
                 // Measure text regardless of East or West or North or South
-                using (TextLayout tl = m_DirectWriteFactory.CreateTextLayout("M", ocf, (float)Width, (float)Height))
+                using (TextLayout tl = m_DirectWriteFactory.CreateTextLayout("M", ocf, Width, Height))
                 {
                     // Label positions are built from the width and height of "M", so all four
                     // letters use the same offsets.
@@ -298,25 +298,25 @@ namespace Ixmebex.UI
                     // so the pairing here sets where each compass letter appears.
                     renderTarget.Transform = m3x2Final1;
                     renderTarget.DrawText("N", ocf,
-                        new RectF(0.0f, 0.0f, (float)Width, (float)Height),
+                        new RectF(0.0f, 0.0f, Width, Height),
                         m_GridTextBrush,
                         DrawTextOptions.None, MeasuringMode.Natural);
 
                     renderTarget.Transform = m3x2Final2;
                     renderTarget.DrawText("S", ocf,
-                        new RectF(0.0f, 0.0f, (float)Width, (float)Height),
+                        new RectF(0.0f, 0.0f, Width, Height),
                         m_GridTextBrush,
                         DrawTextOptions.None, MeasuringMode.Natural);
 
                     renderTarget.Transform = m3x2Final3;
                     renderTarget.DrawText("W", ocf,
-                        new RectF(0.0f, 0.0f, (float)Width, (float)Height),
+                        new RectF(0.0f, 0.0f, Width, Height),
                         m_GridTextBrush,
                         DrawTextOptions.None, MeasuringMode.Natural);
 
                     renderTarget.Transform = m3x2Final4;
                     renderTarget.DrawText("E", ocf,
-                        new RectF(0.0f, 0.0f, (float)Width, (float)Height),
+                        new RectF(0.0f, 0.0f, Width, Height),
                         m_GridTextBrush,
                         DrawTextOptions.None, MeasuringMode.Natural);
                     renderTarget.RestoreDrawingState(m_DrawingStateBlock);
