@@ -519,7 +519,7 @@ namespace Ixmebex.UI
         {
             // The global offset is taken away before converting to float pixels, so large absolute
             // coordinates keep their precision once they are narrowed to single precision.
-            Point2D posUnitRel = posUnit - (Point2D)m_GlobalOffsetMetres;
+            Point2D posUnitRel = posUnit - m_GlobalOffsetMetres;
             Point2F posPixel = new Point2F((-m_ClientOriginRelMetres.X + (float)posUnitRel.X) * m_PixelsPerMetre,
                                            (-m_ClientOriginRelMetres.Y + (float)posUnitRel.Y) * m_PixelsPerMetre);
 
