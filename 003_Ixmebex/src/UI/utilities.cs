@@ -70,7 +70,7 @@ namespace Ixmebex.UI
                 RGB brighterRgb = ColorSpace.HSLtoRGB(origColor);
                 // Keeps the alpha of the input colour. Only the RGB channels come from the
                 // luminance change.
-                newColor = System.Drawing.Color.FromArgb((int)drawingColor.A, brighterRgb.Red, brighterRgb.Green, brighterRgb.Blue);
+                newColor = System.Drawing.Color.FromArgb(drawingColor.A, brighterRgb.Red, brighterRgb.Green, brighterRgb.Blue);
             }
             catch (Exception ex)
             {
