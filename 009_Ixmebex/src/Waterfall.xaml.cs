@@ -444,7 +444,7 @@ namespace Ixmebex
         /// </summary>
         private Color GetNormalizedColourForSampleValue(double value)
         {
-            int level = (int)(((double)(HeatColorMapper.MapSize) * (value - LowerValue)) / (UppderValue - LowerValue));
+            int level = (int)((HeatColorMapper.MapSize * (value - LowerValue)) / (UppderValue - LowerValue));
             if (level > HeatColorMapper.MapSize - 1)
             {
                 level = HeatColorMapper.MapSize - 1;
@@ -566,13 +566,13 @@ namespace Ixmebex
         {
             double fresult = (b2 - b1) * ratio;
             int result = (int)(b1 + Math.Round(fresult));
-            if (result > (int)255)
+            if (result > 255)
             {
-                result = (int)255;
+                result = 255;
             }
-            else if (result < (int)0)
+            else if (result < 0)
             {
-                result = (int)0;
+                result = 0;
             }
             return (byte)result;
         }
