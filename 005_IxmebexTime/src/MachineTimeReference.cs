@@ -238,7 +238,7 @@ namespace Ixmebex.Time {
         // 0.3 s. Only IsValid guards this, so a reference loaded as valid with a
         // FrequencyReference of 0 or -1 divides by it unchecked.
         double delta = (double)(lCounter - CounterReference) /
-          (double)FrequencyReference;
+          FrequencyReference;
 
         //
         // Compute this in tick
