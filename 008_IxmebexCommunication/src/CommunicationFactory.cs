@@ -133,7 +133,7 @@ namespace Ixmebex.Communication
                 {
                     // Controllers here are read without a null check, unlike the typed overload. A
                     // null controller value would throw at this point.
-                    PortList.AddRange((pair.Value as ICommunicationsController).GetAvailablePorts());
+                    PortList.AddRange(pair.Value.GetAvailablePorts());
                 }
             }
 
