@@ -137,7 +137,7 @@ namespace Ixmebex.UID
 
             Transaction rhs = obj as Transaction;
 
-            if ((Transaction)rhs != null)
+            if (rhs != null)
             {
                 if (rhs.PerProcessUID == this.PerProcessUID && rhs.TransactionUID == this.TransactionUID)
                 {
