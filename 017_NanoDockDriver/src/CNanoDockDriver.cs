@@ -365,7 +365,7 @@ namespace NanoDockDriver
                     {
                         // check reply length and check that the reply is for the command we sent
                         Array.Copy(m_aby_rxData, reply, m_nRxDataLen);
-                        if ((int)reply[1] == byCmd)
+                        if (reply[1] == byCmd)
                         {
                             nRet = 0;
                             break;
