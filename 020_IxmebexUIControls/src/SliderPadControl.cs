@@ -658,11 +658,11 @@ namespace Ixmebex.UIControls
                         // SliderPosition setter clamps it, so dragging past either end pins the
                         // slider at 0 or 1. Example: track Y 52, height 217, mouse Y 160 gives
                         // (160 - 52) / 217 = 0.498.
-                        SliderPosition = (double)(e.X - sliderRect.X) / (double)sliderRect.Width;
+                        SliderPosition = (double)(e.X - sliderRect.X) / sliderRect.Width;
                     }
                     else
                     {
-                        SliderPosition = (double)(e.Y - sliderRect.Y) / (double)sliderRect.Height;
+                        SliderPosition = (double)(e.Y - sliderRect.Y) / sliderRect.Height;
                     }
 
                     // Notify external clients we have a valid reading.
