@@ -135,7 +135,7 @@ namespace SSH
                 // can still be called once. The packet carries a null DeviceUID because this
                 // device has none.
                 if (m_ReceiveDataEvent != null && packet != null)
-                    m_ReceiveDataEvent(this, new ReceivedDataEventArgs(packet, (DeviceUID)null));
+                    m_ReceiveDataEvent(this, new ReceivedDataEventArgs(packet, null));
             }
             catch
             {
