@@ -252,8 +252,7 @@ namespace Ixmebex.Time
 			{
 				if (m_TimeOffsetResultsTemp != null)
 				{
-					var tmp = new TimeOffsetResult(instrumentTime, commonTime);
-					m_TimeOffsetResultsTemp[timeOriginatorUID] = tmp;
+					m_TimeOffsetResultsTemp[timeOriginatorUID] = new TimeOffsetResult(instrumentTime, commonTime);
 
 					// Signals PTPUpdateHandler to stop waiting early once every registered
 					// originator has replied.
