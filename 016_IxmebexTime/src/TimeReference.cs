@@ -98,11 +98,11 @@ namespace Ixmebex.Time
 			PTPClient.Initialise();
 
 			m_CommonTimeOffsetTicks = PCInstrumentTime.InitialCommonTimeOffsetTicks;
-			Dictionary<long, long> entry = new Dictionary<long,long> ();
+			Dictionary<long, long> initialOffsets = new Dictionary<long,long> ();
 			// UID 1 is the workstation. It starts with the initial offset so conversions work
 			// before any PTP update arrives.
-			entry [1] = m_CommonTimeOffsetTicks;
-			m_CurrentTimeConverter.TimeOffsets = entry;
+			initialOffsets [1] = m_CommonTimeOffsetTicks;
+			m_CurrentTimeConverter.TimeOffsets = initialOffsets;
 			PTPClient.SubscribeForPTPUpdates(PTPUpdateHandler);
 			m_LastPCSystemTimeUpdate = PCInstrumentTime.Now;
 		}
@@ -284,9 +284,9 @@ namespace Ixmebex.Time
 
 			if (m_timeOriginators.Count > 0)
 			{
-				foreach (KeyValuePair<long,TimeOriginatorData> i in m_timeOriginators)
+				foreach (KeyValuePair<long,TimeOriginatorData> originator in m_timeOriginators)
 				{
-					i.Value.RequestTimeOffsetFromTimeOriginatorDelegate();
+					originator.Value.RequestTimeOffsetFromTimeOriginatorDelegate();
 				}
 
 				// Waits at most 500 ms. Missing replies leave those instruments out of this
@@ -297,56 +297,56 @@ namespace Ixmebex.Time
 			//-----------------------------------------
 			using (IDisposable wLock = m_TimeOffsetsTempLock.EnterWrite(33000))
 			{
-				Dictionary<long, long> entry = new Dictionary<long, long>();
+				Dictionary<long, long> newOffsets = new Dictionary<long, long>();
 
 				if (nPTPOffsetTicks == long.MinValue)
 				{
-					KeepPreviousOffsets(entry);
+					KeepPreviousOffsets(newOffsets);
 				}
 				else
 				{
 					//-----------------------------------------
-					Dictionary <long, long> offs = new Dictionary<long, long>();
+					Dictionary <long, long> offsetsToPTP = new Dictionary<long, long>();
 
-					foreach (KeyValuePair <long, TimeOffsetResult> kvp0 in m_TimeOffsetResultsTemp)
+					foreach (KeyValuePair <long, TimeOffsetResult> kvp in m_TimeOffsetResultsTemp)
 					{
-						var inst = kvp0.Key;
+						var instrumentUID = kvp.Key;
 
 						// Calculate most recent offset of time that we think we can send out
-						var nOffset = kvp0.Value.CommonTime.Ticks - kvp0.Value.InstrumentTime.Ticks;
+						var nOffset = kvp.Value.CommonTime.Ticks - kvp.Value.InstrumentTime.Ticks;
 						// This is the offset relative to PTP. It is compared with the previous
 						// one, so a drift of the workstation offset itself does not count as a
 						// jump. For example, previous 10000 ticks and now 35000 is a 2.5 ms
 						// difference, which is rejected at the 2 ms default.
-						var nOffset1 = nOffset - nPTPOffsetTicks;
+						var nOffsetToPTP = nOffset - nPTPOffsetTicks;
 
-						long nLastAcceptedOffset1 = long.MinValue;
+						long nPreviousOffsetToPTP = long.MinValue;
 
-						if (m_TimeOffsetResultsPreviousOffsets.TryGetValue(inst, out nLastAcceptedOffset1))
+						if (m_TimeOffsetResultsPreviousOffsets.TryGetValue(instrumentUID, out nPreviousOffsetToPTP))
 						{
-							if (Math.Abs(nLastAcceptedOffset1 - nOffset1) < TimeSpan.FromMilliseconds(m_dMaximumTimeOffsetAcceptanceThresholdMs).Ticks)
+							if (Math.Abs(nPreviousOffsetToPTP - nOffsetToPTP) < TimeSpan.FromMilliseconds(m_dMaximumTimeOffsetAcceptanceThresholdMs).Ticks)
 							{
 								// This check is to stop time jumping back about 3 or 4 minutes in every 6 or 7 hours
-								entry[inst] = nOffset;
+								newOffsets[instrumentUID] = nOffset;
 							}
 							else
 							{
-								WindowsEvent.Log("PTP offset rejected " + (nLastAcceptedOffset1 - nOffset1).ToString() + " " + inst.ToString());
+								WindowsEvent.Log("PTP offset rejected " + (nPreviousOffsetToPTP - nOffsetToPTP).ToString() + " " + instrumentUID.ToString());
 							}
 						}
 
 						// The baseline is recorded even when the offset is rejected, so a lasting
 						// step is accepted on the following cycle.
-						offs[inst] = nOffset1;
+						offsetsToPTP[instrumentUID] = nOffsetToPTP;
 					}
 
-					m_TimeOffsetResultsPreviousOffsets = offs;
+					m_TimeOffsetResultsPreviousOffsets = offsetsToPTP;
 
 					//-----------------------------
 
-					if (entry.Count > 0 || m_timeOriginators.Count == 0)
+					if (newOffsets.Count > 0 || m_timeOriginators.Count == 0)
 					{
-						entry[1] = nPTPOffsetTicks;
+						newOffsets[1] = nPTPOffsetTicks;
 
 						m_CommonTimeOffsetTicks = nPTPOffsetTicks;
 
@@ -354,11 +354,11 @@ namespace Ixmebex.Time
 					}
 					else
 					{
-						KeepPreviousOffsets(entry);
+						KeepPreviousOffsets(newOffsets);
 					}
 				}
 
-				m_CurrentTimeConverter.TimeOffsets = entry;
+				m_CurrentTimeConverter.TimeOffsets = newOffsets;
 				m_TimeOffsetResultsPrevious = m_TimeOffsetResultsTemp;
 				m_TimeOffsetResultsTemp = null;
 
@@ -428,36 +428,36 @@ namespace Ixmebex.Time
 		/// </summary>
 		static void KeepPreviousOffsets(Dictionary<long, long> newOffsets)
 		{
-			var ptCheck = PCInstrumentTime.Now;
+			var now = PCInstrumentTime.Now;
 
-			foreach (KeyValuePair<long, long> kvp2 in m_CurrentTimeConverter.TimeOffsets)
+			foreach (KeyValuePair<long, long> kvp in m_CurrentTimeConverter.TimeOffsets)
 			{
 				TimeOriginatorData origData = null;
 
-				if (m_timeOriginators.TryGetValue(kvp2.Key, out origData))
+				if (m_timeOriginators.TryGetValue(kvp.Key, out origData))
 				{
 					TimeOffsetResult currResult = null;
-					if (m_TimeOffsetResultsTemp.TryGetValue(kvp2.Key, out currResult))
+					if (m_TimeOffsetResultsTemp.TryGetValue(kvp.Key, out currResult))
 					{
 						TimeOffsetResult prevResult = null;
 
 						// ccheck for stepping time value
-						if (m_TimeOffsetResultsPrevious.TryGetValue(kvp2.Key, out prevResult) && currResult.InstrumentTime < prevResult.InstrumentTime)
+						if (m_TimeOffsetResultsPrevious.TryGetValue(kvp.Key, out prevResult) && currResult.InstrumentTime < prevResult.InstrumentTime)
 						{
 							// Resetting the acceptance time lets the offset expire, so conversions
 							// for this instrument return MinValue until it is accepted again.
 							origData.TimeOfLastAcceptedOffset = PCInstrumentTime.MinValue;
-							WindowsEvent.Log("Instrument Time has stepped backwards for Instrument with UID " + kvp2.Key.ToString());
+							WindowsEvent.Log("Instrument Time has stepped backwards for Instrument with UID " + kvp.Key.ToString());
 						}
 						else
 						{
-							newOffsets[kvp2.Key] = kvp2.Value;
-							origData.TimeOfLastAcceptedOffset = ptCheck;
+							newOffsets[kvp.Key] = kvp.Value;
+							origData.TimeOfLastAcceptedOffset = now;
 						}
 					}
-					else if (origData.TimeOfLastAcceptedOffset >= ptCheck - TimeSpan.FromSeconds(10))
+					else if (origData.TimeOfLastAcceptedOffset >= now - TimeSpan.FromSeconds(10))
 					{
-						newOffsets[kvp2.Key] = kvp2.Value;
+						newOffsets[kvp.Key] = kvp.Value;
 					}
 				}
 			}
@@ -469,10 +469,10 @@ namespace Ixmebex.Time
 		public static ITimeConverter GetTimeConverterSnapshot()
 		{
 			// A separate converter with copied offsets, so later PTP updates do not change it.
-			var tmp = new TimeConverter();
-			tmp.TimeOffsets = m_CurrentTimeConverter.TimeOffsets;
+			var snapshot = new TimeConverter();
+			snapshot.TimeOffsets = m_CurrentTimeConverter.TimeOffsets;
 
-			return tmp;
+			return snapshot;
 		}
 
 		static public ITimeConverter CurrentTimeConverter { get { return m_CurrentTimeConverter; } }
