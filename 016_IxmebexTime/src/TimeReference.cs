@@ -101,7 +101,7 @@ namespace Ixmebex.Time
 			Dictionary<long, long> initialOffsets = new Dictionary<long,long> ();
 			// UID 1 is the workstation. It starts with the initial offset so conversions work
 			// before any PTP update arrives.
-			initialOffsets [1] = m_CommonTimeOffsetTicks;
+			initialOffsets [PCInstrumentTime.Originator] = m_CommonTimeOffsetTicks;
 			m_CurrentTimeConverter.TimeOffsets = initialOffsets;
 			PTPClient.SubscribeForPTPUpdates(PTPUpdateHandler);
 			m_LastPCSystemTimeUpdate = PCInstrumentTime.Now;
@@ -346,7 +346,7 @@ namespace Ixmebex.Time
 
 					if (newOffsets.Count > 0 || m_timeOriginators.Count == 0)
 					{
-						newOffsets[1] = nPTPOffsetTicks;
+						newOffsets[PCInstrumentTime.Originator] = nPTPOffsetTicks;
 
 						m_CommonTimeOffsetTicks = nPTPOffsetTicks;
 
@@ -463,7 +463,7 @@ namespace Ixmebex.Time
 			}
 
 			// Re-add in default value for PC Device
-			newOffsets[1] = m_CommonTimeOffsetTicks;
+			newOffsets[PCInstrumentTime.Originator] = m_CommonTimeOffsetTicks;
 		}
 
 		public static ITimeConverter GetTimeConverterSnapshot()
