@@ -51,7 +51,7 @@ namespace Ixmebex.Time
 
 		public PCInstrumentTime ConvertToPCInstrumentTime(InstrumentTime timeIn)
 		{
-			return (PCInstrumentTime)ConvertToInstrumentTime(timeIn, 1);
+			return (PCInstrumentTime)ConvertToInstrumentTime(timeIn, PCInstrumentTime.Originator);
 		}
 
 		/// <summary>
@@ -129,7 +129,7 @@ namespace Ixmebex.Time
 
 		public PCInstrumentTime ConvertToPCInstrumentTime(CommonTime timeIn)
 		{
-			return (PCInstrumentTime)ConvertToInstrumentTime(timeIn, 1);
+			return (PCInstrumentTime)ConvertToInstrumentTime(timeIn, PCInstrumentTime.Originator);
 		}
 
 		public InstrumentTime ConvertToInstrumentTime(CommonTime timeIn, long timeOriginUID)
