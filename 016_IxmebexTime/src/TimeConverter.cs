@@ -98,15 +98,15 @@ namespace Ixmebex.Time
 			}
 			else
 			{
-				long offset = long.MinValue;
-				long offset1 = long.MinValue;
+				long targetOffset = long.MinValue;
+				long sourceOffset = long.MinValue;
 				using (m_TimeOffsetsLock.EnterRead())
 				{
 					// Instrument to instrument goes through common time: ticks + offset(source) -
 					// offset(target). For example, 500 + 300 - 100 = 700.
-					if (m_TimeOffsets.TryGetValue(timeOriginUID, out offset) && m_TimeOffsets.TryGetValue(timeIn.Originator, out offset1) && offset != long.MinValue && offset1 != long.MinValue)
+					if (m_TimeOffsets.TryGetValue(timeOriginUID, out targetOffset) && m_TimeOffsets.TryGetValue(timeIn.Originator, out sourceOffset) && targetOffset != long.MinValue && sourceOffset != long.MinValue)
 					{
-						result = new InstrumentTime(timeIn.Ticks + offset1 - offset, timeOriginUID);
+						result = new InstrumentTime(timeIn.Ticks + sourceOffset - targetOffset, timeOriginUID);
 					}
 				}
 			}
