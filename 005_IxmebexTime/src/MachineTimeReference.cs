@@ -290,9 +290,7 @@ namespace Ixmebex.Time {
         // Be as fast at possible...
         //
         if (this.IsValid.Equals(other.IsValid)) {
-          long nValue = this.FrequencyReference;
-
-          if (nValue.Equals(other.FrequencyReference)) {
+          if (this.FrequencyReference.Equals(other.FrequencyReference)) {
             if (this.CounterReference.Equals(other.CounterReference)) {
               if (this.UTCReference.Equals(other.UTCReference)) {
                 return true;
@@ -385,11 +383,10 @@ namespace Ixmebex.Time {
     /// </summary>
     /// <returns></returns>
     public override string ToString() {
-      string strReturn = string.Format("IsValid={0}, Freq={1}, Counter={2}, UTC={3}, TimeSource={4}, PTPOffsetSeconds={5}",
+      return string.Format("IsValid={0}, Freq={1}, Counter={2}, UTC={3}, TimeSource={4}, PTPOffsetSeconds={5}",
         IsValid.ToString(), FrequencyReference.ToString(),
         CounterReference.ToString(), UTCReference.ToString(), TimeSource.ToString(),
         PTPOffsetSeconds.ToString());
-      return strReturn;
     }
 
     /// <summary>
