@@ -26,15 +26,13 @@ namespace Ixmebex.Communication
         //! Returns an empty list; ports are not enumerated.
         public List<string> GetAvailablePorts()
         {
-            List<string> strEmptyList = new List<string>();
-            return strEmptyList;
+            return new List<string>();
         }
 
         //! Returns an empty list for any port type; ports are not enumerated.
         public List<string> GetAvailablePorts(string sPortType)
         {
-            List<string> strEmptyList = new List<string>();
-            return strEmptyList;
+            return new List<string>();
         }
 
         //! Get a UDP or TCP communication device for the given port description.
@@ -52,8 +50,7 @@ namespace Ixmebex.Communication
                 if(sPorts.Length == 1)
                 {
                     string []splitport = sPorts[0].Split(':');
-                    UDPTransferMode mode = UDPTransferMode.TIMESTAMPLESS;
-                    icd = new UDPPort(mode, splitport[1], Convert.ToInt32(splitport[2]), Convert.ToInt32(splitport[2]), itp);
+                    icd = new UDPPort(UDPTransferMode.TIMESTAMPLESS, splitport[1], Convert.ToInt32(splitport[2]), Convert.ToInt32(splitport[2]), itp);
                 }
                 else if(sPorts.Length == 2)
                 {
@@ -62,8 +59,7 @@ namespace Ixmebex.Communication
                     string[] splitlport = sPorts[0].Split(':');
                     string[] splitrport = sPorts[1].Split(':');
 
-                    UDPTransferMode mode = UDPTransferMode.TIMESTAMPLESS;                    
-                    icd = new UDPPort(mode, splitlport[1], Convert.ToInt32(splitlport[2]), splitrport[1], Convert.ToInt32(splitrport[2]), itp);
+                    icd = new UDPPort(UDPTransferMode.TIMESTAMPLESS, splitlport[1], Convert.ToInt32(splitlport[2]), splitrport[1], Convert.ToInt32(splitrport[2]), itp);
                 }
             }
             else
