@@ -64,10 +64,10 @@ namespace Ixmebex.Communication
             }
             else
             {
-                string[] sPortInteger = sPort.Split(':');
-                string localSubnet = sPortInteger[0];
-                string port = sPortInteger[1];
-                icd = new AsynchronousNetworkClient(IPAddress.Parse(localSubnet), Convert.ToInt32(port), itp);
+                string[] sAddressParts = sPort.Split(':');
+                string sAddress = sAddressParts[0];
+                string port = sAddressParts[1];
+                icd = new AsynchronousNetworkClient(IPAddress.Parse(sAddress), Convert.ToInt32(port), itp);
             }
             return icd;
         }
