@@ -58,7 +58,7 @@ namespace Ixmebex.EthernetPorts
         /// </summary>
         private ManualResetEvent m_ThreadFinished = new ManualResetEvent(true);
 
-        private List<ScheduledData> m_SheduledData = new List<ScheduledData>();
+        private List<ScheduledData> m_ScheduledData = new List<ScheduledData>();
         private List<ScheduledData> RemoveList = new List<ScheduledData>();
 
         #region Events
@@ -519,9 +519,9 @@ namespace Ixmebex.EthernetPorts
                     m_TXScheduler.Start();
                 }
 
-                lock (m_SheduledData)
+                lock (m_ScheduledData)
                 {
-                    m_SheduledData.Add(new ScheduledData(TransmissionTime, DataToWrite, this));
+                    m_ScheduledData.Add(new ScheduledData(TransmissionTime, DataToWrite, this));
                 }
             }
             else
@@ -768,7 +768,7 @@ namespace Ixmebex.EthernetPorts
         {
             // Holds the same lock as Transmit, so messages cannot be queued while the list is
             // being walked.
-            lock (m_SheduledData)
+            lock (m_ScheduledData)
             {
                 PTPDateTime currentTime;
 
@@ -778,7 +778,7 @@ namespace Ixmebex.EthernetPorts
                     currentTime = m_TimeProvider.GetPTPTime();
                     try
                     {
-                        foreach (ScheduledData sd in m_SheduledData)
+                        foreach (ScheduledData sd in m_ScheduledData)
                         {
                             if (currentTime.Ticks >= sd.TransmissionTime.Ticks)
                             {
@@ -791,7 +791,7 @@ namespace Ixmebex.EthernetPorts
 
                         foreach (ScheduledData sdrem in RemoveList)
                         {
-                            m_SheduledData.Remove(sdrem);
+                            m_ScheduledData.Remove(sdrem);
                         }
 
                         RemoveList.Clear();
