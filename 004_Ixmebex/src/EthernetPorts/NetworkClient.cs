@@ -59,7 +59,7 @@ namespace Ixmebex.EthernetPorts
         private List<ScheduledData> RemoveList = new List<ScheduledData>();
 
         private Multimedia.Timer m_TXScheduler = new Multimedia.Timer();
-        private List<ScheduledData> m_SheduledData = new List<ScheduledData>();
+        private List<ScheduledData> m_ScheduledData = new List<ScheduledData>();
 
         /// <summary>
         /// Starts connecting or listening at once. Completion is asynchronous, so the object may
@@ -100,7 +100,7 @@ namespace Ixmebex.EthernetPorts
                     currentTime = m_TimeProvider.GetPTPTime();
                     try
                     {
-                        foreach (ScheduledData sd in m_SheduledData)
+                        foreach (ScheduledData sd in m_ScheduledData)
                         {
                             if (currentTime.Ticks >= sd.TransmissionTime.Ticks)
                             {
@@ -113,7 +113,7 @@ namespace Ixmebex.EthernetPorts
 
                         foreach (ScheduledData sdrem in RemoveList)
                         {
-                            m_SheduledData.Remove(sdrem);
+                            m_ScheduledData.Remove(sdrem);
                         }
 
                         RemoveList.Clear();
@@ -619,7 +619,7 @@ namespace Ixmebex.EthernetPorts
               
                 lock (m_Lock)
                 {
-                    m_SheduledData.Add(new ScheduledData(TransmissionTime, DataToWrite, this));
+                    m_ScheduledData.Add(new ScheduledData(TransmissionTime, DataToWrite, this));
                 }
             }
             else
