@@ -64,7 +64,7 @@ namespace Ixmebex.EthernetPorts
         #region Events
 
         private Ixmebex.Communication.ReceiveData m_ReceiveDataEvent;
-        private int m_CConnectionCount = 0;
+        private int m_SubscriptionCount = 0;
         
         /// <summary>
         /// Auto-reset, so each Connect waits for its own ConnectCallback rather than a signal left
@@ -585,7 +585,7 @@ namespace Ixmebex.EthernetPorts
             m_ReceiveDataEvent -= RXDataHandler;
            
             // Counts subscriptions only; the count is not read anywhere in this class.
-            m_CConnectionCount--;
+            m_SubscriptionCount--;
 
             return true;
         }
@@ -594,7 +594,7 @@ namespace Ixmebex.EthernetPorts
         {
             m_ReceiveDataEvent += RXDataHandler;
 
-            m_CConnectionCount++;
+            m_SubscriptionCount++;
 
             return true;
         }
