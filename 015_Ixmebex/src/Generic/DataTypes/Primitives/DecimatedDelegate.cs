@@ -99,8 +99,7 @@ namespace Ixmebex.Generic.DataTypes.Primitives {
                     var oEventInfo = m_FiringTable[key];
                     oEventInfo.Event_Fire += eh;
                 } else {
-                    var info = new EventInfo(eh, nMinFireIntervalMS, bShouldFireAsynchronously);                // New event info for every different eh subscribed
-                    m_FiringTable.Add(key, info);
+                    m_FiringTable.Add(key, new EventInfo(eh, nMinFireIntervalMS, bShouldFireAsynchronously));                // New event info for every different eh subscribed
                 }
             }
         }
@@ -185,8 +184,7 @@ namespace Ixmebex.Generic.DataTypes.Primitives {
                     if (oEventInfo.StopWatch.ElapsedMilliseconds > oEventInfo.MinFireIntervalMS || oEventInfo.MinFireIntervalMS == 0) {
                         oEventInfo.StopWatch.Reset();
                         oEventInfo.StopWatch.Start();
-                        var clone = oEventInfo.CloneWithoutStopwatch();
-                        table.Add(key, clone);
+                        table.Add(key, oEventInfo.CloneWithoutStopwatch());
                     }
                 }
             }
