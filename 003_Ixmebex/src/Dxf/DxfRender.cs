@@ -370,8 +370,8 @@ namespace Ixmebex.Dxf
                     DL_CircleData circle = entity as DL_CircleData;
                     DL_PolylineData polyline = entity as DL_PolylineData;
                     DL_LineData line = entity as DL_LineData;
-                    DL_MTextData text = entity as DL_MTextData;
-                    DL_TextData text1 = entity as DL_TextData;
+                    DL_MTextData mtext = entity as DL_MTextData;
+                    DL_TextData text = entity as DL_TextData;
                     DL_InsertData insert = entity as DL_InsertData;
 
                     if (arc != null)
@@ -409,10 +409,10 @@ namespace Ixmebex.Dxf
                         if (g != null)
                             geometries.Add(g);
                     }
-                    else if (text != null)
+                    else if (mtext != null)
                     {
                     }
-                    else if (text1 != null)
+                    else if (text != null)
                     {
                     }
                     else if (insert != null)
