@@ -131,15 +131,15 @@ namespace WelvoRia
                     int nTmpUID;
                     // The UID is parsed as hex. If parsing fails the value is 0, which is outside
                     // 2..16777214 and so is shown red.
-                    int.TryParse(StestMatch.Groups["UID"].Value,System.Globalization.NumberStyles.HexNumber, (IFormatProvider)null, out nTmpUID);
+                    int.TryParse(StestMatch.Groups["UID"].Value,System.Globalization.NumberStyles.HexNumber, null, out nTmpUID);
                     if (nTmpUID >= 2 && nTmpUID<=16777214)
                     {
-                        ((TextBox)m_UID).BackColor = Color.LightGreen;
+                        m_UID.BackColor = Color.LightGreen;
                         res = 1;
                     }
                     else
                     {
-                        ((TextBox)m_UID).BackColor = Color.Red;
+                        m_UID.BackColor = Color.Red;
                         res = 0;
                         bResult = false;
                     }
@@ -153,12 +153,12 @@ namespace WelvoRia
                     // and more than 6 characters respectively.
                     if (StestMatch.Groups["FV"].Value.Length > 10)
                     {
-                        ((TextBox)m_FirmwareVersion).BackColor = Color.LightGreen;
+                        m_FirmwareVersion.BackColor = Color.LightGreen;
                         res = 1;
                     }
                     else
                     {
-                        ((TextBox)m_FirmwareVersion).BackColor = Color.Red;
+                        m_FirmwareVersion.BackColor = Color.Red;
                         res = 0;
                         bResult = false;
 
@@ -171,12 +171,12 @@ namespace WelvoRia
 
                     if (StestMatch.Groups["LV"].Value.Length > 6)
                     {
-                        ((TextBox)m_FPGAVersion).BackColor = Color.LightGreen;
+                        m_FPGAVersion.BackColor = Color.LightGreen;
                         res = 1;
                     }
                     else
                     {
-                        ((TextBox)m_FPGAVersion).BackColor = Color.Red;
+                        m_FPGAVersion.BackColor = Color.Red;
                         res = 0;
                         bResult = false;
 
@@ -193,13 +193,13 @@ namespace WelvoRia
                     int.TryParse(StestMatch.Groups["AADR"].Value, out nTmpAcoustic);
                     if (nTmpAcoustic >= 101 && nTmpAcoustic <= 6314)
                     {
-                        ((TextBox)m_AcousticAddress).BackColor = Color.LightGreen;
+                        m_AcousticAddress.BackColor = Color.LightGreen;
                         res = 1;
                     }
                     else
                     {
                         
-                        ((TextBox)m_AcousticAddress).BackColor = Color.Red;
+                        m_AcousticAddress.BackColor = Color.Red;
                         res = 0;
                         bResult = false;
 
@@ -212,19 +212,19 @@ namespace WelvoRia
                         if (res == 1)
                         {
                             m_AdmitanceResult.Text = "Passed";
-                            ((TextBox)m_AdmitanceResult).BackColor = Color.LightGreen;
+                            m_AdmitanceResult.BackColor = Color.LightGreen;
                         }
                         else
                         {
                             m_AdmitanceResult.Text = "Failed";
-                            ((TextBox)m_AdmitanceResult).BackColor = Color.Red;
+                            m_AdmitanceResult.BackColor = Color.Red;
                             bResult = false;
                         }
                     }
                     else
                     {
                         m_AdmitanceResult.Text = "Failed";
-                        ((TextBox)m_AdmitanceResult).BackColor = Color.Red;
+                        m_AdmitanceResult.BackColor = Color.Red;
                         bResult = false;
                     }
 
@@ -238,12 +238,12 @@ namespace WelvoRia
                         if (res == 1)
                         {
                             m_RXA.Text = "Connected";
-                            ((TextBox)m_RXA).BackColor = Color.LightGreen;
+                            m_RXA.BackColor = Color.LightGreen;
                         }
                         else
                         {
                             m_RXA.Text = "missing";
-                            ((TextBox)m_RXA).BackColor = Color.Red;
+                            m_RXA.BackColor = Color.Red;
                             bResult = false;
                         }
 
@@ -251,7 +251,7 @@ namespace WelvoRia
                     else
                     {
                         m_RXA.Text = "missing";
-                        ((TextBox)m_RXA).BackColor = Color.Red;
+                        m_RXA.BackColor = Color.Red;
                         bResult = false;
                     }
 
@@ -263,21 +263,21 @@ namespace WelvoRia
                         if (res == 1)
                         {
                             m_RXB.Text = "Connected";
-                            ((TextBox)m_RXB).BackColor = Color.Red;
+                            m_RXB.BackColor = Color.Red;
                             res = 0;
                             bResult = false;
                         }
                         else
                         {
                             m_RXB.Text = "missing";
-                            ((TextBox)m_RXB).BackColor = Color.LightGreen;
+                            m_RXB.BackColor = Color.LightGreen;
                             res = 1;
                         }
                     }
                     else
                     {
                         m_RXB.Text = "missing";
-                        ((TextBox)m_RXB).BackColor = Color.LightGreen;
+                        m_RXB.BackColor = Color.LightGreen;
                         res = 1;
                     }
 
@@ -293,12 +293,12 @@ namespace WelvoRia
                     // element-count checks, whatever value is reported.
                     if ((nTmp > 0.05 && nTmp < 0.3) || (m_DrawingNo.Text.Contains("8263")))
                     {
-                        ((TextBox)m_ArrayDiameter).BackColor = Color.LightGreen;
+                        m_ArrayDiameter.BackColor = Color.LightGreen;
                         res = 1;
                     }
                     else
                     {
-                        ((TextBox)m_ArrayDiameter).BackColor = Color.Red;
+                        m_ArrayDiameter.BackColor = Color.Red;
                         res = 0;
                         bResult = false;
                     }
@@ -318,12 +318,12 @@ namespace WelvoRia
                     // drawing "8263".
                     if (nElements >= 5 && nElements <= 15 || (m_DrawingNo.Text.Contains("8263")))
                     {
-                        ((TextBox)m_Elements).BackColor = Color.LightGreen;
+                        m_Elements.BackColor = Color.LightGreen;
                         res = 1;
                     }
                     else
                     {
-                        ((TextBox)m_Elements).BackColor = Color.Red;
+                        m_Elements.BackColor = Color.Red;
                         res = 0;
                         bResult = false;
                     }
@@ -337,19 +337,19 @@ namespace WelvoRia
                         if (res == 1)
                         {
                             m_I2C.Text = "Passed";
-                            ((TextBox)m_I2C).BackColor = Color.LightGreen;
+                            m_I2C.BackColor = Color.LightGreen;
                         }
                         else
                         {
                             m_I2C.Text = "Failed";
-                            ((TextBox)m_I2C).BackColor = Color.Red;
+                            m_I2C.BackColor = Color.Red;
                             bResult = false;
                         }
                     }
                     else
                     {
                         m_I2C.Text = "Failed";
-                        ((TextBox)m_I2C).BackColor = Color.Red;
+                        m_I2C.BackColor = Color.Red;
                         bResult = false;
                     }
 
@@ -363,13 +363,13 @@ namespace WelvoRia
                     // empty text, passes.
                     if (m_LAN.Text == "0")
                     {
-                        ((TextBox)m_LAN).BackColor = Color.Red;
+                        m_LAN.BackColor = Color.Red;
                         res = 0;
                         bResult = false;
                     }
                     else
                     {
-                        ((TextBox)m_LAN).BackColor = Color.LightGreen;
+                        m_LAN.BackColor = Color.LightGreen;
                         res = 1;
                     }
 
@@ -378,12 +378,12 @@ namespace WelvoRia
                     // Functionality Level
 
                     int nTmpFL;
-                    int.TryParse(StestMatch.Groups["FL"].Value, System.Globalization.NumberStyles.HexNumber, (IFormatProvider)null, out nTmpFL);
+                    int.TryParse(StestMatch.Groups["FL"].Value, System.Globalization.NumberStyles.HexNumber, null, out nTmpFL);
 
                     // The functionality level is always marked as passed. The parsed hex value is
                     // redisplayed with four digits, so "1a" is shown as "001A".
                     m_FL.Text = System.String.Format("{0:X4}", nTmpFL);
-                    ((TextBox)m_FL).BackColor = Color.LightGreen;
+                    m_FL.BackColor = Color.LightGreen;
                     res = 1;
 
                     StoreTestResult("1.12", "Functionality level", res, nTmpFL, m_FL.Text);
@@ -420,20 +420,20 @@ namespace WelvoRia
                         m_nTXTSTCommands = 14;
                         CCommsTelegram tmpST = new CCommsTelegram("CS:NPL190,TPL190,SPL190");
 
-                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                         // The pause gives the unit time to apply the CS setting before the first
                         // transmit command reaches it.
                         Thread.Sleep(500);
 
                         tmpST = new CCommsTelegram("TXTST:VI3");
 
-                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                     }
                     else
                     {
                         ST = new CCommsTelegram("PSU");
 
-                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(ST));
+                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, ST);
                     }
 
                 }
@@ -457,13 +457,13 @@ namespace WelvoRia
                             tmpST = new CCommsTelegram("TXTST:MIR1701");
                         }
 
-                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                     }
                     else
                     {
                         if (System.Windows.Forms.MessageBox.Show(this, "Did you hear the Transmission of approx 14 pulses?", "Status", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question, System.Windows.Forms.MessageBoxDefaultButton.Button1) == System.Windows.Forms.DialogResult.Yes)
                         {
-                            ((TextBox)m_BTTxResult).BackColor = Color.LightGreen;
+                            m_BTTxResult.BackColor = Color.LightGreen;
                             m_BTTxResult.Text = "Passed";
                             StoreTestResult("2.0", "Transmit operation", 1, 0, "Passed");
                         }
@@ -477,10 +477,10 @@ namespace WelvoRia
 
                                 CCommsTelegram tmpST = new CCommsTelegram("TXTST:MIR1701");
 
-                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                                 return;
                             }
-                            ((TextBox)m_BTTxResult).BackColor = Color.Red;
+                            m_BTTxResult.BackColor = Color.Red;
                             m_BTTxResult.Text = "Failed";
 
                             StoreTestResult("2.0", "Transmit operation", 0, 0, "Failed");
@@ -492,7 +492,7 @@ namespace WelvoRia
                         }
 
                         CCommsTelegram tmpST2 = new CCommsTelegram("FFT:E0,SN,A64,N256,GAINA");
-                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST2));
+                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST2);
                         // The pass counter must be reset before element 0 is requested, because
                         // each passing element increments it.
                         nBenchTestPassedElements = 0;
@@ -623,12 +623,12 @@ namespace WelvoRia
                             if (m_DrawingNo.Text.Contains("8263"))
                             {
                                 CCommsTelegram tmpST = new CCommsTelegram("CKHW");
-                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                             }
                             else
                             {
                                 CCommsTelegram tmpST = new CCommsTelegram("CALL");
-                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                             }
 
                             return;
@@ -642,7 +642,7 @@ namespace WelvoRia
                                 // A retry restarts from element 0 and clears the pass counter so
                                 // the earlier passes are not counted twice.
                                 CCommsTelegram tmpST2 = new CCommsTelegram("FFT:E0,SN,A64,N256,GAINA");
-                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST2));
+                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST2);
                                 nBenchTestPassedElements = 0;
                                 return;
 
@@ -652,12 +652,12 @@ namespace WelvoRia
                                 if (m_DrawingNo.Text.Contains("8263"))
                                 {
                                     CCommsTelegram tmpST = new CCommsTelegram("CKHW");
-                                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                                 }
                                 else
                                 {
                                     CCommsTelegram tmpST = new CCommsTelegram("CALL");
-                                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                                 }
                             }
                         }
@@ -670,7 +670,7 @@ namespace WelvoRia
                         stringBuilder.AppendFormat("FFT:E{0},SN,A64,N256,GAINA", NC.nElementIndex + 1);
 
                         CCommsTelegram tmpST2 = new CCommsTelegram(stringBuilder.ToString());
-                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST2));
+                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST2);
                     }
 
                 }
@@ -686,7 +686,7 @@ namespace WelvoRia
                     {
                         m_CALLResult.Text = "Failed";
 
-                        ((TextBox)m_CALLResult).BackColor = Color.Red;
+                        m_CALLResult.BackColor = Color.Red;
                         res = 0;
                     }
                     else
@@ -715,7 +715,7 @@ namespace WelvoRia
 
 						m_CALLResult.Text ="Passed @"+ szTemperature.ToString("f2") + " degrees";
 
-						((TextBox)m_CALLResult).BackColor = Color.LightGreen;
+						m_CALLResult.BackColor = Color.LightGreen;
 
                         res= 1;
                     }
@@ -725,7 +725,7 @@ namespace WelvoRia
                     // Test the inclination
                     CCommsTelegram tmpST = new CCommsTelegram("CKHW");
 
-                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
 
 
                 }
@@ -737,21 +737,21 @@ namespace WelvoRia
                     {
                         StoreTestResult("3.1", "Inclinometer operation", 0, 0, m_CKHWResult.Text);
                         m_CKHWResult.Text = "Failed";
-                        ((TextBox)m_CKHWResult).BackColor = Color.Red;
+                        m_CKHWResult.BackColor = Color.Red;
                     }
                     else
                     {
                         StoreTestResult("3.1", "Inclinometer operation", 1, 0, m_CKHWResult.Text);
                         m_CKHWResult.Text = "Passed";
 
-                        ((TextBox)m_CKHWResult).BackColor = Color.LightGreen;
+                        m_CKHWResult.BackColor = Color.LightGreen;
                     }
 
                     // STST:2 asks for the X/Y inclination, which is handled by the branch that
                     // follows.
                     CCommsTelegram tmpST = new CCommsTelegram("STST:2");
 
-                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
 
                 }
                 else if (STest2Lookup.IsMatch(ST.m_Text))
@@ -782,12 +782,12 @@ namespace WelvoRia
 							)
                         {
                             res = 1;
-                            ((TextBox)m_Inliconmeter).BackColor = Color.LightGreen;
+                            m_Inliconmeter.BackColor = Color.LightGreen;
                         }
                         else
                         {
                             res = 0;
-                            ((TextBox)m_Inliconmeter).BackColor = Color.Red;
+                            m_Inliconmeter.BackColor = Color.Red;
                         }
 
                         if (!m_szDrawingNo.Contains("8212") && !m_szDrawingNo.Contains("8221"))
@@ -810,7 +810,7 @@ namespace WelvoRia
                                 {
                                     CCommsTelegram tmpST3 = new CCommsTelegram("STST:2");
 
-                                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST3));
+                                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST3);
 
                                     // A retry only re-requests STST:2. The reset sequence below is
                                     // not reached on this pass.
@@ -832,7 +832,7 @@ namespace WelvoRia
 						CCommsBaudRateTelegram br2 = new CCommsBaudRateTelegram(ST.m_PortConnection,9600);
 						// The baud rate is reverted before the reset is triggered. The pause lets
 						// the port settle before the break or the unlock text is sent.
-						CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_CHANGE_BAUD_RATE, (Object)(br2));
+						CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_CHANGE_BAUD_RATE, br2);
 						Thread.Sleep(100);
 
                         // The comms-check timer and the reset flag are set before the reset is
@@ -851,7 +851,7 @@ namespace WelvoRia
                         {
                             CCommsTelegram UnlockST = new CCommsTelegram("UNLK\r\n                                                           UNLK\r\n");
 
-                            CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(UnlockST));
+                            CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, UnlockST);
                         }                          
 
                     }
@@ -866,7 +866,7 @@ namespace WelvoRia
                         StoreTestResult("4.1", "Reset operation", 1, 0, "Passed");
 
                         m_ResetResult.Text = "Passed";
-                        ((TextBox)m_ResetResult).BackColor = Color.LightGreen;
+                        m_ResetResult.BackColor = Color.LightGreen;
                               
                         m_bResetTest = false;
 
@@ -1036,7 +1036,7 @@ namespace WelvoRia
                             {
                                 CCommsTelegram tmpST = new CCommsTelegram("PSU");
 
-                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                                 return;
                             }
                             else
@@ -1069,7 +1069,7 @@ namespace WelvoRia
                         {
                             CCommsTelegram tmpST = new CCommsTelegram("PSU");
 
-                            CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST));
+                            CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST);
                             return;
                         }
                         else
@@ -1086,11 +1086,11 @@ namespace WelvoRia
 
                     CCommsTelegram tmpST2 = new CCommsTelegram("CS:NPL190,TPL190,SPL190");
 
-                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST2));
+                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST2);
                     Thread.Sleep(500);
                     tmpST2 = new CCommsTelegram("TXTST:MIR1701");
 
-                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, (Object)(tmpST2));
+                    CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_SEND_TELEGRAM_CURRENT_PORT, tmpST2);
 
                 }
                 else if (ST.m_Text.Contains(">FS:"))
@@ -1109,7 +1109,7 @@ namespace WelvoRia
 							StoreTestResult("1.05", "Port 2 Test", 1, 0, "Port 2 communications test passed");
 
 						m_BTPort2Result.Text = "Passed";
-						((TextBox)m_BTPort2Result).BackColor = Color.LightGreen;
+						m_BTPort2Result.BackColor = Color.LightGreen;
 
 						m_bTestingPort2 = false;
 					}
