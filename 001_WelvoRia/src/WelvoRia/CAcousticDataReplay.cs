@@ -118,7 +118,7 @@ namespace WelvoRia
                 // Guarded so the progress value is only updated while the index is still within
                 // the length.
                 if((m_RdIndex <= m_AcousticDataChan0.Length))
-                    m_Progress.Value= ((int)(((double)m_RdIndex / (double)m_AcousticDataChan0.Length)* 100.0));
+                    m_Progress.Value= ((int)(((double)m_RdIndex / m_AcousticDataChan0.Length)* 100.0));
 
             }
             else
@@ -333,7 +333,7 @@ namespace WelvoRia
 
                     // Samples are two bytes each. For example, 1,000,000 bytes gives 500,000
                     // samples, which is 4 seconds at 125000 samples per second.
-                    m_LengthInSamples = (int)(m_AcousticDataChan0.Length / 2);
+                    m_LengthInSamples = m_AcousticDataChan0.Length / 2;
                     double time = m_LengthInSamples / 125000.0;
                     m_TotalTime.Text = time.ToString() + "Seconds";
 
