@@ -402,7 +402,7 @@ namespace WelvoRia
 		void btnEnableNanoClick(object sender, System.EventArgs e)
 		{
 			// enable nano dock nano battery charging
-			CEventMediator.GetInstance().PostEvent( (System.Enum)(CMediatorEvent.EVENT_NANO_DOCK_ENABLE_NANO), null );	
+			CEventMediator.GetInstance().PostEvent( CMediatorEvent.EVENT_NANO_DOCK_ENABLE_NANO, null );	
 		}
 		
 		/// <summary>
@@ -413,7 +413,7 @@ namespace WelvoRia
 		void btnDisableNanoClick(object sender, System.EventArgs e)
 		{
 			// disable nano battery charging
-			CEventMediator.GetInstance().PostEvent( (System.Enum)(CMediatorEvent.EVENT_NANO_DOCK_DISABLE_NANO), null );				
+			CEventMediator.GetInstance().PostEvent( CMediatorEvent.EVENT_NANO_DOCK_DISABLE_NANO, null );				
 		}
 		
 		/// <summary>
@@ -424,7 +424,7 @@ namespace WelvoRia
 		void btnEnableChargerClick(object sender, System.EventArgs e)
 		{
 			// enable battery charger current loop
-			CEventMediator.GetInstance().PostEvent( (System.Enum)(CMediatorEvent.EVENT_NANO_DOCK_ENABLE_CHARGER), null );			
+			CEventMediator.GetInstance().PostEvent( CMediatorEvent.EVENT_NANO_DOCK_ENABLE_CHARGER, null );			
 		}
 		
 		/// <summary>
@@ -435,7 +435,7 @@ namespace WelvoRia
 		void btnDisableChargerClick(object sender, System.EventArgs e)
 		{
 			// disable battery charger current loop
-			CEventMediator.GetInstance().PostEvent( (System.Enum)(CMediatorEvent.EVENT_NANO_DOCK_DISABLE_CHARGER), null );			
+			CEventMediator.GetInstance().PostEvent( CMediatorEvent.EVENT_NANO_DOCK_DISABLE_CHARGER, null );			
 		}
 		
 		/// <summary>
@@ -446,7 +446,7 @@ namespace WelvoRia
 		void btnRefreshClick(object sender, System.EventArgs e)
 		{
 			// refresh
-			CEventMediator.GetInstance().PostEvent((System.Enum)(CMediatorEvent.EVENT_NANO_DOCK_REFRESH), null);				
+			CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_NANO_DOCK_REFRESH, null);				
 		}
 		
 		/// <summary>
@@ -457,7 +457,7 @@ namespace WelvoRia
 		void btnResetNanoClick(object sender, System.EventArgs e)
 		{
 			// reset nano
-			CEventMediator.GetInstance().PostEvent((System.Enum)(CMediatorEvent.EVENT_NANO_DOCK_RESET_NANO), null);	
+			CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_NANO_DOCK_RESET_NANO, null);	
 		}
 
 		/// <summary>
