@@ -428,7 +428,7 @@ namespace WelvoRia
             // This must receive the same delegatedCallback instance that was used to subscribe to
             // EVENT_RECEIVED_TELEGRAM. Otherwise the handler stays registered and keeps receiving
             // telegrams after the page is left.
-            CEventMediator.GetInstance().UnSubscribeToEvent( delegatedCallback, (Enum)CMediatorEvent.EVENT_RECEIVED_TELEGRAM );
+            CEventMediator.GetInstance().UnSubscribeToEvent( delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM );
         }
 
         /// <summary>
