@@ -65,7 +65,7 @@ namespace WelvoRia
 				delegatedCallback = EventHandler;
 				// The handler is kept in a field so the same delegate instance stays referenced
 				// while subscribed.
-				CEventMediator.GetInstance().SubscribeToEvent(delegatedCallback,(Enum)CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+				CEventMediator.GetInstance().SubscribeToEvent(delegatedCallback,CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
 				Show();
 			}
 			catch
@@ -78,7 +78,7 @@ namespace WelvoRia
 		private void EventHandler(Enum eventId, Object dataObj)
 		{
 			string classname;
-			if(eventId.CompareTo((Enum)CMediatorEvent.EVENT_RECEIVED_TELEGRAM)==0)
+			if(eventId.CompareTo(CMediatorEvent.EVENT_RECEIVED_TELEGRAM)==0)
 			{
 				classname = ((CCommsTelegram)dataObj).m_Text;
 			
