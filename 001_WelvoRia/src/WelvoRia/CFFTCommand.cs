@@ -153,7 +153,7 @@ namespace WelvoRia
                 {
                     for (i = 0; i < nCount; i++)
                     {
-                        pFreq[i] = (double)i;
+                        pFreq[i] = i;
                     }
                 }
                 else if (nStartFreq == 0)
@@ -162,7 +162,7 @@ namespace WelvoRia
                     for (i = 0; i < nCount; i++)
                     {
                         nLocalSpan = m_nMinFrequency;
-                        pFreq[i] = ((m_nMaxFrequency - nLocalSpan) * (double)i / (double)nCount) + nLocalSpan;
+                        pFreq[i] = ((m_nMaxFrequency - nLocalSpan) * i / nCount) + nLocalSpan;
                     }
                 }
                 else if (nStartFreq == 1)
