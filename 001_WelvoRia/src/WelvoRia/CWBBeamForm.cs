@@ -39,7 +39,7 @@ public partial class CWBBeamForm : Form
 			{
 				if (j != i)
 				{
-					weight = ((double)taps * 0.5 + f32_delay - j) / ((double)i - j) * weight;
+					weight = (taps * 0.5 + f32_delay - j) / ((double)i - j) * weight;
 				}
 			}
 			coeffs[i] = weight;
