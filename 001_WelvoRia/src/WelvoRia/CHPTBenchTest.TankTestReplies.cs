@@ -295,9 +295,9 @@ namespace WelvoRia
                                     for(int i=index; i<pDBVArray.Length; i++)
                                     {
                                         if(pDBVArray[i]>fMax)
-                                            fMax = (double)pDBVArray[i];
+                                            fMax = pDBVArray[i];
                                         if(pDBVArray[i]<fmin)
-                                            fmin = (double)pDBVArray[i];
+                                            fmin = pDBVArray[i];
                                     }
                                     double dBVSpanCurrent = fMax - fmin;
 
@@ -355,9 +355,9 @@ namespace WelvoRia
                                     // m_nRepeatabilityTestTotal may still be zero. The sums are
                                     // then zero, 0/0 gives NaN, and the SD boxes show NaN and go
                                     // red until a sample is counted.
-                                    XAverage = XAverage / (double)m_nRepeatabilityTestTotal;
-                                    YAverage = YAverage / (double)m_nRepeatabilityTestTotal;
-                                    ZAverage = ZAverage / (double)m_nRepeatabilityTestTotal;
+                                    XAverage = XAverage / m_nRepeatabilityTestTotal;
+                                    YAverage = YAverage / m_nRepeatabilityTestTotal;
+                                    ZAverage = ZAverage / m_nRepeatabilityTestTotal;
 
                                     for(int i=0; i<m_nRepeatabilityTestTotal; i++)
                                     {
