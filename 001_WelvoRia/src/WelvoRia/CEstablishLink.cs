@@ -49,7 +49,7 @@ namespace WelvoRia
                 label1.AutoSize = true;
                 label1.Size = new Size(150, 20);
                 label1.Text = "Establish Link Control";
-                label1.Font = new Font("Microsoft Sans Serif", 8F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+                label1.Font = new Font("Microsoft Sans Serif", 8F, FontStyle.Bold, GraphicsUnit.Point, 0);
                 label1.Location = new Point(2, 2);
 
                 label1.Name = "label1";
