@@ -329,19 +329,19 @@ namespace WelvoRia
             bool rowlimitreached = false;
             bool replyrowlimitreached;
             System.Text.StringBuilder sbAddress = new System.Text.StringBuilder();
-            int i, n, p, l;
-            int j2 = 17;
-            int i2 = 1;
-            for (int k2 = 0; k2 < 15; k2++)
+            int i, nRowAddress, nCell, nCellAddress;
+            int nFirstAddress = 17;
+            int nSecondAddress = 1;
+            for (int j = 0; j < 15; j++)
             {
                 i = 0;
-                n = j2 * 100;
+                nRowAddress = nFirstAddress * 100;
                 do
                 {
-                    m_DiscoveryCellInterrogations[i, k2] = new CChannelBox();
-                    m_DiscoveryCellInterrogations[i, k2].Name = "m_DiscoveryCellInterrogations";
-                    m_DiscoveryCellInterrogations[i, k2].TabIndex = 0;
-                    m_DiscoveryCellInterrogations[i, k2].AutoSize = false;
+                    m_DiscoveryCellInterrogations[i, j] = new CChannelBox();
+                    m_DiscoveryCellInterrogations[i, j].Name = "m_DiscoveryCellInterrogations";
+                    m_DiscoveryCellInterrogations[i, j].TabIndex = 0;
+                    m_DiscoveryCellInterrogations[i, j].AutoSize = false;
                     // One StringBuilder is reused for every label, so it is emptied before each
                     // one.
                     sbAddress.Remove(0, sbAddress.Length);
@@ -351,24 +351,24 @@ namespace WelvoRia
                     }
                     else
                     {
-                        sbAddress.AppendFormat("II{0}", (n + i2));
+                        sbAddress.AppendFormat("II{0}", (nRowAddress + nSecondAddress));
                     }
-                    m_DiscoveryCellInterrogations[i, k2].Text = sbAddress.ToString();
+                    m_DiscoveryCellInterrogations[i, j].Text = sbAddress.ToString();
 
                     Color lightGray = Color.LightGray;
-                    m_DiscoveryCellInterrogations[i, k2].BackColor = lightGray;
+                    m_DiscoveryCellInterrogations[i, j].BackColor = lightGray;
                     Color white = Color.White;
-                    m_DiscoveryCellInterrogations[i, k2].ForeColor = white;
-                    m_DiscoveryCellInterrogations[i, k2].ReadOnly = true;
-                    Controls.Add(m_DiscoveryCellInterrogations[i, k2]);
+                    m_DiscoveryCellInterrogations[i, j].ForeColor = white;
+                    m_DiscoveryCellInterrogations[i, j].ReadOnly = true;
+                    Controls.Add(m_DiscoveryCellInterrogations[i, j]);
                     // Second part runs from 1 to 14. On wrap, the first part advances, so each
                     // column of 14 cells covers one hundred block.
-                    if (++i2 > 14)
+                    if (++nSecondAddress > 14)
                     {
-                        i2 = 1;                        
-                        j2++;
-                        n += 100;
-                        if(j2 > 63)
+                        nSecondAddress = 1;                        
+                        nFirstAddress++;
+                        nRowAddress += 100;
+                        if(nFirstAddress > 63)
                             rowlimitreached = true;
                     }
                     i++;
@@ -377,19 +377,19 @@ namespace WelvoRia
             }
             // Reply numbering restarts at 1701 so that II and IR cells with the same index share
             // an address.
-            j2 = 17;
-            i2 = 1;
+            nFirstAddress = 17;
+            nSecondAddress = 1;
             replyrowlimitreached = false;
-            for (int k2 = 0; k2 < 15; k2++)
+            for (int j = 0; j < 15; j++)
             {
                 i = 0;
-                n = j2 * 100;
+                nRowAddress = nFirstAddress * 100;
                 do
                 {
-                    m_DiscoveryCellReplies[i, k2] = new CChannelBox();
-                    m_DiscoveryCellReplies[i, k2].Name = "m_DiscoveryCellInterrogations";
-                    m_DiscoveryCellReplies[i, k2].TabIndex = 0;
-                    m_DiscoveryCellReplies[i, k2].AutoSize = false;
+                    m_DiscoveryCellReplies[i, j] = new CChannelBox();
+                    m_DiscoveryCellReplies[i, j].Name = "m_DiscoveryCellInterrogations";
+                    m_DiscoveryCellReplies[i, j].TabIndex = 0;
+                    m_DiscoveryCellReplies[i, j].AutoSize = false;
                     sbAddress.Remove(0, sbAddress.Length);
                     if (replyrowlimitreached)
                     {
@@ -397,69 +397,69 @@ namespace WelvoRia
                     }
                     else
                     {
-                        sbAddress.AppendFormat("IR{0}", (n + i2));
+                        sbAddress.AppendFormat("IR{0}", (nRowAddress + nSecondAddress));
                     }
-                    m_DiscoveryCellReplies[i, k2].Text = sbAddress.ToString();
+                    m_DiscoveryCellReplies[i, j].Text = sbAddress.ToString();
 
                     Color lightGray = Color.LightGray;
-                    m_DiscoveryCellReplies[i, k2].BackColor = lightGray;
+                    m_DiscoveryCellReplies[i, j].BackColor = lightGray;
                     Color white = Color.White;
-                    m_DiscoveryCellReplies[i, k2].ForeColor = white;
-                    m_DiscoveryCellReplies[i, k2].ReadOnly = true;
-                    Controls.Add(m_DiscoveryCellReplies[i, k2]);
-                    if (++i2 > 14)
+                    m_DiscoveryCellReplies[i, j].ForeColor = white;
+                    m_DiscoveryCellReplies[i, j].ReadOnly = true;
+                    Controls.Add(m_DiscoveryCellReplies[i, j]);
+                    if (++nSecondAddress > 14)
                     {
-                        i2 = 1;
-                        j2++;
-                        n += 100;
-                        if (j2 > 63)
+                        nSecondAddress = 1;
+                        nFirstAddress++;
+                        nRowAddress += 100;
+                        if (nFirstAddress > 63)
                             replyrowlimitreached = true;
                     }
                     i++;
                 }
                 while (i < 14);
             }
-            for (int k2 = 0; k2 < 15; k2++)
+            for (int k = 0; k < 15; k++)
             {
-                m_DiscoveryCellCIS[k2] = new CChannelBox();
-                m_DiscoveryCellCIS[k2].Name = "m_DiscoveryCellInterrogations";
-                m_DiscoveryCellCIS[k2].TabIndex = 0;
-                m_DiscoveryCellCIS[k2].AutoSize = false;
+                m_DiscoveryCellCIS[k] = new CChannelBox();
+                m_DiscoveryCellCIS[k].Name = "m_DiscoveryCellInterrogations";
+                m_DiscoveryCellCIS[k].TabIndex = 0;
+                m_DiscoveryCellCIS[k].AutoSize = false;
                 sbAddress.Remove(0, sbAddress.Length);
-                sbAddress.AppendFormat("CI{0}", k2 + 1600);
-                m_DiscoveryCellCIS[k2].Text = sbAddress.ToString();
+                sbAddress.AppendFormat("CI{0}", k + 1600);
+                m_DiscoveryCellCIS[k].Text = sbAddress.ToString();
 
                 Color gray = Color.Gray;
-                m_DiscoveryCellCIS[k2].BackColor = gray;
+                m_DiscoveryCellCIS[k].BackColor = gray;
                 Color white = Color.White;
-                m_DiscoveryCellCIS[k2].ForeColor = white;
-                m_DiscoveryCellCIS[k2].ReadOnly = true;
-                Controls.Add(m_DiscoveryCellCIS[k2]);
+                m_DiscoveryCellCIS[k].ForeColor = white;
+                m_DiscoveryCellCIS[k].ReadOnly = true;
+                Controls.Add(m_DiscoveryCellCIS[k]);
             }
-            p = 0;
+            nCell = 0;
             // Loop ends after 1700 to 3100, which is 15 cells and fills m_DiscoveryCellCRS
             // exactly.
-            l = 1700;
+            nCellAddress = 1700;
             do
             {
-                m_DiscoveryCellCRS[p] = new CChannelBox();
-                m_DiscoveryCellCRS[p].Name = "m_DiscoveryCellInterrogations";
-                m_DiscoveryCellCRS[p].TabIndex = 0;
-                m_DiscoveryCellCRS[p].AutoSize = false;
+                m_DiscoveryCellCRS[nCell] = new CChannelBox();
+                m_DiscoveryCellCRS[nCell].Name = "m_DiscoveryCellInterrogations";
+                m_DiscoveryCellCRS[nCell].TabIndex = 0;
+                m_DiscoveryCellCRS[nCell].AutoSize = false;
                 sbAddress.Remove(0, sbAddress.Length);
-                sbAddress.AppendFormat("CR{0}", l);
-                m_DiscoveryCellCRS[p].Text = sbAddress.ToString();
+                sbAddress.AppendFormat("CR{0}", nCellAddress);
+                m_DiscoveryCellCRS[nCell].Text = sbAddress.ToString();
 
                 Color darkGray = Color.DarkGray;
-                m_DiscoveryCellCRS[p].BackColor = darkGray;
+                m_DiscoveryCellCRS[nCell].BackColor = darkGray;
                 Color white = Color.White;
-                m_DiscoveryCellCRS[p].ForeColor = white;
-                m_DiscoveryCellCRS[p].ReadOnly = true;
-                Controls.Add(m_DiscoveryCellCRS[p]);
-                p++;
-                l += 100;
+                m_DiscoveryCellCRS[nCell].ForeColor = white;
+                m_DiscoveryCellCRS[nCell].ReadOnly = true;
+                Controls.Add(m_DiscoveryCellCRS[nCell]);
+                nCell++;
+                nCellAddress += 100;
             }
-            while (l < 3200);
+            while (nCellAddress < 3200);
             // Gives the new cells a size and position. Without it, they would all stack at the
             // origin.
             ReSizeDiscoveryCells();
@@ -589,7 +589,7 @@ namespace WelvoRia
                 // reply columns.
                 int nCrsY = (height * 14) + 25;
                 int nCrsX = 25;
-                for (int i5 = 0; i5 < 15; i5++)
+                for (int indx = 0; indx < 15; indx++)
                 {
                     m_DiscoveryCellCRS[nCrsIndex].Location = new System.Drawing.Point(nCrsX, nCrsY);
                     m_DiscoveryCellCRS[nCrsIndex].Size = new System.Drawing.Size(width - 1, height - 2);
