@@ -355,10 +355,8 @@ namespace WelvoRia
                     }
                     m_DiscoveryCellInterrogations[i, j].Text = sbAddress.ToString();
 
-                    Color lightGray = Color.LightGray;
-                    m_DiscoveryCellInterrogations[i, j].BackColor = lightGray;
-                    Color white = Color.White;
-                    m_DiscoveryCellInterrogations[i, j].ForeColor = white;
+                    m_DiscoveryCellInterrogations[i, j].BackColor = Color.LightGray;
+                    m_DiscoveryCellInterrogations[i, j].ForeColor = Color.White;
                     m_DiscoveryCellInterrogations[i, j].ReadOnly = true;
                     Controls.Add(m_DiscoveryCellInterrogations[i, j]);
                     // Second part runs from 1 to 14. On wrap, the first part advances, so each
@@ -401,10 +399,8 @@ namespace WelvoRia
                     }
                     m_DiscoveryCellReplies[i, j].Text = sbAddress.ToString();
 
-                    Color lightGray = Color.LightGray;
-                    m_DiscoveryCellReplies[i, j].BackColor = lightGray;
-                    Color white = Color.White;
-                    m_DiscoveryCellReplies[i, j].ForeColor = white;
+                    m_DiscoveryCellReplies[i, j].BackColor = Color.LightGray;
+                    m_DiscoveryCellReplies[i, j].ForeColor = Color.White;
                     m_DiscoveryCellReplies[i, j].ReadOnly = true;
                     Controls.Add(m_DiscoveryCellReplies[i, j]);
                     if (++nSecondAddress > 14)
@@ -429,10 +425,8 @@ namespace WelvoRia
                 sbAddress.AppendFormat("CI{0}", k + 1600);
                 m_DiscoveryCellCIS[k].Text = sbAddress.ToString();
 
-                Color gray = Color.Gray;
-                m_DiscoveryCellCIS[k].BackColor = gray;
-                Color white = Color.White;
-                m_DiscoveryCellCIS[k].ForeColor = white;
+                m_DiscoveryCellCIS[k].BackColor = Color.Gray;
+                m_DiscoveryCellCIS[k].ForeColor = Color.White;
                 m_DiscoveryCellCIS[k].ReadOnly = true;
                 Controls.Add(m_DiscoveryCellCIS[k]);
             }
@@ -450,10 +444,8 @@ namespace WelvoRia
                 sbAddress.AppendFormat("CR{0}", nCellAddress);
                 m_DiscoveryCellCRS[nCell].Text = sbAddress.ToString();
 
-                Color darkGray = Color.DarkGray;
-                m_DiscoveryCellCRS[nCell].BackColor = darkGray;
-                Color white = Color.White;
-                m_DiscoveryCellCRS[nCell].ForeColor = white;
+                m_DiscoveryCellCRS[nCell].BackColor = Color.DarkGray;
+                m_DiscoveryCellCRS[nCell].ForeColor = Color.White;
                 m_DiscoveryCellCRS[nCell].ReadOnly = true;
                 Controls.Add(m_DiscoveryCellCRS[nCell]);
                 nCell++;
@@ -650,8 +642,7 @@ namespace WelvoRia
                         {
                             // The colour is taken from the faded index, so the shown colour and
                             // colormapindex stay in agreement.
-                            Color col = m_ColorMapCALROTIA.GetColor(newindex, 100, m_nColorMapType);
-                            m_DiscoveryCellInterrogations[i, j].BackColor = col;
+                            m_DiscoveryCellInterrogations[i, j].BackColor = m_ColorMapCALROTIA.GetColor(newindex, 100, m_nColorMapType);
                             m_DiscoveryCellInterrogations[i, j].colormapindex = newindex;
                         }                        
                     }
@@ -668,8 +659,7 @@ namespace WelvoRia
                         newindex = PerformFade(m_DiscoveryCellReplies[i, j].colormapindex);
                         if (newindex >= 0)
                         {
-                            Color col = m_ColorMapCALROTIA.GetColor(newindex, 100, m_nColorMapType);
-                            m_DiscoveryCellReplies[i, j].BackColor = col;
+                            m_DiscoveryCellReplies[i, j].BackColor = m_ColorMapCALROTIA.GetColor(newindex, 100, m_nColorMapType);
                             m_DiscoveryCellReplies[i, j].colormapindex = newindex;
                         }                        
                     }
@@ -685,8 +675,7 @@ namespace WelvoRia
                     newindex = PerformFade(cellToBeUpdated.colormapindex);
                     if (newindex >= 0)
                     {
-                        Color col = m_ColorMapCALROTIA.GetColor(newindex, 100, m_nColorMapType);
-                        m_DiscoveryCellCRS[i].BackColor = col;
+                        m_DiscoveryCellCRS[i].BackColor = m_ColorMapCALROTIA.GetColor(newindex, 100, m_nColorMapType);
                         m_DiscoveryCellCRS[i].colormapindex = newindex;
                     }
                 }
@@ -700,8 +689,7 @@ namespace WelvoRia
                     newindex = PerformFade(cellToBeUpdated.colormapindex);
                     if (newindex >= 0)
                     {
-                        Color col = m_ColorMapCALROTIA.GetColor(newindex, 100, m_nColorMapType);
-                        m_DiscoveryCellCIS[i].BackColor = col;
+                        m_DiscoveryCellCIS[i].BackColor = m_ColorMapCALROTIA.GetColor(newindex, 100, m_nColorMapType);
                         m_DiscoveryCellCIS[i].colormapindex = newindex;
                     }
                 }
