@@ -99,7 +99,7 @@ namespace WelvoRia
 		/// <param name="eType">Type of Interrogation</param>
 		public void SetDiscoveryCellFound (int nAddress, double nCorr, EChannelType eType)
 		{
-			int i;
+			int nCorrValue;
 			int k;
 			int l;
 			int m;
@@ -108,8 +108,8 @@ namespace WelvoRia
 			Color nColor=Color.White;
 			string sToolTip;
 			StringBuilder sTipText = new StringBuilder();
-			// i stays 1 when nCorr is not positive, so colormapindex is not raised by such a call.
-			i = 1;
+			// nCorrValue stays 1 when nCorr is not positive, so colormapindex is not raised by such a call.
+			nCorrValue = 1;
 			bFadeOn = true;
 			nFadeCount = 10;
 
@@ -118,9 +118,9 @@ namespace WelvoRia
 				double nMaxCorr = Convert.ToDouble (m_MaxXCValue.Value);
 				double nMinCorr = Convert.ToDouble (m_MinXCValue.Value);
 				// Scales the correlation against the range max - min. With max 2.0, min 0.0 and
-				// nCorr 0.5, i = 50/2 = 25.
-				i = (int)((nCorr * 100)/((nMaxCorr - nMinCorr)));
-				nColor = m_ColorMapCALROTIA.GetColor (i, 100, m_nColorMapType);
+				// nCorr 0.5, nCorrValue = 50/2 = 25.
+				nCorrValue = (int)((nCorr * 100)/((nMaxCorr - nMinCorr)));
+				nColor = m_ColorMapCALROTIA.GetColor (nCorrValue, 100, m_nColorMapType);
 				sTipText.AppendFormat("Correlation level = {0}", nCorr);
 			}
 			else
@@ -166,9 +166,9 @@ namespace WelvoRia
 								}
 
 								// colormapindex only grows here. The fade timer lowers it again.
-								if (i > m_DiscoveryCellInterrogations [m,n].colormapindex)
+								if (nCorrValue > m_DiscoveryCellInterrogations [m,n].colormapindex)
 								{
-									m_DiscoveryCellInterrogations [m,n].colormapindex = i;
+									m_DiscoveryCellInterrogations [m,n].colormapindex = nCorrValue;
 								}
 								if (bShow)
 								{
@@ -230,9 +230,9 @@ namespace WelvoRia
 								}
 							}
 
-							if (i > m_DiscoveryCellReplies [m,n].colormapindex)
+							if (nCorrValue > m_DiscoveryCellReplies [m,n].colormapindex)
 							{
-								m_DiscoveryCellReplies [m,n].colormapindex = i;
+								m_DiscoveryCellReplies [m,n].colormapindex = nCorrValue;
 							}
 
 							if (bShow)
@@ -289,9 +289,9 @@ namespace WelvoRia
 							}
 						}
 
-						if (i > m_DiscoveryCellCIS [m].colormapindex)
+						if (nCorrValue > m_DiscoveryCellCIS [m].colormapindex)
 						{
-							m_DiscoveryCellCIS [m].colormapindex = i;
+							m_DiscoveryCellCIS [m].colormapindex = nCorrValue;
 						}
 
 						if (bShow)
@@ -331,9 +331,9 @@ namespace WelvoRia
 							}
 						}
 
-						if (i > m_DiscoveryCellCRS [m].colormapindex)
+						if (nCorrValue > m_DiscoveryCellCRS [m].colormapindex)
 						{
-							m_DiscoveryCellCRS [m].colormapindex = i;
+							m_DiscoveryCellCRS [m].colormapindex = nCorrValue;
 						}
 
 						if (bShow)
@@ -641,15 +641,15 @@ namespace WelvoRia
 
 				nCounter = 0;
 
-				int nIt;
+				int nCrsY;
 				// The CRS row sits below the 14 reply rows, in the same shifted columns as the
 				// replies.
-				nIt = (nHeight * 29) + 25;
+				nCrsY = (nHeight * 29) + 25;
 				nX = nLeft;
 
 				do
 				{
-					m_DiscoveryCellCRS[nCounter].Location = new Point(nX, nIt);
+					m_DiscoveryCellCRS[nCounter].Location = new Point(nX, nCrsY);
 					m_DiscoveryCellCRS[nCounter].Size = new Size(nWidth - 1, nHeight - 2);
 					m_DiscoveryCellCRS[nCounter].Font = tFont;
 					nCounter ++;
@@ -694,7 +694,7 @@ namespace WelvoRia
 			{
 			
 
-				int i, j, k, test;
+				int i, j, k, newindex;
 				Color nColor;
 				CChannelBox thisbox;
 				CChannelBox nextbox;
@@ -713,12 +713,12 @@ namespace WelvoRia
 						if (m_DiscoveryCellInterrogations[i, k] != null)
 						{
 				
-							test = PerformFade (m_DiscoveryCellInterrogations[i,k].colormapindex);
-							if (test >= 0)
+							newindex = PerformFade (m_DiscoveryCellInterrogations[i,k].colormapindex);
+							if (newindex >= 0)
 							{
-								nColor = m_ColorMapCALROTIA.GetColor (test, 100, m_nColorMapType);
+								nColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
 								m_DiscoveryCellInterrogations[i,k].BackColor = nColor;
-								m_DiscoveryCellInterrogations[i,k].colormapindex = test;
+								m_DiscoveryCellInterrogations[i,k].colormapindex = newindex;
 							}
 						}
 							i++;
@@ -737,12 +737,12 @@ namespace WelvoRia
 					{
 						if (m_DiscoveryCellReplies[i, j] != null)
 						{
-							test = PerformFade (m_DiscoveryCellReplies[i,j].colormapindex);
-							if (test >= 0)
+							newindex = PerformFade (m_DiscoveryCellReplies[i,j].colormapindex);
+							if (newindex >= 0)
 							{
-								nColor = m_ColorMapCALROTIA.GetColor (test, 100, m_nColorMapType);
+								nColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
 								m_DiscoveryCellReplies[i,j].BackColor = nColor;
-								m_DiscoveryCellReplies[i,j].colormapindex = test;
+								m_DiscoveryCellReplies[i,j].colormapindex = newindex;
 							}
 						}
 						i++;
@@ -760,12 +760,12 @@ namespace WelvoRia
 					nextbox = m_DiscoveryCellCRS[k];
 					if (nextbox != null)
 					{
-						test = PerformFade (nextbox.colormapindex);
-						if (test >= 0)
+						newindex = PerformFade (nextbox.colormapindex);
+						if (newindex >= 0)
 						{
-							nColor = m_ColorMapCALROTIA.GetColor (test, 100, m_nColorMapType);
+							nColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
 							m_DiscoveryCellCRS[k].BackColor = nColor;
-							m_DiscoveryCellCRS[k].colormapindex = test;
+							m_DiscoveryCellCRS[k].colormapindex = newindex;
 						}
 					}
 					k++;
@@ -778,12 +778,12 @@ namespace WelvoRia
 					thisbox = m_DiscoveryCellCIS[i];
 					if (thisbox != null)
 					{
-						test = PerformFade (thisbox.colormapindex);
-						if (test >= 0)
+						newindex = PerformFade (thisbox.colormapindex);
+						if (newindex >= 0)
 						{
-							nColor = m_ColorMapCALROTIA.GetColor (test, 100, m_nColorMapType);
+							nColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
 							m_DiscoveryCellCIS[i].BackColor = nColor;
-							m_DiscoveryCellCIS[i].colormapindex = test;
+							m_DiscoveryCellCIS[i].colormapindex = newindex;
 						}
 					}
 					i++;
