@@ -695,7 +695,6 @@ namespace WelvoRia
 			
 
 				int i, j, k, newindex;
-				Color nColor;
 				CChannelBox thisbox;
 				CChannelBox nextbox;
 				// The count is set to 10 by every discovery. Fading therefore stops 10 ticks after
@@ -716,8 +715,7 @@ namespace WelvoRia
 							newindex = PerformFade (m_DiscoveryCellInterrogations[i,k].colormapindex);
 							if (newindex >= 0)
 							{
-								nColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
-								m_DiscoveryCellInterrogations[i,k].BackColor = nColor;
+								m_DiscoveryCellInterrogations[i,k].BackColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
 								m_DiscoveryCellInterrogations[i,k].colormapindex = newindex;
 							}
 						}
@@ -740,8 +738,7 @@ namespace WelvoRia
 							newindex = PerformFade (m_DiscoveryCellReplies[i,j].colormapindex);
 							if (newindex >= 0)
 							{
-								nColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
-								m_DiscoveryCellReplies[i,j].BackColor = nColor;
+								m_DiscoveryCellReplies[i,j].BackColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
 								m_DiscoveryCellReplies[i,j].colormapindex = newindex;
 							}
 						}
@@ -763,8 +760,7 @@ namespace WelvoRia
 						newindex = PerformFade (nextbox.colormapindex);
 						if (newindex >= 0)
 						{
-							nColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
-							m_DiscoveryCellCRS[k].BackColor = nColor;
+							m_DiscoveryCellCRS[k].BackColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
 							m_DiscoveryCellCRS[k].colormapindex = newindex;
 						}
 					}
@@ -781,8 +777,7 @@ namespace WelvoRia
 						newindex = PerformFade (thisbox.colormapindex);
 						if (newindex >= 0)
 						{
-							nColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
-							m_DiscoveryCellCIS[i].BackColor = nColor;
+							m_DiscoveryCellCIS[i].BackColor = m_ColorMapCALROTIA.GetColor (newindex, 100, m_nColorMapType);
 							m_DiscoveryCellCIS[i].colormapindex = newindex;
 						}
 					}
