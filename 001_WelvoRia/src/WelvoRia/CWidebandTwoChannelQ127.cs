@@ -511,8 +511,8 @@ namespace WelvoRia
         /// </summary>
         void ReSizeDiscoveryCells()
         {
-            Int32 boxheight = (Int32)(Height - 20) / 32;
-            Int32 boxwidth = (Int32)(Width - 20) / 30;
+            Int32 boxheight = (Height - 20) / 32;
+            Int32 boxwidth = (Width - 20) / 30;
             // A resize can arrive before the cells exist. This check skips the layout until
             // CreateDiscoveryDisplay has filled the arrays.
             if (m_DiscoveryCellInterrogations[1, 0] != null)
