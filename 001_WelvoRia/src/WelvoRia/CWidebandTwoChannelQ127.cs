@@ -362,18 +362,18 @@ namespace WelvoRia
         /// </summary>
         public void CreateDiscoveryDisplay()
         {
-            const Boolean bFalse = true;
+            const Boolean bReadOnly = true;
             Int32 indx;
             var sval = new StringBuilder();
 
             Int32 rown;
-            Int32 yoffset = 50;
+            Int32 coloff = 50;
             Int32 colnum = 1;
             bool brepeat = false;
 
             for (rown = 0; rown < 14; ++rown)
             {
-                var offset = yoffset * 100;
+                var coloffm = coloff * 100;
                 for (Int32 coln = 0; coln < 14; ++coln)
                 {
                     m_DiscoveryCellInterrogations[coln, rown] = new CChannelBox();
@@ -387,7 +387,7 @@ namespace WelvoRia
                     if (brepeat)
                         sval.Append("-");
                     else
-                        sval.AppendFormat("II{0}", offset + colnum);
+                        sval.AppendFormat("II{0}", coloffm + colnum);
                     this.m_DiscoveryCellInterrogations[coln, rown].Text = sval.ToString();
 
                     m_DiscoveryCellInterrogations[coln, rown].BackColor = Color.LightGray;
@@ -399,20 +399,20 @@ namespace WelvoRia
                     if (colnum > 14)
                     {
                         colnum = 1;
-                        ++yoffset;
-                        offset += 100;
-                        if (yoffset > 63)
+                        ++coloff;
+                        coloffm += 100;
+                        if (coloff > 63)
                             brepeat = true;
                     }
                 }
             }
 
-            yoffset = 50;
+            coloff = 50;
             colnum = 1;
             brepeat = false;
             for (rown = 0; rown < 14; ++rown)
             {
-                var offset = yoffset * 100;
+                var coloffm = coloff * 100;
                 for (Int32 coln = 0; coln < 14; ++coln)
                 {
                     m_DiscoveryCellReplies[coln, rown] = new CChannelBox();
@@ -424,7 +424,7 @@ namespace WelvoRia
                     if (brepeat)
                         sval.Append("-");
                     else
-                        sval.AppendFormat("IR{0}", offset + colnum);
+                        sval.AppendFormat("IR{0}", coloffm + colnum);
                     this.m_DiscoveryCellReplies[coln, rown].Text = sval.ToString();
 
                     m_DiscoveryCellReplies[coln, rown].BackColor = Color.LightGray;
@@ -436,9 +436,9 @@ namespace WelvoRia
                     if (colnum > 14)
                     {
                         colnum = 1;
-                        ++yoffset;
-                        offset += 100;
-                        if (yoffset > 63)
+                        ++coloff;
+                        coloffm += 100;
+                        if (coloff > 63)
                             brepeat = true;
                     }
                 }
@@ -475,7 +475,7 @@ namespace WelvoRia
 
                     m_DiscoveryCellCRS[indxa].BackColor = Color.DarkGray;
                     m_DiscoveryCellCRS[indxa].ForeColor = Color.White;
-                    m_DiscoveryCellCRS[indxa].ReadOnly = bFalse;
+                    m_DiscoveryCellCRS[indxa].ReadOnly = bReadOnly;
                     Controls.Add(m_DiscoveryCellCRS[indxa]);
             }
             for (indx = 0; indx < 120; ++indx)
@@ -485,12 +485,12 @@ namespace WelvoRia
                     m_DiscoveryCellNav[indx].TabIndex = 0;
                     m_DiscoveryCellNav[indx].AutoSize = false;
 
-                    var indy = indx + 129;
-                    m_DiscoveryCellNav[indx].Text = "N" + indy;
+                    var nCellAddress = indx + 129;
+                    m_DiscoveryCellNav[indx].Text = "N" + nCellAddress;
 
                     m_DiscoveryCellNav[indx].BackColor = Color.Gray;
                     m_DiscoveryCellNav[indx].ForeColor = Color.White;
-                    m_DiscoveryCellNav[indx].ReadOnly = bFalse;
+                    m_DiscoveryCellNav[indx].ReadOnly = bReadOnly;
                     Controls.Add(m_DiscoveryCellNav[indx]);
 
 
