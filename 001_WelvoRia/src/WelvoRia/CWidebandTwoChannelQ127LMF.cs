@@ -413,83 +413,83 @@ namespace WelvoRia {
     /// even ones, so the two sets interleave.
     /// </summary>
     void ReSizeDiscoveryCells() {
-      int y;
-      int current_height = (Height-20)/32;
-      y = (Width-20)/30;
+      int boxwidth;
+      int boxheight = (Height-20)/32;
+      boxwidth = (Width-20)/30;
       // This returns early when called before CreateDiscoveryDisplay, for example from a resize
       // during construction.
       if (m_DiscoveryCellInterrogations[1,0] != null) {
         Font font;
         // Font size follows the cell height: below 20 pixels it uses size 6 and below 30 pixels
         // size 7.
-        if (current_height < 20)
+        if (boxheight < 20)
           font = new Font("Arial",6);
-        else if (current_height < 30)
+        else if (boxheight < 30)
           font = new Font("Arial",7);
         else
           font = new Font("Arial",8);
         int row = 0;
-        int current_x = y+25;
+        int current_x = boxwidth+25;
         do {
           int column = 0;
-          int current_y = current_height+25;
+          int current_y = boxheight+25;
           do {
             // The first array index runs down the panel and the second across it, so a grid "row"
             // in the address mapping is drawn as a vertical strip.
             m_DiscoveryCellInterrogations[column,row].Location = new Point(current_x,current_y);
             // The size is one pixel narrower and two pixels shorter than the step, which leaves a
             // gap between neighbouring cells.
-            m_DiscoveryCellInterrogations[column,row].Size = new Size(y-1,current_height-2);
+            m_DiscoveryCellInterrogations[column,row].Size = new Size(boxwidth-1,boxheight-2);
             m_DiscoveryCellInterrogations[column,row].Font = font;
             column++;
-            current_y= current_height+current_y;
+            current_y= boxheight+current_y;
           }
           while (column < 14);
           row++;
-          current_x= y*2+current_x;
+          current_x= boxwidth*2+current_x;
         }
         while (row < 11);
 
         int column1 = 0;
         // 15 row units down places the reply block directly below the 14 interrogation rows plus
         // the CIS row.
-        int current_y1 = current_height*15+25;
-        int current_x1 = y*2+25;
+        int current_y1 = boxheight*15+25;
+        int current_x1 = boxwidth*2+25;
         int current_x2 = current_x1;
         do {
           int current_row = 0;
-          int current_x3 = current_y1;
+          int current_y2 = current_y1;
           do {
-            m_DiscoveryCellReplies[current_row,column1].Location = new Point(current_x2,current_x3);
-            m_DiscoveryCellReplies[current_row,column1].Size = new Size(y-1,current_height-2);
+            m_DiscoveryCellReplies[current_row,column1].Location = new Point(current_x2,current_y2);
+            m_DiscoveryCellReplies[current_row,column1].Size = new Size(boxwidth-1,boxheight-2);
             m_DiscoveryCellReplies[current_row,column1].Font = font;
             current_row++;
-            current_x3= current_height+current_x3;
+            current_y2= boxheight+current_y2;
           }
           while (current_row < 14);
           column1++;
-          current_x2= y*2+current_x2;
+          current_x2= boxwidth*2+current_x2;
         }
         while (column1 < 11);
         int index = 0;
-        int current_x4 = y+25;
+        int current_x4 = boxwidth+25;
         do {
           m_DiscoveryCellCIS[index].Location = new Point(current_x4,25);
-          m_DiscoveryCellCIS[index].Size = new Size(y-1,current_height-2);
+          m_DiscoveryCellCIS[index].Size = new Size(boxwidth-1,boxheight-2);
           m_DiscoveryCellCIS[index].Font = font;
           index++;
-          current_x4= y*2+current_x4;
+          current_x4= boxwidth*2+current_x4;
         }
         while (index < 11);
         int index1 = 0;
-        int current_x5 = current_height*29+25;
+        int current_y3 = boxheight*29+25;
         int current_x6 = current_x1;
         do {
-          m_DiscoveryCellCRS[index1].Location = new Point(current_x6,current_x5);
-          m_DiscoveryCellCRS[index1].Size = new Size(y-1,current_height-2);
+          m_DiscoveryCellCRS[index1].Location = new Point(current_x6,current_y3);
+          m_DiscoveryCellCRS[index1].Size = new Size(boxwidth-1,boxheight-2);
           m_DiscoveryCellCRS[index1].Font = font;
           index1++;
-          current_x6 = y*2+current_x6;
+          current_x6 = boxwidth*2+current_x6;
         }
         while (index1 < 11);
       }
