@@ -539,8 +539,7 @@ namespace WelvoRia {
               // PerformFade never returns a negative value, so every existing cell is recoloured
               // on each pass.
               if (newvalue >= 0) {
-                Color cc = m_ColorMapCALROTIA.GetColor(newvalue,100,m_nColorMapType);
-                m_DiscoveryCellInterrogations[i,y].BackColor = cc;
+                m_DiscoveryCellInterrogations[i,y].BackColor = m_ColorMapCALROTIA.GetColor(newvalue,100,m_nColorMapType);
                 (m_DiscoveryCellInterrogations[i,y]).colormapindex = newvalue;
               }
             }
@@ -557,8 +556,7 @@ namespace WelvoRia {
             if (m_DiscoveryCellReplies[i,x] != null) {
               newvalue = PerformFade(m_DiscoveryCellReplies[i,x].colormapindex);
               if (newvalue >= 0) {
-                Color cc = m_ColorMapCALROTIA.GetColor(newvalue,100,m_nColorMapType);
-                m_DiscoveryCellReplies[i,x].BackColor = cc;
+                m_DiscoveryCellReplies[i,x].BackColor = m_ColorMapCALROTIA.GetColor(newvalue,100,m_nColorMapType);
                 (m_DiscoveryCellReplies[i,x]).colormapindex = newvalue;
               }
             }
@@ -574,8 +572,7 @@ namespace WelvoRia {
           if (current_cell != null) {
             int current_color_index = PerformFade(current_cell.colormapindex);
             if (current_color_index >= 0) {
-              Color current_color = m_ColorMapCALROTIA.GetColor(current_color_index,100,m_nColorMapType);
-              m_DiscoveryCellCRS[j].BackColor = current_color;
+              m_DiscoveryCellCRS[j].BackColor = m_ColorMapCALROTIA.GetColor(current_color_index,100,m_nColorMapType);
               (m_DiscoveryCellCRS[j]).colormapindex = current_color_index;
             }
           }
@@ -588,8 +585,7 @@ namespace WelvoRia {
           if (current_cell != null) {
             int current_color_index = PerformFade(current_cell.colormapindex);
             if (current_color_index >= 0) {
-              Color current_color = m_ColorMapCALROTIA.GetColor(current_color_index,100,m_nColorMapType);
-              m_DiscoveryCellCIS[i].BackColor = current_color;
+              m_DiscoveryCellCIS[i].BackColor = m_ColorMapCALROTIA.GetColor(current_color_index,100,m_nColorMapType);
               (m_DiscoveryCellCIS[i]).colormapindex = current_color_index;
             }
           }
