@@ -185,7 +185,7 @@ public class CSNAVRadar : System.Windows.Forms.Form
                     }
 
                     // The dots in the pattern match any character, not only a decimal point.
-                    Regex regex = new Regex("POS;E(?<Easting>[-+]?\\d*.\\d*);N(?<Norhting>[-+]?\\d*.\\d*);AG(?<Age>[-+]?\\d*.\\d*)", RegexOptions.Compiled | RegexOptions.CultureInvariant);
+                    Regex regex = new Regex("POS;E(?<Easting>[-+]?\\d*.\\d*);N(?<Northing>[-+]?\\d*.\\d*);AG(?<Age>[-+]?\\d*.\\d*)", RegexOptions.Compiled | RegexOptions.CultureInvariant);
 
                     if (regex.IsMatch(szSNAVStrings[report]))
                     {
@@ -193,7 +193,7 @@ public class CSNAVRadar : System.Windows.Forms.Form
                         // The values are parsed with the invariant culture, so a dot is always
                         // the decimal point.
                         m_easting = double.Parse(match.Groups["Easting"].Value, CultureInfo.InvariantCulture);
-                        m_northing = double.Parse(match.Groups["Norhting"].Value, CultureInfo.InvariantCulture);
+                        m_northing = double.Parse(match.Groups["Northing"].Value, CultureInfo.InvariantCulture);
                         double age = double.Parse(match.Groups["Age"].Value, CultureInfo.InvariantCulture);
                         // The vessel fix is kept in fields so later beacon reports are placed
                         // relative to it.
