@@ -156,17 +156,17 @@ public class CSNAVRadar : System.Windows.Forms.Form
 
         if (0 == eventId.CompareTo(CMediatorEvent.EVENT_RECEIVED_TELEGRAM))
         {
-            int index4;
+            int beaconIndex;
             CCommsTelegram oCommsTelegram = (CCommsTelegram)dataObj;
             // Only text after ">SNAV:" is parsed; other telegrams are ignored.
-            int num = oCommsTelegram.m_Text.IndexOf(">SNAV:");
-            if (num >= 0)
+            int snavStart = oCommsTelegram.m_Text.IndexOf(">SNAV:");
+            if (snavStart >= 0)
             {
                 bool Vert = false;
                 double Range = 0.00;
                 double East = 0.00;
                 double Nth = 0.00;
-                string stRpt = oCommsTelegram.m_Text.Substring(num + 6);
+                string stRpt = oCommsTelegram.m_Text.Substring(snavStart + 6);
                 //Message that fix has failed.
                 if (oCommsTelegram.m_Text.IndexOf("FAILED") >= 0)
                 {
@@ -216,10 +216,10 @@ public class CSNAVRadar : System.Windows.Forms.Form
                     East = 0.00;
                     Nth = 0.00;
                     //Find the beacon in the list.
-                    for (index4 = 0; index4 < m_BeaconList.Items.Count; index4++)
+                    for (beaconIndex = 0; beaconIndex < m_BeaconList.Items.Count; beaconIndex++)
                     {
                         //Strip out anything that may be a 'C' ID/
-                        string beaconID = m_BeaconList.Items[index4].Text;
+                        string beaconID = m_BeaconList.Items[beaconIndex].Text;
                         // Trim removes 'C' from both ends, so "C12" and "12" both match a report
                         // ID of 12.
                         beaconID = beaconID.Trim('C');
@@ -272,7 +272,7 @@ public class CSNAVRadar : System.Windows.Forms.Form
                         // it the beacon is not moved and the label reads "USBL Fix Failed".
                         if (Vert == status)
                         {
-                            navChartControl1.SetObjectPosition(index4 + 170, East, Nth);
+                            navChartControl1.SetObjectPosition(beaconIndex + 170, East, Nth);
                         }
                         else
                         {
@@ -281,7 +281,7 @@ public class CSNAVRadar : System.Windows.Forms.Form
 
                         // Only the first two list entries have info text slots: index 0 top left,
                         // index 1 top right.
-                        if (index4 == 0)
+                        if (beaconIndex == 0)
                         {
                             if (Vert == status)
                             {
@@ -297,7 +297,7 @@ public class CSNAVRadar : System.Windows.Forms.Form
                             RangeString.AppendFormat("Range {0}m", Range);
                             navChartControl1.InfoTextTopLeftValue = RangeString.ToString();
                         }
-                        else if (index4 == 1)
+                        else if (beaconIndex == 1)
                         {
                             if (Vert == status)
                             {
@@ -316,9 +316,9 @@ public class CSNAVRadar : System.Windows.Forms.Form
                     }
                     else
                     {
-                        // Runs when no list entry matched, so index4 equals the item count here,
+                        // Runs when no list entry matched, so beaconIndex equals the item count here,
                         // which is one past the last chart ID added.
-                        navChartControl1.SetObjectCourseMadeGoodVisible(index4 + 170, false);
+                        navChartControl1.SetObjectCourseMadeGoodVisible(beaconIndex + 170, false);
                     }
                 }
             }
