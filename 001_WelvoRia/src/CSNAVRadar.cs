@@ -197,11 +197,8 @@ public class CSNAVRadar : System.Windows.Forms.Form
                         double age = double.Parse(match.Groups["Age"].Value, CultureInfo.InvariantCulture);
                         // The vessel fix is kept in fields so later beacon reports are placed
                         // relative to it.
-                        double objEast, objNth;
-                        objEast = m_easting;
-                        m_Easting.Text = objEast.ToString() + "m";
-                        objNth = m_northing;
-                        m_Northing.Text = objNth.ToString() + "m";
+                        m_Easting.Text = m_easting.ToString() + "m";
+                        m_Northing.Text = m_northing.ToString() + "m";
 
                         navChartControl1.SetObjectPosition(1, m_easting, m_northing);
                     }
