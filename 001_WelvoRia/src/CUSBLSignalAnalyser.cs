@@ -266,10 +266,8 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		// Rescales the fraction by about 2.618 and rounds it to the nearest whole number, so the
 		// integer step added to Rotn lies between -1 and 1.
 		num = (num - Math.Floor((num + 0.5))) * 2.6180338859558105;
-		double num2 = Math.Floor((num + 0.5));
-		int num3 = (int)num2;
-		double num6 = ((double)num3 + Rotn);
-		return num6;
+		int num3 = (int)Math.Floor((num + 0.5));
+		return ((double)num3 + Rotn);
 	}
 
 	/// <summary>
@@ -386,7 +384,6 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 
 	private void EventHandler(Enum eventId, object dataObj)
 	{
-		bool flag = true;
 		bool bFirstUnit = true;
 		int nEvent = 0;
 		
@@ -459,9 +456,8 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 								}
 							
 								startBracket = temp + 1;
-								num29 = endBracket - startBracket;
-								temp = num29;
-							} while (num29 > 0);
+								temp = endBracket - startBracket;
+							} while (temp > 0);
 						}
 						endBracket++;
 					}
@@ -500,7 +496,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 					do
 					{
 						// Replies marked NO_REPLY or FAILED carry no signal data and are skipped.
-						if ((flag != strtok2[loop2].Contains("NO_REPLY")) && (flag != strtok2[loop2].Contains("FAILED")))
+						if ((!strtok2[loop2].Contains("NO_REPLY")) && (!strtok2[loop2].Contains("FAILED")))
 						{
 							string szAddress = "CI0";
 							ch6 = new char[] {'|', ';', ':'};
@@ -669,13 +665,12 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 											}
 													
 											loop5 = 0;
-											decimal num24 = this.m_Lags.Value;
-											if (0 < Convert.ToInt32(num24))
+											if (0 < Convert.ToInt32(this.m_Lags.Value))
 											{
 												do
 												{
 													//Corrupt all elements
-													if ( RowSelection == flag)
+													if ( RowSelection)
 													{
 														parsedDetail.pfSXCReal[loop4, loop5] = 5.0f;
 														parsedDetail.pfSXCImag[loop4, loop5] = 10.0f;
@@ -683,9 +678,8 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 														parsedDetail.pfSXCMag[loop4, loop5] = Math.Pow(parsedDetail.pfSXCReal[loop4, loop5] * parsedDetail.pfSXCReal[loop4, loop5] + cx , 0.5);
 													}
 													loop5++;
-													num24 = this.m_Lags.Value;
 												}
-												while (loop5 < Convert.ToInt32(num24));
+												while (loop5 < Convert.ToInt32(this.m_Lags.Value));
 											}
 											loop4++;
 
@@ -713,7 +707,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 											double num19 = 0;
 											if (double.TryParse(tok[loop6], out num19))
 											{
-												bValidDataRead = flag;
+												bValidDataRead = true;
 											}
 										}
 										//load El value?
@@ -722,7 +716,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 											tok[loop6] = tok[loop6].Remove(0, 2);
 											if (double.TryParse(tok[loop6], out ELValue))
 											{
-												bValidDataRead = flag;
+												bValidDataRead = true;
 											}
 										}
 										else if (tok[loop6].StartsWith("E"))
@@ -731,7 +725,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 											int num21 = 0;
 											if (int.TryParse(tok[loop6], out num21))
 											{
-												bValidDataRead = flag;
+												bValidDataRead = true;
 											}
 										}
 										//load DOP value?
@@ -758,7 +752,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 												}
 												while (loop7 < strArray5.Length);
 											}
-											bValidDataRead = flag;
+											bValidDataRead = true;
 										}
 									
 										loop6 = loop6 + 1;
@@ -766,11 +760,11 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 									while (loop6 < tok.Length);
 								}
 
-								if (bValidDataRead == flag)
+								if (bValidDataRead)
 								{
 									// The first valid unit of a telegram restarts the unit list,
 									// so only units from the latest telegram are kept.
-									if (bFirstUnit == flag)
+									if (bFirstUnit)
 									{
 										this.m_UnitSelect.Items.Clear();
 										bFirstUnit = false;
@@ -1000,8 +994,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 	/// </summary>
 	private void USBL_InitDistance(double nDiameter, int nNumElements)
 	{
-		double num4 = nNumElements;
-		double value = Math.Ceiling((num4 * 0.5));
+		double value = Math.Ceiling((nNumElements * 0.5));
 		if ((nNumElements & 1) == 0)
 		{
 			value += 0.5;
@@ -1012,18 +1005,16 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		Array.Resize<double>(ref this.m_pPDFInvY, nNumElements);
 		// num2 is half the chord between neighbouring elements; num3 = 2/(N*num2^2) scales
 		// positions into the least-squares inverse used to fit kx and ky.
-		double num2 = Math.Sin((3.1415926535897931 / num4)) * nDiameter;
-		double num3 = 2.0 / ((num4 * num2) * num2);
+		double num2 = Math.Sin((3.1415926535897931 / nNumElements)) * nDiameter;
+		double num3 = 2.0 / ((nNumElements * num2) * num2);
 		int index = 0;
 		if (0 < nNumElements)
 		{
 			do
 			{
-				double num11 = (((((double)index) + value) * 6.2831853071795862) / num4);
-				double num5 = Math.Cos(num11) * num2;
-				this.m_pPDFX[index] = num5;
-				double num6 = Math.Sin(num11) * num2;
-				this.m_pPDFY[index] = num6;
+				double num11 = (((((double)index) + value) * 6.2831853071795862) / nNumElements);
+				this.m_pPDFX[index] = Math.Cos(num11) * num2;
+				this.m_pPDFY[index] = Math.Sin(num11) * num2;
 				index++;
 			}
 			while (index < nNumElements);
@@ -1293,9 +1284,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 	private void LogToMatLabFile(double[] logdata)
 	{ //write to file from a float or char
 
-		bool flag = true;
-
-		if (m_bLogToFile.Checked == flag)
+		if (m_bLogToFile.Checked)
 		{
 			string szLogLine = null;
             double szLogdatatemp;
@@ -1320,9 +1309,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 	private void LogToMatLabFile(string text)
 	{ //write to file from a string
 
-		bool flag = true;
-
-		if (m_bLogToFile.Checked == flag)
+		if (m_bLogToFile.Checked)
 		{
 
 			m_StreamWriterMatlab.WriteLine(text);
@@ -1921,8 +1908,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 
 	private void m_bLogToFileClick(object sender, EventArgs e)
 	{
-		bool flag = true;
-		if (m_bLogToFile.Checked == flag)
+		if (m_bLogToFile.Checked)
 		{
 			DateTime now = DateTime.Now;
 			System.Text.StringBuilder szFileName = new System.Text.StringBuilder();
