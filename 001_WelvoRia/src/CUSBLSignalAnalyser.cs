@@ -262,12 +262,12 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 	{
 		// Scales Rotn by the golden ratio and adds the other two rotations, then keeps only the
 		// fractional part centred on zero, in [-0.5, 0.5).
-		double num = ((Rotn * 1.61803400516510) + Rotn2) + Rotn3;
+		double fraction = ((Rotn * 1.61803400516510) + Rotn2) + Rotn3;
 		// Rescales the fraction by about 2.618 and rounds it to the nearest whole number, so the
 		// integer step added to Rotn lies between -1 and 1.
-		num = (num - Math.Floor((num + 0.5))) * 2.6180338859558105;
-		int num3 = (int)Math.Floor((num + 0.5));
-		return ((double)num3 + Rotn);
+		fraction = (fraction - Math.Floor((fraction + 0.5))) * 2.6180338859558105;
+		int step = (int)Math.Floor((fraction + 0.5));
+		return ((double)step + Rotn);
 	}
 
 	/// <summary>
@@ -353,12 +353,12 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 			{
 				*pf32_MeanKx = (float)((double)kxsum / (double)qbsum);
 				*pf32_MeanKy = (float)((double)kysum / (double)qbsum);
-				float tmp;
+				float weightRatio;
 
 				// Effective QB sum is (sum of weights / sum of squared weights) squared; for n
 				// equal weights this is n squared.
-				tmp = (float)((double)qbsum / (double)weightsqdsum);
-				*pf32_MeanQBsum = (float)((double)tmp * tmp);
+				weightRatio = (float)((double)qbsum / (double)weightsqdsum);
+				*pf32_MeanQBsum = (float)((double)weightRatio * weightRatio);
 				return valid;
 			}
 		}
@@ -409,9 +409,9 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		double[] nSNRs = null;
 		double[] nDOPs = null;
 
-		int num29;
+		int unitIndex;
 		char[] ch6;
-		int num30;
+		int tfStart;
 
 		if (0 == eventId.CompareTo(CMediatorEvent.EVENT_ROTATOR_POSITION))
 		{
@@ -425,7 +425,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 			if (((commsTelegram.m_Text.LastIndexOf("[") >= 0) && (commsTelegram.m_Text.LastIndexOf("]") >= 0)))
 			{
 				String szSelectedUnitName = m_UnitSelect.Text; // remember unit selected at telegram start
-				string text1 = commsTelegram.m_Text;
+				string telegramText = commsTelegram.m_Text;
 				startBracket = 0;
 				endBracket = 0;
 			
@@ -433,8 +433,8 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 				// breaks the telegram into units without cutting their bracketed data apart.
 				do
 				{
-					startBracket = text1.IndexOf("[", startBracket);
-					endBracket = text1.IndexOf("]", endBracket);
+					startBracket = telegramText.IndexOf("[", startBracket);
+					endBracket = telegramText.IndexOf("]", endBracket);
 					if ((startBracket < 0))
 						break;
 					if (endBracket >= 0 )
@@ -444,11 +444,11 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 						{
 							do
 							{
-								temp = text1.IndexOf(",", startBracket, temp);
+								temp = telegramText.IndexOf(",", startBracket, temp);
 								if ((temp >= 0))
 								{
-									text1 = text1.Remove(temp, 1);
-									text1 = text1.Insert(temp, "|");
+									telegramText = telegramText.Remove(temp, 1);
+									telegramText = telegramText.Insert(temp, "|");
 								}
 								else
 								{
@@ -467,9 +467,9 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 				// Splits the telegram into one string per unit reply.
 				ch6 = new char[] {','};
 				
-				strtok2 = text1.Split(ch6);
+				strtok2 = telegramText.Split(ch6);
 				
-				num29 = 0;
+				unitIndex = 0;
 				if (0 < strtok2.Length)
 				{
 					do
@@ -477,17 +477,17 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 						// A ";TF" part embedded in a unit string is cut off and appended as its
 						// own entry; the loop bound grows with the array so appended entries are
 						// also checked.
-						num30 = strtok2[num29].IndexOf(";TF");
-						if (num30 > 0)
+						tfStart = strtok2[unitIndex].IndexOf(";TF");
+						if (tfStart > 0)
 						{
-							string text2 = strtok2[num29].Substring(num30 + 1);
-							strtok2[num29] = strtok2[num29].Remove(num30, strtok2[num29].Length - num30);
+							string tfPart = strtok2[unitIndex].Substring(tfStart + 1);
+							strtok2[unitIndex] = strtok2[unitIndex].Remove(tfStart, strtok2[unitIndex].Length - tfStart);
 							Array.Resize<string>(ref strtok2, strtok2.Length + 1);
-							strtok2[strtok2.Length - 1] = text2;
+							strtok2[strtok2.Length - 1] = tfPart;
 						}
-						num29++;
+						unitIndex++;
 					}
-					while (num29 < strtok2.Length);
+					while (unitIndex < strtok2.Length);
 				}
 				
 				loop2 = 0;
@@ -508,13 +508,13 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 							{
 								do
 								{
-									string text4 = tokform[loop3];
+									string token = tokform[loop3];
 									// The first token accepted as a valid beacon address for the
 									// selected band names the unit.
-									CBeacon beacon = new CBeacon(text4, this.m_BandCombo.Text);
+									CBeacon beacon = new CBeacon(token, this.m_BandCombo.Text);
 									if (beacon.IsValidAddress())
 									{
-										szAddress = text4;
+										szAddress = token;
 										bAddressFound = true;
 										break;
 									}
@@ -704,8 +704,8 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 										if (tok[loop6].StartsWith("AZ"))
 										{
 											tok[loop6] = tok[loop6].Remove(0, 2);
-											double num19 = 0;
-											if (double.TryParse(tok[loop6], out num19))
+											double AZValue = 0;
+											if (double.TryParse(tok[loop6], out AZValue))
 											{
 												bValidDataRead = true;
 											}
@@ -722,8 +722,8 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 										else if (tok[loop6].StartsWith("E"))
 										{
 											tok[loop6] = tok[loop6].Remove(0, 1);
-											int num21 = 0;
-											if (int.TryParse(tok[loop6], out num21))
+											int EValue = 0;
+											if (int.TryParse(tok[loop6], out EValue))
 											{
 												bValidDataRead = true;
 											}
@@ -745,9 +745,9 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 													strArray5[loop7] = strArray5[loop7].Trim(ch);
 													ch = new char[] {'P'};
 													strArray5[loop7] = strArray5[loop7].Trim(ch);
-													double num22 = 0;
-													double.TryParse(strArray5[loop7], out num22);
-													nDOPs[loop7] = num22;
+													double DOPValue = 0;
+													double.TryParse(strArray5[loop7], out DOPValue);
+													nDOPs[loop7] = DOPValue;
 													loop7++;
 												}
 												while (loop7 < strArray5.Length);
@@ -994,41 +994,41 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 	/// </summary>
 	private void USBL_InitDistance(double nDiameter, int nNumElements)
 	{
-		double value = Math.Ceiling((nNumElements * 0.5));
+		double stepOffset = Math.Ceiling((nNumElements * 0.5));
 		if ((nNumElements & 1) == 0)
 		{
-			value += 0.5;
+			stepOffset += 0.5;
 		}
 		Array.Resize<double>(ref this.m_pPDFX, nNumElements);
 		Array.Resize<double>(ref this.m_pPDFY, nNumElements);
 		Array.Resize<double>(ref this.m_pPDFInvX, nNumElements);
 		Array.Resize<double>(ref this.m_pPDFInvY, nNumElements);
-		// num2 is half the chord between neighbouring elements; num3 = 2/(N*num2^2) scales
+		// radius is half the chord between neighbouring elements; inverseScale = 2/(N*radius^2) scales
 		// positions into the least-squares inverse used to fit kx and ky.
-		double num2 = Math.Sin((3.1415926535897931 / nNumElements)) * nDiameter;
-		double num3 = 2.0 / ((nNumElements * num2) * num2);
+		double radius = Math.Sin((3.1415926535897931 / nNumElements)) * nDiameter;
+		double inverseScale = 2.0 / ((nNumElements * radius) * radius);
 		int index = 0;
 		if (0 < nNumElements)
 		{
 			do
 			{
-				double num11 = (((((double)index) + value) * 6.2831853071795862) / nNumElements);
-				this.m_pPDFX[index] = Math.Cos(num11) * num2;
-				this.m_pPDFY[index] = Math.Sin(num11) * num2;
+				double angle = (((((double)index) + stepOffset) * 6.2831853071795862) / nNumElements);
+				this.m_pPDFX[index] = Math.Cos(angle) * radius;
+				this.m_pPDFY[index] = Math.Sin(angle) * radius;
 				index++;
 			}
 			while (index < nNumElements);
 		}
-		int num9 = 0;
+		int element = 0;
 		if (0 < nNumElements)
 		{
 			do
 			{
-				this.m_pPDFInvX[num9] = this.m_pPDFX[num9] * num3;
-				this.m_pPDFInvY[num9] = this.m_pPDFY[num9] * num3;
-				num9++;
+				this.m_pPDFInvX[element] = this.m_pPDFX[element] * inverseScale;
+				this.m_pPDFInvY[element] = this.m_pPDFY[element] * inverseScale;
+				element++;
 			}
-			while (num9 < nNumElements);
+			while (element < nNumElements);
 		}
 	}
 
@@ -1379,43 +1379,43 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 			{
 				double* pDouble3 = pA;
 				double* pDouble4 = pAB;
-				int num6 = rA;
+				int rowsLeft = rA;
 				do
 				{
 					if (0 < cB)
 					{
 						double* pDouble1 = pB;
 						double* pDouble2 = pDouble4;
-						int num7 = cB;
+						int columnsLeft = cB;
 						do
 						{
-							double num8 = 0;
+							double sum = 0;
 							if (0 < rB)
 							{
 								double* pDouble5 = pDouble3;
 								double* pDouble6 = pDouble1;
-								int num5 = rB;
+								int termsLeft = rB;
 								do
 								{
-									num8 = ((*pDouble5) * (*pDouble6)) + num8;
+									sum = ((*pDouble5) * (*pDouble6)) + sum;
 									pDouble5 = pDouble5 + 1;
 									pDouble6 = pDouble6 + cB;
-									num5--;
+									termsLeft--;
 								}
-								while (num5 > 0);
+								while (termsLeft > 0);
 							}
-							*pDouble2 = num8;
+							*pDouble2 = sum;
 							pDouble1 = pDouble1 + 1;
 							pDouble2 = pDouble2 + 1;
-							num7--;
+							columnsLeft--;
 						}
-						while (num7 > 0);
+						while (columnsLeft > 0);
 					}
 					pDouble4 = pDouble4 + cB;
 					pDouble3 = pDouble3 + cA;
-					num6--;
+					rowsLeft--;
 				}
-				while (num6 > 0);
+				while (rowsLeft > 0);
 			}
 		}
 		return res;
