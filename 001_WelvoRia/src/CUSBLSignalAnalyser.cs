@@ -267,7 +267,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		// integer step added to Rotn lies between -1 and 1.
 		fraction = (fraction - Math.Floor((fraction + 0.5))) * 2.6180338859558105;
 		int step = (int)Math.Floor((fraction + 0.5));
-		return ((double)step + Rotn);
+		return (step + Rotn);
 	}
 
 	/// <summary>
@@ -568,7 +568,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 							}
 
 							// Parse the detail telegram
-							parsedDetail.Parse(strtok2[loop2], (double)nsofsval);
+							parsedDetail.Parse(strtok2[loop2], nsofsval);
 
 							// Extracts the alternate kx, ky and QB values when all three appear in
 							// that order; otherwise they stay 0.
@@ -1012,7 +1012,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		{
 			do
 			{
-				double angle = (((((double)index) + stepOffset) * 6.2831853071795862) / nNumElements);
+				double angle = (((index + stepOffset) * 6.2831853071795862) / nNumElements);
 				this.m_pPDFX[index] = Math.Cos(angle) * radius;
 				this.m_pPDFY[index] = Math.Sin(angle) * radius;
 				index++;
