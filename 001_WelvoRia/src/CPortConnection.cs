@@ -350,7 +350,7 @@ public partial class CPortConnection
 
                         do
                         {
-                            rxArray[i] = (byte)0xFF;
+                            rxArray[i] = 0xFF;
                             i++;
                         } while (i < 6);
 
@@ -380,12 +380,12 @@ public partial class CPortConnection
                         // it run normally.
                         if (m_bBreakStayInBootLoader)
                         {
-                            rxArray[i] = (byte)0xFF;
+                            rxArray[i] = 0xFF;
                             i++;
                         }
                         else
                         {
-                            rxArray[i] = (byte)0x00;
+                            rxArray[i] = 0x00;
                             i++;
                         }
 
@@ -839,7 +839,7 @@ public partial class CPortConnection
         short nIndex;
         byte[] sdBuffer;
         int nLen, i;
-        sbyte cCheckSum = (sbyte)0x02;
+        sbyte cCheckSum = 0x02;
 
         // Seven fixed bytes: four header, one checksum, two trailer. Each data byte adds one, and
         // each 0x10 adds one more for the stuffing.
@@ -856,7 +856,7 @@ public partial class CPortConnection
 
                 cCheckSum = (sbyte)(ch ^ cCheckSum);
 
-                if (ch == (byte)0x10)
+                if (ch == 0x10)
                     nLen++;
 
 
@@ -889,7 +889,7 @@ public partial class CPortConnection
             {
                 if (data[i] == 0x10)
                 {
-                    sdBuffer[nIndex] = (byte)0x10;
+                    sdBuffer[nIndex] = 0x10;
                     nIndex++;
                 }
                 sdBuffer[nIndex] = data[i];
@@ -901,9 +901,9 @@ public partial class CPortConnection
         nIndex++;
 
 
-        if (cCheckSum == (byte)0x10)
+        if (cCheckSum == 0x10)
         {
-            sdBuffer[nIndex] = (byte)0x10;
+            sdBuffer[nIndex] = 0x10;
             nIndex++;
         }
 
@@ -942,7 +942,7 @@ public partial class CPortConnection
                 // it wraps past 0xFFFF.
                 cCheckSum += ch;
 
-                if (ch == (byte)0x10)
+                if (ch == 0x10)
                     nLen++;
 
 
@@ -967,7 +967,7 @@ public partial class CPortConnection
             {
                 if (data[i] == 0x10)
                 {
-                    sdBuffer[nIndex] = (byte)0x10;
+                    sdBuffer[nIndex] = 0x10;
                     nIndex++;
                 }
                 sdBuffer[nIndex] = data[i];
@@ -1188,7 +1188,7 @@ public partial class CPortConnection
                             // A packet made of the single byte '@' is dropped. The early return
                             // must also release bTimerLock, because it skips the release at the
                             // end of the method.
-                            if (rxBytes[0] == (byte)0x40) // '@'
+                            if (rxBytes[0] == 0x40) // '@'
                             {
                                 bTimerLock = false;
                                 return;
@@ -1306,7 +1306,7 @@ public partial class CPortConnection
 
                                 switch (ch)
                                 {
-                                    case (sbyte)0x02:
+                                    case 0x02:
                                         // STX counts as a frame start only when it directly
                                         // follows an unpaired DLE. Starting a frame resets the
                                         // write index to 0, so anything collected before the start
@@ -1326,7 +1326,7 @@ public partial class CPortConnection
                                             m_cByteStuffing.nInputBufferWrIndex++;
                                         }
                                         break;
-                                    case (sbyte)0x03:
+                                    case 0x03:
                                         var bGotDLE = m_cByteStuffing.bByteStuffGotDLE;
                                         // ETX closes a frame only after an unpaired DLE, and only
                                         // while a frame is open. An ETX after a DLE with no open
@@ -1359,7 +1359,7 @@ public partial class CPortConnection
 
                                         }
                                         break;
-                                    case (sbyte)0x10:
+                                    case 0x10:
                                         // The first DLE is stored and marks a pending escape. A
                                         // second DLE straight after it clears the flag and is not
                                         // stored, so a doubled DLE in the stream yields a single
@@ -1419,7 +1419,7 @@ public partial class CPortConnection
                                     byte[] tempBuffer = new byte[length];
 
                                     // Put remaining meatgrinder characters in this buffer
-                                    Array.Copy(toCopy, (int)nIndex, tempBuffer, 0, length);
+                                    Array.Copy(toCopy, nIndex, tempBuffer, 0, length);
                                     //
                                     // Resize rxSocketdata to hold length of that remaining data
                                     // Copy remaining characters back to front of array
