@@ -19,13 +19,13 @@ public partial class CUserTerminal : Form
         {
             this.m_Attitude = new CAttitudeDecoder();
         }
-        CCommsTelegram text = (CCommsTelegram)dataObj;
-        if (this.m_Attitude.ParseSon2(text.m_Text))
+        CCommsTelegram telegram = (CCommsTelegram)dataObj;
+        if (this.m_Attitude.ParseSon2(telegram.m_Text))
         {
             CAttitudeDecoder attitude = this.m_Attitude;
-            CInstrumentTelegramAttitude attitude2 = new CInstrumentTelegramAttitude(attitude.Pitch, attitude.Roll, attitude.Heading, text.m_RxTxTime, text.m_PortConnection);
-            CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_ATTITUDE, attitude2);
-            this.m_AttitudeTelegrams[this.m_IndexAttitude] = attitude2;
+            CInstrumentTelegramAttitude attitudeTelegram = new CInstrumentTelegramAttitude(attitude.Pitch, attitude.Roll, attitude.Heading, telegram.m_RxTxTime, telegram.m_PortConnection);
+            CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_ATTITUDE, attitudeTelegram);
+            this.m_AttitudeTelegrams[this.m_IndexAttitude] = attitudeTelegram;
             // This keeps the last 100 attitude telegrams in a ring, and the index wraps to 0 after
             // 99.
             if (++this.m_IndexAttitude >= 100)
@@ -41,35 +41,35 @@ public partial class CUserTerminal : Form
         {
             this.m_GPSDecoder = new CGPSDecoder();
         }
-        CCommsTelegram text = (CCommsTelegram)dataObj;
-        if (this.m_GPSDecoder.Parse(text.m_Text))
+        CCommsTelegram telegram = (CCommsTelegram)dataObj;
+        if (this.m_GPSDecoder.Parse(telegram.m_Text))
         {
-            CGPSDecoder gPSDecoder = this.m_GPSDecoder;
-            bool bPositionValid = gPSDecoder.m_bPositionValid;
+            CGPSDecoder decoder = this.m_GPSDecoder;
+            bool bPositionValid = decoder.m_bPositionValid;
             // A position telegram is posted when either the position or the time is valid. Speed
             // (VTG) is posted only when neither is.
-            if (bPositionValid || gPSDecoder.m_bTimeValid)
+            if (bPositionValid || decoder.m_bTimeValid)
             {
-                var gPSPosition = new CInstrumentTelegramGPS(
-                    text.m_Text,
-                    gPSDecoder.m_fLat,
-                    gPSDecoder.m_fLong,
-                    gPSDecoder.m_UTMNorthing,
-                    gPSDecoder.m_UTMEasting,
-                    gPSDecoder.m_UTMZone,
-                    gPSDecoder.m_fAlt,
-                    gPSDecoder.m_nSattelites,
-                    gPSDecoder.m_dHDOP,
-                    text.m_RxTxTime,
-                    gPSDecoder.m_DateTime,
+                var gpsPosition = new CInstrumentTelegramGPS(
+                    telegram.m_Text,
+                    decoder.m_fLat,
+                    decoder.m_fLong,
+                    decoder.m_UTMNorthing,
+                    decoder.m_UTMEasting,
+                    decoder.m_UTMZone,
+                    decoder.m_fAlt,
+                    decoder.m_nSattelites,
+                    decoder.m_dHDOP,
+                    telegram.m_RxTxTime,
+                    decoder.m_DateTime,
                     bPositionValid,
-                    gPSDecoder.m_bTimeValid);
-                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_GPS_POSITION, gPSPosition);
+                    decoder.m_bTimeValid);
+                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_GPS_POSITION, gpsPosition);
             }
-            else if (gPSDecoder.m_bVTGValid)
+            else if (decoder.m_bVTGValid)
             {
-                var gPSSpeed = new CInstrumentTelegramGPSVTG(text.m_Text, text.m_RxTxTime, gPSDecoder.m_dSpeedKM, gPSDecoder.m_dSpeedKnots, gPSDecoder.m_dHeadingTrue, gPSDecoder.m_dHeadingMag);
-                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_GPS_SPEED, gPSSpeed);
+                var gpsSpeed = new CInstrumentTelegramGPSVTG(telegram.m_Text, telegram.m_RxTxTime, decoder.m_dSpeedKM, decoder.m_dSpeedKnots, decoder.m_dHeadingTrue, decoder.m_dHeadingMag);
+                CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_GPS_SPEED, gpsSpeed);
             }
         }
     }
@@ -372,9 +372,9 @@ public partial class CUserTerminal : Form
             StreamWriter streamWriter = File.CreateText(stringBuilder.ToString());
             var cCALLCommand = new CCALLCommand(szDataInputLine);
             string[] szCSVArray = cCALLCommand.szCSVArray;
-            foreach (var text in szCSVArray)
+            foreach (var csvLine in szCSVArray)
             {
-                streamWriter.WriteLine(text);
+                streamWriter.WriteLine(csvLine);
             }
             m_CalOffsetView.Items.Clear();
             double dTemperature = cCALLCommand.m_CPUTemperature;
