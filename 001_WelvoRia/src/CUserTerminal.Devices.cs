@@ -467,9 +467,9 @@ public partial class CUserTerminal : Form
     // Controls are disabled only once no port is left in use; closing one of several connections
     // leaves them enabled.
     int nPortsInUse = 0;
-    foreach (bool flag in this.m_bPortInUse)
+    foreach (bool bInUse in this.m_bPortInUse)
     {
-      if (flag)
+      if (bInUse)
         ++nPortsInUse;
     }
     if (nPortsInUse != 0)
