@@ -57,7 +57,7 @@ public partial class CUserTerminal : Form
           {
             // Each kept field is also added, with a leading comma, to the string stored for the
             // channel after the loop, e.g. ",A;D5" then ",B;D6" give ",A;D5,B;D6".
-            stringBuilder.AppendFormat(",{0}", (object) szField);
+            stringBuilder.AppendFormat(",{0}", szField);
             char[] partSeparators = new char[1]{ ';' };
             string[] szParts = szField.Split(partSeparators);
             StringBuilder sb = new StringBuilder();
@@ -116,7 +116,7 @@ public partial class CUserTerminal : Form
           // RXW fields and NONE placeholders are not listed.
           if (!szField.StartsWith("NONE") && !szField.StartsWith("RXW"))
           {
-            stringBuilder.AppendFormat(",{0}", (object) szField);
+            stringBuilder.AppendFormat(",{0}", szField);
             char[] partSeparators = new char[1]{ ';' };
             string[] szParts = szField.Split(partSeparators);
             StringBuilder sb = new StringBuilder();
@@ -189,12 +189,12 @@ public partial class CUserTerminal : Form
         stringBuilder.Append(this.m_MonitorTxList.Items[index].ToString());
       }
       // A zero control value means the REP or SPC option is left out.
-      if (this.m_DiscoveryTxRepRate.Value != (Decimal) nDisabled)
+      if (this.m_DiscoveryTxRepRate.Value != nDisabled)
       {
         Decimal repRate = this.m_DiscoveryTxRepRate.Value;
         stringBuilder.AppendFormat(";REP{0}", (object) repRate);
       }
-      if (this.m_DiscoveryTxSpacing.Value != (Decimal) nDisabled)
+      if (this.m_DiscoveryTxSpacing.Value != nDisabled)
       {
         Decimal spacing = this.m_DiscoveryTxSpacing.Value;
         stringBuilder.AppendFormat(";SPC{0}", (object) spacing);
@@ -276,7 +276,7 @@ public partial class CUserTerminal : Form
     if (this.m_TerminalSettings.GetAutoBaudRateChangeState() && poPort != null && !poPort.GetName().Contains("NANO") && !poPort.GetName().Contains("iWand") && !poPort.GetName().Contains("iWAND") && !poPort.GetName().Contains("UDP") && !poPort.GetName().Contains("TCP") && poPort.GetPortBaudRate() != nBaudRate)
     {
       CCommsBaudRateTelegram oData = new CCommsBaudRateTelegram(poPort, nBaudRate);
-      CEventMediator.GetInstance().PostEvent((Enum) CMediatorEvent.EVENT_CHANGE_BAUD_RATE, (object) oData);
+      CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_CHANGE_BAUD_RATE, oData);
       // The UI thread pauses 100 ms after posting the change event before moving on.
       Thread.Sleep(100);
     }
@@ -292,22 +292,22 @@ public partial class CUserTerminal : Form
 
   private void HPTCommandInit()
   {
-    this.m_DebugOptions.Items.Add((object) "XC");
-    this.m_DebugOptions.Items.Add((object) "SNR");
-    this.m_DebugOptions.Items.Add((object) "DBV");
-    this.m_DebugOptions.Items.Add((object) "AZ");
-    this.m_DebugOptions.Items.Add((object) "CRP");
-    this.m_DebugOptions.Items.Add((object) "DOP");
-    this.m_DebugOptions.Items.Add((object) "TEL");
-    this.m_DebugOptions.Items.Add((object) "FEC");
-    this.m_DebugOptions.Items.Add((object) "E");
-    this.m_DebugOptions.Items.Add((object) "SXC");
-    this.m_DebugOptions.Items.Add((object) "CHAN");
-    this.m_DebugOptions.Items.Add((object) "MCHAN");
-    this.m_DebugOptions.Items.Add((object) "RAW");
-    this.m_DebugOptions.Items.Add((object) "IFL");
-    this.m_DebugOptions.Items.Add((object) "DBGA");
-    this.m_DebugOptions.Items.Add((object) "DBGB");
+    this.m_DebugOptions.Items.Add("XC");
+    this.m_DebugOptions.Items.Add("SNR");
+    this.m_DebugOptions.Items.Add("DBV");
+    this.m_DebugOptions.Items.Add("AZ");
+    this.m_DebugOptions.Items.Add("CRP");
+    this.m_DebugOptions.Items.Add("DOP");
+    this.m_DebugOptions.Items.Add("TEL");
+    this.m_DebugOptions.Items.Add("FEC");
+    this.m_DebugOptions.Items.Add("E");
+    this.m_DebugOptions.Items.Add("SXC");
+    this.m_DebugOptions.Items.Add("CHAN");
+    this.m_DebugOptions.Items.Add("MCHAN");
+    this.m_DebugOptions.Items.Add("RAW");
+    this.m_DebugOptions.Items.Add("IFL");
+    this.m_DebugOptions.Items.Add("DBGA");
+    this.m_DebugOptions.Items.Add("DBGB");
   }
 
   /// <summary>
@@ -316,48 +316,48 @@ public partial class CUserTerminal : Form
   /// </summary>
   private void HPTScriptInit()
   {
-    this.m_ScriptingDescriptionList.Items.Add((object) "DELAYx.xx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "DELAYUNTILMINUTEx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "BREAK");
-    this.m_ScriptingDescriptionList.Items.Add((object) "WAITFORREPLYx.xx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "WAITFORANYREPLYx.xx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "LOOPxx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "LOOPEND");
-    this.m_ScriptingDescriptionList.Items.Add((object) "ENDLOOP");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%PORTx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%STOP");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%VOLTAGEx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%SEC");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%MIN");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%HOUR");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%DAY");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%MONTH");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%YEAR");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%BAUDxx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "//");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%SETTCVRTIME");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%SETTCVRTIMETRIG");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%RTSTRIG");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%RTSTRIGSET");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%RTSTRIGCLR");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%TESTDATAx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%TESTDATAASCIIx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%SENDBINARYDATA");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%XMODEMSEND file");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%COMMSLOGSTART");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%COMMSLOGSTOP");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%LOGSTART");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%LOGLINE");
-    this.m_ScriptingDescriptionList.Items.Add((object) "% LOGLINEEND");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%LOGSTOP");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%CONNECTTCPx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%CONNECTCOMx");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%DISCONNECT");
-    this.m_ScriptingDescriptionList.Items.Add((object) "%NANO_DOCK_STATUS");
-    this.m_ScriptingDescriptionList.Items.Add((object) "Variable Names");
-    this.m_ScriptingDescriptionList.Items.Add((object) "Variable Value");
+    this.m_ScriptingDescriptionList.Items.Add("DELAYx.xx");
+    this.m_ScriptingDescriptionList.Items.Add("DELAYUNTILMINUTEx");
+    this.m_ScriptingDescriptionList.Items.Add("BREAK");
+    this.m_ScriptingDescriptionList.Items.Add("WAITFORREPLYx.xx");
+    this.m_ScriptingDescriptionList.Items.Add("WAITFORANYREPLYx.xx");
+    this.m_ScriptingDescriptionList.Items.Add("LOOPxx");
+    this.m_ScriptingDescriptionList.Items.Add("LOOPEND");
+    this.m_ScriptingDescriptionList.Items.Add("ENDLOOP");
+    this.m_ScriptingDescriptionList.Items.Add("%PORTx");
+    this.m_ScriptingDescriptionList.Items.Add("%STOP");
+    this.m_ScriptingDescriptionList.Items.Add("%VOLTAGEx");
+    this.m_ScriptingDescriptionList.Items.Add("%SEC");
+    this.m_ScriptingDescriptionList.Items.Add("%MIN");
+    this.m_ScriptingDescriptionList.Items.Add("%HOUR");
+    this.m_ScriptingDescriptionList.Items.Add("%DAY");
+    this.m_ScriptingDescriptionList.Items.Add("%MONTH");
+    this.m_ScriptingDescriptionList.Items.Add("%YEAR");
+    this.m_ScriptingDescriptionList.Items.Add("%BAUDxx");
+    this.m_ScriptingDescriptionList.Items.Add("//");
+    this.m_ScriptingDescriptionList.Items.Add("%SETTCVRTIME");
+    this.m_ScriptingDescriptionList.Items.Add("%SETTCVRTIMETRIG");
+    this.m_ScriptingDescriptionList.Items.Add("%RTSTRIG");
+    this.m_ScriptingDescriptionList.Items.Add("%RTSTRIGSET");
+    this.m_ScriptingDescriptionList.Items.Add("%RTSTRIGCLR");
+    this.m_ScriptingDescriptionList.Items.Add("%TESTDATAx");
+    this.m_ScriptingDescriptionList.Items.Add("%TESTDATAASCIIx");
+    this.m_ScriptingDescriptionList.Items.Add("%SENDBINARYDATA");
+    this.m_ScriptingDescriptionList.Items.Add("%XMODEMSEND file");
+    this.m_ScriptingDescriptionList.Items.Add("%COMMSLOGSTART");
+    this.m_ScriptingDescriptionList.Items.Add("%COMMSLOGSTOP");
+    this.m_ScriptingDescriptionList.Items.Add("%LOGSTART");
+    this.m_ScriptingDescriptionList.Items.Add("%LOGLINE");
+    this.m_ScriptingDescriptionList.Items.Add("% LOGLINEEND");
+    this.m_ScriptingDescriptionList.Items.Add("%LOGSTOP");
+    this.m_ScriptingDescriptionList.Items.Add("%CONNECTTCPx");
+    this.m_ScriptingDescriptionList.Items.Add("%CONNECTCOMx");
+    this.m_ScriptingDescriptionList.Items.Add("%DISCONNECT");
+    this.m_ScriptingDescriptionList.Items.Add("%NANO_DOCK_STATUS");
+    this.m_ScriptingDescriptionList.Items.Add("Variable Names");
+    this.m_ScriptingDescriptionList.Items.Add("Variable Value");
     this.m_ScriptingDescriptionList.SelectedIndex = 0;
-    this.m_ScriptingDescriptionListChanged((object) null, (EventArgs) null);
+    this.m_ScriptingDescriptionListChanged(null, null);
   }
 
   private void SetButtonsEnabled(bool bEnabled)
@@ -444,25 +444,25 @@ public partial class CUserTerminal : Form
       }
       this.m_PortConnections[this.GetCurrentDeviceIndex()].Close();
       // Clearing the slot lets a later connection reuse this device index.
-      this.m_PortConnections[this.GetCurrentDeviceIndex()] = (CPortConnection) null;
+      this.m_PortConnections[this.GetCurrentDeviceIndex()] = null;
     }
     this.m_bPortInUse[this.GetCurrentDeviceIndex()] = false;
     if (this.m_pcCommsDisplay[this.GetCurrentDeviceIndex()] != null)
     {
       this.m_pcCommsDisplay[this.GetCurrentDeviceIndex()].Close();
-      this.m_pcCommsDisplay[this.GetCurrentDeviceIndex()] = (CSerialCommsDisplay) null;
+      this.m_pcCommsDisplay[this.GetCurrentDeviceIndex()] = null;
     }
     this.m_ConnectionView.Items.Remove(this.m_DeviceListViewItem[this.GetCurrentDeviceIndex()]);
     if (this.m_pszComPortText[this.GetCurrentDeviceIndex()] != null && this.m_pszComPortText[this.GetCurrentDeviceIndex()] == "PLAYBACK")
     {
       this.m_PlayBack.Close();
-      this.m_PlayBack = (CSerialPlayback) null;
+      this.m_PlayBack = null;
     }
     StreamWriter mStreamWriterFft = this.m_StreamWriterFFT;
     if (mStreamWriterFft != null)
     {
       mStreamWriterFft.Close();
-      this.m_StreamWriterFFT = (StreamWriter) null;
+      this.m_StreamWriterFFT = null;
     }
     // Controls are disabled only once no port is left in use; closing one of several connections
     // leaves them enabled.
@@ -515,8 +515,8 @@ public partial class CUserTerminal : Form
     StringBuilder stringBuilder = new StringBuilder();
     if (this.m_DeleteChannelString.Selected && this.m_MonitorRxList.SelectedIndex >= 0)
       this.m_MonitorRxList.Items.RemoveAt(this.m_MonitorRxList.SelectedIndex);
-    if (this.m_AddChannelString.Selected && !this.m_MonitorRxList.Items.Contains((object) this.m_MonitorRxItem.Text))
-      this.m_MonitorRxList.Items.Add((object) this.m_MonitorRxItem.Text);
+    if (this.m_AddChannelString.Selected && !this.m_MonitorRxList.Items.Contains(this.m_MonitorRxItem.Text))
+      this.m_MonitorRxList.Items.Add(this.m_MonitorRxItem.Text);
     if (this.m_ClearChannelStrings.Selected)
       this.m_MonitorRxList.Items.Clear();
     if (this.m_DefaultWB1Strings.Selected)
@@ -527,7 +527,7 @@ public partial class CUserTerminal : Form
       {
         stringBuilder.Remove(0, stringBuilder.Length);
         stringBuilder.AppendFormat("IR{0}", (object) index);
-        this.m_MonitorRxList.Items.Add((object) stringBuilder.ToString());
+        this.m_MonitorRxList.Items.Add(stringBuilder.ToString());
       }
     }
     if (this.m_DefaultWB2Strings.Selected)
@@ -536,30 +536,30 @@ public partial class CUserTerminal : Form
       {
         stringBuilder.Remove(0, stringBuilder.Length);
         stringBuilder.AppendFormat("IR{0}", (object) index);
-        this.m_MonitorRxList.Items.Add((object) stringBuilder.ToString());
+        this.m_MonitorRxList.Items.Add(stringBuilder.ToString());
       }
     }
     if (this.m_DefaultNAV63Strings.Selected)
-      this.m_MonitorRxList.Items.Add((object) "N1-112");
+      this.m_MonitorRxList.Items.Add("N1-112");
     if (!this.m_DefaultNAV127Strings.Selected)
       return;
-    this.m_MonitorRxList.Items.Add((object) "N129-240");
+    this.m_MonitorRxList.Items.Add("N129-240");
   }
 
   private void MonitorAddTxItem()
   {
     if (this.m_DeleteChannelString.Selected && this.m_MonitorTxList.SelectedIndex >= 0)
       this.m_MonitorTxList.Items.RemoveAt(this.m_MonitorTxList.SelectedIndex);
-    if (this.m_AddChannelString.Selected && !this.m_MonitorTxList.Items.Contains((object) this.m_MonitorTxItem.Text))
-      this.m_MonitorTxList.Items.Add((object) this.m_MonitorTxItem.Text);
+    if (this.m_AddChannelString.Selected && !this.m_MonitorTxList.Items.Contains(this.m_MonitorTxItem.Text))
+      this.m_MonitorTxList.Items.Add(this.m_MonitorTxItem.Text);
     if (this.m_ClearChannelStrings.Selected)
       this.m_MonitorTxList.Items.Clear();
     // The transmit defaults pair with the receive band starts used by the monitor command: CI0 for
     // the first wide band and CI1600 for the second.
     if (this.m_DefaultWB1Strings.Selected)
-      this.m_MonitorTxList.Items.Add((object) "CI0");
+      this.m_MonitorTxList.Items.Add("CI0");
     if (!this.m_DefaultWB2Strings.Selected)
       return;
-    this.m_MonitorTxList.Items.Add((object) "CI1600");
+    this.m_MonitorTxList.Items.Add("CI1600");
   }
 }
