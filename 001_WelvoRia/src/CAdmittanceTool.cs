@@ -1512,8 +1512,6 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
     {
         StringBuilder szTempStr = new StringBuilder();
 
-        bool nSetSweepParam = true;
-
         int tmp;
         // A cancel request is only seen on the next step, so the command already sent still
         // completes. The flag is cleared here so the next run starts clean.
@@ -1533,7 +1531,7 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
                 SendString("ADMB");
                 // State 1 is run only when sweep parameters are ticked. Otherwise it jumps
                 // straight to reading build data.
-                if (m_bSetSweepParams.Checked == nSetSweepParam)
+                if (m_bSetSweepParams.Checked)
                 {
                     m_State++;
                 }
@@ -1574,9 +1572,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
             case 5:
                 // Starting from N elements, this runs N measurements. The (N+1)th pass gives -1
                 // and ends the run, then saves.
-                tmp = m_nNumberElements - 1;
-                m_nNumberElements = tmp;
-                if (tmp < 0)
+                m_nNumberElements = m_nNumberElements - 1;
+                if (m_nNumberElements < 0)
                 {
                     SetDisplayEnabled(true);
                     SaveParamatersToFile();
@@ -1614,11 +1611,10 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
 
             case 10:
                 m_nCurrentElementNumber = m_nCurrentElementNumber + 1;
-                tmp = m_nNumberElements - 1;
-                m_nNumberElements = tmp;
+                m_nNumberElements = m_nNumberElements - 1;
                 // Unlike state 5, this uses <= 0, so exactly N as-built reads happen before the
                 // switch.
-                if (tmp <= 0)
+                if (m_nNumberElements <= 0)
                 {
                     if (m_bHPTBuildDataOnly == true)
                     {
