@@ -1512,7 +1512,7 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
     {
         StringBuilder szTempStr = new StringBuilder();
 
-        int tmp;
+        int nPercent;
         // A cancel request is only seen on the next step, so the command already sent still
         // completes. The flag is cleared here so the next run starts clean.
         if (m_bForceCancel == true)
@@ -1646,10 +1646,10 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
 
         // The percentage is capped below 100 because SetDisplayEnabled sets 100 at the end. For
         // example, with 5 elements (total 17), step 8 shows 47.
-        tmp = (int)(((double)m_nProgressCount / (double)m_nProgressTotal) * 100);
-        if (tmp < 100)
+        nPercent = (int)(((double)m_nProgressCount / (double)m_nProgressTotal) * 100);
+        if (nPercent < 100)
         {
-            m_Progress.Value = tmp;
+            m_Progress.Value = nPercent;
         }
         m_nProgressCount++;
     }
