@@ -308,8 +308,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
             m_bSetSweepParams.Enabled = false;
             m_Element.Enabled = false;
             m_Type.Text = "5 Elements";
-            m_ADMSteps.Value = (decimal)nNumberETestSamples;
-            m_ADMFreqSpacing.Value = (decimal)nFreqStepTestPreampJig;
+            m_ADMSteps.Value = nNumberETestSamples;
+            m_ADMFreqSpacing.Value = nFreqStepTestPreampJig;
             m_szTestProcedureName = "USBL-RX-ARRAY-B1";
         }
         else
@@ -327,8 +327,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
             m_bSetSweepParams.Enabled = false;
             m_Element.Enabled = false;
             m_Type.Text = "5 Elements";
-            m_ADMSteps.Value = (decimal)nNumberETestSamples;
-            m_ADMFreqSpacing.Value = (decimal)nFreqStepTestPreampJig;
+            m_ADMSteps.Value = nNumberETestSamples;
+            m_ADMFreqSpacing.Value = nFreqStepTestPreampJig;
             m_szTestProcedureName = "USBL-RX-ELEMENTS-B1";
         }
         else
@@ -347,8 +347,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
                 m_ADMFreqSpacing.Enabled = true;
             }
             m_Type.Text = "5 Elements";
-            m_ADMSteps.Value = (decimal)nNumberETestSamples;
-            m_ADMFreqSpacing.Value = (decimal)nFreqStepTestPreampJig;
+            m_ADMSteps.Value = nNumberETestSamples;
+            m_ADMFreqSpacing.Value = nFreqStepTestPreampJig;
             m_szTestProcedureName = "";
         }
 
@@ -400,8 +400,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
                 this.m_ADMFreqSpacing.Enabled = true;
             }
             this.m_Type.Text = "5 Elements";
-            this.m_ADMSteps.Value = (decimal)nNumberETestSamples;
-            this.m_ADMFreqSpacing.Value = (decimal)nFreqStepTestPreampJig;
+            this.m_ADMSteps.Value = nNumberETestSamples;
+            this.m_ADMFreqSpacing.Value = nFreqStepTestPreampJig;
         }
         else
         if (this.m_Hardware.Text.Contains("Preamp Test Jig"))
@@ -439,8 +439,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
                 m_Type.Text = "10 Elements";
                 m_bIssueDandAbovePreampBoard = false;
             }
-            m_ADMSteps.Value = (decimal)nNumberETestSamples;
-            m_ADMFreqSpacing.Value = (decimal)nFreqStepTestPreampJig;
+            m_ADMSteps.Value = nNumberETestSamples;
+            m_ADMFreqSpacing.Value = nFreqStepTestPreampJig;
         }
         else
         if (this.m_Hardware.Text == "HPT Admittance test box (8209-149)")
@@ -461,8 +461,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
                 this.m_ADMFreqSpacing.Enabled = true;
             }
             this.m_Type.Text = "5 Elements";
-            this.m_ADMSteps.Value = (decimal)nNumberETestSamplesS1Box;
-            this.m_ADMFreqSpacing.Value = (decimal)nFreqStepTestStandardbox;
+            this.m_ADMSteps.Value = nNumberETestSamplesS1Box;
+            this.m_ADMFreqSpacing.Value = nFreqStepTestStandardbox;
         }
         else
         {
@@ -476,8 +476,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
                 this.m_ADMFreqSpacing.Enabled = true;
             }
             this.m_Type.Text = "5 Elements";
-            this.m_ADMSteps.Value = (decimal)nNumberETestSamplesS1Box;
-            this.m_ADMFreqSpacing.Value = (decimal)nFreqStepTestStandardbox;
+            this.m_ADMSteps.Value = nNumberETestSamplesS1Box;
+            this.m_ADMFreqSpacing.Value = nFreqStepTestStandardbox;
         }
     }
 
@@ -505,7 +505,7 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
             mp_DataToStore = new double[(2 * m_nNumberElementsReload + 1), pData.Length];
             for (int i = 0; i < pData.Length; i++)
             {
-                mp_DataToStore[0, i] = (double)pData[i];
+                mp_DataToStore[0, i] = pData[i];
             }
         }
         else
@@ -530,14 +530,14 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
             {
                 for (int i = 0; i < pData.Length; i++)
                 {
-                    mp_DataToStore[(2 * nElement + 1), i] = (double)pData[i];
+                    mp_DataToStore[(2 * nElement + 1), i] = pData[i];
                 }
             }
             else
             {
                 for (int i = 0; i < pData.Length; i++)
                 {
-                    mp_DataToStore[(2 * nElement + 2), i] = (double)pData[i];
+                    mp_DataToStore[(2 * nElement + 2), i] = pData[i];
                 }
             }
         }
@@ -630,8 +630,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
             {
                 m_Type.Text = "5 Elements";
                 m_ADMStartFreq.Value = nStartFrequencyPreampJig;
-                m_ADMSteps.Value = (decimal)nNumberETestSamplesS1Box;
-                m_ADMFreqSpacing.Value = (decimal)nFreqStepTestStandardbox;
+                m_ADMSteps.Value = nNumberETestSamplesS1Box;
+                m_ADMFreqSpacing.Value = nFreqStepTestStandardbox;
             }
 
             // This is called after m_Type is set so the counts match the new type.
@@ -1646,7 +1646,7 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
 
         // The percentage is capped below 100 because SetDisplayEnabled sets 100 at the end. For
         // example, with 5 elements (total 17), step 8 shows 47.
-        nPercent = (int)(((double)m_nProgressCount / (double)m_nProgressTotal) * 100);
+        nPercent = (int)(((double)m_nProgressCount / m_nProgressTotal) * 100);
         if (nPercent < 100)
         {
             m_Progress.Value = nPercent;
