@@ -181,17 +181,17 @@ namespace AdmittanceTestRegs
       // Both patterns require exactly one letter in revisionletter, so element 0 always exists. An
       // ASCII letter fits the sbyte cast without change.
       char[] charArray = match.Groups["revisionletter"].Value.ToCharArray();
-      int result1 = 0;
-      int result2 = 0;
-      int result3 = 0;
+      int nRevisionNo = 0;
+      int nDrawingNo = 0;
+      int nTypeNo = 0;
       // A part that does not parse as an int leaves 0. Type 0 matches no case below, so the
       // criteria stays 0.
-      int.TryParse(match.Groups["TypeNo"].Value, out result3);
-      int.TryParse(match.Groups["DrawingNo"].Value, out result2);
-      int.TryParse(match.Groups["revisionnum"].Value, out result1);
+      int.TryParse(match.Groups["TypeNo"].Value, out nTypeNo);
+      int.TryParse(match.Groups["DrawingNo"].Value, out nDrawingNo);
+      int.TryParse(match.Groups["revisionnum"].Value, out nRevisionNo);
       // The revision letter keeps its case. A lower-case letter matches none of the 'A'-based
       // cases below.
-      this.SetTestCriteria(result3, result2, (sbyte) charArray[0], result1);
+      this.SetTestCriteria(nTypeNo, nDrawingNo, (sbyte) charArray[0], nRevisionNo);
     }
 
     /// <summary>
