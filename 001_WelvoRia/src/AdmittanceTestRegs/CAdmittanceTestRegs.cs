@@ -225,7 +225,7 @@ namespace AdmittanceTestRegs
         case 7828:
           // Subtracting 65 makes 'A' 0, 'B' 1 and so on. Revisions after 'D' leave the criteria at
           // 0.
-          switch ((int) chRevisionLetter - 65)
+          switch (chRevisionLetter - 65)
           {
             case 0:
               // Only revision A0 gets set 3. A1, A2 and later get set 4.
@@ -249,12 +249,12 @@ namespace AdmittanceTestRegs
           break;
         case 7942:
           // Only revision 'A' is listed. Any other revision leaves 0.
-          if ((int) chRevisionLetter != 65)
+          if (chRevisionLetter != 65)
             break;
           this.m_nTestCriteria = 6;
           break;
         case 8021:
-          switch ((int) chRevisionLetter - 65)
+          switch (chRevisionLetter - 65)
           {
             case 0:
               this.m_nTestCriteria = 1;
@@ -271,7 +271,7 @@ namespace AdmittanceTestRegs
           }
           break;
         case 8023:
-          switch ((int) chRevisionLetter - 65)
+          switch (chRevisionLetter - 65)
           {
             case 0:
               this.m_nTestCriteria = 4;
@@ -306,7 +306,7 @@ namespace AdmittanceTestRegs
           this.m_nTestCriteria = 12;
           break;
         case 8094:
-          if ((int) chRevisionLetter != 65)
+          if (chRevisionLetter != 65)
           {
             this.m_nTestCriteria = -8;
             break;
