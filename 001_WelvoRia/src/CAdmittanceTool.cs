@@ -227,8 +227,8 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
             m_MPDBDetails.Visible = false;
             groupBox2.Visible = false;
             groupBox1.Visible = false;
-            object[] objArray1 = new object[] { "HPT Test (Type 8142)", "HPT Admittance test box (8209-149)" };
-            m_Hardware.Items.AddRange(objArray1);
+            object[] items = new object[] { "HPT Test (Type 8142)", "HPT Admittance test box (8209-149)" };
+            m_Hardware.Items.AddRange(items);
             m_Import.Visible = false;
             m_bIssueDandAbovePreampBoard = false;
 
@@ -446,9 +446,9 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
         if (this.m_Hardware.Text == "HPT Admittance test box (8209-149)")
         {
             m_AdmitanceSubType.Items.Clear();
-            object[] objArray1 = new object[1];
-            objArray1[0] = "Test Only";
-            m_AdmitanceSubType.Items.AddRange(objArray1);
+            object[] items = new object[1];
+            items[0] = "Test Only";
+            m_AdmitanceSubType.Items.AddRange(items);
             m_AdmitanceSubType.Text = "Test Only";
             m_AdmitanceSubType.Visible = true;
 
@@ -594,9 +594,9 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
         // The build data arrives off the UI thread, so this re-posts itself and returns.
         if (InvokeRequired)
         {
-            object[] objArray1 = new object[1];
-            objArray1[0] = szType;
-            BeginInvoke(new UpdateTypeInfoUI(UpdateTypeInfo), objArray1);
+            object[] args = new object[1];
+            args[0] = szType;
+            BeginInvoke(new UpdateTypeInfoUI(UpdateTypeInfo), args);
             return;
         }
 
@@ -1662,9 +1662,9 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
     {
         if (InvokeRequired)
         {
-            object[] objArray1 = new object[1];
-            objArray1[0] = bTrue;
-            BeginInvoke(new SetDisplayEnabledUI(SetDisplayEnabled), objArray1);
+            object[] args = new object[1];
+            args[0] = bTrue;
+            BeginInvoke(new SetDisplayEnabledUI(SetDisplayEnabled), args);
             return;
         }
 
@@ -1695,14 +1695,14 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
 
         if (InvokeRequired)
         {
-            object[] objArray1 = new object[6];
-            objArray1[0] = day;
-            objArray1[1] = month;
-            objArray1[2] = year;
-            objArray1[3] = sn;
-            objArray1[4] = batch;
-            objArray1[5] = szType;
-            BeginInvoke(new UpdateBuildDataUI(UpdateBuildData), objArray1);
+            object[] args = new object[6];
+            args[0] = day;
+            args[1] = month;
+            args[2] = year;
+            args[3] = sn;
+            args[4] = batch;
+            args[5] = szType;
+            BeginInvoke(new UpdateBuildDataUI(UpdateBuildData), args);
             return;
         }
 
@@ -1831,10 +1831,10 @@ public partial class CAdmittanceTool : System.Windows.Forms.Form
         // text boxes.
         if (InvokeRequired)
         {
-            object[] objArray1 = new object[2];
-            objArray1[0] = szLine;
-            objArray1[1] = bUpdate;
-            BeginInvoke(new DecodeCalibrationResultUI(DecodeCalibrationResult), objArray1);
+            object[] args = new object[2];
+            args[0] = szLine;
+            args[1] = bUpdate;
+            BeginInvoke(new DecodeCalibrationResultUI(DecodeCalibrationResult), args);
             return;
         }
 
