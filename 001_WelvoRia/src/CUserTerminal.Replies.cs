@@ -292,9 +292,9 @@ public partial class CUserTerminal : Form
                                     m_MonitorWB2PlotQ63LMF.SetDiscoveryCellFound(nBeaconAddress, result, type);
                                     if (result > 0.4)
                                     {
-                                        string message2 = nBeaconAddress.ToString() + "," + result.ToString();
-                                        CCommsTelegram dataObj2 = new CCommsTelegram(message2);
-                                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_BEACON_DETECTED, dataObj2);
+                                        string message = nBeaconAddress.ToString() + "," + result.ToString();
+                                        CCommsTelegram dataObj = new CCommsTelegram(message);
+                                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_BEACON_DETECTED, dataObj);
                                     }
                                 }
                                 else
@@ -302,9 +302,9 @@ public partial class CUserTerminal : Form
                                     m_MonitorWB2PlotQ63.SetDiscoveryCellFound(nBeaconAddress, result, type);
                                     if (result > 0.4)
                                     {
-                                        string message2 = nBeaconAddress.ToString() + "," + result.ToString();
-                                        CCommsTelegram dataObj2 = new CCommsTelegram(message2);
-                                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_BEACON_DETECTED, dataObj2);
+                                        string message = nBeaconAddress.ToString() + "," + result.ToString();
+                                        CCommsTelegram dataObj = new CCommsTelegram(message);
+                                        CEventMediator.GetInstance().PostEvent(CMediatorEvent.EVENT_BEACON_DETECTED, dataObj);
                                     }
                                 }
                             }
