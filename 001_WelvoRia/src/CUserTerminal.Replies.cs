@@ -453,8 +453,7 @@ public partial class CUserTerminal : Form
                 m_CalOffsetView.Items.Add(newItem);
                 nRow++;
             }
-            double[] pFreq2 = cCALLCommand.pFreq;
-            m_CalPhaseGraph.SetData(cCALLCommand.pPhaseOffset, pFreq2, pFreq2.Length, cCALLCommand.nElements, false, 360.0, 0.0);
+            m_CalPhaseGraph.SetData(cCALLCommand.pPhaseOffset, pFreq, pFreq.Length, cCALLCommand.nElements, false, 360.0, 0.0);
             streamWriter.Close();
         }
     }
