@@ -410,7 +410,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		double[] nDOPs = null;
 
 		int unitIndex;
-		char[] ch6;
+		char[] separators;
 		int tfStart;
 
 		if (0 == eventId.CompareTo(CMediatorEvent.EVENT_ROTATOR_POSITION))
@@ -465,9 +465,9 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 				}			
 				while (((startBracket >= 0) && (endBracket >= 0)));
 				// Splits the telegram into one string per unit reply.
-				ch6 = new char[] {','};
+				separators = new char[] {','};
 				
-				strtok2 = telegramText.Split(ch6);
+				strtok2 = telegramText.Split(separators);
 				
 				unitIndex = 0;
 				if (0 < strtok2.Length)
@@ -499,9 +499,9 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 						if ((!strtok2[loop2].Contains("NO_REPLY")) && (!strtok2[loop2].Contains("FAILED")))
 						{
 							string szAddress = "CI0";
-							ch6 = new char[] {'|', ';', ':'};
+							separators = new char[] {'|', ';', ':'};
 						
-							tokform = strtok2[loop2].Split(ch6);
+							tokform = strtok2[loop2].Split(separators);
 							bool bAddressFound = false;
 							loop3 = 0;
 							if (0 < tokform.Length)
@@ -572,16 +572,16 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 
 							// Extracts the alternate kx, ky and QB values when all three appear in
 							// that order; otherwise they stay 0.
-							System.Text.RegularExpressions.Regex r2 = new System.Text.RegularExpressions.Regex(@"AKX(?<AKXValue>[-+]?\d*.\d*);AKY(?<AKYValue>[-+]?\d*.\d*);AQB(?<AQBValue>[-+]?\d*.\d*)",
+							System.Text.RegularExpressions.Regex altRegex = new System.Text.RegularExpressions.Regex(@"AKX(?<AKXValue>[-+]?\d*.\d*);AKY(?<AKYValue>[-+]?\d*.\d*);AQB(?<AQBValue>[-+]?\d*.\d*)",
 							System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.CultureInvariant);
 
-							if (r2.IsMatch(strtok2[loop2]))
+							if (altRegex.IsMatch(strtok2[loop2]))
 							{
-								System.Text.RegularExpressions.Match mj = r2.Match(strtok2[loop2]);
+								System.Text.RegularExpressions.Match altMatch = altRegex.Match(strtok2[loop2]);
 
-								ValueAKX = double.Parse(mj.Groups["AKXValue"].Value);
-								ValueAKY = double.Parse(mj.Groups["AKYValue"].Value);
-								ValueAQB = double.Parse(mj.Groups["AQBValue"].Value);
+								ValueAKX = double.Parse(altMatch.Groups["AKXValue"].Value);
+								ValueAKY = double.Parse(altMatch.Groups["AKYValue"].Value);
+								ValueAQB = double.Parse(altMatch.Groups["AQBValue"].Value);
 							}
 						
 							startBracket = strtok2[loop2].IndexOf("[");
@@ -591,10 +591,10 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 								// Only the first bracket pair in the unit string is tokenised for
 								// AZ, EL, E and DOP fields.
 								tokString = strtok2[loop2].Substring(startBracket + 1, endBracket - startBracket);
-								ch6 = new char[] { ']' };
-								tokString = tokString.Trim(ch6);
-								ch6 = new char[] { '|' };
-								tok = tokString.Split(ch6);
+								separators = new char[] { ']' };
+								tokString = tokString.Trim(separators);
+								separators = new char[] { '|' };
+								tok = tokString.Split(separators);
 								LogToFileSetUnitId(szAddress);
 							
 								//cant have a valid unit telegram without a XC array, DBV array and SNR array so looking
@@ -731,26 +731,26 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 										//load DOP value?
 										else if (tok[loop6].StartsWith("DOP"))
 										{
-											char[] ch5 = new char[] {';'};
-											string[] strArray5 = tok[loop6].Split(ch5);
-											Array.Resize<double>(ref nDOPs, strArray5.Length);
+											char[] dopSeparators = new char[] {';'};
+											string[] dopParts = tok[loop6].Split(dopSeparators);
+											Array.Resize<double>(ref nDOPs, dopParts.Length);
 											loop7 = 0;
-											if (0 < strArray5.Length)
+											if (0 < dopParts.Length)
 											{
 												do
 												{
 													char[] ch = new char[] {'D'};
-													strArray5[loop7] = strArray5[loop7].Trim(ch);
+													dopParts[loop7] = dopParts[loop7].Trim(ch);
 													ch = new char[] {'O'};
-													strArray5[loop7] = strArray5[loop7].Trim(ch);
+													dopParts[loop7] = dopParts[loop7].Trim(ch);
 													ch = new char[] {'P'};
-													strArray5[loop7] = strArray5[loop7].Trim(ch);
+													dopParts[loop7] = dopParts[loop7].Trim(ch);
 													double DOPValue = 0;
-													double.TryParse(strArray5[loop7], out DOPValue);
+													double.TryParse(dopParts[loop7], out DOPValue);
 													nDOPs[loop7] = DOPValue;
 													loop7++;
 												}
-												while (loop7 < strArray5.Length);
+												while (loop7 < dopParts.Length);
 											}
 											bValidDataRead = true;
 										}
