@@ -23,10 +23,10 @@ namespace UnitSimulator
         private static byte[] Pad(byte[] b, int n) { var a = new byte[n]; Array.Copy(b, a, Math.Min(n, b.Length)); return a; }
         private static long FromBE(byte[] m, int i, int n) => m.Skip(i).Take(n).Aggregate(0L, (v, b) => (v << 8) | b);
 
-        public static byte[] Identify(UnitState u, int nTcpPort)
+        public static byte[] Identify(UnitState u, int nTcpPort, bool bLinkOpen)
         {
             return new[] { BE(0, 4), Pad(Encoding.ASCII.GetBytes("1.0"), 4), Pad(Encoding.ASCII.GetBytes("Ixmebex"), 16), BE(8142, 4), BE(nTcpPort, 4),
-                BE(u.Connections > 0 ? 2 : 1, 4), BE(u.UniqueID, 8), BE(u.UID, 4), Pad(Encoding.ASCII.GetBytes(u.DeviceName), 32),
+                BE(bLinkOpen ? 2 : 1, 4), BE(u.UniqueID, 8), BE(u.UID, 4), Pad(Encoding.ASCII.GetBytes(u.DeviceName), 32),
                 u.NetMask.GetAddressBytes(), Pad(u.NetAddress.GetAddressBytes(), 16), BE(nTcpPort, 4) }.SelectMany(b => b).ToArray();
         }
 

@@ -56,7 +56,7 @@ namespace UnitSimulator
         {
             var announce = new UdpClient();
             announce.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Loopback.GetAddressBytes());
-            Loop(() => { lock (unit) announce.Send(Commands.Identify(unit, nPort), 104, new IPEndPoint(s_Group, 30000)); Thread.Sleep(1000); });
+            Loop(() => { bool bOpen; lock (s_Links) bOpen = s_Links.Count > 0; lock (unit) announce.Send(Commands.Identify(unit, nPort, bOpen), 104, new IPEndPoint(s_Group, 30000)); Thread.Sleep(1000); });
             var configure = new UdpClient();
             configure.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             configure.Client.Bind(new IPEndPoint(IPAddress.Any, 3000));
@@ -90,7 +90,6 @@ namespace UnitSimulator
         private static void Serve(TcpClient client, UnitState unit, int nLink)
         {
             lock (s_Links) s_Links.Add(client);
-            lock (unit) unit.Connections++;
             using (client)
             using (NetworkStream stream = client.GetStream())
             {
@@ -143,7 +142,6 @@ namespace UnitSimulator
                 }
             }
             lock (s_Links) s_Links.Remove(client);
-            lock (unit) unit.Connections--;
         }
     }
 }

@@ -11,7 +11,6 @@ namespace UnitSimulator
         public long UniqueID => 0x8CE7B3000000L | (UID & 0xFFFFFF);
         public string DeviceName = "HPT 1234-007";
         public IPAddress NetAddress = IPAddress.Loopback, NetMask = IPAddress.Parse("255.0.0.0");
-        public int Connections = 0;                 // TCP links open now
         public bool StayInBootloader = false;       // asked for by the last magic-packet reset
     }
 }
