@@ -74,9 +74,7 @@ namespace Ixmebex.Time {
             m_bPTPStarted = false;
             // The thread is created but not started; StartPTP starts it once an interface address
             // is known.
-            m_PTPClientThread = new Thread(ThreadProc);
-            m_PTPClientThread.Name = "PTPThread";
-            m_PTPClientThread.IsBackground = true;
+            m_PTPClientThread = NewClientThread();
             m_UpdateTimer.Elapsed += UpdateTimeData;
             m_UpdateTimer.Interval = 100;
             m_UpdateTimer.AutoReset = true;
@@ -185,9 +183,7 @@ namespace Ixmebex.Time {
                             // WaitOne would return at once.
                             m_PTPRunningEvent.Reset();
                             m_bPTPStarted = false;
-                            m_PTPClientThread = new Thread(ThreadProc);
-                            m_PTPClientThread.Name = "PTPThread";
-                            m_PTPClientThread.IsBackground = true;
+                            m_PTPClientThread = NewClientThread();
                             m_PTPClientThread.Start();
                         }
                     }
@@ -203,12 +199,15 @@ namespace Ixmebex.Time {
                 // A finished thread cannot be restarted, so a fresh one is built after a stop.
                 if ((m_PTPClientThread.ThreadState & ThreadState.Unstarted) == 0) {
                     m_PTPRunningEvent.Reset();
-                    m_PTPClientThread = new Thread(ThreadProc);
-                    m_PTPClientThread.Name = "PTPThread";
-                    m_PTPClientThread.IsBackground = true;
+                    m_PTPClientThread = NewClientThread();
                 }
                 m_PTPClientThread.Start();
             }
+        }
+
+        // The client's thread, built but not started.
+        static private Thread NewClientThread() {
+            return new Thread(ThreadProc) { Name = "PTPThread", IsBackground = true };
         }
 
         static public void StopPTP() {
