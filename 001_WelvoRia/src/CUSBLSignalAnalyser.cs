@@ -210,14 +210,7 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		{
 			try
 			{
-				if (m_StreamWriter != null)
-				{
-					m_StreamWriter.Close();
-				}
-				if (m_StreamWriterMatlab != null)
-				{
-					m_StreamWriterMatlab.Close();
-				}
+				CloseLogWriters();
 				DisposeComponents();
 			}
 			finally
@@ -1946,14 +1939,19 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		}
 		else
 		{
-			if (m_StreamWriter != null)
-			{
-				m_StreamWriter.Close();
-			}
-			if (m_StreamWriterMatlab != null)
-			{
-				m_StreamWriterMatlab.Close();
-			}
+			CloseLogWriters();
+		}
+	}
+
+	private void CloseLogWriters()
+	{
+		if (m_StreamWriter != null)
+		{
+			m_StreamWriter.Close();
+		}
+		if (m_StreamWriterMatlab != null)
+		{
+			m_StreamWriterMatlab.Close();
 		}
 	}
 
