@@ -193,9 +193,10 @@ public class MainWindowTests : IDisposable
         Assert.Equal(new[] { 30.0, 40.0, 120.0 }, new[] { beacon.m_X, beacon.m_Y, beacon.m_Z }.Select(v => Math.Round(v)));
     }
 
-    // A PC set to a comma-decimal language still reads the unit's dot-decimal CALL reply as sent
+    // A PC set to a comma-decimal language still reads the unit's dot-decimal replies as sent: the CALL
+    // reply's values, and the SP fix that places the beacon
     [Fact]
-    public void CalibrationReplyReadsAsSentUnderCommaDecimalCulture()
+    public void RepliesReadAsSentUnderCommaDecimalCulture()
     {
         CultureInfo culture = CultureInfo.CurrentCulture;
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
@@ -206,6 +207,10 @@ public class MainWindowTests : IDisposable
             Assert.True(WaitFor(() => Get<ListView>("m_CalOffsetView").Items.Count == 9));
             Assert.Equal("20000", Get<ListView>("m_CalOffsetView").Items[0].Text);
             Assert.Equal("CAL Temp =37,5", Get<TextBox>("m_CALCPUTemperature").Text);
+            Type("SP");
+            Assert.True(WaitFor(() => m_Posted.OfType<CInstrumentTelegramUSBL>().Any()));
+            CInstrumentTelegramUSBL beacon = m_Posted.OfType<CInstrumentTelegramUSBL>().First();
+            Assert.Equal(new[] { 30.0, 40.0, 120.0 }, new[] { beacon.m_X, beacon.m_Y, beacon.m_Z }.Select(v => Math.Round(v)));
         }
         finally
         {
@@ -301,26 +306,6 @@ public class MainWindowTests : IDisposable
         attitude.Stop();
         Assert.Equal(-1.0, m_Posted.OfType<CInstrumentTelegramGPS>().First().m_fLong, 6);
         Assert.Equal(271.0, Get<CInstrumentTelegramAttitude[]>("m_AttitudeTelegrams")[0].m_Heading);
-    }
-
-    // SP under a comma-decimal culture: the unit's point decimals still place the beacon
-    [Fact]
-    public void SpReplyUnderCommaDecimalCulturePlacesBeacon()
-    {
-        System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-        try
-        {
-            Connect();
-            Type("SP");
-            Assert.True(WaitFor(() => m_Posted.OfType<CInstrumentTelegramUSBL>().Any()));
-            CInstrumentTelegramUSBL beacon = m_Posted.OfType<CInstrumentTelegramUSBL>().First();
-            Assert.Equal(new[] { 30.0, 40.0, 120.0 }, new[] { beacon.m_X, beacon.m_Y, beacon.m_Z }.Select(v => Math.Round(v)));
-        }
-        finally
-        {
-            Thread.CurrentThread.CurrentCulture = culture;
-        }
     }
 
     [Fact]
