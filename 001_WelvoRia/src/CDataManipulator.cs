@@ -285,10 +285,10 @@ public class CDataManipulator
         return (boWrap ? 1 : 0);
     }
     /// <summary>
-    /// The array is passed by value and reassigned, so parsed records never reach the caller; only
-    /// the bool shows whether any line parsed.
+    /// The array is passed by reference and replaced by the records parsed from the chosen log; the
+    /// bool shows whether any line parsed.
     /// </summary>
-    public bool ParseUSBLCommsLogData(SUSBL[] sUSBLPositions)
+    public bool ParseUSBLCommsLogData(ref SUSBL[] sUSBLPositions)
     {
         bool boFoundData = false;
         string[] pszResultsFileData = null;

@@ -210,6 +210,8 @@ public partial class CUSBLSignalAnalyser : System.Windows.Forms.Form
 		{
 			try
 			{
+				CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
+				CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_ROTATOR_POSITION);
 				CloseLogWriters();
 				DisposeComponents();
 			}

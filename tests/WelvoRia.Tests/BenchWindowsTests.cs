@@ -120,9 +120,11 @@ public class BenchWindowsTests : IDisposable
     public void IWandBenchJudgesAndStoresCurrentTests()
     {
         MpdbClient mpdb = Store("8315-000-01", "BT-8315-000-01", "8.01:50:150", "8.02:1:20");
+        CiWandBenchTest bench = null;
         RunModal<CiWandBenchTest>(() => new CiWandBenchTest(new[] { m_Port, null }, mpdb), win =>
         {
-            Answer(Click("OK"));    // only one port open: no USB test
+            bench = win;
+            Answer(Click("OK"), Click("OK"));    // only one port open: no USB test; then the Bluetooth button's instruction
             F<TextBox>(win, "m_User").Text = "ABC";
             F<Button>(win, "m_GetSerialNumber").PerformClick();
             Assert.True(WaitFor(() => F<GroupBox>(win, "m_CurrentTestsGroupBox").Enabled));
@@ -131,7 +133,13 @@ public class BenchWindowsTests : IDisposable
             F<Button>(win, "m_CurrentTestsUpdate").PerformClick();
             Assert.Equal("PASS", F<Label>(win, "m_CurrentScreenOnPassFail").Text);
             Assert.Equal("FAIL", F<Label>(win, "m_CurrentPoweredDownPassFail").Text);
+            F<Button>(win, "m_BlueTooth").PerformClick();
         });
+        // Closed, the window is no longer called by the Bluetooth discovery that goes on for other windows.
+        Action listeners = F<Action>(BthWrapper.DiscoveryComponent.getInstance(), "actDeviceListUpdated");
+        Assert.DoesNotContain(bench, listeners == null ? new object[0] : listeners.GetInvocationList().Select(d => d.Target));
+        // BluetoothTests presses the button first in its process: a new singleton stands for that.
+        typeof(BthWrapper.DiscoveryComponent).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Activator.CreateInstance(typeof(BthWrapper.DiscoveryComponent), true));
         DataRow on = Result(mpdb, "8.01"), down = Result(mpdb, "8.02");
         Assert.Equal(new object[] { "1234-007", true, 95.0, "95.0 mA", "ABC" }, new[] { on["serial_number"], on["pass"], on["value"], on["result_text"], on["user"] });
         Assert.Equal(false, down["pass"]);
@@ -185,6 +193,7 @@ public class BenchWindowsTests : IDisposable
         Assert.True(WaitFor(() => units.Items.Count == 3));
         Assert.Equal(new[] { "IR1201", "IR1302", "IR5510" }, units.Items.Cast<string>());
         win.Close();
+        Assert.False(HeldByMediator(win));
     }
 
     [Fact]
@@ -200,6 +209,7 @@ public class BenchWindowsTests : IDisposable
         Assert.Equal(35, view.GetCurrentGain());
         Assert.Equal(new[] { "1234", "190dB", "80ms" }, new[] { "m_Address", "m_SPL", "m_TAT" }.Select(n => F<TextBox>(view, n).Text));
         host.Close();
+        Assert.False(HeldByMediator(view));
     }
 
     [Fact]
@@ -309,6 +319,7 @@ public class BenchWindowsTests : IDisposable
         Assert.Equal("Total Bytes Received =24", F<TextBox>(telem, "m_TotalBytes").Text);
         Assert.Contains(F<ListView>(telem, "m_DebugList").Items.Cast<ListViewItem>(), i => i.Text == "SNR" && i.SubItems[1].Text == "24");
         telem.Close();
+        Assert.False(HeldByMediator(telem));
     }
 
     [Fact]
@@ -322,5 +333,6 @@ public class BenchWindowsTests : IDisposable
         m_Port.Write("VS", null, true, false);
         Assert.True(WaitFor(() => F<TextBox>(view, "m_Field1Average").Text.StartsWith("85")));
         view.Close();
+        Assert.False(HeldByMediator(view));
     }
 }

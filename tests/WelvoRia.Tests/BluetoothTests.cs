@@ -3,6 +3,7 @@ using Xunit;
 
 namespace WelvoRia.Tests
 {
+    [Collection("Forms")]   // not beside the iWand bench test's press of the same singleton
     public class BluetoothTests
     {
         // The iWand bench test's Bluetooth button (subscribe, then discover) on a PC with no radio.

@@ -94,6 +94,18 @@ namespace WelvoRia.Tests
             Assert.Equal(Text("1.0", 4).Concat(Text("Ixmebex", 16)).Concat(BE(0x0102030405060708, 8)).Concat(BE(9, 8))
                 .Concat(Text("Renamed", 32)).Concat(Ip("10.0.0.7", 16)).Concat(Ip("255.0.0.0", 4)), m.Skip(4));
             Assert.Throws<Exception>(() => cfg.DeviceName = new string('x', 32));
+
+            // The multicast helper hands on a datagram's own bytes, not its whole receive buffer.
+            var receiver = new Ixmebex.IPMulticastReceiver();
+            byte[] datagram = null;
+            receiver.ReceivedIPMulticastEvent += b => { datagram = b; got.Set(); };
+            int nPort = FreePort();
+            receiver.Start(nPort);
+            using (var udp = new UdpClient())
+                udp.Send(Text("WAKE", 4), 4, new IPEndPoint(IPAddress.Loopback, nPort));
+            Assert.True(got.WaitOne(3000));
+            receiver.Stop();
+            Assert.Equal(Text("WAKE", 4), datagram);
         }
 
         // The magic-packet reset a network port's break sends, caught on a loopback UDP socket.

@@ -249,6 +249,7 @@ public class PortConnectionTests : IDisposable
             replay.Close();
             pc.Close();
         }
+        Assert.False(HeldByMediator(replay));
     }
 
     [Fact]

@@ -60,6 +60,11 @@ static class TestUnit
         return t;
     }
 
+    // Whether the event mediator still calls back into the object, as it must not once a window is closed.
+    public static bool HeldByMediator(object o) =>
+        ((System.Collections.IEnumerable)Field(CEventMediator.GetInstance(), "m_subscribers")).Cast<object>()
+            .Any(s => ((Delegate)s.GetType().GetField("eventHandler").GetValue(s))?.GetInvocationList().Any(d => d.Target == o) == true);
+
     // A private field of Mono's dialog classes, declared on the type or one of its bases.
     private static object Field(object o, string name)
     {

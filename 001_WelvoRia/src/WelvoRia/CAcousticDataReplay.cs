@@ -73,6 +73,7 @@ namespace WelvoRia
 		{
 			if (disposing)
 			{
+				CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_RECEIVED_BINARY_DATA);
 				if (components != null) 
 				{
 					components.Dispose();

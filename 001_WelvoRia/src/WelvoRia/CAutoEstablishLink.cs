@@ -409,6 +409,7 @@ namespace WelvoRia
 			{
 				try
 				{
+                    CEventMediator.GetInstance().UnSubscribeToEvent(this.delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
                     DisposeComponents();
 				}
 				finally

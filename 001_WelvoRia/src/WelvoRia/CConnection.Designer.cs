@@ -221,7 +221,12 @@ namespace WelvoRia
         {
             try
             {
-                if (disposing) DisposeComponents();
+                if (disposing)
+                {
+                    CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_BEACON_DETECTED);
+                    CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_BEACON_POSITION);
+                    DisposeComponents();
+                }
             }
             finally
             {

@@ -324,6 +324,7 @@ namespace WelvoRia
 			{
 				try
 				{
+					CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
 					if (components != null) 
 					{
 						components.Dispose();

@@ -118,6 +118,7 @@ namespace WelvoRia
 
         private void Clean_up()
         {
+            CEventMediator.GetInstance().UnSubscribeToEvent(delegatedCallback, CMediatorEvent.EVENT_RECEIVED_TELEGRAM);
             if (components != null)
             {
                 components.Dispose();

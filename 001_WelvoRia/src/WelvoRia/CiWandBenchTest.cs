@@ -156,6 +156,10 @@ namespace WelvoRia
                 // while this call is pending.
                 ShowDialog();
 
+                // A closed dialog is not shown again, so the discovery singleton stops calling it.
+                if (m_Seek != null)
+                    m_Seek.UnsubscribeToDeviceList(new System.Action(RefreshDeviceList));
+
                 // Set only after the dialog closes normally. An exception anywhere above leaves it
                 // false, and the finally block then disposes the partly built form.
                 bSuccessfulCtor = true;

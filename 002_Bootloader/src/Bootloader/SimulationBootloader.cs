@@ -141,7 +141,7 @@ namespace Bootloader
 					}
 
 					// An aborted transfer leaves the slot erased and the stored details unchanged,
-					// yet still returns true below.
+					// and returns false below.
 					if (!bAborted)
 					{
 						// Get the version of the application downloaded
@@ -150,8 +150,8 @@ namespace Bootloader
 						this.m_applicationSlot = 0;
 					}
 
-					// Application is now downloaded
-					bDownloaded = SUCCESS;
+					// Application is now downloaded, unless the transfer was aborted
+					bDownloaded = !bAborted;
 				}
 			}
 

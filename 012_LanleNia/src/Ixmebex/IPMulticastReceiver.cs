@@ -249,12 +249,12 @@ namespace Ixmebex
 			{
 				while (m_bIsStarted) 	// i.e. is Started
 				{
-					// A fresh buffer each time lets handlers keep the array after returning. The
-					// array is always MaxMulticastReceiveSize long whatever the datagram's length,
-					// so bytes past the received data are zero.
+					// A fresh buffer each time lets handlers keep the array after returning. It is
+					// cut to the datagram's length, so handlers get only the received bytes.
 					byte[] data = new byte[m_nMaxMulticastReceiveSize];
 					
-					m_MulticastReceiveSocket.Receive(data);
+					int nReceived = m_MulticastReceiveSocket.Receive(data);
+					Array.Resize(ref data, nReceived);
 						
 					// Handlers run on this thread; an exception from one ends the loop and closes
 					// the socket.

@@ -217,8 +217,8 @@ namespace Ixmebex.UIControls
 		}
 
 		/// <summary>
-		/// Only Unused cells change: restricted ones become Invalid. Selected and Invalid cells
-		/// keep their state.
+		/// Restricted Unused cells become Invalid and Invalid cells no longer restricted become
+		/// Unused again. Selected cells keep their state.
 		/// </summary>
 		private void ApplyRestrictAddressRange()
 		{
@@ -233,7 +233,7 @@ namespace Ixmebex.UIControls
 					{
 						cv.AddressCellState = Status.Invalid;
 					}
-					else if (cv.AddressCellState == Status.Unused && !bResult)
+					else if (cv.AddressCellState == Status.Invalid && !bResult)
 					{
 						cv.AddressCellState = Status.Unused;
 					}
