@@ -148,10 +148,10 @@ namespace Bootloader
 						this.m_applicationName = base.GetFileVersion(Filename);
 						this.m_applicationSize = pcData.Length;
 						this.m_applicationSlot = 0;
-					}
 
-					// Application is now downloaded, unless the transfer was aborted
-					bDownloaded = !bAborted;
+						// Application is now downloaded
+						bDownloaded = SUCCESS;
+					}
 				}
 			}
 
